@@ -1,0 +1,180 @@
+using UnityEngine;
+
+
+public class AutoPilot : MonoBehaviour {
+
+   private Context ctx;
+
+   private Vector3  dir;
+   private Vector3 toDir = new Vector3(1.0f, 0.0f, 0.0f);
+   private Vector3 toDir1 = new Vector3(1.0f, 0.0f, 0.0f);
+   private Vector3 xDir = new Vector3(1.0f, 0.0f, 0.0f);
+   private PIDController pid = new PIDController();
+   private float dirAngle = 0.0f;
+   private float acc1;
+   private float acc2 = 0.0f;
+   private float flyTime = 0.0f;
+   private float diveTime = 0.0f;
+   private float flyTime1 = 1.0f;
+   private float diveTime1 = 1.0f;
+   private int i;
+   private Quaternion rot;
+   private int rotStep = 90;
+   private float toDirAngle;
+   private int dirInd = 0;
+   public  float controlOn = 0.0f;
+   private float one1 = 0.0f;
+   private int k;
+	
+	void Start () {
+	   ctx = Context.getContext();
+	   Debug.Log("autoPilot start");
+	}
+
+	void FixedUpdate(){
+	                  
+	   if(ctx == null) { return; }
+	   if(ctx.ctl == null) { return; }
+	   if(ctx.getGX() == null) { return; }
+	   if(ctx.getGX().getWorldControl() == null) { return; }
+
+	   if(ctx.getGX().getSwipeControl() == null) { return; }
+	   if(ctx.getGX().getControlSource() == 3){
+		   if(controlOn == 1.0f){
+		      one1 = 20.0f;
+		   }else{
+		      if(one1 == 1.0f){ setCurrentDir(); one1 = 0.0f; }
+		      if(one1 > 1.0f){ one1 = one1 - 1; }
+		   }
+	   }	                  
+
+	   ctx.getGX().getWorldControl().setAutoPilot(this);
+	   
+	   dir = ctx.model.rigidbody.velocity;
+	   if(dir.magnitude < 1.0f){ return; }
+
+	   dir.y = 0;
+	   dir.Normalize();
+
+	   dirAngle = Vector3.Angle(dir, toDir);
+	   if(Vector3.Cross(dir, toDir).y < 0.0){ dirAngle = -dirAngle; }
+	   
+	   float ailY = dirAngle;
+	   if(ailY > 30.0f){ ailY = 30.0f; }
+	   if(ailY < -30.0f){ ailY = -30.0f; }
+	   ailY = ailY / 30.0f;
+
+       float rudVal = pid.updatePID1(ailY, ailY); //kp, kd
+
+       //vr autorotation
+	   Vector3 acc = Input.acceleration;
+	   if(ctx.getGX().getControlSource() == 2){
+		  ctx.ctl.setAxis(1, -1.5f * acc.y);
+	   }
+
+	   if(ctx.getGX().getControlSource() == 1){
+	       ctx.ctl.setAxis(1, rudVal);
+	   }
+       if(ctx.getGX().getControlSource() == 3 && one1 == 0.0f){
+			ctx.getGX().getWorldControl().ctl = rudVal;
+	   }else{
+	   	    ctx.getGX().getWorldControl().ctl = 0.0f;
+	   }
+	   acc1 = -acc.y; 
+	   if(acc1 > 1.0f){ acc1 = 1.0f; }
+	   if(acc1 < -1.0f){ acc1 = -1.0f; }
+	   acc2 = acc1 * 100.0f;
+
+	   if(ctx.getGX().getControlSource() == 1){
+	     rot = Quaternion.Euler(0.0f, rotStep * dirInd + acc2, 0.0f);
+	     toDir = rot * xDir;
+	     toDir.Normalize();
+	   }	   
+
+	   if(ctx.getGX().getControlSource() == 3){
+	     rot = Quaternion.Euler(0.0f, -toDirAngle + acc2 * 0.2f, 0.0f);
+	     toDir = rot * xDir;
+	     toDir.Normalize();
+	   }	   
+
+       float del,del1;
+	   del = flyTime/2.0f;
+	   flyTime = flyTime - Time.fixedDeltaTime;
+	   if(flyTime > del){
+	       ctx.ctl.setAxis(6, 0.4f);
+	   }else
+	   if(flyTime > 0){
+		   del1 = flyTime / del - 1.0f;
+	       ctx.ctl.setAxis(6, del1);
+	   }else{
+	       ctx.ctl.setAxis(6, -1.0f);
+	   }
+
+	   del = diveTime1 * 0.5f;
+	   diveTime = diveTime - Time.fixedDeltaTime;
+	   if(diveTime > del){
+	       ctx.ctl.setAxis(7, 1.0f);
+	       ctx.ctl.setAxis(2, 0.1f);
+	   }else
+	   if(diveTime > 0){
+		   del1 = diveTime / del * 2.0f - 1.0f;
+	       ctx.ctl.setAxis(7, del1);
+	   }else{
+	       ctx.ctl.setAxis(7, -1.0f);
+	       ctx.ctl.setAxis(2, 0.0f);
+	   }
+	   
+       if(ctx.getGX().getControlSource() == 1){
+          CheckSwipe();
+       }
+	}
+//------------------------------------------
+	public void setCurrentDir()
+	{
+	   Vector3 td = ctx.model.transform.TransformDirection(new Vector3(0.0f, 0.0f, 1.0f));
+	   td.Normalize();
+	   td.y = 0;
+	   td.Normalize();
+	   toDir1 = td;
+	   toDirAngle = Vector3.Angle(toDir1, xDir);
+	   if(Vector3.Cross(toDir1, xDir).y < 0.0){ toDirAngle = -toDirAngle; }
+	   Debug.Log("to dir angle=" + toDirAngle + " current dir1=" + toDir1 + "        k=" + k);
+	   k = k + 1;
+	}
+//-------------------------------------------
+	public void setToDir(Vector3 tdir)
+	{
+	   toDir = tdir;
+	}
+//-------------------------------------------
+	private void CheckSwipe()
+	{
+       int swCode = ctx.getGX().getSwipeControl().getSwipe();
+       if(swCode != 0){
+	     Debug.Log("get swipe=" + swCode);
+	   }
+	   if(swCode == 0) return;
+
+	   if(swCode == 4){
+	   	  dirInd = dirInd - 1;
+	      rot = Quaternion.Euler(0.0f, rotStep * dirInd, 0.0f);
+	      toDir = rot * xDir;
+	      toDir.Normalize();
+	   }       
+
+	   if(swCode == 3){
+	   	  dirInd = dirInd + 1;
+	      rot = Quaternion.Euler(0.0f, rotStep * dirInd, 0.0f);
+	      toDir = rot * xDir;
+	      toDir.Normalize();
+	   }       
+
+	   if(swCode == 1){
+	   	  flyTime = flyTime1;
+	   }
+	   
+	   if(swCode == 2){
+	   	  diveTime = diveTime1;
+	   }
+	}
+}

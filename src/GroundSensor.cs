@@ -1,0 +1,59 @@
+public class GroundSensor
+{
+	// ground contact history.
+	// data table[num] for history. Indicates if undercarriage touched anything each timestep
+
+	private static int num = 50;
+	private float[] colPoints = new float[num];
+	private int tk = 2;
+
+	public GroundSensor()
+	{
+	
+	}
+
+	public void init()
+	{
+		for (int i=0;i<num;i++)
+		{
+			colPoints[i] = 0.0f;
+		}
+	}
+
+	public void colided()
+	{
+		//	push everything up one from previous
+		for (int i=1;i<num;i++)
+			colPoints[num-i] = colPoints[num-i-1];
+		// flag this time as colision
+		colPoints[0] = 1.0f;
+		
+		int a = 0;
+		
+		for (int i=0;i<num;i++)
+		{
+			if (colPoints[i]==1.0f) a++;
+		}
+	}
+
+	// find total count of collision points in the history;
+	// every 20 calls shift the history on by one to represent time ticking on.
+	public int test()
+	{
+		int a = 0;
+		for (int i=0;i<num;i++)
+		{
+			if (colPoints[i]==1.0f) a++;
+		}
+		tk--;
+		if (tk==0)
+		{
+			tk = 20;
+			for (int i=1;i<num;i++)
+				colPoints[num-i] = colPoints[num-i-1];
+			colPoints[0] = 0.0f;
+		}
+		return(a);
+	}
+
+}

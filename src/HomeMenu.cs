@@ -1,0 +1,350 @@
+using UnityEngine;
+using System;
+
+public class HomeMenu : MonoBehaviour {
+	
+	private Context ctx;
+	public GameObject landscape;
+	
+	private bool exitFlag = false;
+	private float menuState = Context.LEVEL_HOME;
+	private float natWidth = 600;
+	private float natHeight = 400;
+
+	void Awake() {
+	}
+	
+	// Use this for initialization
+	void Start () {
+		
+		ctx = Context.getContext();
+		if(ctx == null)
+		{
+			return;
+		}
+		
+		GameObject.Instantiate(landscape, new Vector3(0, 0, 0), Quaternion.identity);
+		
+		transform.LookAt(new Vector3(0, 0, 4));
+		
+	}
+	
+	// Update is called once per frame
+	void Update () {
+		if(Input.GetKeyDown(KeyCode.Escape))
+    	{ 
+			menuState = Context.LEVEL_EXIT;
+    	}
+		
+	}
+	
+	void OnGUI()
+	{
+		ctx = Context.getContext();
+		if(ctx == null)
+		{
+			return;
+		}
+		
+		GUI.matrix = Matrix4x4.TRS(new Vector3(0,0,0), Quaternion.identity, new Vector3(Screen.width/natWidth, Screen.height/natHeight, 1));
+ 		
+
+		if(menuState ==  Context.LEVEL_HOME)
+		{
+			OnGUI_Main();
+		}	
+		else if(menuState ==  Context.LEVEL_CTLMODE)
+		{
+			OnGUI_Controls();
+		}	
+		else if(menuState ==  Context.LEVEL_CTLHELP)
+		{
+			OnGUI_ControlsHelp();
+		}	
+		else if(menuState ==  Context.LEVEL_SKILL)
+		{
+			OnGUI_Skill();
+		}	
+		else if(menuState ==  Context.LEVEL_EXIT)
+		{
+			OnGUI_Exit();
+		}	
+		
+	}
+	
+	private void OnGUI_Main()
+	{
+		
+		if (GUI.Button(new Rect(getX(0.1f), getY(0.65f), getX(0.2f), getY(0.05f)), "Planes") == true )
+		{
+			Application.LoadLevel(Context.LEVEL_MENU);
+		}
+		
+		if (GUI.Button(new Rect(getX(0.4f), getY(0.65f), getX(0.2f), getY(0.05f)), "Helis") == true )
+		{
+			Application.LoadLevel(Context.LEVEL_MENU);
+			
+		}
+		
+		if (GUI.Button(new Rect(getX(0.7f), getY(0.65f), getX(0.2f), getY(0.05f)), "Boats") == true )
+		{
+			Application.LoadLevel(Context.LEVEL_MENU);
+		}
+		
+	}
+	
+	private void OnGUI_Controls()
+	{
+		
+		if(ctx.mType == Context.M_BOAT)
+		{
+			if(GUI.Button(new Rect(getX(0.1f), getY(0.45f), getX(0.3f), getY(0.1f)), "Throttle on Left") == true)
+			{
+				ctx.controlModeBoat = 6;
+				menuState = Context.LEVEL_MENU;
+			}
+			
+			if(GUI.Button(new Rect(getX(0.6f), getY(0.45f), getX(0.3f), getY(0.1f)), "Throttle on Right") == true)
+			{
+				ctx.controlModeBoat = 5;
+				menuState = Context.LEVEL_MENU;
+			}
+			return;
+		}
+		
+		
+		if(GUI.Button(new Rect(getX(0.15f), getY(0.2f), getX(0.3f), getY(0.1f)), "Controller: Mode1") == true)
+		{
+			ctx.controlMode = 1;
+			menuState = Context.LEVEL_MENU;
+		}
+		
+		if(GUI.Button(new Rect(getX(0.15f), getY(0.4f), getX(0.3f), getY(0.1f)), "Controller: Mode2") == true)
+		{
+			ctx.controlMode = 2;
+			menuState = Context.LEVEL_MENU;
+		}
+
+		if(GUI.Button(new Rect(getX(0.55f), getY(0.2f), getX(0.3f), getY(0.1f)), "Controller: Mode3") == true)
+		{
+			ctx.controlMode = 3;
+			menuState = Context.LEVEL_MENU;
+		}
+		
+		if(GUI.Button(new Rect(getX(0.55f), getY(0.4f), getX(0.3f), getY(0.1f)), "Controller: Mode4") == true)
+		{
+			ctx.controlMode = 4;
+			menuState = Context.LEVEL_MENU;
+		}
+		
+	}
+	
+	private void OnGUI_ControlsHelp()
+	{
+		String sms = string.Empty;
+		String smsb = string.Empty;
+		String smsl = string.Empty;
+		
+		if(ctx.mType == Context.M_BOAT)
+		{
+			if(ctx.controlModeBoat == 5)	// on right
+			{
+				sms = "Rudder Control Area\n\nSlide sideways controls steering";
+				smsb = "Throttle Control Area\n\nSlide Up/Down controls Throttle";
+			}
+			
+			if(ctx.controlModeBoat == 6) // on left
+			{
+				smsb = "Rudder Control Area\n\nSlide sideways controls steering";
+				sms = "Throttle Control Area\n\nSlide Up/Down controls Throttle";
+			}
+			
+			smsl = "RC Boats use Throttle and Rudder.";
+			
+			if(GUI.Button(new Rect(getX(0.2f), getY(0.1f), getX(0.6f), getY(0.2f)), smsl) == true)
+			{
+				menuState = Context.LEVEL_MENU;
+			}
+		
+			if(GUI.Button(new Rect(getX(0.01f), getY(0.39f), getX(0.4f), getY(0.6f)), sms) == true)
+			{
+				menuState = Context.LEVEL_MENU;
+			}
+		
+			if(GUI.Button(new Rect(getX(0.59f), getY(0.39f), getX(0.4f), getY(0.6f)), smsb) == true)
+			{
+				menuState = Context.LEVEL_MENU;
+			}
+			
+			if(GUI.Button(new Rect(getX(0.42f), getY(0.89f), getX(0.16f), getY(0.1f)), "Go Back") == true)
+			{
+				menuState = Context.LEVEL_MENU;
+			}
+			return;
+		}
+		
+		
+		if(ctx.controlMode == 1)
+		{
+			sms = "Left Stick Control Area\n\nThumb slide here to move the left stick.\n\nUp/Down - Elevator\nSideways - Rudder";
+			smsb = "Right Stick Control Area\n\nThumb slide here to move the right stick.\n\nUp/Down - Throttle\nSideways - Ailerons";
+		}
+		if(ctx.controlMode == 2)
+		{	
+			sms = "Left Stick Control Area\n\nThumb slide here to move the left stick.\n\nUp/Down - Throttle\nSideways - Rudder";
+			smsb = "Right Stick Control Area\n\nThumb slide here to move the right stick.\n\nUp/Down - Elevator\nSideways - Ailerons";
+		}
+		if(ctx.controlMode == 3)
+		{	
+			sms = "Left Stick Control Area\n\nThumb slide here to move the left stick.\n\nUp/Down - Elevator\nSideways - Ailerons";
+			smsb = "Right Stick Control Area\n\nThumb slide here to move the right stick.\n\nUp/Down - Throttle\nSideways - Rudder";
+		}
+		if(ctx.controlMode == 4)
+		{	
+			sms = "Left Stick Control Area\n\nThumb slide here to move the left stick.\n\nUp/Down - Throttle\nSideways - Ailerons";
+			smsb = "Right Stick Control Area\n\nThumb slide here to move the right stick.\n\nUp/Down - Elevator\nSideways - Rudder";
+		}
+		
+	
+		if(GUI.Button(new Rect(getX(0.01f), getY(0.39f), getX(0.4f), getY(0.6f)), sms) == true)
+		{
+			menuState = Context.LEVEL_MENU;
+		}
+		
+		if(GUI.Button(new Rect(getX(0.59f), getY(0.39f), getX(0.4f), getY(0.6f)), smsb) == true)
+		{
+			menuState = Context.LEVEL_MENU;
+		}
+		
+		if(GUI.Button(new Rect(getX(0.42f), getY(0.89f), getX(0.16f), getY(0.1f)), "Go Back") == true)
+		{
+			menuState = Context.LEVEL_MENU;
+		}
+	}
+	
+	private void OnGUI_Skill()
+	{
+				
+		if(GUI.Button(new Rect(getX(0.35f), getY(0.2f), getX(0.3f), getY(0.1f)), ctx.sName1) == true)
+		{
+			ctx.curSkill = 1;
+			menuState = Context.LEVEL_MENU;
+		}
+		
+		if(GUI.Button(new Rect(getX(0.35f), getY(0.4f), getX(0.3f), getY(0.1f)), ctx.sName2) == true)
+		{
+			ctx.curSkill = 2;
+			menuState = Context.LEVEL_MENU;
+		}
+		
+		if(GUI.Button(new Rect(getX(0.35f), getY(0.6f), getX(0.3f), getY(0.1f)), ctx.sName3) == true)
+		{
+			if( (ctx.version == Context.VER_PAID))
+			{
+				ctx.curSkill = 3;
+				menuState = Context.LEVEL_MENU;
+			}
+			else
+				menuState = Context.LEVEL_RESTRICTED;
+		}
+		
+	}
+	
+	private void OnGUI_LandObjects()
+	{
+
+		if(GUI.Button(new Rect(getX(0.35f), getY(0.2f), getX(0.3f), getY(0.1f)), ctx.oName1) == true)
+		{
+			ctx.curLandobject = 0;
+			menuState = Context.LEVEL_MENU;
+		}
+		
+		if(GUI.Button(new Rect(getX(0.35f), getY(0.4f), getX(0.3f), getY(0.1f)), ctx.oName2) == true)
+		{
+			if( (ctx.version == Context.VER_PAID))
+			{
+				ctx.curLandobject = 1;
+				menuState = Context.LEVEL_MENU;
+			}
+			else
+				menuState = Context.LEVEL_RESTRICTED;
+		}
+		
+		if(GUI.Button(new Rect(getX(0.35f), getY(0.6f), getX(0.3f), getY(0.1f)), ctx.oName3) == true)
+		{
+			if( (ctx.version == Context.VER_PAID) )
+			{
+				ctx.curLandobject = 2;
+				menuState = Context.LEVEL_MENU;
+			}
+			
+			else
+				menuState = Context.LEVEL_RESTRICTED;
+		}
+		
+		string cts = string.Empty;
+		if(ctx.crashTest == true)
+		{
+			cts = "Blades Crash Test On";
+		}
+		else
+		{
+			cts = "Blades CrashTest Off";
+		}
+		
+		ctx.crashTest = GUI.Toggle(new Rect(getX(0.42f), getY(0.9f), getX(0.3f), getY(0.1f)), ctx.crashTest, cts);
+		
+	}
+	
+	private void OnGUI_Exit()
+	{
+		GUI.matrix = Matrix4x4.TRS(new Vector3(0,0,0), Quaternion.identity, new Vector3(Screen.width/natWidth, Screen.height/natHeight, 1));
+ 
+		ctx = Context.getContext();
+		if(GUI.Button(new Rect(getX(0.2f), getY(0.2f), getX(0.6f), getY(0.4f)), ctx.addText) == true)
+		{
+			Application.OpenURL(ctx.addURL);
+			Debug.Log("add url " + ctx.addURL);
+			exitFlag = true;
+		}
+		
+		if(GUI.Button(new Rect(getX(0.2f), getY(0.7f), getX(0.2f), getY(0.1f)), "Back") == true)
+		{
+			if(ctx.version != Context.VER_PAID)
+				Application.OpenURL(ctx.evneroAndroidURL);
+			menuState = Context.LEVEL_MENU;
+		}
+		
+		if(GUI.Button(new Rect(getX(0.6f), getY(0.7f), getX(0.2f), getY(0.1f)), "Quit") == true)
+		{
+			if(ctx.version != Context.VER_PAID)
+				Application.OpenURL(ctx.evneroAndroidURL);
+			exitFlag = true;
+		}
+	}
+
+	private GUIStyle getLabelStyle() {
+		GUIStyle current = GUI.skin.GetStyle("Label");
+		return new GUIStyle(current) {
+			normal = {textColor = new Color(1, 1, 1, 1)},
+			hover = {textColor = new Color(1, 1, 1, 1)}
+		};
+	}
+
+	private float getX(float f)
+	{
+		if(f < 0)
+			f = 0;
+		if(f > 1)
+			f = 1;
+		return natWidth * f;
+	}
+	private float getY(float f)
+	{
+		if(f < 0)
+			f = 0;
+		if(f > 1)
+			f = 1;
+		return natHeight * f;
+	}
+}

@@ -1,0 +1,31 @@
+using System;
+
+namespace com.evnero.loaders.ac3d
+{
+    public class AC3DHeader
+    {
+        private String filetype_Renamed;
+        private int version_Renamed;
+
+        public AC3DHeader(String filetype, int version)
+        {
+            this.filetype_Renamed = filetype;
+            this.version_Renamed = version;
+        }
+        public virtual String filetype
+        {
+            get
+            {
+                return filetype_Renamed;
+            }
+        }
+
+        public virtual int version
+        {
+            get
+            {
+                return version_Renamed;
+            }
+        }
+    }
+}

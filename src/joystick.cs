@@ -1,0 +1,418 @@
+using UnityEngine;
+
+
+public class Boundary {
+	public Vector2 min = new Vector2(0,0);	
+	public Vector2 max = new Vector2(0,0);	
+}
+
+public class Joystick : MonoBehaviour {
+	public Vector2 deadZone = new Vector2(0,0);
+	public bool fixedStickPosition = true;
+	public bool centerAtTouch = true;
+	public int stickMoveX = 150;
+	public int stickMoveY = 150;
+	public Rect touchzoneRelPos = new Rect(0.25f, 1, 0.5f,1);
+	private Rect touchzoneInset = new Rect(-100.0f, -100.0f, 200.0f, 200.0f);
+	public int touchzoneMaxMoveX = 200;
+	public int touchzoneMaxMoveY = 200;
+	public bool normalize = false;
+	public Vector2 position;
+	public bool centerX = true;
+	public bool centerY = true;
+	public float startY = -1.0f;
+	public float startX = 0.0f;
+	public float gravityX = 1f;
+	public float gravityY = 1f;
+	public float timeX = 2.0f;
+	public float timeY = 2.0f;
+	public bool lockX;
+	public bool lockY;
+	
+ 	private Vector2 positionLeft;
+ 	private Vector2 fingerDownPos;
+	private float fingerDownTime;
+	private int lastFingerId = -1;
+	private float firstDeltaTime = 0.5f;
+	
+	private GUITexture gui;
+	private Rect guiInset;
+	private Vector2 guiCenter;
+	
+	private Vector3 tmpv3;
+	private Rect tmprect;
+	private Color tmpclr;
+	private Controller ctl;
+	private Context ctx;
+	
+	public int xChannel = 1;
+	public int yChannel = 2;
+	
+	private float one1 = 0;
+	private AutoPilot ap;
+	private Vector2 touchPos2;
+	private Vector2 touchPos1;
+	private Vector2 touchPosOld;
+	private float flagX;
+	private float flagY;
+	private float time1x;
+	private float time1y;
+	private float myTouch;
+	
+	public void Start () {
+		gui = (GUITexture) GetComponent(typeof(GUITexture));
+		if (gui != null) {
+			guiInset = gui.pixelInset;
+		}
+		tmprect = guiInset; 
+		tmprect.x = guiCenter.x + guiInset.x;
+		tmprect.y = guiCenter.y + guiInset.y;
+		gui.pixelInset = tmprect;
+		guiCenter.x = transform.position.x * Screen.width;
+		guiCenter.y = transform.position.y * Screen.height;
+		transform.position = transform.position * 0;
+		
+		float f10 = 0.4f;
+		float few = getDiagSize();
+		if(few < 6) {
+			f10 = 0.5f;
+		}
+		else {
+			f10 = 0.3f;
+		}
+		touchzoneMaxMoveX = (int)(Screen.height * f10);
+		touchzoneMaxMoveY = (int)(Screen.height * f10);
+		stickMoveX = (int)((touchzoneMaxMoveX/2) * 0.8f);
+		stickMoveY = (int)((touchzoneMaxMoveY/2) * 0.8f);
+
+		touchzoneInset.width = touchzoneRelPos.width * Screen.width;
+		touchzoneInset.height = touchzoneRelPos.height * Screen.height;
+		touchzoneInset.x = touchzoneRelPos.x * Screen.width - touchzoneInset.width/2;
+		touchzoneInset.y = touchzoneRelPos.y * Screen.height - touchzoneInset.height/2;
+	
+		if(centerX) {
+			position.x = 0;
+		}
+		else {
+			position.x = startX;
+		}
+		
+		if(centerY) {
+			position.y = 0;
+		}
+		else {
+			position.y = startY;
+		}
+		
+		gui.pixelInset = tmprect;
+	}
+	
+	public float getDiagSize() {
+		if(Screen.dpi <= 0) {
+			return 4.0f;
+		}
+		float width1 = ((float)Screen.width) / Screen.dpi;
+		float height1 = ((float)Screen.height) / Screen.dpi;
+		float f10 = Mathf.Sqrt(Mathf.Pow(width1,2) + Mathf.Pow(height1,2));
+		if(f10 < 4.0f) {
+			return 4.0f;
+		}
+		return f10;
+	}
+		
+		
+	public void Disable() {
+		gameObject.active = false;
+ 	}
+
+	public void InitJoystick() {
+		if(centerX) {
+			position.x = 0;
+		}
+		else {
+			position.x = startX;
+		}
+		
+		if(centerY) {
+			position.y = 0;
+		}
+		else {
+			position.y = startY;
+		}
+	}
+	
+	public void ResetJoystick() {
+		if(centerX) {
+			position.x = 0;
+		}
+		
+		if(centerY) {
+			position.y = 0;
+		}
+
+		tmprect = guiInset;
+		tmprect.x = guiCenter.x + position.x * stickMoveX + guiInset.x;
+		tmprect.y = guiCenter.y + position.y * stickMoveY + guiInset.y;
+		if(gui != null) {
+			gui.pixelInset = tmprect;
+		}
+		
+		lastFingerId = -1;
+		positionLeft = position;
+		fingerDownPos = new Vector2 (0,0);
+	}
+ 
+ 	public bool IsFingerDown() {
+		return (lastFingerId != -1);
+	}
+	
+	public void LatchedFinger(int fingerId) {
+		if (lastFingerId == fingerId)
+			ResetJoystick();
+	}
+	
+	public void Update1() {
+	}
+ 
+ 	public void Update() {
+		ctx = Context.getContext();
+		if(ctx == null) {
+			return;
+		}
+		if(ctx.ctl == null) {
+			return;
+		}
+		
+	
+		if(ctx.ctl.isLocked()) {
+			return;
+		}
+		
+		myTouch = 0.0f;
+		int count = Input.touchCount;
+		
+		bool touchFlag = false;
+		for(int i = 0; i < count; i++) {
+			Touch curTouch1 = Input.GetTouch(i);
+			if(curTouch1.fingerId == lastFingerId) {
+				touchFlag = true;
+			}
+		}
+		if(touchFlag == false) {
+			time1x = 0.0f;
+			time1y = 0.0f;
+			ResetJoystick();
+		}
+		
+		
+		touchPos2 = guiCenter;
+		for(int i = 0; i < count; i++) {
+			Touch curTouch = Input.GetTouch(i);
+			touchPos2 = curTouch.position;
+			
+			if(touchzoneInset.Contains(curTouch.position)) {
+				
+				if(lastFingerId == -1 || lastFingerId != curTouch.fingerId) {
+					lastFingerId = curTouch.fingerId;
+					
+					if(fixedStickPosition) {
+						touchPos1.x = guiCenter.x;
+						touchPos1.y = guiCenter.y;
+					}
+					else {
+						touchPos1.x = curTouch.position.x;
+						touchPos1.y = curTouch.position.y;
+					}
+
+					time1x = 0.0f;
+					time1y = 0.0f;
+			
+				}
+			}
+			if(lastFingerId == curTouch.fingerId)
+			{
+				touchPos2.x = Mathf.Clamp(touchPos2.x , touchPos1.x - touchzoneMaxMoveX, touchPos1.x + touchzoneMaxMoveX);
+				touchPos2.y = Mathf.Clamp(touchPos2.y , touchPos1.y - touchzoneMaxMoveY, touchPos1.y + touchzoneMaxMoveY);
+				
+				
+				position.x = (touchPos2.x - touchPos1.x) / (touchzoneMaxMoveX * 0.5f) + positionLeft.x ;
+				position.y = (touchPos2.y - touchPos1.y) / (touchzoneMaxMoveY * 0.5f) + positionLeft.y ;
+				
+				time1x = time1x + Time.deltaTime;
+				if(time1x > timeX) {
+					time1x = time1x;
+				}
+				
+				time1y = time1y + Time.deltaTime;
+				if(time1y > timeY) {
+					time1y = time1y;
+				}
+				
+				
+				flagX = 0;
+				flagY = 0;
+				
+				//for touch dead zone - prohibits drift
+				float deadx = 0;
+				
+				
+				// if previous position is > current 2 position, flag to move center stick
+				if(touchPosOld.x > touchPos2.x + deadx && touchPos2.x >= touchPos1.x){
+					flagX = 1;
+				}
+		
+				// if previous position is < current 2 position, flag to move center stick
+				if(touchPosOld.x < touchPos2.x - deadx && touchPos2.x <= touchPos1.x) {
+					flagX = 1;
+				}
+				
+				// if previous position is > current 2 position, flag to move center stick
+				if(touchPosOld.y > touchPos2.y + deadx && touchPos2.y >= touchPos1.y){
+					flagY = 1;
+				}
+		
+				// if previous position is < current 2 position, flag to move center stick
+				if(touchPosOld.y < touchPos2.y - deadx && touchPos2.y <= touchPos1.y) {
+					flagY = 1;
+				}
+				
+				
+				
+				// if previous touch is > current 2 touch, they swept past a zero point and center stick
+				if(timeX > 0 && flagX == 1) {
+					touchPos1.x = touchPos2.x;
+					touchPosOld.x = touchPos2.x;
+				}
+				
+				// if previous touch is > current 2 touch, they swept past a zero point and center stick
+				if(timeY > 0 && flagY == 1) {
+					touchPos1.y = touchPos2.y;
+					touchPosOld.y = touchPos2.y;
+				}
+				
+				touchPosOld.x = touchPos2.x; //previous position for next update
+				touchPosOld.y = touchPos2.y; //previous position for next update
+				
+				
+				tmprect = gui.pixelInset;
+				
+				if(position.x > 1) {
+					position.x = 1;
+				}
+				if(position.x < -1) {
+					position.x = -1;
+				}
+				
+				if(position.y > 1) {
+					position.y = 1;
+				}
+				if(position.y < -1) {
+					position.y = -1;
+				}
+				
+				
+				tmprect.x = guiCenter.x + position.x * stickMoveX + guiInset.x;
+				tmprect.y = guiCenter.y + position.y * stickMoveY + guiInset.y;
+				gui.pixelInset = tmprect;
+				
+				myTouch = 1.0f;
+			} 
+			
+			
+			
+		}
+		
+		
+		//dead zone
+		if(position.x > 1) {
+			position.x = 1;
+		}
+		if(position.x < -1) {
+			position.x = -1;
+		}
+		
+		if(position.y > 1) {
+			position.y = 1;
+		}
+		if(position.y < -1) {
+			position.y = -1;
+		}
+			
+		float xAbs = Mathf.Abs(position.x);
+		float yAbs = Mathf.Abs(position.y);
+		if(xAbs < deadZone.x) {
+			position.x = 0;
+		}
+		else if(normalize) {
+			position.x = Mathf.Sign(position.x) * (xAbs - deadZone.x) / (1 - deadZone.x);
+		}
+		if(yAbs < deadZone.y) {
+			position.y = 0;
+		}
+		else if(normalize) {
+			position.y = Mathf.Sign(position.y) * (yAbs - deadZone.y) / (1 - deadZone.y);
+		}
+		
+		
+		if(lockX) {
+			position.x = 0;
+		}
+		if(lockY) {
+			position.y = 0;
+		}
+		
+		float f1 = 0.0f;
+		float f2 = 0.0f;
+		if(ctx.demoMode == 1) {
+			if(ctx != null && ctx.ctl != null) {
+				ctx.ctl.setAxis(xChannel, position.x);
+				ctx.ctl.setAxis(yChannel, position.y);
+			}
+		}
+		else {
+			
+			if(ctx.getGX().getControlSource() == 0.0f) {
+				if(ctx != null && ctx.ctl != null) {
+					ctx.ctl.setAxis(xChannel,position.x);
+					ctx.ctl.setAxis(yChannel,position.y);
+				}
+			}
+			
+			
+			//aerobatics with ailerons and rudder combined
+			if(ctx.getGX().getControlSource() == 3.0f) {
+				if(ctx != null && ctx.ctl != null) {
+					if(xChannel == 1) {
+						if(ctx.getGX().getWorldControl() != null) {//ailerons and rudder combined
+							f1 = ctx.getGX().getWorldControl().ctl;  
+						}
+					}
+						
+					ctx.ctl.setAxis(xChannel,position.x + f1);
+					ctx.ctl.setAxis(yChannel,position.y + f2);
+						
+					if(ctx.getGX().getWorldControl() != null && ctx.getGX().getWorldControl().getAutoPilot() != null && xChannel == 1) {//only roll
+						if(myTouch == 1.0f) {
+							ctx.getGX().getWorldControl().getAutoPilot().controlOn = 1.0f;
+						}
+						else {
+							ctx.getGX().getWorldControl().getAutoPilot().controlOn = 0.0f;
+						}
+					}
+				}
+			}
+			
+			if(ctx.getGX().getControlSource() > 0.0f) {
+				if(ctx != null && ctx.ctl != null) {
+					if(xChannel == 4) {
+						ctx.ctl.setAxis(xChannel, position.x);	
+					}
+					
+					if(yChannel == 3) {
+						ctx.ctl.setAxis(yChannel, position.y);	
+					}
+				}
+			}
+		}
+ 	}
+}
