@@ -35,7 +35,8 @@ public class HomeMenu : MonoBehaviour {
     	{ 
 			menuState = Context.LEVEL_EXIT;
     	}
-		
+		if(exitFlag)
+			Application.Quit();
 	}
 	
 	void OnGUI()

@@ -1,0 +1,134 @@
+// The host's typed commands: each runs the frames it needs and prints what follows.
+using System;
+using System.Globalization;
+using System.IO;
+using UnityEngine;
+
+public class Shell
+{
+	private readonly TextWriter output;
+
+	public Shell(TextWriter output)
+	{
+		this.output = output;
+		Engine.buildLevel = Scenes.Build;
+	}
+
+	private const string Help =
+		"screen                 what the last frame drew\n" +
+		"click <text>           click the button with that text\n" +
+		"key <key>              press a key for one frame (Escape, l, ...)\n" +
+		"frames <n>             run n frames (50 a second)\n" +
+		"load <level>           load a level: home, menu, play, purchase, import, boatgame, test\n" +
+		"objects                the scene's objects: position, rotation, scripts\n" +
+		"collide <a> <b> <speed>  the collision message for collider a hitting b\n" +
+		"quit                   end the program";
+
+	/// Runs one command line; false once the program should end.
+	public bool Execute(string line)
+	{
+		line = line.Trim();
+		if (line.Length == 0 || line.StartsWith("#")) return true;
+		int sp = line.IndexOf(' ');
+		string cmd = sp < 0 ? line : line.Substring(0, sp);
+		string arg = sp < 0 ? string.Empty : line.Substring(sp + 1).Trim();
+		switch (cmd)
+		{
+			case "help": output.WriteLine(Help); break;
+			case "screen": PrintScreen(); break;
+			case "click":
+				if (!OnScreen("button", arg)) return true;
+				GUI.Click(Unescape(arg));
+				Run(2);
+				PrintScreen();
+				break;
+			case "key":
+				Input.PressKey(arg);
+				Run(2);
+				PrintScreen();
+				break;
+			case "frames":
+				int n;
+				if (!int.TryParse(arg, out n)) { output.WriteLine("frames takes a number"); return true; }
+				Run(n);
+				output.WriteLine("ran " + n + " frames");
+				break;
+			case "load":
+				int level = Scenes.Level(arg);
+				if (level < 0) { output.WriteLine("no level '" + arg + "'"); return true; }
+				Application.LoadLevel(level);
+				Run(2);
+				PrintScreen();
+				break;
+			case "objects": PrintObjects(); break;
+			case "collide":
+				string[] a = arg.Split(' ');
+				float speed;
+				Collider hit = a.Length == 3 ? FindCollider(a[0]) : null;
+				if (hit == null || !float.TryParse(a[2], NumberStyles.Float, CultureInfo.InvariantCulture, out speed))
+				{
+					output.WriteLine("collide takes the names of two colliders, the first in the scene, and a speed");
+					return true;
+				}
+				Collider other = FindCollider(a[1]);
+				if (other == null)
+				{
+					other = ((GameObject)Resources.Load(a[1])).AddComponent<BoxCollider>();
+				}
+				Physics.Collide(hit, other, new Vector3(0, speed, 0));
+				Run(1);
+				output.WriteLine(a[0] + " hit " + a[1] + " at " + speed + " m/s");
+				break;
+			case "quit": return false;
+			default: output.WriteLine("unknown command '" + cmd + "'; type 'help'"); break;
+		}
+		if (Engine.quit) output.WriteLine("The application quit.");
+		return !Engine.quit;
+	}
+
+	private void Run(int frames)
+	{
+		Engine.Frames(frames);
+	}
+
+	private static string Unescape(string s) { return s.Replace("\\n", "\n"); }
+	private static string Escape(string s) { return s.Replace("\n", "\\n"); }
+
+	private bool OnScreen(string kind, string text)
+	{
+		foreach (GUI.Control c in GUI.drawn)
+			if (c.kind == kind && c.text == Unescape(text)) return true;
+		output.WriteLine("no " + kind + " '" + text + "' on the screen");
+		return false;
+	}
+
+	private static Collider FindCollider(string name)
+	{
+		foreach (GameObject go in Engine.Objects())
+			if (go.name == name && go.collider != null) return go.collider;
+		return null;
+	}
+
+	private void PrintObjects()
+	{
+		foreach (GameObject go in Engine.Objects())
+		{
+			string scripts = string.Empty;
+			foreach (Component c in go.GetComponents<Component>())
+				if (!(c is Transform)) scripts += " " + c.GetType().Name;
+			string shader = go.renderer != null && go.renderer.sharedMaterial != null ? " shader=" + go.renderer.sharedMaterial.shader.name : string.Empty;
+			output.WriteLine(go.name + " position=" + go.transform.position + " rotation=" + go.transform.eulerAngles + scripts + shader);
+		}
+	}
+
+	public void PrintScreen()
+	{
+		output.WriteLine("-- " + Scenes.Name(Application.loadedLevel) + " level, frame " + Time.frameCount + " --");
+		foreach (GUI.Control c in GUI.drawn)
+		{
+			string v = c.value == null ? string.Empty : " = " + Escape(c.value);
+			output.WriteLine(string.Format(CultureInfo.InvariantCulture, "{0,-9} '{1}'{2}  at ({3:0},{4:0} {5:0}x{6:0})",
+				c.kind, Escape(c.text), v, c.rect.x, c.rect.y, c.rect.width, c.rect.height));
+		}
+	}
+}
