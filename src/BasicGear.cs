@@ -1,4 +1,3 @@
-using Uniduino.Example;
 
 
 using UnityEngine;

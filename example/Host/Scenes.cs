@@ -21,6 +21,7 @@ public static class Scenes
 		switch (level)
 		{
 			case Context.LEVEL_HOME: Home(); break;
+			case Context.LEVEL_PLAY: Play(); break;
 			case 6: Test(); break;
 			default:
 				Console.WriteLine("The " + Name(level) + " level's scripts are not in the build yet: an empty scene.");
@@ -33,6 +34,35 @@ public static class Scenes
 	{
 		GameObject cam = Camera("Main Camera");
 		cam.AddComponent<HomeMenu>().landscape = (GameObject)Resources.Load("Landscape");
+	}
+
+	/// The play level: the controller and its two on-screen sticks, the camera with the HUD, the
+	/// light and the close-up camera. LevelMenu places the model and the field.
+	public static void Play()
+	{
+		Stick("LStick", 0.2f, 0.25f, 4, 3);
+		Stick("RStick", 0.8f, 0.25f, 1, 2);
+		new GameObject("Controller").AddComponent<Controller>();
+		new GameObject("DirectionalLight").AddComponent<Light>();
+		new GameObject("CloseUpCam").AddComponent<Camera>().enabled = false;
+		GameObject cam = Camera("Main Camera");
+		cam.transform.position = new Vector3(0, 1.7f, -15);
+		cam.AddComponent<LookAtCamera>();
+		cam.AddComponent<LevelMenu>();
+		cam.AddComponent<ScreenShot>();
+	}
+
+	/// An on-screen stick at a screen position (0..1) sending its x and y to two channels; it
+	/// takes touches on its half of the screen.
+	private static void Stick(string name, float x, float y, int xChannel, int yChannel)
+	{
+		GameObject go = new GameObject(name);
+		go.transform.position = new Vector3(x, y, 0);
+		go.AddComponent<GUITexture>().pixelInset = new Rect(-32, -32, 64, 64);
+		Joystick js = go.AddComponent<Joystick>();
+		js.touchzoneRelPos = new Rect(x < 0.5f ? 0.25f : 0.75f, 0.5f, 0.5f, 1f);
+		js.xChannel = xChannel;
+		js.yChannel = yChannel;
 	}
 
 	/// The project's test scripts: a turning cube, the two start loggers, a sphere to hit and a

@@ -20,6 +20,12 @@ public class Shell
 		"key <key>              press a key for one frame (Escape, l, ...)\n" +
 		"frames <n>             run n frames (50 a second)\n" +
 		"load <level>           load a level: home, menu, play, purchase, import, boatgame, test\n" +
+		"axis <name> <value>    set an input axis (Aileron, Elevator, Throttle, Rudder: -1..1)\n" +
+		"touch <id> <x> <y>     a finger down (or moved) at screen pixels (1200x800, y up)\n" +
+		"release <id>           the finger up\n" +
+		"tilt <x> <y> <z>       the device's tilt (acceleration)\n" +
+		"state                  the model: position, rotation, velocity, spin (rad/s about its own axes), rpm, crash flag\n" +
+		"send <object> <method> [n]  the message to the object's scripts (e.g. send LevelMenu addBaloon 1)\n" +
 		"objects                the scene's objects: position, rotation, scripts\n" +
 		"collide <a> <b> <speed>  the collision message for collider a hitting b\n" +
 		"quit                   end the program";
@@ -59,6 +65,43 @@ public class Shell
 				Application.LoadLevel(level);
 				Run(2);
 				PrintScreen();
+				break;
+			case "axis":
+				string[] ax = arg.Split(' ');
+				float v;
+				if (ax.Length != 2 || !float.TryParse(ax[1], NumberStyles.Float, CultureInfo.InvariantCulture, out v)) { output.WriteLine("axis takes a name and a value"); return true; }
+				Input.SetAxis(ax[0], v);
+				output.WriteLine(ax[0] + " = " + Input.GetAxis(ax[0]));
+				break;
+			case "touch":
+				float[] t = Numbers(arg, 3);
+				if (t == null) { output.WriteLine("touch takes an id and x y in pixels"); return true; }
+				Input.SetTouch((int)t[0], t[1], t[2]);
+				Run(1);
+				output.WriteLine("finger " + (int)t[0] + " at " + t[1] + "," + t[2]);
+				break;
+			case "release":
+				float[] r = Numbers(arg, 1);
+				if (r == null) { output.WriteLine("release takes an id"); return true; }
+				Input.ReleaseTouch((int)r[0]);
+				Run(1);
+				output.WriteLine("finger " + (int)r[0] + " up");
+				break;
+			case "tilt":
+				float[] a3 = Numbers(arg, 3);
+				if (a3 == null) { output.WriteLine("tilt takes x y z"); return true; }
+				Input.acceleration = new Vector3(a3[0], a3[1], a3[2]);
+				output.WriteLine("tilt " + Input.acceleration);
+				break;
+			case "state": PrintState(); break;
+			case "send":
+				string[] m = arg.Split(' ');
+				GameObject target = m.Length >= 2 ? FindObject(m[0]) : null;
+				if (target == null) { output.WriteLine("send takes an object's name (or a script's) and a method"); return true; }
+				float[] n1 = m.Length > 2 ? Numbers(m[2], 1) : null;
+				if (n1 != null) target.SendMessage(m[1], (int)n1[0]);
+				else target.SendMessage(m[1]);
+				Run(1);
 				break;
 			case "objects": PrintObjects(); break;
 			case "collide":
@@ -101,6 +144,38 @@ public class Shell
 		output.WriteLine("no " + kind + " '" + text + "' on the screen");
 		return false;
 	}
+
+	private static float[] Numbers(string s, int n)
+	{
+		string[] p = s.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+		if (p.Length != n) return null;
+		float[] f = new float[n];
+		for (int i = 0; i < n; i++)
+			if (!float.TryParse(p[i], NumberStyles.Float, CultureInfo.InvariantCulture, out f[i])) return null;
+		return f;
+	}
+
+	/// An object by its name or by the name of a script it carries.
+	private static GameObject FindObject(string name)
+	{
+		foreach (GameObject go in Engine.Objects())
+			if (go.name == name || go.GetComponent(name) != null) return go;
+		return null;
+	}
+
+	private void PrintState()
+	{
+		Context ctx = Context.getContext();
+		GameObject m = ctx.modelObject;
+		if (m == null) { output.WriteLine("no model"); return; }
+		Rigidbody b = m.rigidbody;
+		ModelControl mc = m.GetComponent<ModelControl>();
+		output.WriteLine(string.Format(CultureInfo.InvariantCulture, "model {0} position={1} rotation={2} velocity={3} speed={4:0.00} m/s spin={7} rpm={5:0.00} crashFlag={6}",
+			ctx.curItem == null ? "?" : ctx.curItem.title, F(m.transform.position), F(m.transform.eulerAngles),
+			b == null ? "-" : F(b.velocity), b == null ? 0f : b.velocity.magnitude, mc == null ? 0f : mc.rpm, ctx.crashFlag, b == null ? "-" : F(m.transform.InverseTransformDirection(b.angularVelocity))));
+	}
+
+	private static string F(Vector3 v) { return string.Format(CultureInfo.InvariantCulture, "({0:0.00}, {1:0.00}, {2:0.00})", v.x, v.y, v.z); }
 
 	private static Collider FindCollider(string name)
 	{

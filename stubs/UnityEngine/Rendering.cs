@@ -29,6 +29,8 @@ namespace UnityEngine
 	{
 		private Color[] pixels;
 
+		internal Texture2D() : this(1, 1) { }
+
 		public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, false) { }
 
 		public Texture2D(int width, int height, TextureFormat format, bool mipmap)

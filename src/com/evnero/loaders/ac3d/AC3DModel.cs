@@ -1,0 +1,176 @@
+// An AC3D model as read by AC3DLoader: its header, its materials and its world object with all
+// the other objects below it. createGameObject builds the Unity objects of the model: one
+// GameObject per AC3D object, nested as in the file, with a mesh and a material for the objects
+// that have faces.
+using System;
+using System.Collections;
+using com.evnero.util;
+using UnityEngine;
+
+namespace com.evnero.loaders.ac3d
+{
+    public class AC3DModel
+    {
+        /// <summary>
+        /// AC3D uses right-handed coordinates and Unity left-handed ones: when true the model is
+        /// mirrored in z while loading.
+        /// </summary>
+        public static bool convertLeftHanded = true;
+
+        public String modelName;
+        public AC3DHeader header;
+        public AC3DObject worldObject;
+
+        /// <summary>
+        /// Object name to GameObject for every object made by the last createGameObject call
+        /// (on duplicate names the first object wins)
+        /// </summary>
+        public Hashtable ht = new Hashtable();
+
+        private String texturePath_Renamed;
+        private ArrayList materials = new ArrayList();
+
+        /// <summary>
+        /// Create an empty model
+        /// </summary>
+        /// <param name="texturePath">Folder of the model file, where its textures are</param>
+        public AC3DModel(String texturePath)
+        {
+            this.texturePath_Renamed = texturePath;
+        }
+
+        public virtual String texturePath
+        {
+            get
+            {
+                return texturePath_Renamed;
+            }
+        }
+
+        /// <summary>
+        /// Add a material; surfaces refer to materials by the order they were added (from 0)
+        /// </summary>
+        public virtual void addMaterial(AC3DMaterial material)
+        {
+            materials.Add(material);
+        }
+
+        /// <summary>
+        /// Build the GameObjects of the model. The world object becomes the returned root; every
+        /// other object becomes a child of its parent's GameObject with the same name and an
+        /// identity local transform (the vertices are already absolute).
+        /// </summary>
+        /// <returns>Root GameObject</returns>
+        public virtual GameObject createGameObject()
+        {
+            ht = new Hashtable();
+
+            if (worldObject == null)
+            {
+                CVLog.log("AC3DModel:createGameObject: model " + modelName + " has no world object");
+                GameObject empty = new GameObject("world");
+                ht.Add(empty.name, empty);
+                return empty;
+            }
+
+            return createGameObject(worldObject, null, new Hashtable(), new Hashtable());
+        }
+
+        private GameObject createGameObject(AC3DObject obj, Transform parent, Hashtable materialCache, Hashtable textureCache)
+        {
+            String goName = obj.name;
+            if (goName == null)
+            {
+                goName = defaultName(obj.type);
+            }
+
+            GameObject go = new GameObject(goName);
+            if (parent != null)
+            {
+                go.transform.parent = parent;
+            }
+            go.transform.localPosition = Vector3.zero;
+            go.transform.localRotation = Quaternion.identity;
+            go.transform.localScale = Vector3.one;
+
+            if (!ht.ContainsKey(goName))
+            {
+                ht.Add(goName, go);
+            }
+
+            if (obj.meshTriangles != null && obj.meshTriangles.Length > 0)
+            {
+                Mesh mesh = new Mesh();
+                mesh.name = goName;
+                mesh.vertices = (Vector3[])obj.meshVertices.Clone();
+                mesh.uv = (Vector2[])obj.meshUVs.Clone();
+                mesh.normals = (Vector3[])obj.meshNormals.Clone();
+                mesh.triangles = (int[])obj.meshTriangles.Clone();
+                mesh.RecalculateBounds();
+
+                MeshFilter filter = go.AddComponent<MeshFilter>();
+                filter.sharedMesh = mesh;
+
+                MeshRenderer renderer = go.AddComponent<MeshRenderer>();
+                renderer.sharedMaterial = getMaterial(obj.meshMaterial, obj.loadTexture(textureCache), materialCache);
+            }
+
+            foreach (AC3DObject kid in obj.kids)
+            {
+                createGameObject(kid, go.transform, materialCache, textureCache);
+            }
+
+            return go;
+        }
+
+        /// <summary>
+        /// Unity material for a material index and texture, shared by the objects that use the same pair
+        /// </summary>
+        private Material getMaterial(int index, Texture2D texture, Hashtable materialCache)
+        {
+            String key = index + "|" + (texture == null ? 0 : texture.GetInstanceID());
+            Material mat = materialCache[key] as Material;
+            if (mat != null)
+            {
+                return mat;
+            }
+
+            if (index >= 0 && index < materials.Count)
+            {
+                mat = ((AC3DMaterial)materials[index]).GetMaterial();
+                mat.name = "material" + index;
+            }
+            else
+            {
+                CVLog.log("AC3DModel:createGameObject: no material " + index + " in model " + modelName + ", default material used");
+                mat = new Material(Shader.Find("Diffuse"));
+                mat.name = "default";
+            }
+
+            if (texture != null)
+            {
+                mat.mainTexture = texture;
+            }
+
+            materialCache[key] = mat;
+            return mat;
+        }
+
+        private static String defaultName(int type)
+        {
+            switch (type)
+            {
+                case AC3DObject.WORLD:
+                    return "world";
+                case AC3DObject.POLY:
+                    return "poly";
+                case AC3DObject.GROUP:
+                    return "group";
+                case AC3DObject.LIGHT:
+                    return "light";
+                default:
+                    return "object";
+            }
+        }
+    }
+}

@@ -1,0 +1,463 @@
+// One AC3D object (world, poly, group or light) with its vertices, surfaces, texture and kids.
+// After loading it moves its vertices to absolute (model) coordinates, prepares the per-vertex
+// data of its mesh (positions, texture coordinates, normals, triangles) and loads its texture.
+using System;
+using System.IO;
+using System.Collections;
+using System.Collections.Generic;
+using com.evnero.util;
+using UnityEngine;
+
+namespace com.evnero.loaders.ac3d
+{
+    public class AC3DObject
+    {
+        public const int WORLD = 0;
+        public const int POLY = 1;
+        public const int GROUP = 2;
+        public const int LIGHT = 200;
+
+        public int type;
+        public String name;
+        public AC3DObject parent;
+
+        private String textureFilename;
+        private String texturePath;
+        private float[] matrix;
+        private float[] rotation;
+        private float[] translation;
+        private float[][] vertices;
+        private float rept;
+        private float repp;
+        private float offt;
+        private float offp;
+        private float crease;
+
+        private ArrayList surfaces = new ArrayList();
+        private ArrayList kids_Renamed = new ArrayList();
+        private bool verticesAdjusted = false;
+
+        private Texture2D texture_Renamed;
+        private bool textureLoaded = false;
+
+        // Mesh data made by organizeSurfaces (null when the object has no faces).
+        internal Vector3[] meshVertices;
+        internal Vector2[] meshUVs;
+        internal Vector3[] meshNormals;
+        internal int[] meshTriangles;
+        internal int meshMaterial = -1;
+
+        /// <summary>
+        /// Create an object
+        /// </summary>
+        /// <param name="type">0 world, 1 poly, 2 group, 200 light</param>
+        /// <param name="name">Name of the object</param>
+        /// <param name="textureFilename">Texture file, relative to texturePath (null: no texture)</param>
+        /// <param name="texturePath">Folder of the model file</param>
+        /// <param name="matrix">Rotation matrix relative to the parent, 3x3 row by row as in the file</param>
+        /// <param name="translation">Location relative to the parent</param>
+        /// <param name="vertices">Vertices (x, y, z) relative to this object</param>
+        /// <param name="rept">Texture repeat in u</param>
+        /// <param name="repp">Texture repeat in v</param>
+        /// <param name="offt">Texture offset in u</param>
+        /// <param name="offp">Texture offset in v</param>
+        /// <param name="crease">Crease angle in degrees for smooth shaded surfaces</param>
+        public AC3DObject(int type, String name, String textureFilename, String texturePath, float[] matrix, float[] translation, float[][] vertices, float rept, float repp, float offt, float offp, float crease)
+        {
+            this.type = type;
+            this.name = name;
+            this.textureFilename = textureFilename;
+            this.texturePath = texturePath;
+            this.matrix = matrix != null ? (float[])matrix.Clone() : new float[] { 1, 0, 0, 0, 1, 0, 0, 0, 1 };
+            this.translation = translation != null ? (float[])translation.Clone() : new float[3];
+            this.vertices = vertices != null ? vertices : new float[0][];
+            this.rept = rept;
+            this.repp = repp;
+            this.offt = offt;
+            this.offp = offp;
+            this.crease = crease;
+
+            // The loader has already negated the third row of the matrix (and the z of the
+            // translation) for a left-handed result. The vertices this matrix is applied to are
+            // mirrored as well (z = -z), so the third column is negated too: the rotation used
+            // is S*M*S with S = diag(1, 1, -1), the AC3D rotation seen in mirrored coordinates.
+            this.rotation = (float[])this.matrix.Clone();
+            if (AC3DModel.convertLeftHanded)
+            {
+                this.rotation[2] = -this.rotation[2];
+                this.rotation[5] = -this.rotation[5];
+                this.rotation[8] = -this.rotation[8];
+            }
+        }
+
+        /// <summary>
+        /// Add a surface (its first two vertex references already swapped by the loader when
+        /// converting to left-handed coordinates)
+        /// </summary>
+        public virtual void addSurface(AC3DSurface surface)
+        {
+            surfaces.Add(surface);
+        }
+
+        /// <summary>
+        /// Add a kid object; this object becomes its parent
+        /// </summary>
+        public virtual void addObject(AC3DObject kid)
+        {
+            kid.parent = this;
+            kids_Renamed.Add(kid);
+        }
+
+        internal ArrayList kids
+        {
+            get
+            {
+                return kids_Renamed;
+            }
+        }
+
+        /// <summary>
+        /// Move the vertices of this object and of all its kids to absolute coordinates: each vertex
+        /// gets the rotation and location of its object, then those of the parent, and so on up to
+        /// the world object. With AC3DModel.convertLeftHanded the vertices are mirrored (z = -z) first.
+        /// </summary>
+        public virtual void adjustVertices()
+        {
+            if (!verticesAdjusted)
+            {
+                for (int i = 0; i < vertices.Length; i++)
+                {
+                    float[] v = vertices[i];
+                    if (AC3DModel.convertLeftHanded)
+                    {
+                        v[2] = -v[2];
+                    }
+
+                    for (AC3DObject obj = this; obj != null; obj = obj.parent)
+                    {
+                        obj.toParentSpace(v);
+                    }
+                }
+                verticesAdjusted = true;
+            }
+
+            foreach (AC3DObject kid in kids_Renamed)
+            {
+                kid.adjustVertices();
+            }
+        }
+
+        /// <summary>
+        /// Point from this object's space to its parent's space: rotation (row by row), then location
+        /// </summary>
+        private void toParentSpace(float[] v)
+        {
+            float[] m = rotation;
+            float x = m[0] * v[0] + m[1] * v[1] + m[2] * v[2] + translation[0];
+            float y = m[3] * v[0] + m[4] * v[1] + m[5] * v[2] + translation[1];
+            float z = m[6] * v[0] + m[7] * v[1] + m[8] * v[2] + translation[2];
+            v[0] = x;
+            v[1] = y;
+            v[2] = z;
+        }
+
+        /// <summary>
+        /// Prepare the mesh of this object and of all its kids: split the surfaces into triangles,
+        /// give each corner its texture coordinate (with texrep and texoff) and normal (the face
+        /// normal for flat shading, the average of the neighbouring faces within the crease angle
+        /// for smooth shading) and share the corners that have the same vertex, texture coordinate
+        /// and normal.
+        /// </summary>
+        public virtual void organizeSurfaces()
+        {
+            buildMesh();
+
+            foreach (AC3DObject kid in kids_Renamed)
+            {
+                kid.organizeSurfaces();
+            }
+        }
+
+        private struct CornerKey : IEquatable<CornerKey>
+        {
+            public int vertex;
+            public float u;
+            public float v;
+            public int nx;
+            public int ny;
+            public int nz;
+
+            public bool Equals(CornerKey o)
+            {
+                return vertex == o.vertex && u == o.u && v == o.v && nx == o.nx && ny == o.ny && nz == o.nz;
+            }
+
+            public override bool Equals(object o)
+            {
+                return o is CornerKey && Equals((CornerKey)o);
+            }
+
+            public override int GetHashCode()
+            {
+                int h = vertex;
+                h = h * 31 + u.GetHashCode();
+                h = h * 31 + v.GetHashCode();
+                h = h * 31 + nx;
+                h = h * 31 + ny;
+                h = h * 31 + nz;
+                return h;
+            }
+        }
+
+        private void buildMesh()
+        {
+            meshVertices = null;
+            meshUVs = null;
+            meshNormals = null;
+            meshTriangles = null;
+            meshMaterial = -1;
+
+            // Triangles of all polygon surfaces (a fan for more than 3 references).
+            List<int[]> triVerts = new List<int[]>();
+            List<Vector2[]> triUVs = new List<Vector2[]>();
+            List<bool> triSmooth = new List<bool>();
+            bool mixedMaterials = false;
+
+            foreach (AC3DSurface surf in surfaces)
+            {
+                if (surf.line || surf.vertexReferenceCount < 3)
+                {
+                    continue;
+                }
+
+                int[] refs = surf.surfVerts;
+                bool valid = true;
+                for (int i = 0; i < refs.Length; i++)
+                {
+                    if (refs[i] < 0 || refs[i] >= vertices.Length)
+                    {
+                        valid = false;
+                    }
+                }
+                if (!valid)
+                {
+                    CVLog.log("AC3DObject:organizeSurfaces: surface with a bad vertex reference skipped, object name=" + name);
+                    continue;
+                }
+
+                if (meshMaterial == -1 && triVerts.Count == 0)
+                {
+                    meshMaterial = surf.material;
+                }
+                else if (surf.material != meshMaterial)
+                {
+                    mixedMaterials = true;
+                }
+
+                for (int i = 1; i + 1 < refs.Length; i++)
+                {
+                    int[] corners = { 0, i, i + 1 };
+                    int[] tv = new int[3];
+                    Vector2[] tuv = new Vector2[3];
+                    for (int k = 0; k < 3; k++)
+                    {
+                        int c = corners[k];
+                        tv[k] = refs[c];
+                        float u = 0;
+                        float v = 0;
+                        if (surf.textCoords != null && c < surf.textCoords.Length && surf.textCoords[c] != null)
+                        {
+                            u = surf.textCoords[c][0];
+                            v = surf.textCoords[c][1];
+                        }
+                        tuv[k] = new Vector2(offt + rept * u, offp + repp * v);
+                    }
+                    triVerts.Add(tv);
+                    triUVs.Add(tuv);
+                    triSmooth.Add(surf.shading);
+                }
+            }
+
+            if (mixedMaterials)
+            {
+                CVLog.log("AC3DObject:organizeSurfaces: object " + name + " uses several materials, the first one is used");
+            }
+
+            int triCount = triVerts.Count;
+            if (triCount == 0)
+            {
+                return;
+            }
+
+            Vector3[] positions = new Vector3[vertices.Length];
+            for (int i = 0; i < vertices.Length; i++)
+            {
+                positions[i] = new Vector3(vertices[i][0], vertices[i][1], vertices[i][2]);
+            }
+
+            // Face normals: the area weighted one and the unit one.
+            Vector3[] faceCross = new Vector3[triCount];
+            Vector3[] faceNormal = new Vector3[triCount];
+            List<int>[] smoothFacesAt = new List<int>[positions.Length];
+            for (int t = 0; t < triCount; t++)
+            {
+                int[] tv = triVerts[t];
+                Vector3 a = positions[tv[0]];
+                faceCross[t] = Vector3.Cross(positions[tv[1]] - a, positions[tv[2]] - a);
+                float len = faceCross[t].magnitude;
+                faceNormal[t] = len > 1E-12f ? faceCross[t] / len : Vector3.zero;
+
+                if (triSmooth[t])
+                {
+                    for (int k = 0; k < 3; k++)
+                    {
+                        if (smoothFacesAt[tv[k]] == null)
+                        {
+                            smoothFacesAt[tv[k]] = new List<int>();
+                        }
+                        smoothFacesAt[tv[k]].Add(t);
+                    }
+                }
+            }
+
+            float cosCrease = Mathf.Cos(crease * Mathf.Deg2Rad) - 1E-5f;
+
+            Dictionary<CornerKey, int> cornerIndex = new Dictionary<CornerKey, int>();
+            List<Vector3> outVertices = new List<Vector3>();
+            List<Vector2> outUVs = new List<Vector2>();
+            List<Vector3> outNormals = new List<Vector3>();
+            int[] outTriangles = new int[triCount * 3];
+
+            for (int t = 0; t < triCount; t++)
+            {
+                int[] tv = triVerts[t];
+                for (int k = 0; k < 3; k++)
+                {
+                    int vi = tv[k];
+                    Vector3 normal = faceNormal[t];
+
+                    if (triSmooth[t])
+                    {
+                        Vector3 sum = Vector3.zero;
+                        foreach (int f in smoothFacesAt[vi])
+                        {
+                            if (Vector3.Dot(faceNormal[f], faceNormal[t]) >= cosCrease)
+                            {
+                                sum += faceCross[f];
+                            }
+                        }
+                        float len = sum.magnitude;
+                        if (len > 1E-12f)
+                        {
+                            normal = sum / len;
+                        }
+                    }
+
+                    CornerKey key = new CornerKey();
+                    key.vertex = vi;
+                    key.u = triUVs[t][k].x;
+                    key.v = triUVs[t][k].y;
+                    key.nx = Mathf.RoundToInt(normal.x * 1000);
+                    key.ny = Mathf.RoundToInt(normal.y * 1000);
+                    key.nz = Mathf.RoundToInt(normal.z * 1000);
+
+                    int index;
+                    if (!cornerIndex.TryGetValue(key, out index))
+                    {
+                        index = outVertices.Count;
+                        cornerIndex.Add(key, index);
+                        outVertices.Add(positions[vi]);
+                        outUVs.Add(triUVs[t][k]);
+                        outNormals.Add(normal);
+                    }
+                    outTriangles[t * 3 + k] = index;
+                }
+            }
+
+            if (outVertices.Count > 65000)
+            {
+                CVLog.log("AC3DObject:organizeSurfaces: object " + name + " has " + outVertices.Count + " vertices, more than a Unity mesh holds");
+            }
+
+            meshVertices = outVertices.ToArray();
+            meshUVs = outUVs.ToArray();
+            meshNormals = outNormals.ToArray();
+            meshTriangles = outTriangles;
+        }
+
+        /// <summary>
+        /// Load the texture files of this object and of all its kids
+        /// </summary>
+        public virtual void preloadTextures()
+        {
+            preloadTextures(new Hashtable());
+        }
+
+        private void preloadTextures(Hashtable cache)
+        {
+            loadTexture(cache);
+
+            foreach (AC3DObject kid in kids_Renamed)
+            {
+                kid.preloadTextures(cache);
+            }
+        }
+
+        /// <summary>
+        /// The texture of this object, loaded on first use (null: none or not found)
+        /// </summary>
+        /// <param name="cache">Textures already loaded, by file path (shared by the objects of a model)</param>
+        internal Texture2D loadTexture(Hashtable cache)
+        {
+            if (textureLoaded)
+            {
+                return texture_Renamed;
+            }
+            textureLoaded = true;
+
+            if (textureFilename == null || textureFilename.Length == 0)
+            {
+                return null;
+            }
+
+            String file = textureFilename;
+            if (texturePath != null && texturePath.Length > 0)
+            {
+                file = texturePath + "/" + textureFilename;
+            }
+
+            if (cache != null && cache.ContainsKey(file))
+            {
+                texture_Renamed = cache[file] as Texture2D;
+                return texture_Renamed;
+            }
+
+            Texture2D tex = null;
+            if (File.Exists(file))
+            {
+                tex = new Texture2D(2, 2);
+                if (tex.LoadImage(File.ReadAllBytes(file)))
+                {
+                    tex.name = textureFilename;
+                }
+                else
+                {
+                    CVLog.log("AC3DObject:preloadTextures: texture file could not be read: " + file);
+                    tex = null;
+                }
+            }
+            else
+            {
+                CVLog.log("AC3DObject:preloadTextures: texture file not found: " + file + " object name=" + name);
+            }
+
+            if (cache != null)
+            {
+                cache[file] = tex;
+            }
+
+            texture_Renamed = tex;
+            return tex;
+        }
+    }
+}

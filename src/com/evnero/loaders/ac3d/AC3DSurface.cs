@@ -1,0 +1,145 @@
+// One AC3D surface (a SURF entry): its type (polygon, closed line or line), the flags for smooth
+// shading and two sides, its material index and its vertex references with their texture
+// coordinates.
+using System;
+
+namespace com.evnero.loaders.ac3d
+{
+    public class AC3DSurface
+    {
+        public const int POLYGON = 0;
+        public const int CLOSED_LINE = 1;
+        public const int LINE = 2;
+
+        private int type_Renamed;
+        private bool twoSided_Renamed;
+        private bool shading_Renamed;
+        private int material_Renamed;
+        private int[] surfVerts_Renamed;
+        private float[][] textCoords_Renamed;
+
+        /// <summary>
+        /// Create a surface
+        /// </summary>
+        /// <param name="type">Low nibble of the SURF flags: 0 polygon, 1 closed line, 2 line</param>
+        /// <param name="suf2">Two-sided surface</param>
+        /// <param name="shading">Smooth shading (flat when false)</param>
+        /// <param name="material">Index of the material, in the order the materials were read (-1: none)</param>
+        /// <param name="surfVerts">Indices of the object's vertices</param>
+        /// <param name="textCoords">Texture coordinates (u, v) of each vertex reference</param>
+        public AC3DSurface(int type, bool suf2, bool shading, int material, int[] surfVerts, float[][] textCoords)
+        {
+            this.type_Renamed = type;
+            this.twoSided_Renamed = suf2;
+            this.shading_Renamed = shading;
+            this.material_Renamed = material;
+            this.surfVerts_Renamed = surfVerts;
+            this.textCoords_Renamed = textCoords;
+        }
+
+        public virtual int type
+        {
+            get
+            {
+                return type_Renamed;
+            }
+        }
+
+        /// <summary>
+        /// True for a closed line or a line, which are not drawn as faces
+        /// </summary>
+        public virtual bool line
+        {
+            get
+            {
+                return type_Renamed == CLOSED_LINE || type_Renamed == LINE;
+            }
+        }
+
+        public virtual bool twoSided
+        {
+            get
+            {
+                return twoSided_Renamed;
+            }
+        }
+
+        /// <summary>
+        /// True for smooth shading, false for flat shading
+        /// </summary>
+        public virtual bool shading
+        {
+            get
+            {
+                return shading_Renamed;
+            }
+        }
+
+        public virtual int material
+        {
+            get
+            {
+                return material_Renamed;
+            }
+        }
+
+        public virtual int vertexReferenceCount
+        {
+            get
+            {
+                return surfVerts_Renamed == null ? 0 : surfVerts_Renamed.Length;
+            }
+        }
+
+        public virtual int[] surfVerts
+        {
+            get
+            {
+                return surfVerts_Renamed;
+            }
+            set
+            {
+                surfVerts_Renamed = value;
+            }
+        }
+
+        public virtual float[][] textCoords
+        {
+            get
+            {
+                return textCoords_Renamed;
+            }
+            set
+            {
+                textCoords_Renamed = value;
+            }
+        }
+
+        /// <summary>
+        /// A copy of this surface with its own vertex and texture coordinate arrays
+        /// </summary>
+        public virtual AC3DSurface copy
+        {
+            get
+            {
+                int[] verts = null;
+                if (surfVerts_Renamed != null)
+                {
+                    verts = (int[])surfVerts_Renamed.Clone();
+                }
+
+                float[][] coords = null;
+                if (textCoords_Renamed != null)
+                {
+                    coords = new float[textCoords_Renamed.Length][];
+                    for (int i = 0; i < coords.Length; i++)
+                    {
+                        coords[i] = textCoords_Renamed[i] == null ? null : (float[])textCoords_Renamed[i].Clone();
+                    }
+                }
+
+                return new AC3DSurface(type_Renamed, twoSided_Renamed, shading_Renamed, material_Renamed, verts, coords);
+            }
+        }
+    }
+}
