@@ -265,10 +265,11 @@ public class SimMotor: SimPart, GearBoxInterface
 	
 	//---------------------------------------
 	private float[] readArray(ParamsRecord pr, string s){
-		// Reads indexed values until the first index after 0 that returns P_ERR and returns that
-		// many; with no P_ERR within 100 indices it returns null.
+		// Reads indexed values until the first index that returns P_ERR and returns that many; a
+		// missing key keeps the current curve; with no P_ERR within 100 indices it returns null.
 		for (int cnt=0; cnt<100; cnt++) {
 			var tmp=pr.getParamNum(s,cnt);
+			if(tmp==ParamsRecord.P_ERR && cnt==0){return powerCurveWatts;}
 			if(tmp==ParamsRecord.P_ERR && cnt>0){
 				float[] arr=new float[cnt];
 				for (int cnt1=0; cnt1 < cnt; cnt1++) {

@@ -431,6 +431,7 @@ public class SimTransmiter  : SimPart{
 		for (int  i = 0; i <100; i++) {
 			
 			float val  =  pr.getParamNum(s, i);
+			if (val == ParamsRecord.P_ERR && i == 0) return fa;
 			if (val == ParamsRecord.P_ERR && i > 0){
 				float[] a  = new float[i];
 				

@@ -49,6 +49,21 @@ public class FlightTests : Flight
 	}
 
 	[Fact]
+	public void ThePlanesPropellerSpinsUpItsServoMovesTheElevatorAndItsGearGetsAWheel()
+	{
+		Install("SamplePlane");
+		Run("load play", "axis Throttle 1", "axis Elevator 1", "frames 50");
+		Assert.Equal(Context.M_PLANE, ctx.mType);
+		Assert.True(model.GetComponent<ModelControl>().rpm > 0.9f);
+		Assert.NotNull(model.transform.Find("fmodel/Wing_rot/wingsurf").GetComponent<PhysicsWing>());
+		float elevator = model.transform.Find("fmodel/Elevator_rot").localEulerAngles.z;
+		Assert.InRange(elevator, 300f, 350f);
+		Assert.Equal(elevator, model.transform.Find("body/Elevator_rot").localEulerAngles.z, 3);
+		Assert.NotNull(model.transform.Find("body/maingear1_mov/maingear1/maingear1-col").GetComponent<WheelCollider>());
+		Assert.Contains("'Gear Off'", Run("screen"));
+	}
+
+	[Fact]
 	public void ThrottleHoldStopsTheMotorAndIdleUpRunsItAtLowStick()
 	{
 		Fly("axis Throttle -1", "frames 100");
@@ -134,12 +149,14 @@ public class FlightTests : Flight
 	[Fact]
 	public void APresetWindPushesTheModel()
 	{
-		Fly("axis Throttle 1", "frames 30");
+		Fly("axis Throttle 1", "frames 150", "click ThrHld Off", "frames 20");
+		Vector3 calm = body.velocity;
+		Run("click Reset", "click ThrHld On", "frames 150", "click ThrHld Off");
 		ctx.loadWind(5);
-		Run("frames 100");
+		Run("frames 20");
 		Assert.True(ctx.windVect.magnitude > 5f);
-		Vector3 w = ctx.windVect.normalized;
-		Assert.True(Vector3.Dot(new Vector3(body.velocity.x, 0, body.velocity.z), w) > 1f);
+		// the wind vector points where the wind comes from: the model drifts the other way
+		Assert.True(Vector3.Dot(body.velocity - calm, -ctx.windVect.normalized) > 0.5f);
 	}
 
 	[Fact]
