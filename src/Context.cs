@@ -91,6 +91,7 @@ public class Context : MonoBehaviour {
 	public float controlModeBoat = 5;
 	public float camMode = CM_NORMAL;
 	public int curWind = 0;
+	public int selWind = 0;
 	public float curLandobject = 0;
 	public bool crashTest = false;
 	public bool showWindsock = true;
@@ -115,6 +116,7 @@ public class Context : MonoBehaviour {
 	public float lakeLevelStart = 0;
 	public Vector3 sectorStartPos;
 	public float lightIntensity = 0.5f;
+	public float rotSpeed = 20;
 	public Font font1;
 	private GameContext gx;
 	private GameObject gameCamera;
@@ -150,6 +152,8 @@ public class Context : MonoBehaviour {
 	public bool purchaseEnabled = true;
 	public int totalPurchased = 0;
 	private string serverLists;
+	private string objectName = "object.unity3d";
+	private string settings;
 	private float exitFlag = 0;
 	private GameItem order;
 	private float orderTime;
@@ -169,6 +173,14 @@ public class Context : MonoBehaviour {
 	// texts
 	public string[] wName = { "No Wind", "Light Breeze", "Summer Day", "Gusty Day", "Steady Wind", "Strong Wind", "Storm",
 		"Thermals", "Evening Calm", "Sea Breeze", "Mountain Wind", "Turbulent", "Tree Line", "River Valley", "Hurricane" };
+	public string camMode1 = "Pilot View";
+	public string camMode2 = "Top View";
+	public string camMode3 = "Front View";
+	public string camMode4 = "Chase View";
+	public string camMode5 = "Far Chase";
+	public string camMode6 = "Near Chase";
+	public string camMode7 = "Onboard View";
+	public string camMode8 = "Follow View";
 	public string sName1 = "Low";
 	public string sName2 = "Medium";
 	public string sName3 = "High";
@@ -201,7 +213,12 @@ public class Context : MonoBehaviour {
 			if(id == fullVersion) version = VER_PAID;
 		}
 		runTime = float.Parse(PlayerPrefs.GetString("runTime", iRenewalRunTime.ToString(System.Globalization.CultureInfo.InvariantCulture)), System.Globalization.CultureInfo.InvariantCulture);
+		loadSettings();
+		new UpdateProducts().update(this);
 		loadContent();
+		if(getModelGameItem(curModel) == null) curModel = 0;
+		if(getLandGameItem(curLandscape) == null) curLandscape = 0;
+		selWind = curWind;
 		loadWind(curWind);
 	}
 
@@ -229,6 +246,8 @@ public class Context : MonoBehaviour {
 		if(order != null && Time.time > orderTime + 1) {
 			finishOrder();
 		}
+		runDownloads();
+		saveSettings();
 
 		if(waitTime != -999 && waitTime > 0) {
 			waitTime -= Time.deltaTime;
@@ -282,6 +301,69 @@ public class Context : MonoBehaviour {
 		}
 	}
 
+	// ------------------------------------------------------------------ settings
+
+	// the player's settings, kept in PlayerPrefs whenever one changes
+	private string getSettings() {
+		return string.Join(" ", new string[] { "" + curModel, "" + curLandscape, "" + curSkill, "" + controlMode, "" + controlModeBoat,
+			"" + camMode, "" + curWind, "" + showWindsock, "" + showCloseCam, "" + crashTest, "" + curLandobject,
+			windDir.ToString(System.Globalization.CultureInfo.InvariantCulture), windCoef.ToString(System.Globalization.CultureInfo.InvariantCulture) });
+	}
+
+	private void saveSettings() {
+		string s = getSettings();
+		if(s == settings) return;
+		settings = s;
+		PlayerPrefs.SetString("settings", s);
+	}
+
+	private void loadSettings() {
+		string[] v = PlayerPrefs.GetString("settings", getSettings()).Split(' ');
+		try {
+			System.Globalization.CultureInfo c = System.Globalization.CultureInfo.InvariantCulture;
+			curModel = int.Parse(v[0]);
+			curLandscape = int.Parse(v[1]);
+			curSkill = int.Parse(v[2]);
+			controlMode = float.Parse(v[3], c);
+			controlModeBoat = float.Parse(v[4], c);
+			camMode = float.Parse(v[5], c);
+			curWind = int.Parse(v[6]);
+			showWindsock = bool.Parse(v[7]);
+			showCloseCam = bool.Parse(v[8]);
+			crashTest = bool.Parse(v[9]);
+			curLandobject = float.Parse(v[10], c);
+			windDir = float.Parse(v[11], c);
+			windCoef = float.Parse(v[12], c);
+		} catch(Exception) {
+			Debug.Log("Context: settings not readable, defaults used");
+		}
+		settings = getSettings();
+	}
+
+	// ------------------------------------------------------------------ downloads
+
+	// store items' images, and the objects of owned ones, two downloads at a time
+	private void runDownloads() {
+		foreach(GameItem[] items in new GameItem[][] { modelItems, landItems }) {
+			for(int i = 0; i < items.Length; i++) {
+				GameItem gi = items[i];
+				if(gi.localContent == 1) continue;
+				if(gi.state == 7) {
+					gi.loadGameObject();
+				}
+				if(dStarted >= 2) continue;
+				if(gi.showState == IMG_NEW) {
+					gi.showState = IMG_REQUESTED;
+					StartCoroutine(gi.webDownload(webAddress, appID, "image.png", 1));
+				}
+				else if(gi.state == GS_WAITING) {
+					gi.state = GS_DOWNLOADING;
+					StartCoroutine(gi.webDownload(webAddress, appID, objectName, 2));
+				}
+			}
+		}
+	}
+
 	// ------------------------------------------------------------------ wind
 
 	// wind preset i (0 = none) is loaded into the wind on its next calculation
@@ -305,13 +387,43 @@ public class Context : MonoBehaviour {
 		return landItems[i];
 	}
 
-	// the built-in models and fields of the Resources product lists, then the downloaded models
+	// the built-in models and fields of the Resources product lists, the store items of the
+	// content server's lists, then the downloaded models
 	public void loadContent() {
 		resourceTable = new Hashtable();
 		modelItems = readProducts(modelList, CONTENT_TYPE_MODEL);
 		landItems = readProducts(landscapeList, CONTENT_TYPE_LAND);
-		loadDownloadedModels();
 		serverLists = getServerLists();
+		internetConnect = serverLists != null;
+		if(internetConnect) {
+			modelItems = readStore(modelItems, modelList, CONTENT_TYPE_MODEL);
+			landItems = readStore(landItems, landscapeList, CONTENT_TYPE_LAND);
+		}
+		loadDownloadedModels();
+		PlayerPrefs.SetString("loadContent", DateTime.Now.ToString());
+	}
+
+	// lines "productId location" of the content server's list: items in the store until owned
+	private GameItem[] readStore(GameItem[] local, string list, int type) {
+		ArrayList items = new ArrayList(local);
+		string[] owned = Billing.Owned();
+		string text = fetch(webAddress + "/" + list + ".txt");
+		string[] lines = text == null ? null : text.Split('\n');
+		for(int i = 0; lines != null && i < lines.Length; i++) {
+			string[] parts = lines[i].Trim().Split(new char[] {' '}, StringSplitOptions.RemoveEmptyEntries);
+			if(parts.Length < 2 || lines[i].Trim().IndexOf("//") == 0 || GameItem.getItemById((GameItem[])items.ToArray(typeof(GameItem)), parts[0]) != null) continue;
+			GameItem gi = new GameItem();
+			gi.productIdentifier = parts[0];
+			gi.productLocation = parts[1];
+			gi.type = type;
+			gi.loadMethod = 2;
+			gi.state = Array.IndexOf(owned, gi.productIdentifier) < 0 ? GS_NOT_READY : GS_WAITING;
+			gi.showState = IMG_NEW;
+			gi.paramLines = getFile(webAddress, appID, gi.productIdentifier, gi.productLocation, "params.txt");
+			setItemParams(gi);
+			items.Add(gi);
+		}
+		return (GameItem[])items.ToArray(typeof(GameItem));
 	}
 
 	// lines "productId resourcePath": the item's params and image lie in the resource folder
@@ -387,6 +499,7 @@ public class Context : MonoBehaviour {
 			gi.showState = 1;
 			gi.paramLines = lines;
 			setItemParams(gi);
+			gi.texture = (Texture)Resources.Load("ExtModelImage", typeof(Texture2D));
 			items.Add(gi);
 		}
 		modelItems = (GameItem[])items.ToArray(typeof(GameItem));
@@ -472,9 +585,15 @@ public class Context : MonoBehaviour {
 	}
 
 	private string getServerLists() {
+		string models = fetch(webAddress + "/" + modelList + ".txt");
+		string lands = fetch(webAddress + "/" + landscapeList + ".txt");
+		return models == null || lands == null ? null : models + lands;
+	}
+
+	private static string fetch(string url) {
 		try {
 			using(WebClient wc = new WebClient()) {
-				return wc.DownloadString(webAddress + "/" + modelList + ".txt") + wc.DownloadString(webAddress + "/" + landscapeList + ".txt");
+				return wc.DownloadString(url);
 			}
 		} catch(Exception) {
 			return null;

@@ -1,5 +1,5 @@
-// Test helper: the sample model copied into the persistent data folder as the import job leaves
-// it (productId.txt beside its files), and the play level loaded with it.
+// Test helper: a sample model copied into the persistent data folder as the import job leaves
+// it (productId.txt beside its files), chosen, and the play level loaded with it.
 using System.IO;
 using UnityEngine;
 
@@ -11,17 +11,13 @@ public abstract class Flight : Scene
 	protected GameObject model { get { return ctx.modelObject; } }
 	protected Rigidbody body { get { return ctx.modelObject.rigidbody; } }
 
+	/// The model installed and chosen.
 	protected void Install(string name)
 	{
 		Copy(Path.Combine(DataFolder, name), Path.Combine(data, name));
 		File.WriteAllText(Path.Combine(data, name + "/productId.txt"), "sample." + name);
-	}
-
-	private static void Copy(string from, string to)
-	{
-		Directory.CreateDirectory(to);
-		foreach (string f in Directory.GetFiles(from)) File.Copy(f, Path.Combine(to, Path.GetFileName(f)));
-		foreach (string d in Directory.GetDirectories(from)) Copy(d, Path.Combine(to, Path.GetFileName(d)));
+		ctx.loadDownloadedModels();
+		ctx.curModel = System.Array.FindIndex(ctx.modelItems, g => g.productIdentifier == "sample." + name);
 	}
 
 	/// The sample heli on the flat field.

@@ -19,7 +19,7 @@ public abstract class Scene : IDisposable
 		data = Path.Combine(Path.GetTempPath(), "rcsim-test-" + Guid.NewGuid().ToString("N"));
 		Application.persistentDataPath = data;
 		Console.SetOut(output);
-		shell = new Shell(output);
+		shell = new Shell(output, false);
 	}
 
 	/// Runs the host's commands and returns what they printed.
@@ -28,6 +28,13 @@ public abstract class Scene : IDisposable
 		output.GetStringBuilder().Clear();
 		foreach (string c in commands) shell.Execute(c);
 		return output.ToString();
+	}
+
+	protected static void Copy(string from, string to)
+	{
+		Directory.CreateDirectory(to);
+		foreach (string f in Directory.GetFiles(from)) File.Copy(f, Path.Combine(to, Path.GetFileName(f)));
+		foreach (string d in Directory.GetDirectories(from)) Copy(d, Path.Combine(to, Path.GetFileName(d)));
 	}
 
 	public virtual void Dispose()

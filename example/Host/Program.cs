@@ -21,7 +21,7 @@ public static class Program
 			Console.WriteLine("no level '" + level + "'");
 			return 1;
 		}
-		Shell shell = new Shell(Console.Out);
+		Shell shell = new Shell(Console.Out, true);
 		shell.Execute("load " + level);
 		Console.WriteLine("Type 'help' for the commands.");
 		string line;

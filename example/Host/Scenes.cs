@@ -21,7 +21,10 @@ public static class Scenes
 		switch (level)
 		{
 			case Context.LEVEL_HOME: Home(); break;
+			case Context.LEVEL_MENU: Camera("Main Camera").AddComponent<MainMenu>(); Light(); break;
 			case Context.LEVEL_PLAY: Play(); break;
+			case Context.LEVEL_PURCHASE: Purchase(); break;
+			case 4: Camera("Main Camera").AddComponent<ImportMenu>(); Light(); break;
 			case 6: Test(); break;
 			default:
 				Console.WriteLine("The " + Name(level) + " level's scripts are not in the build yet: an empty scene.");
@@ -43,13 +46,26 @@ public static class Scenes
 		Stick("LStick", 0.2f, 0.25f, 4, 3);
 		Stick("RStick", 0.8f, 0.25f, 1, 2);
 		new GameObject("Controller").AddComponent<Controller>();
-		new GameObject("DirectionalLight").AddComponent<Light>();
+		Light();
 		new GameObject("CloseUpCam").AddComponent<Camera>().enabled = false;
 		GameObject cam = Camera("Main Camera");
 		cam.transform.position = new Vector3(0, 1.7f, -15);
 		cam.AddComponent<LookAtCamera>();
 		cam.AddComponent<LevelMenu>();
 		cam.AddComponent<ScreenShot>();
+	}
+
+	/// The catalog: the camera with PurchaseMenu and the cube that shows the item's picture.
+	private static void Purchase()
+	{
+		Camera("Main Camera").AddComponent<PurchaseMenu>();
+		GameObject.CreatePrimitive(PrimitiveType.Cube).transform.position = new Vector3(4, 0.15f, 0);
+		Light();
+	}
+
+	private static void Light()
+	{
+		new GameObject("DirectionalLight").AddComponent<Light>();
 	}
 
 	/// An on-screen stick at a screen position (0..1) sending its x and y to two channels; it

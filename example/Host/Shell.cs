@@ -7,16 +7,23 @@ using UnityEngine;
 public class Shell
 {
 	private readonly TextWriter output;
+	private readonly bool realTime;
 
-	public Shell(TextWriter output)
+	/// realTime: frames take their time (50 a second) as in the engine, so that downloads and
+	/// background jobs keep pace with the game.
+	public Shell(TextWriter output, bool realTime)
 	{
 		this.output = output;
+		this.realTime = realTime;
 		Engine.buildLevel = Scenes.Build;
 	}
 
 	private const string Help =
 		"screen                 what the last frame drew\n" +
 		"click <text>           click the button with that text\n" +
+		"toggle <text>          flip the toggle with that text\n" +
+		"slide <n> <value>      set the n-th slider on the screen (from 1)\n" +
+		"type <text>            type the text into the text field\n" +
 		"key <key>              press a key for one frame (Escape, l, ...)\n" +
 		"frames <n>             run n frames (50 a second)\n" +
 		"load <level>           load a level: home, menu, play, purchase, import, boatgame, test\n" +
@@ -45,6 +52,26 @@ public class Shell
 			case "click":
 				if (!OnScreen("button", arg)) return true;
 				GUI.Click(Unescape(arg));
+				Run(2);
+				PrintScreen();
+				break;
+			case "toggle":
+				if (!OnScreen("toggle", arg)) return true;
+				GUI.Toggle(Unescape(arg));
+				Run(2);
+				PrintScreen();
+				break;
+			case "slide":
+				string[] sl = arg.Split(' ');
+				int si;
+				float sv;
+				if (sl.Length != 2 || !int.TryParse(sl[0], out si) || !float.TryParse(sl[1], NumberStyles.Float, CultureInfo.InvariantCulture, out sv)) { output.WriteLine("slide takes a slider's number and a value"); return true; }
+				GUI.Slide(si, sv);
+				Run(2);
+				PrintScreen();
+				break;
+			case "type":
+				GUI.Type(arg);
 				Run(2);
 				PrintScreen();
 				break;
@@ -131,7 +158,13 @@ public class Shell
 
 	private void Run(int frames)
 	{
-		Engine.Frames(frames);
+		System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew();
+		for (int i = 0; i < frames && !Engine.quit; i++)
+		{
+			Engine.Frame();
+			int wait = (int)((i + 1) * Engine.frameTime * 1000 - clock.ElapsedMilliseconds);
+			if (realTime && wait > 0) System.Threading.Thread.Sleep(wait);
+		}
 	}
 
 	private static string Unescape(string s) { return s.Replace("\\n", "\n"); }

@@ -4,10 +4,15 @@ using System.Collections.Generic;
 
 public static class Billing
 {
-	/// Set by tests alone: purchases then go through.
-	public static bool paid;
-
+	private static bool paid_;
 	private static readonly List<string> owned = new List<string>();
+
+	/// Set by tests alone: purchases then go through; unset, nothing is owned.
+	public static bool paid
+	{
+		get { return paid_; }
+		set { paid_ = value; if (!value) owned.Clear(); }
+	}
 
 	/// Asks the store for the product; true when it was paid for.
 	public static bool Purchase(string productId)

@@ -159,11 +159,6 @@ namespace UnityEngine
 
 		// ---------------------------------------------------------------- the frame
 
-		public static void Frames(int n)
-		{
-			for (int i = 0; i < n && !quit; i++) Frame();
-		}
-
 		public static void Frame()
 		{
 			float dt = frameTime * Time.timeScale;

@@ -127,6 +127,7 @@ namespace UnityEngine
 		private System.Collections.Generic.Dictionary<string, object> props = new System.Collections.Generic.Dictionary<string, object>();
 		public Shader shader;
 
+		internal Material() : this(Shader.Find("Diffuse")) { }
 		public Material(Shader shader) { this.shader = shader; }
 		public Material(Material source) { shader = source.shader; props = new System.Collections.Generic.Dictionary<string, object>(source.props); }
 

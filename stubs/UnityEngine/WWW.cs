@@ -10,6 +10,7 @@ namespace UnityEngine
 	public class WWW : IDisposable
 	{
 		private volatile bool done;
+		private volatile bool disposed;
 		private byte[] data;
 		private string err;
 		public readonly string url;
@@ -36,9 +37,9 @@ namespace UnityEngine
 			done = true;
 		}
 
-		public bool isDone { get { return done; } }
-		public string error { get { return done ? err : null; } }
-		public byte[] bytes { get { return done && data != null ? data : new byte[0]; } }
+		public bool isDone { get { return done && !disposed; } }
+		public string error { get { return isDone ? err : null; } }
+		public byte[] bytes { get { return isDone && data != null ? data : new byte[0]; } }
 		public string text { get { return System.Text.Encoding.UTF8.GetString(bytes); } }
 
 		/// A blank texture for downloaded image bytes; null without them.
@@ -73,7 +74,8 @@ namespace UnityEngine
 			}
 		}
 
-		public void Dispose() { }
+		/// Abandons the download: it never completes.
+		public void Dispose() { disposed = true; }
 	}
 
 	public class AssetBundle : Object
