@@ -94,6 +94,7 @@ public class Context : MonoBehaviour {
 	public int selWind = 0;
 	public float curLandobject = 0;
 	public bool crashTest = false;
+	public bool fire = false;
 	public bool showWindsock = true;
 	public bool showCloseCam = true;
 	public float throttleHold = 0;
@@ -273,6 +274,16 @@ public class Context : MonoBehaviour {
 			float f = g == null ? GameItem.P_ERR : g.getParamNum("gameType");
 			return f == GameItem.P_ERR ? G_DEFAULT : f;
 		}
+	}
+
+	// the myWaterId of the water the model is over (set in getGX() by ModelContext); 0 without one
+	public int getActiveWaterId() {
+		GameObject go = getGX().getWatObject();
+		for(Transform t = go == null ? null : go.transform; t != null; t = t.parent) {
+			EnableWaterScript ews = t.GetComponent<EnableWaterScript>();
+			if(ews != null) return ews.myWaterId;
+		}
+		return 0;
 	}
 
 	public void setGameCamera(GameObject go) {

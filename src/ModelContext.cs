@@ -68,6 +68,8 @@ public class ModelContext : MonoBehaviour {
 		Time.fixedDeltaTime = 1/physicsFPS;
 
 		ctx.curItem = ctx.getModelGameItem(ctx.curModel);
+		setMyGameItem(ctx.curItem);
+		setMType(ctx.curItem.mType);
 
 		// With forceLoadParams, the parameter text is reloaded, from a local resource when one is
 		// listed for the product and otherwise from the remote file "params.txt". This happens

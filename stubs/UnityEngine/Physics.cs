@@ -202,8 +202,9 @@ namespace UnityEngine
 						if (c is Rigidbody) ((Rigidbody)c).Step(dt);
 		}
 
-		/// Stand-in API: the collision message the engine would send when a hits b at the relative
-		/// velocity: OnCollisionEnter to a's object and to the object of a's rigidbody.
+		/// Stand-in API: the collision messages the engine would send when a hits b at the relative
+		/// velocity: OnCollisionEnter, then OnCollisionStay, to a's object and to the object of a's
+		/// rigidbody.
 		public static void Collide(Collider a, Collider b, Vector3 relativeVelocity)
 		{
 			Collision c = new Collision();
@@ -218,6 +219,7 @@ namespace UnityEngine
 			Rigidbody rb = a.attachedRigidbody;
 			if (rb != null && rb.gameObject != a.gameObject) targets.Add(rb.gameObject);
 			foreach (GameObject go in targets) go.SendMessage("OnCollisionEnter", c, SendMessageOptions.DontRequireReceiver);
+			foreach (GameObject go in targets) go.SendMessage("OnCollisionStay", c, SendMessageOptions.DontRequireReceiver);
 		}
 	}
 }
