@@ -25,12 +25,13 @@ public static class Scenes
 			case Context.LEVEL_PLAY: Play(); break;
 			case Context.LEVEL_PURCHASE: Purchase(); break;
 			case 4: Camera("Main Camera").AddComponent<ImportMenu>(); Light(); break;
+			case 5: Play(); break;
 			case 6: Test(); break;
-			default:
-				Console.WriteLine("The " + Name(level) + " level's scripts are not in the build yet: an empty scene.");
-				break;
 		}
 	}
+
+	/// The boats game variant (loaded as "boatgame"): its play level carries BoatGameLevelMenu.
+	public static bool boats;
 
 	/// A camera carrying HomeMenu; its landscape is a blank placeholder.
 	private static void Home()
@@ -39,20 +40,80 @@ public static class Scenes
 		cam.AddComponent<HomeMenu>().landscape = (GameObject)Resources.Load("Landscape");
 	}
 
-	/// The play level: the controller and its two on-screen sticks, the camera with the HUD, the
-	/// light and the close-up camera. LevelMenu places the model and the field.
+	/// The play level: the controller and its on-screen sticks with their bases and preview
+	/// cameras, tilt and swipe control, the camera with the HUD (LevelMenu, or BoatGameLevelMenu in
+	/// the boats variant, places the model and the field), the light, the close-up camera, the
+	/// windsock with its camera, the frame-rate text and, on a game field, its track tiles.
 	public static void Play()
 	{
 		Stick("LStick", 0.2f, 0.25f, 4, 3);
 		Stick("RStick", 0.8f, 0.25f, 1, 2);
+		new GameObject("LStickBase").AddComponent<GUITexture>();
+		new GameObject("RStickBase").AddComponent<GUITexture>();
 		new GameObject("Controller").AddComponent<Controller>();
+		new GameObject("AutoPilot").AddComponent<AutoPilot>();
+		new GameObject("Swipe").AddComponent<SwipeControl>();
 		Light();
-		new GameObject("CloseUpCam").AddComponent<Camera>().enabled = false;
+		Camera("CloseUpCam").AddComponent<CloseUpCam>();
+		foreach (string name in new[] { "CamLJS", "CamRJS" })
+		{
+			GameObject stick = Camera(name);
+			CamStickControl c = stick.AddComponent<CamStickControl>();
+			if (name == "CamLJS")
+			{
+				c.ch1 = 4;
+				c.ch2 = 3;
+			}
+			Child(stick, "stick8/YGimbal_mov/YGimbal_rot/XGimbal_mov/XGimbal_rot");
+		}
+		GameObject sock = new GameObject("winsock");
+		Child(sock, "ver_mov/ver_rot/hor_mov/hor_rot");
+		Child(sock, "ver_mov/ver_rot/arm");
+		sock.AddComponent<WinsockControl>();
+		Camera("SockCam").AddComponent<WinsockCam>();
+		GameObject fps = new GameObject("FPS");
+		fps.AddComponent<GUIText>();
+		fps.AddComponent<ShowFPS>();
 		GameObject cam = Camera("Main Camera");
 		cam.transform.position = new Vector3(0, 1.7f, -15);
 		cam.AddComponent<LookAtCamera>();
-		cam.AddComponent<LevelMenu>();
+		if (boats) cam.AddComponent<BoatGameLevelMenu>();
+		else cam.AddComponent<LevelMenu>();
 		cam.AddComponent<ScreenShot>();
+		Tiles();
+	}
+
+	/// A game field's track tiles, one for each "Tile<n>" line of its params, side by side along
+	/// x from the start: 100 m squares with their two gates.
+	private static void Tiles()
+	{
+		GameItem field = Context.getContext().getLandGameItem(Context.getContext().curLandscape);
+		for (int n = 1; field != null && field.getParamNum("Tile" + n) != GameItem.P_ERR; n++)
+		{
+			GameObject tile = new GameObject("Tile" + n);
+			tile.transform.position = new Vector3(100 * (n - 1), 0, 0);
+			tile.AddComponent<BoxCollider>().size = new Vector3(100, 1, 100);
+			Child(tile, "TileObjects/LGate").transform.localPosition = new Vector3(0, 0, 5);
+			Child(tile, "TileObjects/RGate").transform.localPosition = new Vector3(0, 0, -5);
+			tile.AddComponent<GateControl>();
+		}
+	}
+
+	/// The object at the end of a path of names below the parent, made where missing.
+	private static GameObject Child(GameObject parent, string path)
+	{
+		Transform t = parent.transform;
+		foreach (string name in path.Split('/'))
+		{
+			Transform c = t.Find(name);
+			if (c == null)
+			{
+				c = new GameObject(name).transform;
+				c.parent = t;
+			}
+			t = c;
+		}
+		return t.gameObject;
 	}
 
 	/// The catalog: the camera with PurchaseMenu and the cube that shows the item's picture.
@@ -103,7 +164,7 @@ public static class Scenes
 	private static GameObject Camera(string name)
 	{
 		GameObject go = new GameObject(name);
-		go.tag = "MainCamera";
+		if (name == "Main Camera") go.tag = "MainCamera";
 		go.AddComponent<Camera>();
 		return go;
 	}

@@ -89,6 +89,11 @@ public class Shell
 			case "load":
 				int level = Scenes.Level(arg);
 				if (level < 0) { output.WriteLine("no level '" + arg + "'"); return true; }
+				if (level == Context.LEVEL_HOME || level == 5)
+				{
+					Scenes.boats = level == 5;
+					Context.getContext().modelType = Scenes.boats ? Context.APP_BOATS1 : 0;
+				}
 				Application.LoadLevel(level);
 				Run(2);
 				PrintScreen();

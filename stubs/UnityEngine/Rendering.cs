@@ -267,9 +267,13 @@ namespace UnityEngine
 			}
 		}
 
+		private float aspect_;
+
 		public float pixelWidth { get { return rect.width * Screen.width; } }
 		public float pixelHeight { get { return rect.height * Screen.height; } }
-		public float aspect { get { return pixelWidth / pixelHeight; } }
+
+		/// The viewport's width over height unless a script sets it.
+		public float aspect { get { return aspect_ > 0f ? aspect_ : pixelWidth / pixelHeight; } set { aspect_ = value; } }
 
 		/// Draws nothing.
 		public void Render() { }
