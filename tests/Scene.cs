@@ -16,6 +16,7 @@ public abstract class Scene : IDisposable
 	protected Scene()
 	{
 		Engine.Reset();
+		Scenes.boats = false;
 		data = Path.Combine(Path.GetTempPath(), "rcsim-test-" + Guid.NewGuid().ToString("N"));
 		Application.persistentDataPath = data;
 		Console.SetOut(output);

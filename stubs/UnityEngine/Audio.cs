@@ -23,7 +23,6 @@ namespace UnityEngine
 		public bool isPlaying;
 
 		public void Play() { isPlaying = clip != null; }
-		public void Stop() { isPlaying = false; }
 	}
 
 	public static class AudioListener

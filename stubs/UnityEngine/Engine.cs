@@ -175,7 +175,6 @@ namespace UnityEngine
 			}
 			Time.deltaTime = dt;
 			Time.time += dt;
-			Time.realtimeSinceStartup += frameTime;
 			RunStarts();
 			Broadcast("Update");
 			StepCoroutines();
@@ -262,10 +261,6 @@ namespace UnityEngine
 			return c;
 		}
 
-		internal static void StopCoroutines(MonoBehaviour owner)
-		{
-			coroutines.RemoveAll(c => c.owner == owner);
-		}
 
 		private static bool Waiting(Coroutine c)
 		{

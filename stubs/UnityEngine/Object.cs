@@ -62,13 +62,6 @@ namespace UnityEngine
 
 		public static T Instantiate<T>(T original) where T : Object { return (T)Engine.Clone(original); }
 
-		public static Object FindObjectOfType(Type type)
-		{
-			foreach (GameObject go in Engine.Live())
-				foreach (Component c in go.components)
-					if (type.IsInstanceOfType(c)) return c;
-			return null;
-		}
 
 		public static Object[] FindObjectsOfType(Type type)
 		{
@@ -132,11 +125,6 @@ namespace UnityEngine
 			set { SetActiveRecursively(value); }
 		}
 
-		public void SetActive(bool value)
-		{
-			activeSelf_ = value;
-			if (value) Engine.AwakePending(this);
-		}
 
 		public void SetActiveRecursively(bool value)
 		{
@@ -171,11 +159,6 @@ namespace UnityEngine
 			return list.ToArray();
 		}
 
-		public static GameObject FindWithTag(string tag)
-		{
-			GameObject[] all = FindGameObjectsWithTag(tag);
-			return all.Length > 0 ? all[0] : null;
-		}
 
 		public static GameObject CreatePrimitive(PrimitiveType type)
 		{
@@ -268,11 +251,6 @@ namespace UnityEngine
 				Debug.LogError("SendMessage " + method + " has no receiver!");
 		}
 
-		public void BroadcastMessage(string method, object value)
-		{
-			SendMessage(method, value, SendMessageOptions.DontRequireReceiver);
-			for (int i = 0; i < transform_.childCount; i++) transform_.GetChild(i).gameObject.BroadcastMessage(method, value);
-		}
 
 		public Renderer renderer { get { return GetComponent<Renderer>(); } }
 		public Rigidbody rigidbody { get { return GetComponent<Rigidbody>(); } }
@@ -351,11 +329,8 @@ namespace UnityEngine
 		internal bool awoken;
 		internal bool started;
 
-		public bool useGUILayout = true;
-
 		public static void print(object message) { Debug.Log(message); }
 
 		public Coroutine StartCoroutine(IEnumerator routine) { return Engine.StartCoroutine(this, routine); }
-		public void StopAllCoroutines() { Engine.StopCoroutines(this); }
 	}
 }

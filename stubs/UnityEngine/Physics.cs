@@ -35,9 +35,7 @@ namespace UnityEngine
 
 		public Vector3 worldCenterOfMass { get { return transform.TransformPoint(centerOfMass); } }
 
-		public void AddForce(Vector3 f) { force += f; }
 		public void AddRelativeForce(Vector3 f) { force += transform.TransformDirection(f); }
-		public void AddTorque(Vector3 t) { torque += t; }
 		public void AddRelativeTorque(Vector3 t) { torque += transform.TransformDirection(t); }
 
 		/// A force at a world point: the force plus its torque about the centre of mass.

@@ -43,13 +43,11 @@ namespace UnityEngine
 		/// Reads the active render target: a blank (black) image here.
 		public void ReadPixels(Rect source, int destX, int destY)
 		{
-			for (int i = 0; i < pixels.Length; i++) pixels[i] = Color.black;
+			for (int i = 0; i < pixels.Length; i++) pixels[i] = new Color(0f, 0f, 0f);
 		}
 
 		/// Replaces the image with the bytes' picture; the stand-in keeps its size and blank pixels.
 		public bool LoadImage(byte[] data) { return data != null && data.Length > 0; }
-
-		public void Apply() { }
 
 		/// A real PNG file (8-bit RGB) of the pixels.
 		public byte[] EncodeToPNG()
@@ -166,18 +164,6 @@ namespace UnityEngine
 
 		public void RecalculateBounds() { }
 
-		public void RecalculateNormals()
-		{
-			Vector3[] n = new Vector3[vertices.Length];
-			for (int i = 0; i + 2 < triangles.Length; i += 3)
-			{
-				Vector3 a = vertices[triangles[i]], b = vertices[triangles[i + 1]], c = vertices[triangles[i + 2]];
-				Vector3 f = Vector3.Cross(b - a, c - a);
-				n[triangles[i]] += f; n[triangles[i + 1]] += f; n[triangles[i + 2]] += f;
-			}
-			for (int i = 0; i < n.Length; i++) n[i] = n[i].normalized;
-			normals = n;
-		}
 
 		internal static Bounds WorldBounds(Mesh m, Transform t)
 		{
@@ -258,14 +244,6 @@ namespace UnityEngine
 		public Rect rect = new Rect(0f, 0f, 1f, 1f);
 		public RenderTexture targetTexture;
 
-		public static Camera main
-		{
-			get
-			{
-				GameObject go = GameObject.FindWithTag("MainCamera");
-				return go == null ? null : go.camera;
-			}
-		}
 
 		private float aspect_;
 
@@ -307,7 +285,7 @@ namespace UnityEngine
 	{
 		public Rect pixelInset;
 		public Texture texture;
-		public Color color = Color.gray;
+		public Color color = new Color(0.5f, 0.5f, 0.5f);
 	}
 
 	public class GUIText : GUIElement

@@ -15,13 +15,11 @@ namespace UnityEngine
 		public static float fixedTime;
 		public static float timeScale = 1f;
 		public static int frameCount;
-		public static float realtimeSinceStartup;
-		public static float timeSinceLevelLoad { get { return time; } }
 
 		internal static void Reset()
 		{
 			deltaTime = fixedDeltaTime = 0.02f;
-			time = fixedTime = realtimeSinceStartup = 0f;
+			time = fixedTime = 0f;
 			timeScale = 1f;
 			frameCount = 0;
 		}
@@ -32,12 +30,7 @@ namespace UnityEngine
 		public static int width = 1200;
 		public static int height = 800;
 		public static float dpi = 0f;
-		public static bool fullScreen;
-		public static int sleepTimeout;
-		public static ScreenOrientation orientation;
 	}
-
-	public enum ScreenOrientation { Unknown, Portrait, PortraitUpsideDown, LandscapeLeft, LandscapeRight, AutoRotation, Landscape = 3 }
 
 	public enum RuntimePlatform
 	{
@@ -51,8 +44,6 @@ namespace UnityEngine
 
 		public static RuntimePlatform platform { get { return RuntimePlatform.WindowsEditor; } }
 		public static int loadedLevel;
-		public static bool isEditor { get { return true; } }
-		public static int targetFrameRate = -1;
 
 		/// The project's root: the first folder up from the working directory, then from this
 		/// assembly, that holds Assets/.
@@ -83,8 +74,6 @@ namespace UnityEngine
 			set { persistent = value; }
 		}
 
-		public static string temporaryCachePath { get { return persistentDataPath; } }
-
 		public static void LoadLevel(int level) { Engine.pendingLevel = level; }
 
 		public static void OpenURL(string url) { Console.WriteLine("OpenURL: " + url); }
@@ -102,12 +91,9 @@ namespace UnityEngine
 
 		public static void Log(object message) { if (logHandler != null) logHandler(message == null ? "Null" : message.ToString()); }
 		public static void Log(object message, Object context) { Log(message); }
-		public static void LogWarning(object message) { Log(message); }
 		public static void LogError(object message) { if (errorHandler != null) errorHandler("Error: " + message); }
 		public static void LogException(Exception e) { if (errorHandler != null) errorHandler("Exception: " + e); }
 		public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
-		public static void DrawRay(Vector3 start, Vector3 dir, Color color) { }
-		public static bool isDebugBuild { get { return true; } }
 	}
 
 	public static class Random
@@ -115,9 +101,6 @@ namespace UnityEngine
 		private static System.Random rnd = new System.Random(1);
 
 		public static float value { get { return (float)rnd.NextDouble(); } }
-		public static float Range(float min, float max) { return min + (float)rnd.NextDouble() * (max - min); }
-		public static int Range(int min, int max) { return max <= min ? min : rnd.Next(min, max); }
-		public static int seed { set { rnd = new System.Random(value); } }
 	}
 
 	public class TextAsset : Object
@@ -160,7 +143,6 @@ namespace UnityEngine
 			return o;
 		}
 
-		public static void UnloadUnusedAssets() { }
 	}
 
 	/// Keys and values in the file PlayerPrefs.txt of the persistent data folder.
@@ -189,27 +171,11 @@ namespace UnityEngine
 			File.WriteAllLines(File_, lines.ToArray());
 		}
 
-		public static bool HasKey(string key) { return Read().ContainsKey(key); }
-		public static void SetInt(string key, int value) { Write(key, value.ToString()); }
-		public static void SetFloat(string key, float value) { Write(key, value.ToString(System.Globalization.CultureInfo.InvariantCulture)); }
 		public static void SetString(string key, string value) { Write(key, value); }
-		public static int GetInt(string key) { return GetInt(key, 0); }
-		public static float GetFloat(string key) { return GetFloat(key, 0f); }
+
+
+
 		public static string GetString(string key) { return GetString(key, string.Empty); }
-
-		public static int GetInt(string key, int defaultValue)
-		{
-			string s;
-			int v;
-			return Read().TryGetValue(key, out s) && int.TryParse(s, out v) ? v : defaultValue;
-		}
-
-		public static float GetFloat(string key, float defaultValue)
-		{
-			string s;
-			float v;
-			return Read().TryGetValue(key, out s) && float.TryParse(s, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out v) ? v : defaultValue;
-		}
 
 		public static string GetString(string key, string defaultValue)
 		{
@@ -217,23 +183,12 @@ namespace UnityEngine
 			return Read().TryGetValue(key, out s) ? s : defaultValue;
 		}
 
-		public static void DeleteKey(string key)
-		{
-			Dictionary<string, string> d = Read();
-			if (!d.Remove(key)) return;
-			List<string> lines = new List<string>();
-			foreach (KeyValuePair<string, string> p in d) lines.Add(p.Key + "=" + p.Value);
-			File.WriteAllLines(File_, lines.ToArray());
-		}
 
-		public static void Save() { }
 	}
 
 	public static class SystemInfo
 	{
 		/// As the Windows editor of Application.platform reports it.
 		public static string operatingSystem { get { return "Windows (stand-in)"; } }
-		public static string deviceUniqueIdentifier { get { return "stand-in-device"; } }
-		public static string deviceModel { get { return "stand-in"; } }
 	}
 }

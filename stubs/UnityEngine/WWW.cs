@@ -81,6 +81,5 @@ namespace UnityEngine
 	public class AssetBundle : Object
 	{
 		public Object Load(string name, Type type) { return Resources.Placeholder(name, type); }
-		public void Unload(bool all) { }
 	}
 }
