@@ -91,6 +91,10 @@ public class ViewTests : Flight
 		GUIText text = GameObject.Find("FPS").guiText;
 		Assert.Equal("50.00 FPS", text.text);
 		Assert.Equal(Color.white, text.material.color);
+		Engine.frameTime = 0.05f;
+		Run("frames 25");
+		Assert.Equal("20.00 FPS", text.text);
+		Assert.Equal(Color.yellow, text.material.color);
 	}
 
 	[Fact]

@@ -63,6 +63,7 @@ namespace UnityEngine
 			destroyQueue.Clear();
 			coroutines.Clear();
 			fixedAccum = 0f;
+			frameTime = 0.02f;
 			pendingLevel = -1;
 			quit = false;
 			Time.Reset();
@@ -89,7 +90,7 @@ namespace UnityEngine
 		}
 
 		/// Calls the most-derived declaration of the method on the script; false when it has none.
-		internal static bool Send(MonoBehaviour b, string name, object arg, bool any)
+		internal static bool Send(MonoBehaviour b, string name, object arg)
 		{
 			MethodInfo m = Method(b.GetType(), name);
 			if (m == null) return false;
@@ -123,7 +124,7 @@ namespace UnityEngine
 		private static void Broadcast(string name)
 		{
 			foreach (MonoBehaviour b in Behaviours())
-				if (Runs(b) && b.started) Send(b, name, null, false);
+				if (Runs(b) && b.started) Send(b, name, null);
 		}
 
 		internal static void Added(Component c)
@@ -136,7 +137,7 @@ namespace UnityEngine
 		{
 			if (b.awoken) return;
 			b.awoken = true;
-			Send(b, "Awake", null, false);
+			Send(b, "Awake", null);
 		}
 
 		internal static void AwakePending(GameObject go)
@@ -153,7 +154,7 @@ namespace UnityEngine
 				if (Runs(b) && !b.started)
 				{
 					b.started = true;
-					Send(b, "Start", null, false);
+					Send(b, "Start", null);
 				}
 		}
 
@@ -180,13 +181,13 @@ namespace UnityEngine
 			StepCoroutines();
 			Broadcast("LateUpdate");
 			foreach (MonoBehaviour b in Behaviours())
-				if (Runs(b) && b.started && b.camera != null && b.camera.enabled) Send(b, "OnPreCull", null, false);
+				if (Runs(b) && b.started && b.camera != null && b.camera.enabled) Send(b, "OnPreCull", null);
 			GUI.BeginFrame();
 			foreach (MonoBehaviour b in Behaviours())
 				if (Runs(b) && b.started)
 				{
 					GUI.matrix = Matrix4x4.identity;
-					Send(b, "OnGUI", null, false);
+					Send(b, "OnGUI", null);
 				}
 			GUI.EndFrame();
 			Input.EndFrame();
@@ -322,7 +323,7 @@ namespace UnityEngine
 			GameObject copy = new GameObject(source.name);
 			copy.tag = source.tag;
 			copy.layer = source.layer;
-			copy.SetActiveRecursivelyNoWake(source.activeSelf);
+			copy.activeSelf_ = source.activeSelf;
 			map[source] = copy;
 			map[source.transform] = copy.transform;
 			copy.transform.SetParentLink(parent);
@@ -339,11 +340,6 @@ namespace UnityEngine
 				}
 			foreach (Transform t in source.transform.children.ToArray()) CloneTree(t.gameObject, copy.transform, map);
 			return copy;
-		}
-
-		private static void SetActiveRecursivelyNoWake(this GameObject go, bool value)
-		{
-			typeof(GameObject).GetField("activeSelf_", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(go, value);
 		}
 
 		/// Copies what Unity would serialize: public and [SerializeField] fields, with references

@@ -84,7 +84,7 @@ namespace UnityEngine
 	{
 		internal readonly List<Component> components = new List<Component>();
 		private Transform transform_;
-		private bool activeSelf_ = true;
+		internal bool activeSelf_ = true;
 		internal bool inScene;
 
 		public string tag = "Untagged";
@@ -246,7 +246,7 @@ namespace UnityEngine
 		{
 			bool received = false;
 			foreach (Component c in components.ToArray())
-				if (c is MonoBehaviour && !c.destroyed) received |= Engine.Send((MonoBehaviour)c, method, value, true);
+				if (c is MonoBehaviour && !c.destroyed) received |= Engine.Send((MonoBehaviour)c, method, value);
 			if (!received && options == SendMessageOptions.RequireReceiver)
 				Debug.LogError("SendMessage " + method + " has no receiver!");
 		}
