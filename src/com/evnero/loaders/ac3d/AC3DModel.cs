@@ -27,24 +27,14 @@ namespace com.evnero.loaders.ac3d
         /// </summary>
         public Hashtable ht = new Hashtable();
 
-        private String texturePath_Renamed;
         private ArrayList materials = new ArrayList();
 
         /// <summary>
         /// Create an empty model
         /// </summary>
-        /// <param name="texturePath">Folder of the model file, where its textures are</param>
+        /// <param name="texturePath">Folder of the model file (its objects load their textures from it)</param>
         public AC3DModel(String texturePath)
         {
-            this.texturePath_Renamed = texturePath;
-        }
-
-        public virtual String texturePath
-        {
-            get
-            {
-                return texturePath_Renamed;
-            }
         }
 
         /// <summary>

@@ -7,7 +7,6 @@ namespace com.evnero.loaders.ac3d
 {
     public class AC3DSurface
     {
-        public const int POLYGON = 0;
         public const int CLOSED_LINE = 1;
         public const int LINE = 2;
 
@@ -37,14 +36,6 @@ namespace com.evnero.loaders.ac3d
             this.textCoords_Renamed = textCoords;
         }
 
-        public virtual int type
-        {
-            get
-            {
-                return type_Renamed;
-            }
-        }
-
         /// <summary>
         /// True for a closed line or a line, which are not drawn as faces
         /// </summary>
@@ -53,14 +44,6 @@ namespace com.evnero.loaders.ac3d
             get
             {
                 return type_Renamed == CLOSED_LINE || type_Renamed == LINE;
-            }
-        }
-
-        public virtual bool twoSided
-        {
-            get
-            {
-                return twoSided_Renamed;
             }
         }
 
