@@ -269,11 +269,7 @@ public class Context : MonoBehaviour {
 	}
 
 	public float gType {
-		get {
-			GameItem g = getLandGameItem(curLandscape);
-			float f = g == null ? GameItem.P_ERR : g.getParamNum("gameType");
-			return f == GameItem.P_ERR ? G_DEFAULT : f;
-		}
+		get { GameItem g = getLandGameItem(curLandscape); return g == null ? G_DEFAULT : getParam(g, "gameType", G_DEFAULT); }
 	}
 
 	// the myWaterId of the water the model is over (set in getGX() by ModelContext); 0 without one
@@ -471,19 +467,16 @@ public class Context : MonoBehaviour {
 		float method = gi.loadMethod;
 		gi.loadParams();
 		gi.loadMethod = method;
-		gi.title = getParamText(gi.paramLines, "title", gi.productIdentifier);
-		gi.description = getParamText(gi.paramLines, "description", string.Empty);
+		gi.title = getParamText(gi, "title", gi.productIdentifier);
+		gi.description = getParamText(gi, "description", string.Empty);
 		float level = gi.getParamNum("level");
 		if(level != GameItem.P_ERR) gi.level = (int)level;
 	}
 
-	// the rest of the first line that starts with the key
-	private static string getParamText(string[] lines, string key, string notFound) {
-		for(int i = 0; lines != null && i < lines.Length; i++) {
-			string line = lines[i].Trim();
-			if(line.StartsWith(key + " ")) return line.Substring(key.Length + 1).Trim();
-		}
-		return notFound;
+	// all the words of a param, as text
+	private static string getParamText(GameItem gi, string key, string notFound) {
+		string[] sl = (string[])gi.paramsHT[key];
+		return sl == null ? notFound : string.Join(" ", sl);
 	}
 
 	// every folder of the persistent data folder holding productId.txt and params.txt is an

@@ -74,9 +74,6 @@ public class WindCurve {
 	private double phase = 0.0;
 
 	public void update(float dt) {
-		if ( dt != dt || float.IsInfinity(dt) ) {
-			return;
-		}
 		phase = phase + TWO_PI * speed * dt;
 	}
 
@@ -211,12 +208,12 @@ public class WindCurve {
 		}
 		ws.winDef = new WindDef[defs.Count];
 		for ( int ii = 0; ii < defs.Count; ii++ ) {
-			ws.winDef[ii] = finishDef(defs[ii], asset + " def " + ( ii + 1 ) + ": ");
+			ws.winDef[ii] = finishDef(defs[ii]);
 		}
 		return ws;
 	}
 
-	private static WindDef finishDef(DefReader r, String where) {
+	private static WindDef finishDef(DefReader r) {
 		WindDef d = r.def;
 		if ( r.gen.Count == 0 ) {
 			r.gen.Add(constant(1f));
@@ -225,12 +222,6 @@ public class WindCurve {
 		d.winDist = r.dist.Count > 0 ? r.dist.ToArray() : null;
 		d.winVer = r.ver.Count > 0 ? r.ver.ToArray() : null;
 		d.winHor = r.hor.Count > 0 ? r.hor.ToArray() : null;
-		if ( d.winVer != null && d.winVerClip <= 0 ) {
-			Debug.Log("WindCurve.loadScript: " + where + "ver curves have no effect without verClip");
-		}
-		if ( d.winHor != null && d.winHorClip <= 0 ) {
-			Debug.Log("WindCurve.loadScript: " + where + "hor curves have no effect without horClip");
-		}
 		int n = 0;
 		for ( int ii = 0; ii < 3; ii++ ) {
 			if ( r.mask[ii] != null ) {
@@ -316,7 +307,7 @@ public class WindCurve {
 		float[] v = new float[parts.Length - skip];
 		for ( int ii = skip; ii < parts.Length; ii++ ) {
 			float f;
-			if ( !float.TryParse(parts[ii], NumberStyles.Float, CultureInfo.InvariantCulture, out f) || f != f || float.IsInfinity(f) ) {
+			if ( !float.TryParse(parts[ii], NumberStyles.Float, CultureInfo.InvariantCulture, out f) ) {
 				return null;
 			}
 			v[ii - skip] = f;

@@ -4,7 +4,6 @@
 // that have faces.
 using System;
 using System.Collections;
-using com.evnero.util;
 using UnityEngine;
 
 namespace com.evnero.loaders.ac3d
@@ -54,19 +53,10 @@ namespace com.evnero.loaders.ac3d
         public virtual GameObject createGameObject()
         {
             ht = new Hashtable();
-
-            if (worldObject == null)
-            {
-                CVLog.log("AC3DModel:createGameObject: model " + modelName + " has no world object");
-                GameObject empty = new GameObject("world");
-                ht.Add(empty.name, empty);
-                return empty;
-            }
-
-            return createGameObject(worldObject, null, new Hashtable(), new Hashtable());
+            return createGameObject(worldObject, null);
         }
 
-        private GameObject createGameObject(AC3DObject obj, Transform parent, Hashtable materialCache, Hashtable textureCache)
+        private GameObject createGameObject(AC3DObject obj, Transform parent)
         {
             String goName = obj.name;
             if (goName == null)
@@ -102,29 +92,23 @@ namespace com.evnero.loaders.ac3d
                 filter.sharedMesh = mesh;
 
                 MeshRenderer renderer = go.AddComponent<MeshRenderer>();
-                renderer.sharedMaterial = getMaterial(obj.meshMaterial, obj.loadTexture(textureCache), materialCache);
+                renderer.sharedMaterial = getMaterial(obj.meshMaterial, obj.loadTexture());
             }
 
             foreach (AC3DObject kid in obj.kids)
             {
-                createGameObject(kid, go.transform, materialCache, textureCache);
+                createGameObject(kid, go.transform);
             }
 
             return go;
         }
 
         /// <summary>
-        /// Unity material for a material index and texture, shared by the objects that use the same pair
+        /// Unity material for a material index and texture
         /// </summary>
-        private Material getMaterial(int index, Texture2D texture, Hashtable materialCache)
+        private Material getMaterial(int index, Texture2D texture)
         {
-            String key = index + "|" + (texture == null ? 0 : texture.GetInstanceID());
-            Material mat = materialCache[key] as Material;
-            if (mat != null)
-            {
-                return mat;
-            }
-
+            Material mat;
             if (index >= 0 && index < materials.Count)
             {
                 mat = ((AC3DMaterial)materials[index]).GetMaterial();
@@ -132,7 +116,6 @@ namespace com.evnero.loaders.ac3d
             }
             else
             {
-                CVLog.log("AC3DModel:createGameObject: no material " + index + " in model " + modelName + ", default material used");
                 mat = new Material(Shader.Find("Diffuse"));
                 mat.name = "default";
             }
@@ -141,8 +124,6 @@ namespace com.evnero.loaders.ac3d
             {
                 mat.mainTexture = texture;
             }
-
-            materialCache[key] = mat;
             return mat;
         }
 

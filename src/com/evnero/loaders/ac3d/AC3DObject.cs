@@ -165,8 +165,7 @@ namespace com.evnero.loaders.ac3d
         /// Prepare the mesh of this object and of all its kids: split the surfaces into triangles,
         /// give each corner its texture coordinate (with texrep and texoff) and normal (the face
         /// normal for flat shading, the average of the neighbouring faces within the crease angle
-        /// for smooth shading) and share the corners that have the same vertex, texture coordinate
-        /// and normal.
+        /// for smooth shading).
         /// </summary>
         public virtual void organizeSurfaces()
         {
@@ -178,50 +177,15 @@ namespace com.evnero.loaders.ac3d
             }
         }
 
-        private struct CornerKey : IEquatable<CornerKey>
-        {
-            public int vertex;
-            public float u;
-            public float v;
-            public int nx;
-            public int ny;
-            public int nz;
-
-            public bool Equals(CornerKey o)
-            {
-                return vertex == o.vertex && u == o.u && v == o.v && nx == o.nx && ny == o.ny && nz == o.nz;
-            }
-
-            public override bool Equals(object o)
-            {
-                return o is CornerKey && Equals((CornerKey)o);
-            }
-
-            public override int GetHashCode()
-            {
-                int h = vertex;
-                h = h * 31 + u.GetHashCode();
-                h = h * 31 + v.GetHashCode();
-                h = h * 31 + nx;
-                h = h * 31 + ny;
-                h = h * 31 + nz;
-                return h;
-            }
-        }
-
         private void buildMesh()
         {
-            meshVertices = null;
-            meshUVs = null;
-            meshNormals = null;
             meshTriangles = null;
-            meshMaterial = -1;
 
-            // Triangles of all polygon surfaces (a fan for more than 3 references).
+            // Triangles of all polygon surfaces (a fan for more than 3 references); the object
+            // takes the material of its first one.
             List<int[]> triVerts = new List<int[]>();
             List<Vector2[]> triUVs = new List<Vector2[]>();
             List<bool> triSmooth = new List<bool>();
-            bool mixedMaterials = false;
 
             foreach (AC3DSurface surf in surfaces)
             {
@@ -229,31 +193,12 @@ namespace com.evnero.loaders.ac3d
                 {
                     continue;
                 }
-
-                int[] refs = surf.surfVerts;
-                bool valid = true;
-                for (int i = 0; i < refs.Length; i++)
-                {
-                    if (refs[i] < 0 || refs[i] >= vertices.Length)
-                    {
-                        valid = false;
-                    }
-                }
-                if (!valid)
-                {
-                    CVLog.log("AC3DObject:organizeSurfaces: surface with a bad vertex reference skipped, object name=" + name);
-                    continue;
-                }
-
-                if (meshMaterial == -1 && triVerts.Count == 0)
+                if (triVerts.Count == 0)
                 {
                     meshMaterial = surf.material;
                 }
-                else if (surf.material != meshMaterial)
-                {
-                    mixedMaterials = true;
-                }
 
+                int[] refs = surf.surfVerts;
                 for (int i = 1; i + 1 < refs.Length; i++)
                 {
                     int[] corners = { 0, i, i + 1 };
@@ -263,24 +208,12 @@ namespace com.evnero.loaders.ac3d
                     {
                         int c = corners[k];
                         tv[k] = refs[c];
-                        float u = 0;
-                        float v = 0;
-                        if (surf.textCoords != null && c < surf.textCoords.Length && surf.textCoords[c] != null)
-                        {
-                            u = surf.textCoords[c][0];
-                            v = surf.textCoords[c][1];
-                        }
-                        tuv[k] = new Vector2(offt + rept * u, offp + repp * v);
+                        tuv[k] = new Vector2(offt + rept * surf.textCoords[c][0], offp + repp * surf.textCoords[c][1]);
                     }
                     triVerts.Add(tv);
                     triUVs.Add(tuv);
                     triSmooth.Add(surf.shading);
                 }
-            }
-
-            if (mixedMaterials)
-            {
-                CVLog.log("AC3DObject:organizeSurfaces: object " + name + " uses several materials, the first one is used");
             }
 
             int triCount = triVerts.Count;
@@ -304,8 +237,7 @@ namespace com.evnero.loaders.ac3d
                 int[] tv = triVerts[t];
                 Vector3 a = positions[tv[0]];
                 faceCross[t] = Vector3.Cross(positions[tv[1]] - a, positions[tv[2]] - a);
-                float len = faceCross[t].magnitude;
-                faceNormal[t] = len > 1E-12f ? faceCross[t] / len : Vector3.zero;
+                faceNormal[t] = faceCross[t].normalized;
 
                 if (triSmooth[t])
                 {
@@ -322,18 +254,17 @@ namespace com.evnero.loaders.ac3d
 
             float cosCrease = Mathf.Cos(crease * Mathf.Deg2Rad) - 1E-5f;
 
-            Dictionary<CornerKey, int> cornerIndex = new Dictionary<CornerKey, int>();
-            List<Vector3> outVertices = new List<Vector3>();
-            List<Vector2> outUVs = new List<Vector2>();
-            List<Vector3> outNormals = new List<Vector3>();
-            int[] outTriangles = new int[triCount * 3];
+            // Every corner of every triangle is a mesh vertex of its own.
+            meshVertices = new Vector3[triCount * 3];
+            meshUVs = new Vector2[triCount * 3];
+            meshNormals = new Vector3[triCount * 3];
+            meshTriangles = new int[triCount * 3];
 
             for (int t = 0; t < triCount; t++)
             {
-                int[] tv = triVerts[t];
                 for (int k = 0; k < 3; k++)
                 {
-                    int vi = tv[k];
+                    int vi = triVerts[t][k];
                     Vector3 normal = faceNormal[t];
 
                     if (triSmooth[t])
@@ -346,43 +277,16 @@ namespace com.evnero.loaders.ac3d
                                 sum += faceCross[f];
                             }
                         }
-                        float len = sum.magnitude;
-                        if (len > 1E-12f)
-                        {
-                            normal = sum / len;
-                        }
+                        normal = sum.normalized;
                     }
 
-                    CornerKey key = new CornerKey();
-                    key.vertex = vi;
-                    key.u = triUVs[t][k].x;
-                    key.v = triUVs[t][k].y;
-                    key.nx = Mathf.RoundToInt(normal.x * 1000);
-                    key.ny = Mathf.RoundToInt(normal.y * 1000);
-                    key.nz = Mathf.RoundToInt(normal.z * 1000);
-
-                    int index;
-                    if (!cornerIndex.TryGetValue(key, out index))
-                    {
-                        index = outVertices.Count;
-                        cornerIndex.Add(key, index);
-                        outVertices.Add(positions[vi]);
-                        outUVs.Add(triUVs[t][k]);
-                        outNormals.Add(normal);
-                    }
-                    outTriangles[t * 3 + k] = index;
+                    int index = t * 3 + k;
+                    meshVertices[index] = positions[vi];
+                    meshUVs[index] = triUVs[t][k];
+                    meshNormals[index] = normal;
+                    meshTriangles[index] = index;
                 }
             }
-
-            if (outVertices.Count > 65000)
-            {
-                CVLog.log("AC3DObject:organizeSurfaces: object " + name + " has " + outVertices.Count + " vertices, more than a Unity mesh holds");
-            }
-
-            meshVertices = outVertices.ToArray();
-            meshUVs = outUVs.ToArray();
-            meshNormals = outNormals.ToArray();
-            meshTriangles = outTriangles;
         }
 
         /// <summary>
@@ -390,24 +294,18 @@ namespace com.evnero.loaders.ac3d
         /// </summary>
         public virtual void preloadTextures()
         {
-            preloadTextures(new Hashtable());
-        }
-
-        private void preloadTextures(Hashtable cache)
-        {
-            loadTexture(cache);
+            loadTexture();
 
             foreach (AC3DObject kid in kids_Renamed)
             {
-                kid.preloadTextures(cache);
+                kid.preloadTextures();
             }
         }
 
         /// <summary>
         /// The texture of this object, loaded on first use (null: none or not found)
         /// </summary>
-        /// <param name="cache">Textures already loaded, by file path (shared by the objects of a model)</param>
-        internal Texture2D loadTexture(Hashtable cache)
+        internal Texture2D loadTexture()
         {
             if (textureLoaded)
             {
@@ -420,44 +318,17 @@ namespace com.evnero.loaders.ac3d
                 return null;
             }
 
-            String file = textureFilename;
-            if (texturePath != null && texturePath.Length > 0)
-            {
-                file = texturePath + "/" + textureFilename;
-            }
-
-            if (cache != null && cache.ContainsKey(file))
-            {
-                texture_Renamed = cache[file] as Texture2D;
-                return texture_Renamed;
-            }
-
-            Texture2D tex = null;
-            if (File.Exists(file))
-            {
-                tex = new Texture2D(2, 2);
-                if (tex.LoadImage(File.ReadAllBytes(file)))
-                {
-                    tex.name = textureFilename;
-                }
-                else
-                {
-                    CVLog.log("AC3DObject:preloadTextures: texture file could not be read: " + file);
-                    tex = null;
-                }
-            }
-            else
+            String file = Path.Combine(texturePath, textureFilename);
+            if (!File.Exists(file))
             {
                 CVLog.log("AC3DObject:preloadTextures: texture file not found: " + file + " object name=" + name);
+                return null;
             }
 
-            if (cache != null)
-            {
-                cache[file] = tex;
-            }
-
-            texture_Renamed = tex;
-            return tex;
+            texture_Renamed = new Texture2D(2, 2);
+            texture_Renamed.LoadImage(File.ReadAllBytes(file));
+            texture_Renamed.name = textureFilename;
+            return texture_Renamed;
         }
     }
 }

@@ -99,29 +99,13 @@ namespace com.evnero.loaders.ac3d
         }
 
         /// <summary>
-        /// A copy of this surface with its own vertex and texture coordinate arrays
+        /// A copy of this surface (the loader then gives it its own vertex and texture coordinate arrays)
         /// </summary>
         public virtual AC3DSurface copy
         {
             get
             {
-                int[] verts = null;
-                if (surfVerts_Renamed != null)
-                {
-                    verts = (int[])surfVerts_Renamed.Clone();
-                }
-
-                float[][] coords = null;
-                if (textCoords_Renamed != null)
-                {
-                    coords = new float[textCoords_Renamed.Length][];
-                    for (int i = 0; i < coords.Length; i++)
-                    {
-                        coords[i] = textCoords_Renamed[i] == null ? null : (float[])textCoords_Renamed[i].Clone();
-                    }
-                }
-
-                return new AC3DSurface(type_Renamed, twoSided_Renamed, shading_Renamed, material_Renamed, verts, coords);
+                return new AC3DSurface(type_Renamed, twoSided_Renamed, shading_Renamed, material_Renamed, surfVerts_Renamed, textCoords_Renamed);
             }
         }
     }
