@@ -322,7 +322,6 @@ namespace UnityEngine
 		{
 			GameObject copy = new GameObject(source.name);
 			copy.tag = source.tag;
-			copy.layer = source.layer;
 			copy.activeSelf_ = source.activeSelf;
 			map[source] = copy;
 			map[source.transform] = copy.transform;

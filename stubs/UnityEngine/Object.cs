@@ -17,7 +17,6 @@ namespace UnityEngine
 
 		public virtual string name { get { return name_; } set { name_ = value; } }
 
-		public int GetInstanceID() { return id; }
 
 		public static bool operator ==(Object a, Object b)
 		{
@@ -88,7 +87,6 @@ namespace UnityEngine
 		internal bool inScene;
 
 		public string tag = "Untagged";
-		public int layer;
 
 		public GameObject() : this("New Game Object") { }
 		public GameObject(string name) : this(name, true) { }
