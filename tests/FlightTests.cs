@@ -16,10 +16,10 @@ public class FlightTests : Flight
 		Assert.Equal(new Vector3(0, 0.12f, 0), body.centerOfMass);
 		Assert.Equal(new Vector3(0.02f, 0.03f, 0.02f), body.inertiaTensor);
 		Assert.NotNull(model.transform.Find("body/fuselage").GetComponent<MeshCollider>());
-		Assert.NotNull(model.transform.Find("body/MainRotor_rot/mainblade1").GetComponent<MeshCollider>());
+		Assert.NotNull(model.transform.Find("body/MainRotor/MainRotor_rot/mainblade1").GetComponent<MeshCollider>());
 		Assert.Null(model.transform.Find("Colliders"));
-		Assert.NotNull(model.transform.Find("fmodel/MainRotor_rot/rotordisk").GetComponent<PhysicsMainRotor>());
-		Assert.NotNull(model.transform.Find("fmodel/TailRotor_rot/taildisk").GetComponent<PhysicsTailRotor>());
+		Assert.NotNull(model.transform.Find("fmodel/MainRotor/MainRotor_rot/rotordisk").GetComponent<PhysicsMainRotor>());
+		Assert.NotNull(model.transform.Find("fmodel/TailRotor/TailRotor_rot/taildisk").GetComponent<PhysicsTailRotor>());
 		Assert.NotNull(model.transform.Find("fmodel/Sphere_rot/dragbody").GetComponent<PhysicsSphere>());
 	}
 
@@ -56,11 +56,29 @@ public class FlightTests : Flight
 		Assert.Equal(Context.M_PLANE, ctx.mType);
 		Assert.True(model.GetComponent<ModelControl>().rpm > 0.9f);
 		Assert.NotNull(model.transform.Find("fmodel/Wing_rot/wingsurf").GetComponent<PhysicsWing>());
-		float elevator = model.transform.Find("fmodel/Elevator_rot").localEulerAngles.z;
+		float elevator = model.transform.Find("fmodel/Elevator/Elevator_rot").localEulerAngles.z;
 		Assert.InRange(elevator, 300f, 350f);
-		Assert.Equal(elevator, model.transform.Find("body/Elevator_rot").localEulerAngles.z, 3);
+		Assert.Equal(elevator, model.transform.Find("body/Elevator/Elevator_rot").localEulerAngles.z, 3);
 		Assert.NotNull(model.transform.Find("body/maingear1_mov/maingear1/maingear1-col").GetComponent<WheelCollider>());
 		Assert.Contains("'Gear Off'", Run("screen"));
+	}
+
+	[Fact]
+	public void EachPartPushesAlongItsOwnAxisThePlanePullsAlongItsNoseAndTheTailRotorHoldsTheHeading()
+	{
+		Install("SamplePlane");
+		Run("load play");
+		Vector3 start = model.transform.position;
+		Vector3 nose = -model.transform.right;
+		Run("axis Throttle 1", "frames 200");
+		Assert.True(Vector3.Dot(model.transform.position - start, nose) > 3f);
+		Install("SampleHeli");
+		Run("load play", "axis Throttle 1", "frames 100");
+		Assert.True(Mathf.Abs(model.transform.InverseTransformDirection(body.angularVelocity).y) < 0.3f);
+		Run("axis Rudder 1", "frames 25");
+		Assert.True(model.transform.InverseTransformDirection(body.angularVelocity).y > 0.3f);
+		Run("axis Rudder -1", "frames 50");
+		Assert.True(model.transform.InverseTransformDirection(body.angularVelocity).y < -0.3f);
 	}
 
 	[Fact]
@@ -143,7 +161,7 @@ public class FlightTests : Flight
 		Run("collide tail FloorCube 30");
 		Assert.Null(tail.parent);
 		Assert.NotNull(tail.GetComponent<Rigidbody>());
-		Assert.Null(model.transform.Find("body/MainRotor_rot/mainblade1"));
+		Assert.Null(model.transform.Find("body/MainRotor/MainRotor_rot/mainblade1"));
 	}
 
 	[Fact]

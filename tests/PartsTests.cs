@@ -143,7 +143,7 @@ public class PartsTests : Flight
 			"MATERIAL \"blue\" rgb 0 0 1  amb 0 0 0.2  emis 0 0 0  spec 0 0 0  shi 5  trans 0",
 			"OBJECT world", "kids 1",
 			"OBJECT group", "name \"Wing_rot\"", "kids 1",
-			"OBJECT poly", "name \"wing\"", "loc 0 1 2", "numvert 4", "0 0 0", "1 0 0", "1 0 1", "0 0 1",
+			"OBJECT poly", "name \"wing\"", "rot 1 0 0 0 0 -1 0 1 0", "loc 0 1 2", "numvert 4", "0 0 0", "1 0 0", "1 0 1", "0 0 1",
 			"numsurf 2", "SURF 0x10", "mat 1", "refs 4", "0 0 0", "1 1 0", "2 1 1", "3 0 1",
 			"SURF 0x22", "mat 0", "refs 2", "0 0 0", "1 0 0", "kids 0" });
 		AC3DModelCheck(new ModelLoader().parseAC3D(dir, "m.ac"));
@@ -156,9 +156,10 @@ public class PartsTests : Flight
 		Assert.Same(wing, root.transform.Find("Wing_rot/wing").gameObject);
 		Mesh mesh = wing.GetComponent<MeshFilter>().sharedMesh;
 		Assert.Equal(6, mesh.triangles.Length);
-		Assert.Contains(new Vector3(1, 1, -3), mesh.vertices);
+		Assert.Contains(new Vector3(1, 0, -1), mesh.vertices);
+		Assert.True(Vector3.Distance(new Vector3(1, 0, -2), wing.transform.TransformPoint(new Vector3(1, 0, -1))) < 1e-5f);
+		Assert.True(Vector3.Distance(new Vector3(0, 0, -1), wing.transform.up) < 1e-5f);
 		Assert.Equal(new Color(0, 0, 0.2f), wing.renderer.sharedMaterial.GetColor("_Color"));
-		Assert.Equal(Quaternion.identity, wing.transform.localRotation);
 	}
 
 	[Fact]

@@ -46,8 +46,8 @@ namespace com.evnero.loaders.ac3d
 
         /// <summary>
         /// Build the GameObjects of the model. The world object becomes the returned root; every
-        /// other object becomes a child of its parent's GameObject with the same name and an
-        /// identity local transform (the vertices are already absolute).
+        /// other object becomes a child of its parent's GameObject with the same name, placed and
+        /// turned as in the file, its mesh in its own frame (the loaded vertices are absolute).
         /// </summary>
         /// <returns>Root GameObject</returns>
         public virtual GameObject createGameObject()
@@ -69,8 +69,8 @@ namespace com.evnero.loaders.ac3d
             {
                 go.transform.parent = parent;
             }
-            go.transform.localPosition = Vector3.zero;
-            go.transform.localRotation = Quaternion.identity;
+            go.transform.localPosition = obj.location;
+            go.transform.localRotation = obj.localRotation;
             go.transform.localScale = Vector3.one;
 
             if (!ht.ContainsKey(goName))
@@ -82,9 +82,16 @@ namespace com.evnero.loaders.ac3d
             {
                 Mesh mesh = new Mesh();
                 mesh.name = goName;
-                mesh.vertices = (Vector3[])obj.meshVertices.Clone();
+                Vector3[] vertices = new Vector3[obj.meshVertices.Length];
+                Vector3[] normals = new Vector3[vertices.Length];
+                for (int i = 0; i < vertices.Length; i++)
+                {
+                    vertices[i] = go.transform.InverseTransformPoint(obj.meshVertices[i]);
+                    normals[i] = go.transform.InverseTransformDirection(obj.meshNormals[i]);
+                }
+                mesh.vertices = vertices;
                 mesh.uv = (Vector2[])obj.meshUVs.Clone();
-                mesh.normals = (Vector3[])obj.meshNormals.Clone();
+                mesh.normals = normals;
                 mesh.triangles = (int[])obj.meshTriangles.Clone();
                 mesh.RecalculateBounds();
 

@@ -108,6 +108,29 @@ namespace com.evnero.loaders.ac3d
             kids_Renamed.Add(kid);
         }
 
+        /// <summary>
+        /// Location relative to the parent (left-handed with AC3DModel.convertLeftHanded)
+        /// </summary>
+        internal Vector3 location
+        {
+            get
+            {
+                return new Vector3(translation[0], translation[1], translation[2]);
+            }
+        }
+
+        /// <summary>
+        /// Rotation relative to the parent: its columns are where the object's z and y axes point
+        /// </summary>
+        internal Quaternion localRotation
+        {
+            get
+            {
+                float[] m = rotation;
+                return Quaternion.LookRotation(new Vector3(m[2], m[5], m[8]), new Vector3(m[1], m[4], m[7]));
+            }
+        }
+
         internal ArrayList kids
         {
             get
