@@ -254,6 +254,13 @@ public class Context : MonoBehaviour {
 			waitTime -= Time.deltaTime;
 			if(waitTime < 0) waitTime = 0;
 		}
+
+		// a model built by ModelControl spends its run time here, as the prefab scripts spend
+		// theirs, and idles while its batteries charge
+		if(modelObject != null && modelObject.GetComponent<ModelControl>() != null) {
+			updateModelUse(Time.deltaTime, modelObject.rigidbody);
+			if(waitTime > 0 && ctl != null) ctl.LockThrottle(-1f, 1f);
+		}
 	}
 
 	public GameContext getGX() {
@@ -798,7 +805,7 @@ public class Context : MonoBehaviour {
 		float before = runTime;
 		runTime -= dt;
 		if(runTime < 0) runTime = 0;
-		if((int)before != (int)runTime) PlayerPrefs.SetString("runTime", runTime.ToString(System.Globalization.CultureInfo.InvariantCulture));
+		if(Math.Ceiling(before) != Math.Ceiling(runTime)) PlayerPrefs.SetString("runTime", runTime.ToString(System.Globalization.CultureInfo.InvariantCulture));
 	}
 
 	public TimeSpan getRunTimeTS() {

@@ -48,4 +48,19 @@ public class GameTests : Flight
 		Assert.Equal(-999f, ctx.getWaitTime());
 		Assert.DoesNotContain("Model batteries discharged", Run("frames 2", "screen"));
 	}
+
+	[Fact]
+	public void AModelBuiltFromItsFilesSpendsItsRunTimeAndComesDownWhileItsBatteriesCharge()
+	{
+		Fly();
+		ctx.setRunTime(1);
+		Run("axis Throttle 1", "frames 100");
+		Assert.Equal(0, ctx.getRunTimeTS().TotalSeconds);
+		Assert.Equal("0", PlayerPrefs.GetString("runTime"));
+		Assert.Contains("Model batteries discharged", Run("frames 2", "screen"));
+		float top = model.transform.position.y;
+		Run("frames 200");
+		Assert.True(ctx.ctl.isLocked());
+		Assert.True(model.transform.position.y < top - 2f);
+	}
 }
