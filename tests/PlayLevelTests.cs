@@ -31,6 +31,19 @@ public class PlayLevelTests : Flight
 	}
 
 	[Fact]
+	public void OnADeviceTheLeftStickPushedUpLiftsTheModelInModeTwoOnly()
+	{
+		Install("SampleHeli");
+		Application.platform = RuntimePlatform.Android;
+		foreach (int mode in new[] { 2, 1 })
+		{
+			ctx.controlMode = mode;
+			Run("load play", "touch 1 240 200", "touch 1 240 700", "frames 100", "release 1");
+			Assert.Equal(mode == 2, model.transform.position.y > 1f);
+		}
+	}
+
+	[Fact]
 	public void SwipesReadByDirectionOnceAboveTheMinimumLength()
 	{
 		Run("load play");

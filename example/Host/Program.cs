@@ -1,7 +1,7 @@
 // The host: does the Unity engine's part for the game. It builds each level's scene (Scenes.cs),
 // starts at the home level (or the level named on the command line) and reads typed commands
 // from standard input (Shell.cs).
-//   mono example/Host/bin/Debug/net48/Host.exe [level] [-v] [--data <folder>]
+//   mono example/Host/bin/Debug/net48/Host.exe [level] [-v] [--data <folder>] [--android]
 using System;
 using UnityEngine;
 
@@ -14,6 +14,7 @@ public static class Program
 		{
 			if (args[i] == "-v") Debug.logHandler = s => Console.WriteLine("log: " + s);
 			else if (args[i] == "--data" && i + 1 < args.Length) Application.persistentDataPath = args[++i];
+			else if (args[i] == "--android") Application.platform = RuntimePlatform.Android;
 			else level = args[i];
 		}
 		if (Scenes.Level(level) < 0)

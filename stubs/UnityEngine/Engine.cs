@@ -66,6 +66,7 @@ namespace UnityEngine
 			frameTime = 0.02f;
 			pendingLevel = -1;
 			quit = false;
+			Application.platform = RuntimePlatform.WindowsEditor;
 			Time.Reset();
 			Input.Reset();
 			GUI.Reset();

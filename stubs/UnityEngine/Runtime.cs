@@ -42,7 +42,8 @@ namespace UnityEngine
 		private static string root;
 		private static string persistent;
 
-		public static RuntimePlatform platform { get { return RuntimePlatform.WindowsEditor; } }
+		/// The editor unless the host starts the game as a device.
+		public static RuntimePlatform platform = RuntimePlatform.WindowsEditor;
 		public static int loadedLevel;
 
 		/// The project's root: the first folder up from the working directory, then from this
@@ -188,7 +189,7 @@ namespace UnityEngine
 
 	public static class SystemInfo
 	{
-		/// As the Windows editor of Application.platform reports it.
+		/// As the Windows editor reports it.
 		public static string operatingSystem { get { return "Windows (stand-in)"; } }
 	}
 }
