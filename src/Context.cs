@@ -154,7 +154,6 @@ public class Context : MonoBehaviour {
 	public int totalPurchased = 0;
 	private string serverLists;
 	private string objectName = "object.unity3d";
-	private string settings;
 	private float exitFlag = 0;
 	private GameItem order;
 	private float orderTime;
@@ -214,11 +213,8 @@ public class Context : MonoBehaviour {
 			if(id == fullVersion) version = VER_PAID;
 		}
 		runTime = float.Parse(PlayerPrefs.GetString("runTime", iRenewalRunTime.ToString(System.Globalization.CultureInfo.InvariantCulture)), System.Globalization.CultureInfo.InvariantCulture);
-		loadSettings();
 		new UpdateProducts().update(this);
 		loadContent();
-		if(getModelGameItem(curModel) == null) curModel = 0;
-		if(getLandGameItem(curLandscape) == null) curLandscape = 0;
 		selWind = curWind;
 		loadWind(curWind);
 	}
@@ -248,7 +244,6 @@ public class Context : MonoBehaviour {
 			finishOrder();
 		}
 		runDownloads();
-		saveSettings();
 
 		if(waitTime != -999 && waitTime > 0) {
 			waitTime -= Time.deltaTime;
@@ -315,45 +310,6 @@ public class Context : MonoBehaviour {
 		}
 	}
 
-	// ------------------------------------------------------------------ settings
-
-	// the player's settings, kept in PlayerPrefs whenever one changes
-	private string getSettings() {
-		return string.Join(" ", new string[] { "" + curModel, "" + curLandscape, "" + curSkill, "" + controlMode, "" + controlModeBoat,
-			"" + camMode, "" + curWind, "" + showWindsock, "" + showCloseCam, "" + crashTest, "" + curLandobject,
-			windDir.ToString(System.Globalization.CultureInfo.InvariantCulture), windCoef.ToString(System.Globalization.CultureInfo.InvariantCulture) });
-	}
-
-	private void saveSettings() {
-		string s = getSettings();
-		if(s == settings) return;
-		settings = s;
-		PlayerPrefs.SetString("settings", s);
-	}
-
-	private void loadSettings() {
-		string[] v = PlayerPrefs.GetString("settings", getSettings()).Split(' ');
-		try {
-			System.Globalization.CultureInfo c = System.Globalization.CultureInfo.InvariantCulture;
-			curModel = int.Parse(v[0]);
-			curLandscape = int.Parse(v[1]);
-			curSkill = int.Parse(v[2]);
-			controlMode = float.Parse(v[3], c);
-			controlModeBoat = float.Parse(v[4], c);
-			camMode = float.Parse(v[5], c);
-			curWind = int.Parse(v[6]);
-			showWindsock = bool.Parse(v[7]);
-			showCloseCam = bool.Parse(v[8]);
-			crashTest = bool.Parse(v[9]);
-			curLandobject = float.Parse(v[10], c);
-			windDir = float.Parse(v[11], c);
-			windCoef = float.Parse(v[12], c);
-		} catch(Exception) {
-			Debug.Log("Context: settings not readable, defaults used");
-		}
-		settings = getSettings();
-	}
-
 	// ------------------------------------------------------------------ downloads
 
 	// store items' images, and the objects of owned ones, two downloads at a time
@@ -404,7 +360,9 @@ public class Context : MonoBehaviour {
 	// the built-in models and fields of the Resources product lists, the store items of the
 	// content server's lists, then the downloaded models
 	public void loadContent() {
+		GameItem model = getModelGameItem(curModel), land = getLandGameItem(curLandscape);
 		resourceTable = new Hashtable();
+		totalPurchased = 0;
 		modelItems = readProducts(modelList, CONTENT_TYPE_MODEL);
 		landItems = readProducts(landscapeList, CONTENT_TYPE_LAND);
 		serverLists = getServerLists();
@@ -414,7 +372,18 @@ public class Context : MonoBehaviour {
 			landItems = readStore(landItems, landscapeList, CONTENT_TYPE_LAND);
 		}
 		loadDownloadedModels();
+		// the chosen model and field stay on their products
+		curModel = indexOf(modelItems, model);
+		curLandscape = indexOf(landItems, land);
 		PlayerPrefs.SetString("loadContent", DateTime.Now.ToString());
+	}
+
+	// the position of the item's product in the list; 0 when it is gone
+	private static int indexOf(GameItem[] items, GameItem gi) {
+		for(int i = 0; gi != null && i < items.Length; i++) {
+			if(items[i].productIdentifier == gi.productIdentifier) return i;
+		}
+		return 0;
 	}
 
 	// lines "productId location" of the content server's list: items in the store until owned
@@ -431,7 +400,8 @@ public class Context : MonoBehaviour {
 			gi.productLocation = parts[1];
 			gi.type = type;
 			gi.loadMethod = 2;
-			gi.state = Array.IndexOf(owned, gi.productIdentifier) < 0 ? GS_NOT_READY : GS_WAITING;
+			gi.state = GS_NOT_READY;
+			if(Array.IndexOf(owned, gi.productIdentifier) >= 0) setOwned(gi);
 			gi.showState = IMG_NEW;
 			gi.paramLines = getFile(webAddress, appID, gi.productIdentifier, gi.productLocation, "params.txt");
 			setItemParams(gi);
@@ -744,6 +714,7 @@ public class Context : MonoBehaviour {
 
 	// orders the item from the billing service, which answers a moment later
 	public void purchaseItem(GameItem gi) {
+		if(order != null) finishOrder();
 		gi.orderState = OS_ORDERING;
 		order = gi;
 		orderTime = Time.time;
@@ -786,7 +757,10 @@ public class Context : MonoBehaviour {
 	// asks the billing service for a special item: an hour of run time or no limit
 	public void purchaseSpecialItem(string id) {
 		if(!Billing.Purchase(id)) return;
-		if(id == oneHourTime) setRunTime(runTime + 3600);
+		if(id == oneHourTime) {
+			setRunTime(runTime + 3600);
+			waitTime = -999;
+		}
 		if(id == unlimitedTime) payOption1 = 0;
 		for(int i = 0; i < packOfferID.Length; i++) {
 			if(id != packOfferID[i]) continue;

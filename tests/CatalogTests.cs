@@ -106,4 +106,27 @@ public class CatalogTests : Store
 		Run("click Main\\nMenu", "click Model: Coaxial Heli");
 		Assert.NotNull(GameItem.getItemById(ctx.modelItems, "store.heli.new"));
 	}
+
+	[Fact]
+	public void AReloadOfAGrownListKeepsTheChosenProduct()
+	{
+		Directory.CreateDirectory(Path.Combine(data, "Mine"));
+		File.WriteAllText(Path.Combine(data, "Mine/productId.txt"), "mine");
+		File.WriteAllText(Path.Combine(data, "Mine/params.txt"), "title Mine\nconentType 1\n");
+		ctx.loadDownloadedModels();
+		ctx.curModel = ctx.modelItems.Length - 1;
+		File.AppendAllText(Path.Combine(server, "models.txt"), "store.heli.new helis/Scout\n");
+		Assert.True(ctx.reloadContent());
+		Assert.Equal("mine", ctx.getModelGameItem(ctx.curModel).productIdentifier);
+	}
+
+	[Fact]
+	public void ASecondOrderFinishesThePendingOneFirst()
+	{
+		Run("load menu");
+		ctx.purchaseItem(ctx.modelItems[4]);
+		ctx.purchaseItem(ctx.modelItems[5]);
+		Assert.Equal(Context.OS_NONE, ctx.modelItems[4].orderState);
+		Assert.Equal(Context.OS_ORDERING, ctx.modelItems[5].orderState);
+	}
 }

@@ -135,8 +135,10 @@ public class ContentTests : Store
 		Assert.NotEqual(Context.VER_PAID, ctx.version);
 
 		Billing.paid = true;
+		ctx.setWaitTime(100);
 		ctx.purchaseSpecialItem(ctx.oneHourTime);
 		Assert.Equal(runTime + 3600, (float)ctx.getRunTimeTS().TotalSeconds);
+		Assert.Equal(-999f, ctx.getWaitTime());
 		ctx.purchaseSpecialItem(ctx.unlimitedTime);
 		Assert.Equal(0f, ctx.payOption1);
 		ctx.purchaseSpecialItem(ctx.getPackOfferID()[0]);
@@ -144,5 +146,9 @@ public class ContentTests : Store
 		Assert.Equal(Context.GS_WAITING, ctx.modelItems[6].state);
 		Assert.Equal(Context.GS_NOT_READY, ctx.modelItems[5].state);
 		Assert.Equal(new[] { false, true }, ctx.getPackOffer());
+		Billing.Purchase(ctx.modelItems[5].productIdentifier);
+		Engine.Reset();
+		Run("load menu");
+		Assert.True(ctx.getUse());
 	}
 }

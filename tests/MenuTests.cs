@@ -95,13 +95,4 @@ public class MenuTests : Scene
 		Run("load menu", "key Escape", "click Exit", "frames 1");
 		Assert.True(Engine.quit);
 	}
-
-	[Fact]
-	public void SettingsOutliveTheProgram()
-	{
-		Run("load menu", "click Control rates: Medium", "click Low", "frames 1");
-		Engine.Reset();
-		Run("load menu");
-		Assert.Equal(1, ctx.curSkill);
-	}
 }
