@@ -681,6 +681,7 @@ public class Context : MonoBehaviour {
 		getGX().wc = null;
 		if(getGX().getGameMode() == 1) {
 			gi.curSector = new SectorObject();
+			gi.levelCompleted = false;
 			getGX().wc = landscape.AddComponent<WorldControl>();
 			getGX().wc.curLevel = gi;
 		}

@@ -121,6 +121,19 @@ public class PlayLevelTests : Flight
 	}
 
 	[Fact]
+	public void AFinishedTrackStartsUnfinishedWhenPlayedAgain()
+	{
+		GameField();
+		GameItem track = ctx.getGX().wc.curLevel;
+		track.curInd = 1;                       // the last of its two sectors
+		track.curSector.sectorCompleted = true;
+		Run("frames 1");
+		Assert.True(track.levelCompleted);
+		Run("load play", "frames 1");
+		Assert.False(track.levelCompleted);
+	}
+
+	[Fact]
 	public void TheBoatsGameShowsItsOverlayTimesTheBalloonsAndReloadsAfterACrash()
 	{
 		ctx.curModel = 2;

@@ -30,7 +30,8 @@ public static class Scenes
 		}
 	}
 
-	/// The boats game variant (loaded as "boatgame"): its play level carries BoatGameLevelMenu.
+	/// The boats game variant (loaded as "boatgame"): its play level carries BoatGameLevelMenu, or
+	/// on a game field (game mode 1) LevelMenu, which holds the variant's game-field code.
 	public static bool boats;
 
 	/// A camera carrying HomeMenu; its landscape is a blank placeholder.
@@ -42,7 +43,7 @@ public static class Scenes
 
 	/// The play level: the controller and its on-screen sticks with their bases and preview
 	/// cameras, tilt and swipe control, the camera with the HUD (LevelMenu, or BoatGameLevelMenu in
-	/// the boats variant, places the model and the field), the light, the close-up camera, the
+	/// the boats variant off game fields, places the model and the field), the light, the close-up camera, the
 	/// windsock with its camera, the frame-rate text and, on a game field, its track tiles.
 	public static void Play()
 	{
@@ -77,7 +78,8 @@ public static class Scenes
 		GameObject cam = Camera("Main Camera");
 		cam.transform.position = new Vector3(0, 1.7f, -15);
 		cam.AddComponent<LookAtCamera>();
-		if (boats) cam.AddComponent<BoatGameLevelMenu>();
+		GameItem field = Context.getContext().getLandGameItem(Context.getContext().curLandscape);
+		if (boats && (field == null || field.getParamNum("gameMode") != 1)) cam.AddComponent<BoatGameLevelMenu>();
 		else cam.AddComponent<LevelMenu>();
 		cam.AddComponent<ScreenShot>();
 		Tiles();
