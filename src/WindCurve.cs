@@ -20,7 +20,7 @@
 //   name TEXT              display name (default: the asset's name)
 //   desc TEXT              one description line; repeat for more lines
 //   def                    starts a wind definition (WindDef); a script without
-//                          one has no wind (winDef null). Def keys before the
+//                          one has no wind (winDef empty). Def keys before the
 //                          first def start one.
 //   speed F                winGenSpeed, m/s (default 1); wind speed along the
 //                          def's +x = speed * sum of the gen curves at x = 0
@@ -104,17 +104,11 @@ public class WindCurve {
 	/// Reads the wind script path/name; null when the asset is missing.
 	/// </summary>
 	public static WindScript loadScript(String path, String name) {
-		if ( name == null ) {
-			Debug.Log("WindCurve.loadScript: no wind script name");
-			return null;
-		}
-		String asset = path + "/" + name;
-		TextAsset ta = Resources.Load(asset, typeof(TextAsset)) as TextAsset;
+		TextAsset ta = Resources.Load(path + "/" + name, typeof(TextAsset)) as TextAsset;
 		if ( ta == null ) {
-			Debug.Log("WindCurve.loadScript: wind script not found: " + asset);
 			return null;
 		}
-		return parseScript(ta.text, asset, name);
+		return parseScript(ta.text, name);
 	}
 
 	// A def being read, with its curve lists.
@@ -127,7 +121,7 @@ public class WindCurve {
 		internal WindCurve[] mask = new WindCurve[3];
 	}
 
-	private static WindScript parseScript(String text, String asset, String name) {
+	private static WindScript parseScript(String text, String name) {
 		WindScript ws = new WindScript();
 		ws.name = name;
 		List<String> desc = new List<String>();
@@ -153,7 +147,6 @@ public class WindCurve {
 				rest = line.Substring(sp).Trim();
 			}
 			key = key.ToLowerInvariant();
-			String where = asset + " line " + ( ii + 1 ) + ": ";
 
 			if ( key == "name" ) {
 				ws.name = rest;
@@ -168,44 +161,32 @@ public class WindCurve {
 				defs.Add(cur);
 				continue;
 			}
-			if ( Array.IndexOf(DEF_KEYS, key) < 0 ) {
-				Debug.Log("WindCurve.loadScript: " + where + "unknown key: " + line);
-				continue;
-			}
 			if ( cur == null ) {
 				cur = new DefReader();
 				defs.Add(cur);
 			}
 			float[] v = parseNumbers(rest, Array.IndexOf(DEF_KEYS, key) >= FIRST_CURVE_KEY ? 1 : 0);
-			if ( v == null ) {
-				Debug.Log("WindCurve.loadScript: " + where + "bad number in: " + line);
-				continue;
-			}
 			WindDef d = cur.def;
 			switch ( key ) {
-			case "speed": if ( need(v, 1, where, line) ) { d.winGenSpeed = v[0]; } break;
-			case "rot": if ( need(v, 3, where, line) ) { d.windRotVec = new Vector3(v[0] * DEG, v[1] * DEG, v[2] * DEG); } break;
-			case "pos": if ( need(v, 3, where, line) ) { d.windPos = new Vector3(v[0], v[1], v[2]); } break;
-			case "distscale": if ( need(v, 1, where, line) ) { d.winDistScale = v[0]; } break;
-			case "verclip": if ( need(v, 1, where, line) ) { d.winVerClip = v[0]; } break;
-			case "verdeg": if ( need(v, 1, where, line) ) { d.winVerDeg = v[0]; } break;
-			case "horclip": if ( need(v, 1, where, line) ) { d.winHorClip = v[0]; } break;
-			case "hordeg": if ( need(v, 1, where, line) ) { d.winHorDeg = v[0]; } break;
-			case "gen": addCurve(cur.gen, rest, v, where, line); break;
-			case "dist": addCurve(cur.dist, rest, v, where, line); break;
-			case "ver": addCurve(cur.ver, rest, v, where, line); break;
-			case "hor": addCurve(cur.hor, rest, v, where, line); break;
-			case "maskx": setMask(cur, 0, makeCurve(rest, v, where, line)); break;
-			case "masky": setMask(cur, 1, makeCurve(rest, v, where, line)); break;
-			case "maskz": setMask(cur, 2, makeCurve(rest, v, where, line)); break;
+			case "speed": d.winGenSpeed = v[0]; break;
+			case "rot": d.windRotVec = new Vector3(v[0] * DEG, v[1] * DEG, v[2] * DEG); break;
+			case "pos": d.windPos = new Vector3(v[0], v[1], v[2]); break;
+			case "distscale": d.winDistScale = v[0]; break;
+			case "verclip": d.winVerClip = v[0]; break;
+			case "verdeg": d.winVerDeg = v[0]; break;
+			case "horclip": d.winHorClip = v[0]; break;
+			case "hordeg": d.winHorDeg = v[0]; break;
+			case "gen": cur.gen.Add(makeCurve(rest, v)); break;
+			case "dist": cur.dist.Add(makeCurve(rest, v)); break;
+			case "ver": cur.ver.Add(makeCurve(rest, v)); break;
+			case "hor": cur.hor.Add(makeCurve(rest, v)); break;
+			case "maskx": cur.mask[0] = makeCurve(rest, v); break;
+			case "masky": cur.mask[1] = makeCurve(rest, v); break;
+			case "maskz": cur.mask[2] = makeCurve(rest, v); break;
 			}
 		}
 
 		ws.description = desc.ToArray();
-		if ( defs.Count == 0 ) {
-			ws.winDef = null;
-			return ws;
-		}
 		ws.winDef = new WindDef[defs.Count];
 		for ( int ii = 0; ii < defs.Count; ii++ ) {
 			ws.winDef[ii] = finishDef(defs[ii]);
@@ -219,29 +200,20 @@ public class WindCurve {
 			r.gen.Add(constant(1f));
 		}
 		d.winGen = r.gen.ToArray();
-		d.winDist = r.dist.Count > 0 ? r.dist.ToArray() : null;
-		d.winVer = r.ver.Count > 0 ? r.ver.ToArray() : null;
-		d.winHor = r.hor.Count > 0 ? r.hor.ToArray() : null;
+		d.winDist = r.dist.ToArray();
+		d.winVer = r.ver.ToArray();
+		d.winHor = r.hor.ToArray();
 		int n = 0;
 		for ( int ii = 0; ii < 3; ii++ ) {
 			if ( r.mask[ii] != null ) {
 				n = ii + 1;
 			}
 		}
-		d.winMask = null;
-		if ( n > 0 ) {
-			d.winMask = new WindCurve[n];
-			for ( int ii = 0; ii < n; ii++ ) {
-				d.winMask[ii] = r.mask[ii] != null ? r.mask[ii] : constant(1f);
-			}
+		d.winMask = new WindCurve[n];
+		for ( int ii = 0; ii < n; ii++ ) {
+			d.winMask[ii] = r.mask[ii] != null ? r.mask[ii] : constant(1f);
 		}
 		return d;
-	}
-
-	private static void setMask(DefReader r, int axis, WindCurve wc) {
-		if ( wc != null ) {
-			r.mask[axis] = wc;
-		}
 	}
 
 	private static WindCurve constant(float value) {
@@ -250,43 +222,19 @@ public class WindCurve {
 		return wc;
 	}
 
-	private static void addCurve(List<WindCurve> list, String rest, float[] v, String where, String line) {
-		WindCurve wc = makeCurve(rest, v, where, line);
-		if ( wc != null ) {
-			list.Add(wc);
-		}
-	}
-
 	// CURVE: SHAPE OFFSET [AMPLITUDE [WAVELENGTH [SPEED [PHASE]]]]; v holds the numbers.
-	private static WindCurve makeCurve(String rest, float[] v, String where, String line) {
-		if ( v.Length < 1 || v.Length > 5 ) {
-			Debug.Log("WindCurve.loadScript: " + where + "a curve needs a shape and 1 to 5 numbers: " + line);
-			return null;
-		}
+	private static WindCurve makeCurve(String rest, float[] v) {
 		WindCurve wc = new WindCurve();
 		int sp = indexOfSpace(rest);
 		String shape = ( sp > 0 ? rest.Substring(0, sp) : rest ).ToLowerInvariant();
-		if ( shape == "sine" ) { wc.shape = SHAPE_SINE; }
-		else if ( shape == "gust" ) { wc.shape = SHAPE_GUST; }
-		else if ( shape == "ramp" ) { wc.shape = SHAPE_RAMP; }
-		else {
-			Debug.Log("WindCurve.loadScript: " + where + "unknown shape (sine, gust, ramp): " + line);
-			return null;
-		}
+		if ( shape == "gust" ) { wc.shape = SHAPE_GUST; }
+		if ( shape == "ramp" ) { wc.shape = SHAPE_RAMP; }
 		wc.offset = v[0];
 		if ( v.Length > 1 ) { wc.amplitude = v[1]; }
 		if ( v.Length > 2 ) { wc.wavelength = v[2]; }
 		if ( v.Length > 3 ) { wc.speed = v[3]; }
 		if ( v.Length > 4 ) { wc.phase = v[4] * ( Math.PI / 180.0 ); }
 		return wc;
-	}
-
-	private static bool need(float[] v, int n, String where, String line) {
-		if ( v.Length == n ) {
-			return true;
-		}
-		Debug.Log("WindCurve.loadScript: " + where + "expected " + n + " number(s): " + line);
-		return false;
 	}
 
 	private static int indexOfSpace(String s) {
@@ -298,19 +246,12 @@ public class WindCurve {
 		return -1;
 	}
 
-	// The numbers of rest after skipping its first words; null when one is not a number.
+	// The numbers of rest after skipping its first words.
 	private static float[] parseNumbers(String rest, int skip) {
 		String[] parts = rest.Split(new char[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries);
-		if ( parts.Length < skip ) {
-			return new float[0];
-		}
 		float[] v = new float[parts.Length - skip];
 		for ( int ii = skip; ii < parts.Length; ii++ ) {
-			float f;
-			if ( !float.TryParse(parts[ii], NumberStyles.Float, CultureInfo.InvariantCulture, out f) ) {
-				return null;
-			}
-			v[ii - skip] = f;
+			v[ii - skip] = float.Parse(parts[ii], CultureInfo.InvariantCulture);
 		}
 		return v;
 	}

@@ -10,18 +10,12 @@ public class WindScript {
 	public String name = "";
 	public String[] description = new String[0];
 
-	// The wind definitions; null for a script with no wind.
+	// The wind definitions; none for a script with no wind.
 	public WindDef[] winDef;
 
 	public void update(float dt) {
-		if ( winDef == null ) {
-			return;
-		}
 		for ( int ii = 0; ii < winDef.Length; ii++ ) {
 			WindDef d = winDef[ii];
-			if ( d == null ) {
-				continue;
-			}
 			updateCurves(d.winDist, dt);
 			updateCurves(d.winGen, dt);
 			updateCurves(d.winVer, dt);
@@ -31,13 +25,8 @@ public class WindScript {
 	}
 
 	private static void updateCurves(WindCurve[] curves, float dt) {
-		if ( curves == null ) {
-			return;
-		}
 		for ( int ii = 0; ii < curves.Length; ii++ ) {
-			if ( curves[ii] != null ) {
-				curves[ii].update(dt);
-			}
+			curves[ii].update(dt);
 		}
 	}
 }
@@ -71,6 +60,6 @@ public class WindDef {
 	public float winHorClip = 0f;
 	public float winHorDeg = 0f;
 
-	// Speed factors: [0] along x, [1] along y, [2] along z of the def; null: none.
+	// Speed factors: [0] along x, [1] along y, [2] along z of the def; missing ones are 1.
 	public WindCurve[] winMask;
 }

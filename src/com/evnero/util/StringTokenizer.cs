@@ -28,13 +28,8 @@ namespace com.evnero.util
         /// <param name="delims">Delimiter characters</param>
         public StringTokenizer(String s, String delims)
         {
-            if (s == null)
-            {
-                throw new ArgumentNullException("s");
-            }
-
             this.text = s;
-            this.delimiters = delims == null ? String.Empty : delims;
+            this.delimiters = delims;
             this.position = 0;
         }
 

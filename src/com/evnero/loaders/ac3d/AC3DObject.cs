@@ -5,7 +5,6 @@ using System;
 using System.IO;
 using System.Collections;
 using System.Collections.Generic;
-using com.evnero.util;
 using UnityEngine;
 
 namespace com.evnero.loaders.ac3d
@@ -23,7 +22,6 @@ namespace com.evnero.loaders.ac3d
 
         private String textureFilename;
         private String texturePath;
-        private float[] matrix;
         private float[] rotation;
         private float[] translation;
         private float[][] vertices;
@@ -35,7 +33,6 @@ namespace com.evnero.loaders.ac3d
 
         private ArrayList surfaces = new ArrayList();
         private ArrayList kids_Renamed = new ArrayList();
-        private bool verticesAdjusted = false;
 
         private Texture2D texture_Renamed;
         private bool textureLoaded = false;
@@ -68,9 +65,8 @@ namespace com.evnero.loaders.ac3d
             this.name = name;
             this.textureFilename = textureFilename;
             this.texturePath = texturePath;
-            this.matrix = matrix != null ? (float[])matrix.Clone() : new float[] { 1, 0, 0, 0, 1, 0, 0, 0, 1 };
-            this.translation = translation != null ? (float[])translation.Clone() : new float[3];
-            this.vertices = vertices != null ? vertices : new float[0][];
+            this.translation = translation;
+            this.vertices = vertices;
             this.rept = rept;
             this.repp = repp;
             this.offt = offt;
@@ -81,7 +77,7 @@ namespace com.evnero.loaders.ac3d
             // translation) for a left-handed result. The vertices this matrix is applied to are
             // mirrored as well (z = -z), so the third column is negated too: the rotation used
             // is S*M*S with S = diag(1, 1, -1), the AC3D rotation seen in mirrored coordinates.
-            this.rotation = (float[])this.matrix.Clone();
+            this.rotation = matrix;
             if (AC3DModel.convertLeftHanded)
             {
                 this.rotation[2] = -this.rotation[2];
@@ -146,22 +142,18 @@ namespace com.evnero.loaders.ac3d
         /// </summary>
         public virtual void adjustVertices()
         {
-            if (!verticesAdjusted)
+            for (int i = 0; i < vertices.Length; i++)
             {
-                for (int i = 0; i < vertices.Length; i++)
+                float[] v = vertices[i];
+                if (AC3DModel.convertLeftHanded)
                 {
-                    float[] v = vertices[i];
-                    if (AC3DModel.convertLeftHanded)
-                    {
-                        v[2] = -v[2];
-                    }
-
-                    for (AC3DObject obj = this; obj != null; obj = obj.parent)
-                    {
-                        obj.toParentSpace(v);
-                    }
+                    v[2] = -v[2];
                 }
-                verticesAdjusted = true;
+
+                for (AC3DObject obj = this; obj != null; obj = obj.parent)
+                {
+                    obj.toParentSpace(v);
+                }
             }
 
             foreach (AC3DObject kid in kids_Renamed)
@@ -212,10 +204,6 @@ namespace com.evnero.loaders.ac3d
 
             foreach (AC3DSurface surf in surfaces)
             {
-                if (surf.line || surf.vertexReferenceCount < 3)
-                {
-                    continue;
-                }
                 if (triVerts.Count == 0)
                 {
                     meshMaterial = surf.material;
@@ -326,7 +314,7 @@ namespace com.evnero.loaders.ac3d
         }
 
         /// <summary>
-        /// The texture of this object, loaded on first use (null: none or not found)
+        /// The texture of this object, loaded on first use (null: none)
         /// </summary>
         internal Texture2D loadTexture()
         {
@@ -341,15 +329,8 @@ namespace com.evnero.loaders.ac3d
                 return null;
             }
 
-            String file = Path.Combine(texturePath, textureFilename);
-            if (!File.Exists(file))
-            {
-                CVLog.log("AC3DObject:preloadTextures: texture file not found: " + file + " object name=" + name);
-                return null;
-            }
-
             texture_Renamed = new Texture2D(2, 2);
-            texture_Renamed.LoadImage(File.ReadAllBytes(file));
+            texture_Renamed.LoadImage(File.ReadAllBytes(Path.Combine(texturePath, textureFilename)));
             texture_Renamed.name = textureFilename;
             return texture_Renamed;
         }

@@ -70,7 +70,7 @@ namespace com.evnero.loaders.ac3d
         {
             get
             {
-                return surfVerts_Renamed == null ? 0 : surfVerts_Renamed.Length;
+                return surfVerts_Renamed.Length;
             }
         }
 
