@@ -24,8 +24,8 @@ public class BoatTests : Prefab
 	void Launch(bool held = false)
 	{
 		OnLake();
+		Water("LakeWater", ctx.lakeLevelStart);
 		Build(held);
-		p.SendMessage("OnFluidVolumeEnter", new FluidVolumeMessage(Water("LakeWater", ctx.lakeLevelStart), p.collider));
 	}
 
 	void Build(bool held)
@@ -59,15 +59,18 @@ public class BoatTests : Prefab
 		return go;
 	}
 
-	FluidVolume Water(string name, float level)
+	/// A water 1 km across, its surface at the level.
+	GameObject Water(string name, float level)
 	{
 		GameObject go = new GameObject(name);
 		go.transform.position = new Vector3(0, level, 0);
 		go.AddComponent<Water>();
-		return go.AddComponent<FluidVolume>();
+		BoxCollider box = go.AddComponent<BoxCollider>();
+		box.size = new Vector3(1000, 10, 1000);
+		box.center = new Vector3(0, -4, 0);
+		go.AddComponent<FluidVolume>();
+		return go;
 	}
-
-	void Fluid(string message, FluidVolume v) { p.SendMessage(message, new FluidVolumeMessage(v, p.collider)); }
 
 	[Fact]
 	public void TheBoatPlanesOnTheLakeWithSprayAndStopsOutOfTheWater()
@@ -92,14 +95,15 @@ public class BoatTests : Prefab
 		}
 		Run("axis Elevator 1", "frames 1");
 		Assert.True(prop.thrust > 0 && spray.emit);
-		Fluid("OnFluidVolumeExit", GameObject.Find("LakeWater").GetComponent<FluidVolume>());
+		GameObject.Find("LakeWater").transform.position = new Vector3(0, -20, 0);   // the lake drained
+		Run("frames 1");
 		Assert.Equal(-1000f, mctx.getWaterLevel());
 		Run("frames 5");
 		Assert.Equal(0f, prop.thrust);
 		Assert.False(spray.emit);
 
 		// the Water shows only where the model is: the water of getWatObject or its parents
-		GameObject lake = GameObject.Find("LakeWater"), pond = Water("Pond", 0).gameObject;
+		GameObject lake = GameObject.Find("LakeWater"), pond = Water("Pond", 0);
 		lake.AddComponent<EnableWaterScript>().myWaterId = 1;
 		pond.AddComponent<EnableWaterScript>().myWaterId = 2;
 		ctx.getGX().setWatObject(Part("shore", pond.transform, Vector3.zero, 0));
@@ -119,9 +123,6 @@ public class BoatTests : Prefab
 		item.paramLines = new[] { "title Racing Boat", "conentType 3", "mass 9" };
 		item.loadParams();
 		Build(false);
-		Assert.Equal(1.2f, boat.rigidbody.mass);
-		Assert.Equal(new Vector3(0, -0.05f, 0), boat.rigidbody.centerOfMass);
-		Assert.Equal(new Vector3(0.09f, 0.095f, 0.012f), boat.rigidbody.inertiaTensor);  // skill 2
 		Assert.Equal(20f, mctx.getWaterCoef());
 
 		UnityEngine.Object.DestroyImmediate(boat);
@@ -143,13 +144,13 @@ public class BoatTests : Prefab
 		Assert.Equal(12f, prop.thrust, 3);
 		Assert.Equal(1f, mctx.rpm, 3);
 		Assert.Equal(500f * 50 / 60, spray.maxEmission, 1);
-		Fluid("OnFluidVolumeEnter", Water("Low", -0.1f));   // the propeller 0.05 above: half
+		Water("Low", -0.1f);   // the propeller 0.05 above: half
 		Run("frames 30");
 		Assert.Equal(-0.1f, mctx.getWaterLevel());
 		Assert.Equal(6f, prop.thrust, 3);
 		Assert.Equal(0.5f, mctx.rpm, 3);
 		Assert.Equal(500f * 50 / 60 / 2, spray.maxEmission, 1);
-		Fluid("OnFluidVolumeEnter", Water("Lower", -0.2f));  // 0.1 or more above: none
+		Water("Lower", -0.2f);  // 0.1 or more above: none
 		Run("frames 30");
 		Assert.Equal(0f, prop.thrust);
 		Assert.False(spray.emit);

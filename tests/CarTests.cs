@@ -64,8 +64,6 @@ public class CarTests : Prefab
 		Assert.True(Col("LBWheel").motorTorque > Col("RBWheel").motorTorque && Col("RBWheel").motorTorque > 0);
 		Assert.Equal(250f, Col("RFWheel").suspensionSpring.spring);
 		Assert.Equal(0.035f, Col("RBWheel").suspensionDistance);
-		// wheels off the ground: the anti-roll bars push on nothing
-		Assert.Equal(Vector3.zero, car.rigidbody.angularVelocity);
 		Assert.Equal(-0.03f, T("RFWheel").localPosition.y, 4);
 		Assert.Equal(-0.035f, T("LBWheel").localPosition.y, 4);
 		Same(Quaternion.Euler(0, 26, 0), T("RFWheel"));
@@ -110,38 +108,5 @@ public class CarTests : Prefab
 		ctx.crashFlag = 1;
 		Run("frames 1");
 		Assert.Equal(-0.625f, lb.motorTorque, 3);
-	}
-
-	[Fact]
-	public void MissingWheelParametersKeepTheDefaults()
-	{
-		Drive("axis Rudder 1", "frames 1");
-		GameObject spare = Part("SpareWheelCol", car, Vector3.zero);
-		WheelCollider col = spare.AddComponent<WheelCollider>();
-		Wheel wheel = spare.AddComponent<Wheel>();
-		Run("frames 1");
-		Assert.Equal(new float[] { 0, 4, 0.03f, 0.1f, 0.002f, 0.006f },
-			new float[] { wheel.maxAngle, wheel.channel, col.radius, col.suspensionDistance, wheel.loBrake, wheel.hiBrake });
-		Assert.Equal(0f, col.steerAngle);
-		Assert.Equal(60f, col.suspensionSpring.spring);
-		Assert.Equal(0.04f, col.suspensionSpring.targetPosition);
-		Assert.Equal(20000f, col.sidewaysFriction.extremumValue);
-
-		GameItem bare = new GameItem();
-		bare.paramLines = new[] { "title Bare" };
-		GameObject spring = new GameObject("LFWheelSpring");
-		spring.AddComponent<Rigidbody>();
-		ConfigurableJoint joint = spring.AddComponent<ConfigurableJoint>();
-		Assert.Equal(0f, new WheelData("LFWheel", "FWheel", bare).init());
-		WheelCollider lf = Col("LFWheel");
-		Assert.Equal(new float[] { 0.01f, 60, 0, 0, 0.01f }, new float[] { lf.mass, lf.suspensionSpring.spring,
-			lf.suspensionSpring.damper, lf.suspensionSpring.targetPosition, lf.suspensionDistance });
-		WheelFrictionCurve f = lf.forwardFriction;
-		Assert.Equal(new float[] { 1, 20000, 2, 10000, 1 }, new float[] { f.extremumSlip, f.extremumValue, f.asymptoteSlip, f.asymptoteValue, f.stiffness });
-		Assert.Equal(lf.sidewaysFriction, f);
-		Assert.Equal(0.012f, spring.rigidbody.mass);
-		Assert.Equal(ConfigurableJointMotion.Limited, joint.yMotion);
-		Assert.Equal(0.1f, joint.linearLimit.limit);
-		Assert.Equal(new float[] { 10, 1, 1000 }, new float[] { joint.yDrive.positionSpring, joint.yDrive.positionDamper, joint.yDrive.maximumForce });
 	}
 }

@@ -64,13 +64,13 @@ public class HeliTests : Prefab
 		Run("axis Throttle 0", "frames 5");
 		Vector3 w = Spin(h);
 		Run("axis Aileron 1", "frames 5");
-		Assert.True(Mathf.Abs(Spin(h).x - w.x) > 0.3f);
+		Assert.True(Spin(h).x - w.x < -0.3f);      // right aileron: rolls about -x
 		w = Spin(h);
 		Run("axis Aileron 0", "axis Elevator 1", "frames 5");
-		Assert.True(Mathf.Abs(Spin(h).z - w.z) > 0.3f);
+		Assert.True(Spin(h).z - w.z < -0.3f);      // elevator up: pitches about -z
 		w = Spin(h);
 		Run("axis Elevator 0", "axis Rudder 1", "frames 5");
-		Assert.True(Mathf.Abs(Spin(h).y - w.y) > 0.3f);
+		Assert.True(Spin(h).y - w.y > 0.3f);       // right rudder: turns clockwise from above
 	}
 
 	[Fact]

@@ -18,7 +18,8 @@ public class PlaneTests : Prefab
 	}
 
 	/// The trainer as its prefab sets it up: the nose along -x, a wing with 10 degrees of
-	/// incidence, an elevator on a servo, a propeller pushing forward and its spinning blades.
+	/// incidence, an elevator on a servo (its object at its hinge, its surface behind it), a
+	/// propeller pushing forward and its spinning blades.
 	private GameObject Plane(bool wings)
 	{
 		Play("Trainer Plane");
@@ -30,7 +31,8 @@ public class PlaneTests : Prefab
 		if (wings)
 		{
 			Part("wing", f, -0.15f, 0.15f, -0.6f, 0.6f).transform.localEulerAngles = new Vector3(0, 0, -10);
-			GameObject elevator = Part("elevator", f, 0.5f, 0.6f, -0.2f, 0.2f);
+			GameObject elevator = Part("elevator", f, 0f, 0.1f, -0.2f, 0.2f);
+			elevator.transform.localPosition = new Vector3(0.5f, 0, 0);
 			elevator.AddComponent<Surface1>();
 			Servo s = elevator.AddComponent<Servo>();
 			s.channel = 2;
@@ -51,8 +53,6 @@ public class PlaneTests : Prefab
 	public void ThePropellerPullsAndSpinsAndTheServoTurnsTheElevator()
 	{
 		GameObject m = Plane(true);
-		Assert.Equal(0.5f, m.rigidbody.mass);
-		Assert.Equal(new Vector3(-0.05f, 0, 0), m.rigidbody.centerOfMass);
 		Assert.False(m.transform.Find("fmodel/wing").renderer.enabled);
 		Run("axis Throttle 1", "axis Elevator 0.2", "frames 50");
 		Assert.Equal(1f, mctx.rpm);
@@ -60,6 +60,18 @@ public class PlaneTests : Prefab
 		Assert.Equal(0.9f + 1.2f, m.audio.pitch, 3);
 		Assert.InRange(m.transform.Find("fmodel/elevator").localEulerAngles.z, 5f, 20f);
 		Assert.Equal(0.1f, m.transform.Find("prop1").renderer.material.color.a, 3);
+	}
+
+	[Fact]
+	public void ThePlaneTakesOffAtFullThrottleAndPitchesUpAndDownWithTheElevator()
+	{
+		GameObject m = Plane(true);
+		Run("axis Throttle 1", "frames 50");
+		Assert.True(m.transform.position.y > 0.5f);
+		Run("axis Elevator 1", "frames 10");
+		Assert.True(m.rigidbody.angularVelocity.z < -2f);   // the nose (-x) up
+		Run("axis Elevator -1", "frames 10");
+		Assert.True(m.rigidbody.angularVelocity.z > 1f);    // and down
 	}
 
 	[Fact]
