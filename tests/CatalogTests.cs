@@ -108,7 +108,7 @@ public class CatalogTests : Store
 	}
 
 	[Fact]
-	public void AReloadOfAGrownListKeepsTheChosenProduct()
+	public void AReloadOfAGrownListKeepsTheChosenProductAndARestartStartsOnTheFirst()
 	{
 		Directory.CreateDirectory(Path.Combine(data, "Mine"));
 		File.WriteAllText(Path.Combine(data, "Mine/productId.txt"), "mine");
@@ -118,6 +118,10 @@ public class CatalogTests : Store
 		File.AppendAllText(Path.Combine(server, "models.txt"), "store.heli.new helis/Scout\n");
 		Assert.True(ctx.reloadContent());
 		Assert.Equal("mine", ctx.getModelGameItem(ctx.curModel).productIdentifier);
+		ctx.curLandscape = 2;
+		Run("frames 1");
+		Engine.Reset();                          // a restart starts on the first model and field
+		Assert.Equal(new[] { 0, 0 }, new[] { ctx.curModel, ctx.curLandscape });
 	}
 
 	[Fact]
