@@ -43,8 +43,9 @@ public static class Scenes
 
 	/// The play level: the controller and its on-screen sticks with their bases and preview
 	/// cameras, tilt and swipe control, the camera with the HUD (LevelMenu, or BoatGameLevelMenu in
-	/// the boats variant off game fields, places the model and the field), the light, the close-up camera, the
-	/// windsock with its camera, the frame-rate text and, on a game field, its track tiles.
+	/// the boats variant off game fields, places the model and the field), the light, the close-up
+	/// camera, the windsock with its camera, the frame-rate text and, on a game field, its track
+	/// tiles.
 	public static void Play()
 	{
 		Stick("LStick", 0.2f, 0.25f, 4, 3);
@@ -82,14 +83,13 @@ public static class Scenes
 		if (boats && (field == null || field.getParamNum("gameMode") != 1)) cam.AddComponent<BoatGameLevelMenu>();
 		else cam.AddComponent<LevelMenu>();
 		cam.AddComponent<ScreenShot>();
-		Tiles();
+		Tiles(field);
 	}
 
 	/// A game field's track tiles, one for each "Tile<n>" line of its params, side by side along
 	/// x from the start: 100 m squares with their two gates.
-	private static void Tiles()
+	private static void Tiles(GameItem field)
 	{
-		GameItem field = Context.getContext().getLandGameItem(Context.getContext().curLandscape);
 		for (int n = 1; field != null && field.getParamNum("Tile" + n) != GameItem.P_ERR; n++)
 		{
 			GameObject tile = new GameObject("Tile" + n);

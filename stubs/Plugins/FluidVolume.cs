@@ -18,11 +18,12 @@ public class FluidVolume : MonoBehaviour
 
 	void FixedUpdate()
 	{
+		Bounds water = collider.bounds;
 		foreach (Collider c in FindObjectsOfType(typeof(Collider)))
 		{
 			Bounds b = c.bounds;
 			Vector3 lowest = new Vector3(b.center.x, b.min.y, b.center.z);
-			bool wet = c != collider && lowest.y < transform.position.y && collider.bounds.Contains(lowest);
+			bool wet = c != collider && lowest.y < transform.position.y && water.Contains(lowest);
 			if (wet == inside.Contains(c)) continue;
 			if (wet) inside.Add(c);
 			else inside.Remove(c);
