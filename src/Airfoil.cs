@@ -38,20 +38,20 @@ public class Airfoil
 	internal static float[] lInd=liftIndex09;
 	internal static float[] lData=liftData09;
 
-	internal static float[] customLiftIndex180Pos={0,5,10,16,20,25,30,45,50,60,80,90,100,120,130,135,150,155,160,164,170,175,180};
-	internal static float[] customLiftData180Pos={0,0.49f,0.8f,0.7f,0.75f,0.85f,1,1.1f,1.05f,0.9f,0.35f,0,
+	internal float[] customLiftIndex180Pos={0,5,10,16,20,25,30,45,50,60,80,90,100,120,130,135,150,155,160,164,170,175,180};
+	internal float[] customLiftData180Pos={0,0.49f,0.8f,0.7f,0.75f,0.85f,1,1.1f,1.05f,0.9f,0.35f,0,
 		                                         0.35f,0.9f,1.05f,1.1f,1,0.85f,0.75f,0.7f,0.8f,0.49f,0};
 
-	internal static float[] customDragIndex180Pos={0,10,11,20,25,30,50,60,70,80,90,100,110,120,130,150,155,160,169,170,180};
-	internal static float[] customDragData180Pos={0,0.02f,0.11f,0.3f,0.4f,0.6f,1.3f,1.5f,1.7f,1.8f,1.81f,
+	internal float[] customDragIndex180Pos={0,10,11,20,25,30,50,60,70,80,90,100,110,120,130,150,155,160,169,170,180};
+	internal float[] customDragData180Pos={0,0.02f,0.11f,0.3f,0.4f,0.6f,1.3f,1.5f,1.7f,1.8f,1.81f,
 		                                         1.8f,1.7f,1.5f,1.3f,0.6f,0.4f,0.3f,0.11f,0.02f,0};
 
-	internal static float[] customLiftIndex180Neg={0,5,10,16,20,25,30,45,50,60,80,90,100,120,130,135,150,155,160,164,170,175,180};
-	internal static float[] customLiftData180Neg={0,0.49f,0.8f,0.7f,0.75f,0.85f,1,1.1f,1.05f,0.9f,0.35f,0,
+	internal float[] customLiftIndex180Neg={0,5,10,16,20,25,30,45,50,60,80,90,100,120,130,135,150,155,160,164,170,175,180};
+	internal float[] customLiftData180Neg={0,0.49f,0.8f,0.7f,0.75f,0.85f,1,1.1f,1.05f,0.9f,0.35f,0,
 		                                         0.35f,0.9f,1.05f,1.1f,1,0.85f,0.75f,0.7f,0.8f,0.49f,0};
 
-	internal static float[] customDragIndex180Neg={0,10,11,20,25,30,50,60,70,80,90,100,110,120,130,150,155,160,169,170,180};
-	internal static float[] customDragData180Neg={0,0.02f,0.11f,0.3f,0.4f,0.6f,1.3f,1.5f,1.7f,1.8f,1.81f,
+	internal float[] customDragIndex180Neg={0,10,11,20,25,30,50,60,70,80,90,100,110,120,130,150,155,160,169,170,180};
+	internal float[] customDragData180Neg={0,0.02f,0.11f,0.3f,0.4f,0.6f,1.3f,1.5f,1.7f,1.8f,1.81f,
 		                                          1.8f,1.7f,1.5f,1.3f,0.6f,0.4f,0.3f,0.11f,0.02f,0};
 
 	public void readAirfoils(string path, string name)
@@ -126,7 +126,7 @@ public class Airfoil
 	{				
 		if (f1!=null && f2!=null) 
 		{
-			checkNumbers(f1,f2);
+			checkNumbers(ref f1,ref f2);
 			if (f1 == null)	return;
 			if (f2 == null)	return;
 
@@ -144,7 +144,7 @@ public class Airfoil
 	{
 		if (f1 != null && f2!=null)
 		{
-			checkNumbers(f1,f2);
+			checkNumbers(ref f1,ref f2);
 			if (f1 == null)	return;
 			if (f2 == null)	return;
 
@@ -162,12 +162,12 @@ public class Airfoil
 	{				
 		if (f1!=null && f2!=null) 
 		{
-			for (int i=0; i<f1.Length; i++) 
+			for (int i=0; i<f1.Length && i<f2.Length; i++) 
 			{
 				f1[i]=-f1[i];
 				f2[i]=-f2[i];
 			}
-			checkNumbers(f1,f2);
+			checkNumbers(ref f1,ref f2);
 			if (f1 == null)	return;
 			if (f2 == null)	return;
 
@@ -189,7 +189,7 @@ public class Airfoil
 			{
 				f1[i]=-f1[i];
 			}
-			checkNumbers(f1,f2);
+			checkNumbers(ref f1,ref f2);
 			if (f1 == null)	return;
 			if (f2 == null)	return;
 
@@ -204,7 +204,7 @@ public class Airfoil
 	}
 				
 
-	private void checkNumbers(float[] index, float[] data)
+	private void checkNumbers(ref float[] index, ref float[] data)
 	{
 		if (index == null)
 		{
@@ -365,7 +365,7 @@ public class Airfoil
 			if (angle>90) angle=90;
 		}
 
-		float res=0;
+		float res=lData[lData.Length-1];
 		for (int i=0; i<lInd.Length; i++) 
 		{
 			if (angle<lInd[i]) 
@@ -397,7 +397,7 @@ public class Airfoil
 			if (angle>180) angle=180;
 		}
 
-		float res=0;
+		float res=lData[lData.Length-1];
 		for (int i=0; i<lInd.Length; i++) 
 		{
 			if (angle<lInd[i]) 
@@ -485,7 +485,7 @@ public class Airfoil
 			}
 		}
 
-		float res=0;
+		float res=lData[lData.Length-1];
 		for (int i=0; i<lInd.Length; i++) 
 		{
 			if (angle<lInd[i]) 

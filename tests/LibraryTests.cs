@@ -53,12 +53,25 @@ public class LibraryTests
 		File.WriteAllLines(dir + "flat.txt", new[] {
 			"// lift and drag, positive then negative angles",
 			"0 90 180", "0 2 0", "0 90 180", "0 1 0",
-			"0 90 180", "0 2 0", "0 90 180", "0 1 0" });
+			"0 -90 -180", "0 -2 0", "0 -90 -180", "0 1 0" });
 		Airfoil c = new Airfoil();
 		c.readAirfoils(dir, "flat");
 		Assert.Equal(3, c.getAirfoilIndex());
 		Assert.Equal(1f, c.computeLiftCoef(45f), 4);
 		Assert.Equal(0.5f, c.computeDragCoef(45f), 4);
+		Assert.Equal(-1f, c.computeLiftCoef(-45f), 4);
+		// a table whose lines differ in count or do not ascend is skipped and the default stays;
+		// another wing's airfoil leaves this one's tables as they were
+		File.WriteAllLines(dir + "odd.txt", new[] {
+			"0 90 180", "0 2", "0 120 90 180", "0 1 1 0",
+			"0 -90 -180", "0 -4", "0 -90 -180", "0 3 0" });
+		Airfoil odd = new Airfoil();
+		odd.readAirfoils(dir, "odd");
+		Assert.Equal(1.1f, odd.computeLiftCoef(45f), 4);
+		Assert.Equal(1.125f, odd.computeDragCoef(45f), 4);
+		Assert.Equal(-1.1f, odd.computeLiftCoef(-45f), 4);
+		Assert.Equal(1.5f, odd.computeDragCoef(-45f), 4);
+		Assert.Equal(0.5f, c.computeDragCoef(-45f), 4);
 
 		Airfoil missing = new Airfoil();
 		missing.readAirfoils(dir, "none");
