@@ -167,9 +167,9 @@ public class AxisGyro
 
 		hhVal=hhPID.updatePID(fbSignal,rotDistance);
 		
-		hhPID.pGain=rateGain;
-		hhPID.iGain=0;
-		hhPID.dGain=0;
+		ratePID.pGain=rateGain;
+		ratePID.iGain=0;
+		ratePID.dGain=0;
 
 		rateVal=ratePID.updatePID(xControl-rotXSpeedSecRad/hhMaxSpeedSec,xControl*1);
 

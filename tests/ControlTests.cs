@@ -51,6 +51,8 @@ public class ControlTests
 		Assert.Equal(0.33f, g.updateGyroAxis(1, 0.02f, 1f, 0f, 0f, 30f, 12f, 0.5f, 1f, 1f, 0f, 1f, 1f), 3);
 		g.reset();
 		Assert.Equal(1f, g.updateGyroAxis(2, 0.02f, 1f, 0f, 0f, 30f, 12f, 0.5f, 2f, 1f, 0f, 1f, 1f));
+		AxisGyro rate = new AxisGyro("rate");         // rate gain alone: the turn over the hold rate
+		Assert.Equal(0.1f, rate.updateGyroAxis(2, 0.02f, 0f, -1f, 0f, 30f, 10f, 0.5f, 0f, 1f, 0f, 1f, 1f), 4);
 		AxisGyro fb = new AxisGyro("fb");
 		float s = 0;
 		for (int i = 0; i < 200; i++) s = fb.updateFlyBarAxis(0.02f, 0f, 10f, 0.2f, 0.3f, 0.1f);
