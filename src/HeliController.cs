@@ -85,6 +85,7 @@ public class HeliController:MonoBehaviour{
 	public float coningCoef=1;
 	
 	public GameObject rocket;
+	private float fireKey=0;
 
 	private int k=0;
 	
@@ -230,6 +231,12 @@ public class HeliController:MonoBehaviour{
 		}
 	}
 
+	void Update(){
+		if(Input.GetButtonDown("Fire1")){
+			fireKey=1;
+		}
+	}
+
 	void FixedUpdate(){
 		ctl=ctx.ctl;
 
@@ -362,7 +369,9 @@ public class HeliController:MonoBehaviour{
 			thrust=thrust+9.81f*pTemp1;
 			thrust=thrust+Math.Sign(thrust)*9.81f*transLift;
 	
-			heliObj.audio.pitch=1+thrC*thrustCoef*0.1f*pitchCoefAudio;
+			if(heliObj.audio!=null){
+				heliObj.audio.pitch=1+thrC*thrustCoef*0.1f*pitchCoefAudio;
+			}
 		}else{
 			ctp=(thrC+1*fixedPithFlag)/2;
 			if(ctp<0.1f){
@@ -372,7 +381,9 @@ public class HeliController:MonoBehaviour{
 			thrust=thrust+9.81f*pTemp1*ctp;
 			thrust=thrust+Math.Sign(thrust)*9.81f*transLift*ctp;
 	
-			heliObj.audio.pitch=1+thrC*thrustCoef*0.1f*pitchCoefAudio;
+			if(heliObj.audio!=null){
+				heliObj.audio.pitch=1+thrC*thrustCoef*0.1f*pitchCoefAudio;
+			}
 		
 		}
 		thrust=thrust*ctrl;
@@ -526,7 +537,8 @@ public class HeliController:MonoBehaviour{
 			setTransp(tailBlades2,1);
 		}
 		
-		if(Input.GetButtonDown("Fire1")){
+		if(fireKey==1){
+			fireKey=0;
 			if(Context.debugFlag){
 				Debug.Log("Bomb key pressed");
 			}

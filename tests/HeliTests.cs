@@ -95,7 +95,7 @@ public class HeliTests : Prefab
 	{
 		Fly("frames 2");
 		Input.PressButton("Fire1");
-		Run("frames 1");
+		Run("frames 2");                    // read in its frame, fired in the next physics step
 		GameObject r = GameObject.Find("Rocket(Clone)");
 		Assert.NotNull(r);
 		Run("frames 10");
@@ -141,6 +141,8 @@ public class HeliTests : Prefab
 		ctx.curSkill = 3;
 		HeliController expert = Heli(1, new Vector3(5, 20, 0));
 		HeliController collective = Heli(0, new Vector3(10, 20, 0));
+		UnityEngine.Object.DestroyImmediate(expert.audio);   // without their sound they fly the same
+		UnityEngine.Object.DestroyImmediate(collective.audio);
 		Run("frames 25");
 		Assert.Equal(1.6f, beginner.thrustCoef);
 		Assert.Equal(2f, expert.thrustCoef);
@@ -148,6 +150,7 @@ public class HeliTests : Prefab
 		Assert.True(expert.rigidbody.velocity.y > -0.5f);
 		Assert.True(beginner.rigidbody.velocity.y < expert.rigidbody.velocity.y - 0.3f);
 		Assert.True(collective.rigidbody.velocity.y < beginner.rigidbody.velocity.y - 1f);
+		Assert.True(collective.rigidbody.velocity.y > -4f);      // yet its descent is braked
 	}
 
 	[Fact]
