@@ -153,8 +153,8 @@ public class PhysicsProp : PhysicsPart {
         if (type == "propeller" || type == "mainrotor") {
             propDampCoef = pr.getParamNum(propDampCoef, "propDampCoef");
             xRotDampCoef = pr.getParamNum(xRotDampCoef, "xRotDampCoef");
-            yRotDampCoef = pr.getParamNum(xRotDampCoef, "yRotDampCoef");
-            zRotDampCoef = pr.getParamNum(xRotDampCoef, "zRotDampCoef");
+            yRotDampCoef = pr.getParamNum(yRotDampCoef, "yRotDampCoef");
+            zRotDampCoef = pr.getParamNum(zRotDampCoef, "zRotDampCoef");
         } else {
             propDampCoef = 0f;
         }
@@ -432,10 +432,10 @@ public class PhysicsProp : PhysicsPart {
             propPosition = propPosition + propVelocity * fdt;
         }
         if (propPosition > 6.283185307179586) {
-            propPosition = propPosition - 6.2831855f;
+            propPosition = propPosition % 6.2831855f;
         }
         if (propPosition < 0f) {
-            propPosition = propPosition + 6.2831855f;
+            propPosition = propPosition % 6.2831855f + 6.2831855f;
         }
         propEnergy = 0.5f * propMI * propVelocity * propVelocity;
         if (debug == 2f) {
@@ -500,7 +500,7 @@ public class PhysicsProp : PhysicsPart {
         if (debug == 2f) {
             Debug.Log("applyThrustForce " + name + " thrustNt=" + propThrust + " torque=" + propTorque);
         }
-        float translationalFactor = Math.Abs(localSpeedVect.x * localSpeedVect.x + localSpeedVect.z * localSpeedVect.z);
+        float translationalFactor = (float)Math.Sqrt(localSpeedVect.x * localSpeedVect.x + localSpeedVect.z * localSpeedVect.z);
         if (translationalFactor > translationalMaxSpeedMs) {
             translationalFactor = translationalMaxSpeedMs;
         }
@@ -508,8 +508,8 @@ public class PhysicsProp : PhysicsPart {
         propThrust = propThrust * translationalFactor;
         Vector3 forcePos = new Vector3(0f, 0f, 0f);
         try {
-            propThrust = computeGroundEffectAtPos(forcePos, propThrust);
-            computeConningAtPos(forcePos);
+            propThrust = computeGroundEffectAtPos(ref forcePos, propThrust);
+            computeConningAtPos(ref forcePos);
         } catch (Exception ex) {
             Debug.Log(ex.Message);
         }
@@ -557,7 +557,7 @@ public class PhysicsProp : PhysicsPart {
         return v;
     }
 
-    internal virtual float computeGroundEffectAtPos(Vector3 tPos, float thrust) {
+    internal virtual float computeGroundEffectAtPos(ref Vector3 tPos, float thrust) {
         if (groundDistanceCoef == 0f) {
             return thrust;
         }
@@ -589,7 +589,7 @@ public class PhysicsProp : PhysicsPart {
         return thrust;
     }
 
-    internal virtual void computeConningAtPos(Vector3 tPos) {
+    internal virtual void computeConningAtPos(ref Vector3 tPos) {
         if (propConningCoef == 0f) {
             return;
         }
@@ -625,7 +625,7 @@ public class PhysicsProp : PhysicsPart {
 
     public virtual void applyGyroPrecForces(float degSecLimit, float gyroForceMax) {
         float gyroForce = gyroForceMax * (propRPM / propMaxRPM);
-        float angVel = mctx.body.angularVelocity.z;
+        float angVel = mctx.localAngularVelocity.z;
         angVel = angVel / 3.1415927f * 180f;
         if (angVel > degSecLimit) {
             angVel = degSecLimit * 0f;

@@ -49,6 +49,24 @@ public class FlightTests : Flight
 	}
 
 	[Fact]
+	public void TheRotorsConingLevelsItAndItsPrecessionTurnsAPitchIntoARollWhicheverWayItFaces()
+	{
+		Install("SampleHeli");
+		string p = Path.Combine(data, "SampleHeli/params.txt");
+		File.WriteAllText(p, File.ReadAllText(p).Replace("propPrecessionForce 0\nrenderGroupName MainRotor",
+			"propPrecessionForce 50\npropConningCoef 3\nrenderGroupName MainRotor"));
+		Run("load play", "axis Throttle 1", "frames 100");
+		model.transform.rotation = Quaternion.Euler(30, 0, 0);
+		body.angularVelocity = Vector3.zero;
+		Run("frames 2");
+		Assert.True(model.transform.InverseTransformDirection(body.angularVelocity).x < -2f);   // rolls back level
+		model.transform.rotation = Quaternion.Euler(0, 90, 0);
+		body.angularVelocity = model.transform.forward * 2;       // facing sideways, pitching
+		Run("frames 1");
+		Assert.True(model.transform.InverseTransformDirection(body.angularVelocity).x > 1f);    // and rolls
+	}
+
+	[Fact]
 	public void ThePlanesPropellerSpinsUpItsServoMovesTheElevatorAndItsGearGetsAWheel()
 	{
 		Install("SamplePlane");
