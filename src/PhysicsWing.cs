@@ -599,8 +599,8 @@ public class PhysicsWing : PhysicsPart
 			}
 			else
 			{
-				lift = lift * (1f + Math.Abs(v1.z));
-				drag = drag * (1f + Math.Abs(v1.z));
+				lift = lift * (1f - Math.Abs(v1.z));
+				drag = drag * (1f - Math.Abs(v1.z));
 			}
 		}
 		if ((Math.Abs(alfa90) < 89.99f) && (Math.Abs(alfa90) > 0.01f))
