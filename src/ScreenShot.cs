@@ -35,7 +35,9 @@ public class ScreenShot : MonoBehaviour
             RenderTexture.active = null; // added to avoid errors
             Destroy(rt);
             byte[] bytes = screenShot.EncodeToPNG();
+            Destroy(screenShot);
             string filename = ScreenShotName(resWidth, resHeight);
+            Directory.CreateDirectory(Path.GetDirectoryName(filename));
             System.IO.File.WriteAllBytes(filename, bytes);
             if (Context.debugFlag)
             {

@@ -217,5 +217,16 @@ public class FlightTests : Flight
 		Assert.Single(shots);
 		Assert.Equal(new byte[] { 137, 80, 78, 71 }, new System.Collections.Generic.List<byte>(File.ReadAllBytes(shots[0])).GetRange(0, 4).ToArray());
 		File.Delete(shots[0]);
+		Directory.Move(dir, dir + ".kept");                 // no screenshots folder: the key makes it
+		try
+		{
+			Run("key l", "frames 1");
+			Assert.Single(Directory.GetFiles(dir, "*.png"));
+		}
+		finally
+		{
+			if (Directory.Exists(dir)) Directory.Delete(dir, true);
+			Directory.Move(dir + ".kept", dir);
+		}
 	}
 }
