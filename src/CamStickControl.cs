@@ -69,7 +69,7 @@ public class CamStickControl : MonoBehaviour
     {
       if(ctx.mobj != null)
       {
-        mpos = (ctx.mobj.transform.localToWorldMatrix).MultiplyPoint(ctx.mobj.transform.localPosition);
+        mpos = ctx.mobj.transform.position;
         if(camRJS != null)
         {
           mpos.y = camRJS.transform.localPosition.y;
@@ -129,7 +129,7 @@ public class CamStickControl : MonoBehaviour
       }
       if(ctx.mobj != null)
       {
-        mpos = (ctx.mobj.transform.localToWorldMatrix).MultiplyPoint(ctx.mobj.transform.localPosition);
+        mpos = ctx.mobj.transform.position;
         if(camRJS != null)
         {
           mpos.y = camRJS.transform.localPosition.y;

@@ -33,7 +33,7 @@ public class CloseUpCam : MonoBehaviour {
 		if(ctx.mobj!=null) {
 			if(ctx.camMode!=4) {
 
-			Vector3 wpos=ctx.mobj.transform.localToWorldMatrix.MultiplyPoint(ctx.mobj.transform.localPosition);
+			Vector3 wpos=ctx.mobj.transform.position;
 
 			float dd=wpos.magnitude;
 
@@ -50,7 +50,7 @@ public class CloseUpCam : MonoBehaviour {
 			}
 		}
 
-		mpos=ctx.mobj.transform.localToWorldMatrix.MultiplyPoint(ctx.mobj.transform.localPosition);
+		mpos=ctx.mobj.transform.position;
 		float dist=mpos.magnitude;
 		if(dist<0.1f) {
 			dist=0.1f;

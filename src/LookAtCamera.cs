@@ -211,11 +211,11 @@ public class LookAtCamera : MonoBehaviour
 		pos1 = camera.transform.position;
 		pos2 = wpos1;
 		pos3 = pos2 - pos1;
-		if (pos3.magnitude > (Time.fixedDeltaTime * chaseSpeed)) {
+		if (pos3.magnitude > (Time.deltaTime * chaseSpeed)) {
 			pos3.Normalize();
-			pos1.x = pos1.x + (pos3.x * Time.fixedDeltaTime * chaseSpeed);
-			pos1.y = pos1.y + (pos3.y * Time.fixedDeltaTime * chaseSpeed);
-			pos1.z = pos1.z + (pos3.z * Time.fixedDeltaTime * chaseSpeed);
+			pos1.x = pos1.x + (pos3.x * Time.deltaTime * chaseSpeed);
+			pos1.y = pos1.y + (pos3.y * Time.deltaTime * chaseSpeed);
+			pos1.z = pos1.z + (pos3.z * Time.deltaTime * chaseSpeed);
 		} else {
 			pos1 = wpos1;
 		}
@@ -312,7 +312,7 @@ public class LookAtCamera : MonoBehaviour
 			{
 			if (floorCube != null && floorCube1 != null) 
 			{
-                tp = ctx.mobj.transform.localToWorldMatrix.MultiplyPoint(ctx.mobj.transform.localPosition);
+                tp = ctx.mobj.transform.position;
                 
                 tp.y = floorCube.transform.localPosition.y;
                 if ((Math.Abs(tp.x) > floorCube.collider.bounds.size.x/2-25) || (Math.Abs(tp.z) > floorCube.collider.bounds.size.z/2-25))
@@ -329,7 +329,7 @@ public class LookAtCamera : MonoBehaviour
                 }
 			
 				if (chaseMode != 1 && ctx.mType != Context.M_CAR){
-	                tp = ctx.mobj.transform.localToWorldMatrix.MultiplyPoint(ctx.mobj.transform.localPosition);
+	                tp = ctx.mobj.transform.position;
 	                float dist1 = tp.magnitude;
 					
 					if (dist1 > 20) {
@@ -355,9 +355,9 @@ public class LookAtCamera : MonoBehaviour
 		
 		if (ctx.mobj != null)
 			{
-			mposFollow = ctx.mobj.transform.localToWorldMatrix.MultiplyPoint(ctx.mobj.transform.localPosition + followPoint);
-			mposLookAt = ctx.mobj.transform.localToWorldMatrix.MultiplyPoint(ctx.mobj.transform.localPosition + lookAtPoint);
-			mpos = ctx.mobj.transform.localToWorldMatrix.MultiplyPoint(ctx.mobj.transform.localPosition);
+			mposFollow = ctx.mobj.transform.localToWorldMatrix.MultiplyPoint(followPoint);
+			mposLookAt = ctx.mobj.transform.localToWorldMatrix.MultiplyPoint(lookAtPoint);
+			mpos = ctx.mobj.transform.position;
 			
 			Vector3 tp1 = mposFollow - mpos;
 			float followDist = tp1.magnitude;

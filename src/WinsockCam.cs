@@ -71,7 +71,7 @@ public class WinsockCam : MonoBehaviour
 		{
             if (target != null) {
 	        Vector3 o = target.transform.localPosition;
-		o = target.transform.TransformPoint(o);
+		o = target.transform.parent.TransformPoint(o);
    	    	transform.LookAt(o);
             }
             else

@@ -61,11 +61,35 @@ public class ViewTests : Flight
 	{
 		Fly("axis Throttle 1", "frames 40");
 		Camera closeUp = GameObject.Find("CloseUpCam").camera;
-		Vector3 m = ctx.mobj.transform.localToWorldMatrix.MultiplyPoint(ctx.mobj.transform.localPosition);
-		Assert.Equal(60f / m.magnitude, closeUp.fieldOfView, 1);
+		Assert.Equal(60f / ctx.mobj.transform.position.magnitude, closeUp.fieldOfView, 1);
 		float near = closeUp.fieldOfView;
 		Run("frames 60");
 		Assert.True(closeUp.fieldOfView < near / 2f);
+	}
+
+	[Fact]
+	public void TheViewsFindAModelAwayFromTheOriginWhereItIs()
+	{
+		ctx.curLandscape = Array.FindIndex(ctx.landItems, g => g.title == "Gate Track");   // a game field: the stick previews follow
+		ctx.curModel = 0;                   // the coaxial heli: a blank placeholder to move by hand
+		Run("load play");
+		GameObject cube = new GameObject("FloorCube");
+		cube.AddComponent<BoxCollider>().size = new Vector3(200, 1, 200);
+		new GameObject("FloorCube1");
+		model.transform.position = new Vector3(60, 5, 10);
+		Run("frames 2");
+		float d = model.transform.position.magnitude;
+		Camera closeUp = GameObject.Find("CloseUpCam").camera;
+		Assert.Equal(60f / d, closeUp.fieldOfView, 3);
+		Assert.Equal(d - 10f, closeUp.nearClipPlane, 3);
+		Assert.True(Vector3.Angle(cam.transform.forward, Seen(cam.transform)) < 1f);
+		Assert.Equal(d - 10f, cam.nearClipPlane, 3);
+		Assert.Equal(Vector3.zero, cube.transform.position);              // well inside the floor cube: it stays
+		Vector3 stick = GameObject.Find("CamRJS").transform.position;
+		Assert.Equal(new Vector2(60, 10), new Vector2(stick.x, stick.z));
+		ctx.camMode = Context.CM_OBJECT4;
+		Run("frames 2");
+		Assert.Equal(model.transform.position + new Vector3(0, 2, 0), cam.transform.position);
 	}
 
 	[Fact]
