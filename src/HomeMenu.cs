@@ -78,17 +78,20 @@ public class HomeMenu : MonoBehaviour {
 		
 		if (GUI.Button(new Rect(getX(0.1f), getY(0.65f), getX(0.2f), getY(0.05f)), "Planes") == true )
 		{
+			setModelType(Context.M_PLANE);
 			Application.LoadLevel(Context.LEVEL_MENU);
 		}
 		
 		if (GUI.Button(new Rect(getX(0.4f), getY(0.65f), getX(0.2f), getY(0.05f)), "Helis") == true )
 		{
+			setModelType(Context.M_HELI);
 			Application.LoadLevel(Context.LEVEL_MENU);
 			
 		}
 		
 		if (GUI.Button(new Rect(getX(0.7f), getY(0.65f), getX(0.2f), getY(0.05f)), "Boats") == true )
 		{
+			setModelType(Context.M_BOAT);
 			Application.LoadLevel(Context.LEVEL_MENU);
 		}
 		
@@ -313,7 +316,7 @@ public class HomeMenu : MonoBehaviour {
 		{
 			if(ctx.version != Context.VER_PAID)
 				Application.OpenURL(ctx.evneroAndroidURL);
-			menuState = Context.LEVEL_MENU;
+			menuState = Context.LEVEL_HOME;
 		}
 		
 		if(GUI.Button(new Rect(getX(0.6f), getY(0.7f), getX(0.2f), getY(0.1f)), "Quit") == true)
@@ -322,6 +325,17 @@ public class HomeMenu : MonoBehaviour {
 				Application.OpenURL(ctx.evneroAndroidURL);
 			exitFlag = true;
 		}
+	}
+
+	// the chosen kind: the current model when it is one, else the first ready model of the kind; and a field that fits it
+	private void setModelType(int type)
+	{
+		for(int i = 0; ctx.mType != type && i < ctx.modelItems.Length; i++)
+		{
+			if(ctx.modelItems[i].mType == type && (ctx.modelItems[i].state == Context.GS_INSTALLED || ctx.modelItems[i].state == Context.GS_READY))
+				ctx.curModel = i;
+		}
+		ctx.getProperLandscape();
 	}
 
 	private GUIStyle getLabelStyle() {

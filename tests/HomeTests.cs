@@ -4,14 +4,17 @@ using Xunit;
 public class HomeTests : Scene
 {
 	[Fact]
-	public void EachModelKindLoadsTheMenuLevel()
+	public void EachModelKindOpensTheMenuOnAModelOfThatKindAndAFieldForIt()
 	{
-		foreach (string kind in new[] { "Planes", "Helis", "Boats" })
+		string[] kinds = { "Planes", "Helis", "Boats" }, models = { "Trainer Plane", "Coaxial Heli", "Racing Boat" };
+		for (int i = 0; i < kinds.Length; i++)
 		{
-			Assert.Contains("'" + kind + "'", Run("load home"));
-			Run("click " + kind);
+			Assert.Contains("'" + kinds[i] + "'", Run("load home"));
+			string menu = Run("click " + kinds[i]);
 			Assert.Equal(Context.LEVEL_MENU, Application.loadedLevel);
+			Assert.Contains("'Model: " + models[i] + "'", menu);
 		}
+		Assert.Contains("'Field: Lake'", Run("screen"));
 	}
 
 	[Fact]
@@ -37,6 +40,7 @@ public class HomeTests : Scene
 		string back = Run("click Back");
 		Assert.Contains("OpenURL: " + Context.getContext().evneroAndroidURL, back);
 		Assert.DoesNotContain("'Quit'", back);
+		Assert.Contains("'Planes'", back);
 		Assert.False(Engine.quit);
 
 		string quit = Run("key Escape", "click Quit");
