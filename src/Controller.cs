@@ -161,11 +161,12 @@ public class Controller : MonoBehaviour {
 		     
 		//if game mode override flight control mode -> due to docking at carrier
 		if(ctx.getGX().getControlSource() != 0){
-		   ctrlModeSaved = ctrlMode;
+		   if(ctrlModeSaved == -999f) ctrlModeSaved = ctrlMode;
 		   ctrlMode = 2.0f;
 		}else{
 		   if(ctrlModeSaved != -999f){
 		     ctrlMode = ctrlModeSaved;
+		     ctrlModeSaved = -999f;
 		   }
 		}
 		  

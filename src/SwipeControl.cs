@@ -76,8 +76,8 @@ public class SwipeControl : MonoBehaviour
 		// calculate absolute GUI position (screen pos) from the GUI rel. pos.
 		// modify GUI position spot
 		tmprect = guiInset;
-		tmprect.x = guiCenter.x + guiInset.x;
-		tmprect.y = guiCenter.y + guiInset.y;
+		tmprect.x = transform.position.x * Screen.width + guiInset.x;
+		tmprect.y = transform.position.y * Screen.height + guiInset.y;
 		if( gui != null ) {
 			gui.pixelInset = tmprect;
 		}
@@ -208,7 +208,7 @@ public class SwipeControl : MonoBehaviour
 		for (int i = 0; i < cnt; i++) {
 			Touch t = Input.GetTouch(i);
 			touchPos2 = t.position;
-			if (lastFingerId == -1 || lastFingerId != t.fingerId) {
+			if (lastFingerId == -1) {
 				lastFingerId = t.fingerId;
 				touchPos1.x = t.position.x;
 				touchPos1.y = t.position.y;

@@ -65,8 +65,8 @@ public class Joystick : MonoBehaviour {
 			guiInset = gui.pixelInset;
 		}
 		tmprect = guiInset; 
-		tmprect.x = guiCenter.x + guiInset.x;
-		tmprect.y = guiCenter.y + guiInset.y;
+		tmprect.x = transform.position.x * Screen.width + guiInset.x;
+		tmprect.y = transform.position.y * Screen.height + guiInset.y;
 		gui.pixelInset = tmprect;
 		guiCenter.x = transform.position.x * Screen.width;
 		guiCenter.y = transform.position.y * Screen.height;
@@ -212,7 +212,7 @@ public class Joystick : MonoBehaviour {
 			
 			if(touchzoneInset.Contains(curTouch.position)) {
 				
-				if(lastFingerId == -1 || lastFingerId != curTouch.fingerId) {
+				if(lastFingerId == -1) {
 					lastFingerId = curTouch.fingerId;
 					
 					if(fixedStickPosition) {

@@ -31,7 +31,7 @@ public class PlayLevelTests : Flight
 	}
 
 	[Fact]
-	public void OnADeviceTheLeftStickPushedUpLiftsTheModelInModeTwoOnly()
+	public void OnADeviceTheLeftStickLiftsTheModelInModeTwoOnlyAndAControllersModeOutlastsTilt()
 	{
 		Install("SampleHeli");
 		Application.platform = RuntimePlatform.Android;
@@ -41,6 +41,14 @@ public class PlayLevelTests : Flight
 			Run("load play", "touch 1 240 200", "touch 1 240 700", "frames 100", "release 1");
 			Assert.Equal(mode == 2, model.transform.position.y > 1f);
 		}
+		// a game field's tilt control drives the sticks' channels for a while; a controller's mode comes back after
+		ctx.ctl.ctrlMode = 3f;
+		ctx.getGX().setControlSource(2);
+		Run("frames 2");
+		Assert.Equal(2f, ctx.ctl.ctrlMode);
+		ctx.getGX().setControlSource(0);
+		Run("frames 1");
+		Assert.Equal(3f, ctx.ctl.ctrlMode);
 	}
 
 	[Fact]
@@ -55,6 +63,9 @@ public class PlayLevelTests : Flight
 		Assert.Equal((int)SwipeControl.Swipe.NONE, swipe.getSwipe());
 		Run("release 5", "frames 1", "touch 6 600 400", "touch 6 620 700");
 		Assert.Equal((int)SwipeControl.Swipe.UP, swipe.getSwipe());
+		// with a second finger down the first still swipes
+		Run("release 6", "frames 1", "touch 7 600 400", "touch 8 100 100", "touch 7 900 400");
+		Assert.Equal((int)SwipeControl.Swipe.RIGHT, swipe.getSwipe());
 	}
 
 	[Fact]
