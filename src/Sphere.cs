@@ -29,7 +29,7 @@ public class Sphere : MonoBehaviour {
 	void OnCollisionEnter(Collision collision) 
 	{
 		ContactPoint contact = collision.contacts[0];
-		if (contact.thisCollider.name.Equals("Sphere(Clone)"))
+		if (contact.otherCollider.name.Equals("Sphere(Clone)"))
 		{
 			hit = hit+1 ;
 		}

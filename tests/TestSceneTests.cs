@@ -25,13 +25,19 @@ public class TestSceneTests : Scene
 	}
 
 	[Fact]
-	public void TheSphereGoesAfterMoreThanThreeHitsOrAHundredSeconds()
+	public void TheSphereGoesAfterMoreThanThreeHitsByOtherSpheresOrAHundredSeconds()
 	{
 		Run("load test");
-		for (int i = 0; i < 3; i++) Run("collide Sphere(Clone) Ground 1");
-		Assert.NotNull(GameObject.Find("Sphere(Clone)"));
-		Run("collide Sphere(Clone) Ground 1");
-		Assert.Null(GameObject.Find("Sphere(Clone)"));
+		GameObject sphere = GameObject.Find("Sphere(Clone)");
+		for (int i = 0; i < 4; i++) Run("collide Sphere(Clone) Ground 1");
+		Assert.True(sphere);                    // the ground is no hit
+		GameObject other = new GameObject("Sphere(Clone)");
+		other.AddComponent<SphereCollider>();
+		for (int i = 0; i < 3; i++) { Physics.Collide(sphere.collider, other.collider, Vector3.up); Run("frames 1"); }
+		Assert.True(sphere);
+		Physics.Collide(sphere.collider, other.collider, Vector3.up);
+		Run("frames 1");
+		Assert.False(sphere);
 
 		Run("load test", "frames 4990");
 		Assert.NotNull(GameObject.Find("Sphere(Clone)"));
