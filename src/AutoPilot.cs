@@ -98,7 +98,7 @@ public class AutoPilot : MonoBehaviour {
 	   }	   
 
        float del,del1;
-	   del = flyTime/2.0f;
+	   del = flyTime1/2.0f;
 	   flyTime = flyTime - Time.fixedDeltaTime;
 	   if(flyTime > del){
 	       ctx.ctl.setAxis(6, 0.4f);

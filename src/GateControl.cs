@@ -102,7 +102,7 @@ public class GateControl : MonoBehaviour {
       if(rGate == null) return;
 
       if(Context.debugFlag) Debug.Log("----- Open RGate ------------");
-      rGatePos = rGate.transform.position;
+      if(rGate.transform.localPosition.y != -4) rGatePos = rGate.transform.position;
 
       Vector3 lp = rGate.transform.localPosition;
       lp.y = -4;
@@ -122,7 +122,7 @@ public class GateControl : MonoBehaviour {
       getGates(); 
       if(lGate == null) return;
       
-      lGatePos = lGate.transform.position;
+      if(lGate.transform.localPosition.y != -4) lGatePos = lGate.transform.position;
 
       Vector3 lp = lGate.transform.localPosition;
       lp.y = -4;

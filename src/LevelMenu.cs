@@ -46,6 +46,8 @@ public class LevelMenu : MonoBehaviour {
 
         timeSecF = 0;
 		time1=0;
+		// the stick or tilt toggle goes on from the control source kept across reloads
+		ctrlMode = ctx.getGX().getControlSource() == 2 ? 1 : 0;
 		
 		RenderSettings.ambientLight = new Color(.5f,.5f,.5f);
 		

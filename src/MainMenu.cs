@@ -362,7 +362,7 @@ public class MainMenu: MonoBehaviour {
 
    GUIStyle getCtrlStyle(int i) {
        GUIStyle s = getStyle1(1); // white
-       if(ctx.controlMode == i) s = getStyle1(0); // yellow
+       if(ctx.controlMode == i || ctx.controlModeBoat == i) s = getStyle1(0); // yellow
        return s;
    }
 

@@ -436,7 +436,7 @@ public class PurchaseMenu : MonoBehaviour
 						ctx.curModel = curInd ;
 						ctx.getProperLandscape() ;
 					}
-				   	Application.LoadLevel(Context.LEVEL_MENU);
+				   	Application.LoadLevel(ctx.modelType == Context.APP_BOATS1 ? Context.LEVEL_PLAY : Context.LEVEL_MENU);
 				}
 			}
 			else if (gItems[curInd].state == Context.GS_NOT_READY)
