@@ -99,10 +99,11 @@ public class GameItem
 		}
 		flagsTaken = 1;
 		
-		landCarFlag = getParamNum("landCarFlag");
-		landBoatFlag = getParamNum("landBoatFlag");
-		landPlaneFlag = getParamNum("landPlaneFlag");
-		landHeliFlag = getParamNum("landHeliFlag");
+		// a flag the file leaves out (P_ERR) counts as 0
+		landCarFlag = Mathf.Max(getParamNum("landCarFlag"), 0);
+		landBoatFlag = Mathf.Max(getParamNum("landBoatFlag"), 0);
+		landPlaneFlag = Mathf.Max(getParamNum("landPlaneFlag"), 0);
+		landHeliFlag = Mathf.Max(getParamNum("landHeliFlag"), 0);
 		
 		if( (landBoatFlag == 0) && (landPlaneFlag == 0) && (landHeliFlag == 0) && (landCarFlag == 0))
 		{
@@ -148,7 +149,7 @@ public class GameItem
 				String line = paramLines[k].Trim();
 				if (line.Length == 0)
                 {
-                    break;
+                    continue;
                 }
 
 				int ind = line.IndexOf("//");
@@ -227,7 +228,7 @@ public class GameItem
 		float val = 0;
 		try
         {
-			val = float.Parse(sl[ind]);
+			val = float.Parse(sl[ind], System.Globalization.CultureInfo.InvariantCulture);
 		}
         catch (Exception)
         {
@@ -267,9 +268,9 @@ public class GameItem
 		float x, y, z;
 		try
         {
-			x = float.Parse(sl[ind * 3]);
-			y = float.Parse(sl[ind * 3 + 1]);
-			z = float.Parse(sl[ind * 3 + 2]);
+			x = float.Parse(sl[ind * 3], System.Globalization.CultureInfo.InvariantCulture);
+			y = float.Parse(sl[ind * 3 + 1], System.Globalization.CultureInfo.InvariantCulture);
+			z = float.Parse(sl[ind * 3 + 2], System.Globalization.CultureInfo.InvariantCulture);
 		}
         catch (Exception)
         {
@@ -528,14 +529,21 @@ public class GameItem
 
     private void saveToCache(String fileName, WWW download)
     {
+        FileStream outStream = null;
         try
         {
-            FileStream outStream = new FileStream(fileName, FileMode.CreateNew);
+            outStream = new FileStream(fileName, FileMode.CreateNew);
             outStream.Write(download.bytes, 0, download.bytes.Length);
             outStream.Close();
         }
         catch
         {
+            // a partly written cache file would be read as the item next time
+            if (outStream != null)
+            {
+                outStream.Close();
+                extIO.File.Delete(fileName);
+            }
         }
     }
 

@@ -381,7 +381,8 @@ public class ModelControl : MonoBehaviour {
 		
 		tr = go.transform.Find("Colliders");
 
-		GameObject.Destroy(tr.gameObject);	// delete temporary collider object
+		if(tr != null)
+			GameObject.Destroy(tr.gameObject);	// delete temporary collider object
 	}
 	
 	private void createColliders( Transform tr )
@@ -615,6 +616,7 @@ public class ModelControl : MonoBehaviour {
 			if(ht == null)
 			{
 				Debug.Log("----------- getMeshForName ht is NULL-----------------------------");
+				return null;
 			}	
 				
 			m = (Mesh)ht[ name ];
@@ -1014,6 +1016,8 @@ public class ModelControl : MonoBehaviour {
 				}
 			}
 			createOldGear( t );
+			if(gearLeft)
+				return;	// a gear was found below: the next pass goes on from the top
 		}
 	}
 	
@@ -1212,6 +1216,7 @@ public class ModelControl : MonoBehaviour {
 		{
 			Debug.Log(appDataPath + modelDirName + "/data/body/body");
 			Debug.Log("===============AC3D======="+e.Message);
+			rc = -1;
 		}
 
 		try
@@ -1225,6 +1230,7 @@ public class ModelControl : MonoBehaviour {
 		catch (Exception e)
 		{
 			Debug.Log("===============AC3D======="+e.Message);
+			rc = -1;	// no model without its body and flight parts; the colliders may be left out
 		}
 		
 		

@@ -89,8 +89,7 @@ public class ModelLoader
 
 		try
 		{
-			WebClient wc=new WebClient();
-
+			using (WebClient wc=new WebClient())
 			using (ZipInputStream zipIn = new ZipInputStream(wc.OpenRead(url)))
 			{
 				ZipEntry zipEntry;
@@ -142,6 +141,7 @@ public class ModelLoader
 		}
 		catch (Exception)
 		{
+			throw;
 		}
 		logData("DwnUnz="+getDeltaTime());
 		return folderName;
@@ -206,8 +206,7 @@ public class ModelLoader
 	{
 		try
 		{
-			WebClient wc=new WebClient();
-
+			using (WebClient wc=new WebClient())
 			using (Stream inputStream = wc.OpenRead(url))
 			{
 				using (FileStream fileStream = new FileStream(destinationFileName, FileMode.Create, FileAccess.Write))
@@ -224,6 +223,8 @@ public class ModelLoader
 		catch (Exception e)
 		{
 			Debug.Log("readWebFile Exception "+e.Message);
+			File.Delete(destinationFileName);	// no truncated file for the next import to take
+			throw;
 		}
 		logData("Dwn="+getDeltaTime());
 

@@ -293,7 +293,7 @@ public class ModelParams {
         if (ind >= stringLine1.Length ) ind = stringLine1.Length -1;
         val1 = 0;
         try {
-            val1 = float.Parse(stringLine1[ind]);
+            val1 = float.Parse(stringLine1[ind], System.Globalization.CultureInfo.InvariantCulture);
         }
         catch (Exception e) {
             val1 = ModelParams.P_ERR;
@@ -318,9 +318,9 @@ public class ModelParams {
         if (stringLine1.Length == 0) return ModelParams.vErr;
         if (ind >= stringLine1.Length/3 ) ind = stringLine1.Length/3 -1;
         try {
-            val1 = float.Parse(stringLine1[ind*3]);
-            val2 = float.Parse(stringLine1[ind*3+1]);
-            val3 = float.Parse(stringLine1[ind*3+2]);
+            val1 = float.Parse(stringLine1[ind*3], System.Globalization.CultureInfo.InvariantCulture);
+            val2 = float.Parse(stringLine1[ind*3+1], System.Globalization.CultureInfo.InvariantCulture);
+            val3 = float.Parse(stringLine1[ind*3+2], System.Globalization.CultureInfo.InvariantCulture);
         }
         catch (Exception e) {
             return ModelParams.vErr;
@@ -450,7 +450,7 @@ public class ParamsRecord {
         if (ind >= stringLine1.Length ) return ParamsRecord.P_ERR;
         val1 = 0;
         try {
-            val1 = float.Parse(stringLine1[ind]);
+            val1 = float.Parse(stringLine1[ind], System.Globalization.CultureInfo.InvariantCulture);
         }
         catch (Exception e) {
             val1 = ParamsRecord.P_ERR;
@@ -473,9 +473,9 @@ public class ParamsRecord {
         if (stringLine1.Length == 0) return ParamsRecord.vErr;
         if (ind >= stringLine1.Length/3 ) ind = stringLine1.Length/3 -1;
         try {
-            val1 = float.Parse(stringLine1[ind*3]);
-            val2 = float.Parse(stringLine1[ind*3+1]);
-            val3 = float.Parse(stringLine1[ind*3+2]);
+            val1 = float.Parse(stringLine1[ind*3], System.Globalization.CultureInfo.InvariantCulture);
+            val2 = float.Parse(stringLine1[ind*3+1], System.Globalization.CultureInfo.InvariantCulture);
+            val3 = float.Parse(stringLine1[ind*3+2], System.Globalization.CultureInfo.InvariantCulture);
         }
         catch (Exception e) {
             return notFound;
@@ -896,6 +896,7 @@ public class PhysicsMainRotor: PhysicsTailRotor {
         rotorFlexCoef = pr.getParamNum (rotorFlexCoef,"rotorFlexCoef");
 
         flybarTiltAngle = pr.getParamNum (flybarTiltAngle,"flybarTiltAngle");
+        pFlyBar.setMaxTiltAngleDeg (flybarTiltAngle);
         flybarHillerCoef = pr.getParamNum (flybarHillerCoef,"flybarHillerCoef");
         flybarPaddleCoef = pr.getParamNum (flybarPaddleCoef,"flybarPaddleCoef");
         flybarWeightCoef = pr.getParamNum (flybarWeightCoef,"flybarWeightCoef");

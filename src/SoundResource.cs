@@ -80,6 +80,7 @@ public class SoundResource  {
 				Debug.Log("=================SoundResource: Init: CLIP IS NULL");
 			}
 			
+			loadState=3;
 			ready=true;
 		}
 		

@@ -75,9 +75,11 @@ public class ContentTests : Store
 		Assert.Equal(Context.GS_NOT_READY, store.state);
 		GameItem noFlags = Field(0, 0, 0, 0);
 		Assert.Equal(4f, noFlags.landBoatFlag + noFlags.landCarFlag + noFlags.landHeliFlag + noFlags.landPlaneFlag);
+		GameItem unflagged = Item(0, 1);
+		Assert.Equal(4f, unflagged.landBoatFlag + unflagged.landCarFlag + unflagged.landHeliFlag + unflagged.landPlaneFlag);
 		GameItem cut = new GameItem();
 		cut.paramLines = new[] { "a 1", "", "b 2" };
-		Assert.Equal(GameItem.P_ERR, cut.getParamNum("b"));
+		Assert.Equal(2f, cut.getParamNum("b"));
 	}
 
 	[Fact]
@@ -118,6 +120,7 @@ public class ContentTests : Store
 		Assert.Equal("Model", new ModelLoader().Unzip(target, zip));
 		Assert.True(File.Exists(target + "Model/params.txt"));
 		Assert.False(File.Exists(Path.Combine(data, "escaped.txt")));
+		Assert.ThrowsAny<System.Exception>(() => new ModelLoader().DownloadAndUnzip("file://" + Path.Combine(data, "missing.zip"), target));
 	}
 
 	[Fact]

@@ -207,6 +207,26 @@ public class FlightTests : Flight
 	}
 
 	[Fact]
+	public void APlaneWithoutItsColliderFileIsBuiltWithAllItsNestedGears()
+	{
+		Install("SamplePlane");
+		string dir = Path.Combine(data, "SamplePlane/data/");
+		File.Delete(dir + "colbody.ac");
+		var ac = new System.Collections.Generic.List<string>(File.ReadAllLines(dir + "body.ac"));
+		int at = ac.IndexOf("name \"maingear1\"") - 1;   // the gear is the last object of the file
+		var gear = ac.GetRange(at, ac.Count - at);
+		ac.RemoveRange(at, gear.Count);
+		var group = new System.Collections.Generic.List<string> { "OBJECT group", "name \"Gear\"", "kids 2" };
+		group.AddRange(gear);
+		group.AddRange(gear.ConvertAll(l => l.Replace("maingear1", "maingear2")));
+		ac.InsertRange(ac.IndexOf("name \"Wing_rot\"") - 1, group);   // the wing and the rest follow the gear group
+		File.WriteAllLines(dir + "body.ac", ac);
+		Run("load play", "frames 5");
+		Assert.Equal(2, model.GetComponentsInChildren<BasicGear>().Length);
+		Assert.NotNull(model.transform.Find("body/Gear/maingear2_mov/maingear2"));
+	}
+
+	[Fact]
 	public void TheScreenshotKeyWritesAPicture()
 	{
 		string dir = Path.Combine(Application.dataPath, "../screenshots");

@@ -40,6 +40,18 @@ public class PartsTests : Flight
 		Assert.Equal(new Vector3(1, 2, 3), pr.getParamVect(Vector3.zero, "list", 4));
 		Assert.Null(mp.getComponentNames("nodot"));
 		Assert.Null(mp.getParamVal("params", "params", "outside"));
+		System.Globalization.CultureInfo culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+		System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+		try
+		{
+			mp.loadParams(new[] { "#begin rotor.r", "coef 0.5 1.5 2.5", "#end" });
+			Assert.Equal(0.5f, mp.getParamNum("rotor", "r", "coef"));
+			Assert.Equal(new Vector3(0.5f, 1.5f, 2.5f), mp.getComponentPR("rotor", "r").getParamVect(Vector3.zero, "coef", 0));
+		}
+		finally
+		{
+			System.Threading.Thread.CurrentThread.CurrentCulture = culture;
+		}
 	}
 
 	[Fact]
@@ -147,6 +159,21 @@ public class PartsTests : Flight
 			"numsurf 2", "SURF 0x10", "mat 1", "refs 4", "0 0 0", "1 1 0", "2 1 1", "3 0 1",
 			"SURF 0x22", "mat 0", "refs 2", "0 0 0", "1 0 0", "kids 0" });
 		AC3DModelCheck(new ModelLoader().parseAC3D(dir, "m.ac"));
+		string cwd = Directory.GetCurrentDirectory();
+		System.Globalization.CultureInfo culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+		try
+		{
+			Directory.SetCurrentDirectory(dir);
+			System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+			com.evnero.loaders.ac3d.AC3DModel here = new com.evnero.loaders.ac3d.AC3DLoader().load("m.ac");
+			Assert.Equal("m", here.modelName);
+			AC3DModelCheck(here);
+		}
+		finally
+		{
+			Directory.SetCurrentDirectory(cwd);
+			System.Threading.Thread.CurrentThread.CurrentCulture = culture;
+		}
 	}
 
 	private static void AC3DModelCheck(com.evnero.loaders.ac3d.AC3DModel m)
@@ -159,7 +186,7 @@ public class PartsTests : Flight
 		Assert.Contains(new Vector3(1, 0, -1), mesh.vertices);
 		Assert.True(Vector3.Distance(new Vector3(1, 0, -2), wing.transform.TransformPoint(new Vector3(1, 0, -1))) < 1e-5f);
 		Assert.True(Vector3.Distance(new Vector3(0, 0, -1), wing.transform.up) < 1e-5f);
-		Assert.Equal(new Color(0, 0, 0.2f), wing.renderer.sharedMaterial.GetColor("_Color"));
+		Assert.Equal(new Color(0, 0, 1, 0), wing.renderer.sharedMaterial.GetColor("_Color"));
 	}
 
 	[Fact]

@@ -80,7 +80,7 @@ namespace com.evnero.loaders.ac3d
                 }
                 else
                 {
-                    this.modelName = this.modelName.Substring(0, modelName.Length - 3);
+                    this.modelName = modelFilename.Substring(0, modelFilename.Length - 3);
                 }
                 CVLog.log("Load file=" + modelFilename + " texturePath=" + texturePath + " modelName=" + modelName);
                  
@@ -96,6 +96,7 @@ namespace com.evnero.loaders.ac3d
 
                 if (header == null)
                 {
+                    reader.Close();
                     return model;
                 }
 
@@ -240,39 +241,39 @@ namespace com.evnero.loaders.ac3d
             }
 
             // Get the diffuse values
-            float r = Convert.ToSingle(tokens.nextToken());
-            float g = Convert.ToSingle(tokens.nextToken());
-            float b = Convert.ToSingle(tokens.nextToken());
+            float r = Convert.ToSingle(tokens.nextToken(), System.Globalization.CultureInfo.InvariantCulture);
+            float g = Convert.ToSingle(tokens.nextToken(), System.Globalization.CultureInfo.InvariantCulture);
+            float b = Convert.ToSingle(tokens.nextToken(), System.Globalization.CultureInfo.InvariantCulture);
             rgb = new Color(r, g, b);			//Color is same as diffuse color
 
             // Get the ambient
             tokens.nextToken();					//Read past amb
-            r = Convert.ToSingle(tokens.nextToken());
-            g = Convert.ToSingle(tokens.nextToken());
-            b = Convert.ToSingle(tokens.nextToken());
+            r = Convert.ToSingle(tokens.nextToken(), System.Globalization.CultureInfo.InvariantCulture);
+            g = Convert.ToSingle(tokens.nextToken(), System.Globalization.CultureInfo.InvariantCulture);
+            b = Convert.ToSingle(tokens.nextToken(), System.Globalization.CultureInfo.InvariantCulture);
             ambient = new Color(r, g, b);
 
             // Get the emissive
             tokens.nextToken();					//Read past emis
-            r = Convert.ToSingle(tokens.nextToken());
-            g = Convert.ToSingle(tokens.nextToken());
-            b = Convert.ToSingle(tokens.nextToken());
+            r = Convert.ToSingle(tokens.nextToken(), System.Globalization.CultureInfo.InvariantCulture);
+            g = Convert.ToSingle(tokens.nextToken(), System.Globalization.CultureInfo.InvariantCulture);
+            b = Convert.ToSingle(tokens.nextToken(), System.Globalization.CultureInfo.InvariantCulture);
             emissive = new Color(r, g, b);
 
             // Get the specular
             tokens.nextToken();					//Read past spec
-            r = Convert.ToSingle(tokens.nextToken());
-            g = Convert.ToSingle(tokens.nextToken());
-            b = Convert.ToSingle(tokens.nextToken());
+            r = Convert.ToSingle(tokens.nextToken(), System.Globalization.CultureInfo.InvariantCulture);
+            g = Convert.ToSingle(tokens.nextToken(), System.Globalization.CultureInfo.InvariantCulture);
+            b = Convert.ToSingle(tokens.nextToken(), System.Globalization.CultureInfo.InvariantCulture);
             specular = new Color(r, g, b);
 
             // Get the shininess
             tokens.nextToken();					//Read past shi
-            shininess = Convert.ToSingle(tokens.nextToken());
+            shininess = Convert.ToSingle(tokens.nextToken(), System.Globalization.CultureInfo.InvariantCulture);
 
             // Get the transparency
             tokens.nextToken();					//Read past trans
-            transparency = Convert.ToSingle(tokens.nextToken());
+            transparency = Convert.ToSingle(tokens.nextToken(), System.Globalization.CultureInfo.InvariantCulture);
 
             return new AC3DMaterial(materialIndex, name, rgb, ambient, emissive, specular, shininess, transparency);
 
@@ -375,31 +376,31 @@ namespace com.evnero.loaders.ac3d
                 }
                 else if (val.Equals("texoff"))
                 {
-                    offt = Convert.ToSingle(tokenizer.nextToken());
-                    offp = Convert.ToSingle(tokenizer.nextToken());
+                    offt = Convert.ToSingle(tokenizer.nextToken(), System.Globalization.CultureInfo.InvariantCulture);
+                    offp = Convert.ToSingle(tokenizer.nextToken(), System.Globalization.CultureInfo.InvariantCulture);
                 }
                 else if (val.Equals("texrep"))
                 {
-                    rept = Convert.ToSingle(tokenizer.nextToken());
-                    repp = Convert.ToSingle(tokenizer.nextToken());
+                    rept = Convert.ToSingle(tokenizer.nextToken(), System.Globalization.CultureInfo.InvariantCulture);
+                    repp = Convert.ToSingle(tokenizer.nextToken(), System.Globalization.CultureInfo.InvariantCulture);
                 }
                 else if (val.Equals("rot"))
                 {
                     for (int i = 0; i < 9; i++)
                     {
-                        matrix[i] = Convert.ToSingle(tokenizer.nextToken());
+                        matrix[i] = Convert.ToSingle(tokenizer.nextToken(), System.Globalization.CultureInfo.InvariantCulture);
                     }
                 }
                 else if (val.Equals("loc"))
                 {
                     for (int i = 0; i < 3; i++)
                     {
-                        translation[i] = Convert.ToSingle(tokenizer.nextToken()) * scale;
+                        translation[i] = Convert.ToSingle(tokenizer.nextToken(), System.Globalization.CultureInfo.InvariantCulture) * scale;
                     }
                 }
                 else if (val.Equals("crease"))
                 {
-                    crease = Convert.ToSingle(tokenizer.nextToken());
+                    crease = Convert.ToSingle(tokenizer.nextToken(), System.Globalization.CultureInfo.InvariantCulture);
                 }
                 else if (val.Equals("url"))
                 {
@@ -413,9 +414,9 @@ namespace com.evnero.loaders.ac3d
                     {
                         line = reader.ReadLine();
                         tokenizer = new StringTokenizer(line, " ");
-                        vertices[i][0] = Convert.ToSingle(tokenizer.nextToken()) * scale;
-                        vertices[i][1] = Convert.ToSingle(tokenizer.nextToken()) * scale;
-                        vertices[i][2] = Convert.ToSingle(tokenizer.nextToken()) * scale;
+                        vertices[i][0] = Convert.ToSingle(tokenizer.nextToken(), System.Globalization.CultureInfo.InvariantCulture) * scale;
+                        vertices[i][1] = Convert.ToSingle(tokenizer.nextToken(), System.Globalization.CultureInfo.InvariantCulture) * scale;
+                        vertices[i][2] = Convert.ToSingle(tokenizer.nextToken(), System.Globalization.CultureInfo.InvariantCulture) * scale;
                     }
                 }
                 else if (val.Equals("numsurf"))			//This is where it gets really interesting
@@ -579,8 +580,8 @@ namespace com.evnero.loaders.ac3d
                 data = tokenizer.nextToken();
                 int refr = Convert.ToInt32(data);//(Vertex, not number)
                 surfVerts[i] = refr;
-                textCoords[i][0] = Convert.ToSingle(tokenizer.nextToken());
-                textCoords[i][1] = Convert.ToSingle(tokenizer.nextToken());
+                textCoords[i][0] = Convert.ToSingle(tokenizer.nextToken(), System.Globalization.CultureInfo.InvariantCulture);
+                textCoords[i][1] = Convert.ToSingle(tokenizer.nextToken(), System.Globalization.CultureInfo.InvariantCulture);
             }
             return new AC3DSurface(type, suf2, shading, material, surfVerts, textCoords);
         }

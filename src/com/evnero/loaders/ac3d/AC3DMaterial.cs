@@ -28,7 +28,7 @@ public class AC3DMaterial
 		Material mat = new Material(Shader.Find("Specular"));
 		mat.SetColor ("_SpecColor", spec);
 		mat.SetFloat ("_Shininess", shininess);
-		mat.SetColor ("_Color", amb);
+		mat.SetColor ("_Color", colour_Renamed);
 		
 		return mat;
 	}
