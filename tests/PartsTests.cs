@@ -152,7 +152,7 @@ public class PartsTests : Flight
 		File.WriteAllLines(dir + "m.ac", new[] {
 			"AC3Db",
 			"MATERIAL \"red\" rgb 1 0 0  amb 0.2 0 0  emis 0 0 0  spec 0.5 0.5 0.5  shi 20  trans 0",
-			"MATERIAL \"blue\" rgb 0 0 1  amb 0 0 0.2  emis 0 0 0  spec 0 0 0  shi 5  trans 0",
+			"MATERIAL \"blue\" rgb 0 0 0.5  amb 0 0 0.2  emis 0 0 0  spec 0 0 0  shi 5  trans 0",
 			"OBJECT world", "kids 1",
 			"OBJECT group", "name \"Wing_rot\"", "kids 1",
 			"OBJECT poly", "name \"wing\"", "rot 1 0 0 0 0 -1 0 1 0", "loc 0 1 2", "numvert 4", "0 0 0", "1 0 0", "1 0 1", "0 0 1",
@@ -186,7 +186,7 @@ public class PartsTests : Flight
 		Assert.Contains(new Vector3(1, 0, -1), mesh.vertices);
 		Assert.True(Vector3.Distance(new Vector3(1, 0, -2), wing.transform.TransformPoint(new Vector3(1, 0, -1))) < 1e-5f);
 		Assert.True(Vector3.Distance(new Vector3(0, 0, -1), wing.transform.up) < 1e-5f);
-		Assert.Equal(new Color(0, 0, 1, 0), wing.renderer.sharedMaterial.GetColor("_Color"));
+		Assert.Equal(new Color(0, 0, 0.5f, 0), wing.renderer.sharedMaterial.GetColor("_Color"));
 	}
 
 	[Fact]
