@@ -32,6 +32,7 @@ public class BasicGear : PhysicsPart
 	private float gearType;
 	private float jointDampCoef;
 	private float jointSpringConst = 300.0f;	
+	private float brakeTorque = 0.25f;
 		
 	private ControlDataInterface[] parts_;
 	
@@ -94,7 +95,7 @@ public class BasicGear : PhysicsPart
 		wc.radius = cr * 1.0f;
 		wc.mass = 0.011f;
 		
-		wc.brakeTorque = 0.25f;
+		wc.brakeTorque = brakeTorque;
 		JointSpring js;
 		js = new JointSpring();
 		js.spring = jointSpringConst;
@@ -147,7 +148,7 @@ public class BasicGear : PhysicsPart
 		float throt = mctx.curThrot;
 		float maxThrot = 0.3f;
 		if (throt > maxThrot) throt = maxThrot;
-		wc.brakeTorque = (maxThrot - throt) / maxThrot * wc.brakeTorque;
+		wc.brakeTorque = (maxThrot - throt) / maxThrot * brakeTorque;
 		
 		if (mctx.curThrot > 0.3f) wc.motorTorque = 0.01f;
 		else wc.motorTorque = 0.0f;

@@ -83,8 +83,8 @@ public class CVServo
 		
 		if (Math.Abs(curPos-stickPos) < dt/servoSpeed)
 		{
-			//sim inertial damping
-			dir = dir * 10.0f * Math.Abs(curPos-stickPos);
+			//sim inertial damping, a step no longer than the distance left
+			dir = dir * Math.Min(10.0f, servoSpeed/dt) * Math.Abs(curPos-stickPos);
 		}
 		
 		curPos = curPos + dir * dt/servoSpeed;

@@ -316,8 +316,9 @@ public class ModelContext : MonoBehaviour {
 		cgo = GameObject.Find("CG");
 		if(cgo != null){
 			// When a "CG" object exists, the centre of mass is moved to its offset from this
-			// object's position, plus the CG parameter. This replaces the value set in Awake.
-			gameObject.rigidbody.centerOfMass = - gameObject.transform.position + cgo.transform.position + CG;
+			// object's position, turned into this object's frame, plus the CG parameter. This
+			// replaces the value set in Awake.
+			gameObject.rigidbody.centerOfMass = Quaternion.Inverse(gameObject.transform.rotation) * (cgo.transform.position - gameObject.transform.position) + CG;
 		}
 		
 		gameObject.rigidbody.inertiaTensor = inertiaTensor;

@@ -105,9 +105,9 @@ public class SimMixer: SimPart
 		if(controlMode==1 && mctx!=null){
 			try{
 			float speed=mctx.body.velocity.magnitude;
-			// The speed magnitude is divided by 2.2369 and then clamped into [mode1LowSpeedMPH,
-			// mode1HighSpeedMPH].
-			speed=speed/2.2369f;
+			// The speed magnitude in m/s is multiplied by 2.2369 to give mph and then clamped into
+			// [mode1LowSpeedMPH, mode1HighSpeedMPH].
+			speed=speed*2.2369f;
 			if(speed<mode1LowSpeedMPH){speed=mode1LowSpeedMPH;}
 			if(speed>mode1HighSpeedMPH){speed=mode1HighSpeedMPH;}
 			// When the range is wider than 0.1, speed maps linearly onto [-1, 1] and is scaled by

@@ -139,9 +139,9 @@ public class SimMotor: SimPart, GearBoxInterface
 		
 		motorRotatingMass=pr.getParamNum(motorRotatingMass,"motorRotatingMass");
 		motorRotatingMassDiam=pr.getParamNum(motorRotatingMassDiam,"motorRotatingMassDiam");
+		motorMI=computeMI(0.5f,motorRotatingMass,motorRotatingMassDiam);
 		
-		// readArray can return null, in which case the curve lookup returns its clamped input
-		// instead of watts.
+		// A missing or overlong list keeps the current curve.
 		powerCurveWatts=readArray(pr,"powerCurveWatts");
 		
 		// The throttle source is also stored in the inherited inputName and inputType fields.
@@ -266,7 +266,7 @@ public class SimMotor: SimPart, GearBoxInterface
 	//---------------------------------------
 	private float[] readArray(ParamsRecord pr, string s){
 		// Reads indexed values until the first index that returns P_ERR and returns that many; a
-		// missing key keeps the current curve; with no P_ERR within 100 indices it returns null.
+		// missing key, or no P_ERR within 100 indices, keeps the current curve.
 		for (int cnt=0; cnt<100; cnt++) {
 			var tmp=pr.getParamNum(s,cnt);
 			if(tmp==ParamsRecord.P_ERR && cnt==0){return powerCurveWatts;}
@@ -278,7 +278,7 @@ public class SimMotor: SimPart, GearBoxInterface
 				return arr;
 			}
 		}
-		return null;
+		return powerCurveWatts;
 	}
 	
 	//---------------------------------------
@@ -315,9 +315,9 @@ public class SimMotor: SimPart, GearBoxInterface
 			return 0;
 		}
 
-		// Load torque and inertia are referred to the reference shaft through the gear ratios and
-		// stored for the next FixedUpdate. A one-way shaft drops negative torque, so the load
-		// cannot drive the motor.
+		// Load torque is referred to the reference shaft through the gear ratio and inertia through
+		// its square, both stored for the next FixedUpdate. A one-way shaft drops negative torque,
+		// so the load cannot drive the motor.
 		appliedT[shaftId]=appliedTorque*gearRatio[shaftId]/gearRatio[sid1];
 		if(oneWayBB[shaftId]==1){
 			if(appliedTorque<0){
@@ -325,7 +325,7 @@ public class SimMotor: SimPart, GearBoxInterface
 			}
 		}
 
-		rotMI[shaftId]=rMI*gearRatio[shaftId]/gearRatio[sid1];
+		rotMI[shaftId]=rMI*gearRatio[shaftId]/gearRatio[sid1]*gearRatio[shaftId]/gearRatio[sid1];
 		shaftRPM[shaftId]=currentRPM*gearRatio[shaftId];
 		// For a one-way shaft, oneWayRPM follows the motor while the motor turns the shaft faster.
 		// Otherwise the shaft coasts and slows by appliedTorque/rMI each step. The reported speed

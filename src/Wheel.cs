@@ -122,6 +122,7 @@ public class Wheel : MonoBehaviour {
 		}		
 		
 		js.damper=1000f;
+		damper=1000f;
 		js.spring=60f;
 		js.targetPosition=0.04f;
 		// The damper goes to the damper field, not to js, and is applied in FixedUpdate.

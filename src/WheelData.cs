@@ -84,6 +84,9 @@ public class WheelData {
 
     	// Create wheel collider
     	GameObject pob = GameObject.Find( name + "Col" );
+    	if (pob == null) {
+    		return -1;
+    	}
     	col = pob.GetComponent<WheelCollider>();
 
     	if (col == null) {
@@ -424,6 +427,9 @@ public class WheelData {
     /// a tire that has locked.
     /// </summary>
     public void setTargetSpeed( float spd, float deltaSpd, float maxTork, float groundSpeed ) {
+    	if ( col == null ) {
+    		return;
+    	}
     	float curSpd = col.radius *(float)System.Math.PI * 2.0f * (col.rpm / 60.0f);
     	
     	if ( curSpd < ( spd - deltaSpd ) ) { curSpd = spd - deltaSpd; }	

@@ -85,6 +85,32 @@ public class CarTests : Prefab
 		Run("frames 1");
 		Same(Quaternion.Euler(0, 0, 12), T("LBWheel"));
 		Same(Quaternion.Euler(0, 0, 12), T("BarWheel"));
+		// a wheel the params don't name damps with the default 1000 under way
+		GameObject spare = Part("SpareWheelCol", car, Vector3.zero);
+		spare.AddComponent<WheelCollider>();
+		spare.AddComponent<Wheel>();
+		Run("frames 2");
+		Assert.Equal(1000f, spare.GetComponent<WheelCollider>().suspensionSpring.damper);
+	}
+
+	[Fact]
+	public void TheCentreOfMassSitsAtTheCGMarkOfATurnedCar()
+	{
+		Drive();
+		car.transform.rotation = Quaternion.Euler(0, 0, 90);
+		Run("frames 1");
+		// the mark 0.06 above the root plus the params' CG, in the car's own frame
+		Assert.True(Vector3.Distance(new Vector3(-0.01f, 0.04f, 0), car.rigidbody.centerOfMass) < 1e-4f);
+	}
+
+	[Fact]
+	public void AMissingWheelColliderStopsTheCar()
+	{
+		Drive();
+		T("RBWheelCol").name = "gone";
+		Run("axis Rudder 1", "axis Elevator 1", "frames 2");
+		Assert.Equal(0f, Col("LFWheel").steerAngle);
+		Assert.Equal(0f, Col("LBWheel").motorTorque);
 	}
 
 	[Fact]

@@ -72,5 +72,15 @@ public class ControlTests
 		Assert.True(normal.getPosition(1f, 0.02f) <= 1f);
 		normal.setPosition(0.98f);
 		Assert.Equal(0.98f + 10f * 0.02f * 0.02f / 0.2f, normal.getPosition(1f, 0.02f), 4); // damped near the target
+
+		// at 25 frames a second the default servo settles on its target without passing it
+		CVServo slow = new CVServo();
+		float pos = 0;
+		for (int i = 0; i < 20; i++)
+		{
+			pos = slow.getPosition(0.5f, 0.04f);
+			Assert.True(pos <= 0.5f + 1e-5f);
+		}
+		Assert.Equal(0.5f, pos, 4);
 	}
 }

@@ -59,8 +59,11 @@ public class FlightTests : Flight
 		float elevator = model.transform.Find("fmodel/Elevator/Elevator_rot").localEulerAngles.z;
 		Assert.InRange(elevator, 300f, 350f);
 		Assert.Equal(elevator, model.transform.Find("body/Elevator/Elevator_rot").localEulerAngles.z, 3);
-		Assert.NotNull(model.transform.Find("body/maingear1_mov/maingear1/maingear1-col").GetComponent<WheelCollider>());
+		WheelCollider gear = model.transform.Find("body/maingear1_mov/maingear1/maingear1-col").GetComponent<WheelCollider>();
+		Assert.Equal(0f, gear.brakeTorque);
 		Assert.Contains("'Gear Off'", Run("screen"));
+		Run("axis Throttle -1", "frames 5");
+		Assert.Equal(0.25f, gear.brakeTorque, 4);         // the brake is back at closed throttle
 	}
 
 	[Fact]

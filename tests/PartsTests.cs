@@ -79,6 +79,13 @@ public class PartsTests : Flight
 		mix.pr = Record("input1Name a", "input1Type t", "input2Name b", "input2Type t", "linkRatio2 0.5", "controlMode 3");
 		mix.Start();
 		Assert.Equal(0.6f * (0.5f + 0.5f * 0.7f), mix.getControlData(1), 4);
+		// speed mode: 5 m/s is 11.18 mph, on a 0..20 mph range
+		mix.pr = Record("controlMode 1", "mode1HighSpeedMPH 20", "mode1LinkRatio 1");
+		mix.Start();
+		mix.mctx = new GameObject().AddComponent<ModelControl>();
+		mix.mctx.body = mix.mctx.gameObject.AddComponent<Rigidbody>();
+		mix.mctx.body.velocity = new Vector3(5, 0, 0);
+		Assert.Equal(5f * 2.2369f / 10f - 1f, mix.getControlData(1), 4);
 
 		SimGyro gyro = new SimGyro("gyro", "g");
 		gyro.pr = Record("input1Name a", "input1Type t", "gyroControlGain 1", "gyroRateGain 0", "gyroHeadingHoldGain 0", "reverseDirection 1");
@@ -130,6 +137,26 @@ public class PartsTests : Flight
 		}
 		Assert.True(rpm < 200f);
 		Assert.Equal(0f, motor.getTorque(1));              // one-way shaft below 10% throttle
+
+		// no curve, or one too long to read, runs on the default curve; a load on the 4:1 shaft
+		// weighs 16 times its inertia
+		string[] lines = { "powerCurveWatts 0 90 120 150 150 140", "debug 0",
+			"powerCurveWatts" + new System.Text.StringBuilder().Insert(0, " 1500", 120), "driveshaft2GearRatio 4" };
+		float[] rpms = new float[lines.Length];
+		for (int k = 0; k < lines.Length; k++)
+		{
+			SimMotor m = new SimMotor("motor", "e");
+			m.pr = Record("inputThrotName a", "inputThrotType t", "maxRPM 3000", lines[k]);
+			m.Start();
+			m.findControllingPart(new SimPart[] { new Source("t", "a", 1f) });
+			for (int i = 0; i < 20; i++)
+			{
+				m.FixedUpdate(0.02f);
+				rpms[k] = k < 3 ? m.getDrifeshaftRPM(1, 0.016f, 0f, 0.02f) : m.getDrifeshaftRPM(2, 0.001f, 0f, 0.02f) / 4;
+			}
+		}
+		Assert.InRange(rpms[0], 100f, 1000f);
+		for (int k = 1; k < lines.Length; k++) Assert.Equal(rpms[0], rpms[k], 0);
 	}
 
 	[Fact]

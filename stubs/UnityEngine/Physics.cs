@@ -33,7 +33,8 @@ namespace UnityEngine
 			set { inertia = value; inertiaSet = true; }
 		}
 
-		public Vector3 worldCenterOfMass { get { return transform.TransformPoint(centerOfMass); } }
+		/// The centre of mass is local to the position and rotation, not the scale, as in Unity.
+		public Vector3 worldCenterOfMass { get { return transform.position + transform.rotation * centerOfMass; } }
 
 		public void AddRelativeForce(Vector3 f) { force += transform.TransformDirection(f); }
 		public void AddRelativeTorque(Vector3 t) { torque += transform.TransformDirection(t); }
