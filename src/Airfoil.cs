@@ -265,7 +265,7 @@ public class Airfoil
 		{
 			try
 			{
-				f[i]=Single.Parse(ss[i]);
+				f[i]=Single.Parse(ss[i], System.Globalization.CultureInfo.InvariantCulture);
 			}
 			catch(Exception)
 			{

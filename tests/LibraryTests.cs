@@ -52,12 +52,15 @@ public class LibraryTests
 		Directory.CreateDirectory(dir);
 		File.WriteAllLines(dir + "flat.txt", new[] {
 			"// lift and drag, positive then negative angles",
-			"0 90 180", "0 2 0", "0 90 180", "0 1 0",
+			"0 90 180", "0 2.5 0", "0 90 180", "0 1 0",
 			"0 -90 -180", "0 -2 0", "0 -90 -180", "0 1 0" });
 		Airfoil c = new Airfoil();
-		c.readAirfoils(dir, "flat");
+		System.Globalization.CultureInfo culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+		System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");   // numbers read the same on a comma locale
+		try { c.readAirfoils(dir, "flat"); }
+		finally { System.Threading.Thread.CurrentThread.CurrentCulture = culture; }
 		Assert.Equal(3, c.getAirfoilIndex());
-		Assert.Equal(1f, c.computeLiftCoef(45f), 4);
+		Assert.Equal(1.25f, c.computeLiftCoef(45f), 4);
 		Assert.Equal(0.5f, c.computeDragCoef(45f), 4);
 		Assert.Equal(-1f, c.computeLiftCoef(-45f), 4);
 		// a table whose lines differ in count or do not ascend is skipped and the default stays;
