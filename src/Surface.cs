@@ -38,10 +38,10 @@ public class Surface : MonoBehaviour
 		}
 		// Inside FixedUpdate, Time.deltaTime reports the fixed step; the 0.01 floor limits the
 		// speed that a very short step could produce.
-		float num = Time.deltaTime;
-		if (num < 0.01f)
+		float dt = Time.deltaTime;
+		if (dt < 0.01f)
 		{
-			num = 0.01f;
+			dt = 0.01f;
 		}
 		// A ptOld.x of 999 marks the first step: no earlier point exists, so worldSpeedVect keeps
 		// its zero default.
@@ -49,7 +49,7 @@ public class Surface : MonoBehaviour
 		{
 			// Airflow is the reverse of the centre's displacement per second, minus the wind.
 			// Moving 0.2 along +z in a 0.02 s step gives (0,0,-10) before wind.
-			this.worldSpeedVect = -(this.pt - this.ptOld) / num;
+			this.worldSpeedVect = -(this.pt - this.ptOld) / dt;
 			this.worldSpeedVect -= this.windVect;
 		}
 		else
@@ -63,15 +63,15 @@ public class Surface : MonoBehaviour
 		// This is the flow's elevation above the local x-z plane in degrees. A zero flow
 		// normalizes to zero and gives 0°.
 		this.alfaDeg = -(float)Math.Asin((double)this.localSpeedVectNorml.y) / this.oneDeg;
-		float num2 = this.localSpeedVect.z;
+		float flowAxis = this.localSpeedVect.z;
 		if (Math.Abs(this.localSpeedVect.x) > Math.Abs(this.localSpeedVect.z))
 		{
-			num2 = this.localSpeedVect.x;
+			flowAxis = this.localSpeedVect.x;
 		}
 		// The larger horizontal component decides whether the flow comes from behind. If it does,
 		// the angle is mirrored past 90° to cover -180..180, so 30° becomes 150° and -30° becomes
 		// -150°.
-		if (Math.Sign(num2) < 0)
+		if (Math.Sign(flowAxis) < 0)
 		{
 			if (this.alfaDeg > 0f)
 			{
@@ -107,34 +107,34 @@ public class Surface : MonoBehaviour
 		this.localDragVect = this.localSpeedVect;
 		// The offset scale falls linearly from 1 at 0° to 0 at ±90°, giving 0.5 at 45°. A lock
 		// value of exactly 1 keeps it at 1 on that axis.
-		float num3 = 1f - Math.Abs(this.alfa90) / 90f;
-		float num4 = num3;
+		float alfaCoefX = 1f - Math.Abs(this.alfa90) / 90f;
+		float alfaCoefZ = alfaCoefX;
 		if (this.liftPosXLocked == 1f)
 		{
-			num3 = 1f;
+			alfaCoefX = 1f;
 		}
 		if (this.liftPosZLocked == 1f)
 		{
-			num4 = 1f;
+			alfaCoefZ = 1f;
 		}
 		float num5 = this.liftPosXCoef;
 		float num6 = this.liftPosZCoef;
 		this.localLiftPos = new Vector3(this.localSpeedVectNorml.x, 0f, this.localSpeedVectNorml.z);
 		this.localLiftPos.Normalize();
-		this.localLiftPos.x = -this.localLiftPos.x * this.lX * num3 * num5 + this.centerMove.x;
+		this.localLiftPos.x = -this.localLiftPos.x * this.lX * alfaCoefX * num5 + this.centerMove.x;
 		this.localLiftPos.y = 0f;
-		this.localLiftPos.z = -this.localLiftPos.z * this.lZ * num4 * num6 + this.centerMove.z;
+		this.localLiftPos.z = -this.localLiftPos.z * this.lZ * alfaCoefZ * num6 + this.centerMove.z;
 		float liftCoefV = this.getLiftCoefV4(this.attackAngle);
 		float dragCoefV = this.getDragCoefV4(this.attackAngle);
 		this.mySpeedMs = this.localSpeedVect.magnitude;
-		float num7 = this.liftCoef * 0.3f * this.mctx.liftCoef;
-		float num8 = this.dragCoef * 0.3f * this.mctx.dragCoef;
-		float num9 = this.inducedDragCoef * 0.3f * this.mctx.inducedDragCoef;
+		float liftFactor = this.liftCoef * 0.3f * this.mctx.liftCoef;
+		float dragFactor = this.dragCoef * 0.3f * this.mctx.dragCoef;
+		float inducedDragFactor = this.inducedDragCoef * 0.3f * this.mctx.inducedDragCoef;
 		// Both forces scale with area and the square of airspeed. For example, wingSize 0.5,
 		// airspeed 10, unit coefficients and 10° (table value 0.8) give lift 0.5·100·0.3·0.8 = 12.
 		// The induced term adds a constant 0.3·0.04 = 0.012 to the drag factor.
-		this.lift = this.wingSize * this.mySpeedMs * this.mySpeedMs * num7 * liftCoefV;
-		this.drag = this.wingSize * this.mySpeedMs * this.mySpeedMs * (num8 * dragCoefV + num9 * 0.04f);
+		this.lift = this.wingSize * this.mySpeedMs * this.mySpeedMs * liftFactor * liftCoefV;
+		this.drag = this.wingSize * this.mySpeedMs * this.mySpeedMs * (dragFactor * dragCoefV + inducedDragFactor * 0.04f);
 		this.localLiftVect.Normalize();
 		this.localDragVect.Normalize();
 		this.localLiftVect *= this.lift;
