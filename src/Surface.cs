@@ -62,7 +62,7 @@ public class Surface : MonoBehaviour
 		this.localSpeedVectNorml.Normalize();
 		// This is the flow's elevation above the local x-z plane in degrees. A zero flow
 		// normalizes to zero and gives 0°.
-		this.alfaDeg = -(float)Math.Asin((double)this.localSpeedVectNorml.y) / this.oneDeg;
+		this.alfaDeg = -(float)Math.Asin(this.localSpeedVectNorml.y) / this.oneDeg;
 		float flowAxis = this.localSpeedVect.z;
 		if (Math.Abs(this.localSpeedVect.x) > Math.Abs(this.localSpeedVect.z))
 		{
