@@ -123,12 +123,12 @@ public class Surface1 : MonoBehaviour
 		this.localSpeedVectNorml = this.localSpeedVect;
 		this.localSpeedVectNorml.Normalize();
 		this.alfaDeg = -(float)Math.Asin((double)this.localSpeedVectNorml.y) / this.oneDeg;
-		float num = this.localSpeedVect.z;
+		float flowAxis = this.localSpeedVect.z;
 		if (Math.Abs(this.localSpeedVect.x) > Math.Abs(this.localSpeedVect.z))
 		{
-			num = this.localSpeedVect.x;
+			flowAxis = this.localSpeedVect.x;
 		}
-		if (Math.Sign(num) < 0)
+		if (Math.Sign(flowAxis) < 0)
 		{
 			if (this.alfaDeg > 0f)
 			{
@@ -157,29 +157,29 @@ public class Surface1 : MonoBehaviour
 			this.localLiftVect = -this.localLiftVect;
 		}
 		this.localDragVect = this.localSpeedVect;
-		float num2 = 1f - Math.Abs(this.alfa90) / 90f;
-		float num3 = num2;
+		float alfaCoefX = 1f - Math.Abs(this.alfa90) / 90f;
+		float alfaCoefZ = alfaCoefX;
 		if (this.liftPosXLocked == 1f)
 		{
-			num2 = 1f;
+			alfaCoefX = 1f;
 		}
 		if (this.liftPosZLocked == 1f)
 		{
-			num3 = 1f;
+			alfaCoefZ = 1f;
 		}
 		float num4 = this.liftPosXCoef;
 		float num5 = this.liftPosZCoef;
 		this.localLiftPos = new Vector3(this.localSpeedVectNorml.x, 0f, this.localSpeedVectNorml.z);
 		this.localLiftPos.Normalize();
-		this.localLiftPos.x = -this.localLiftPos.x * this.lX * num2 * num4 + this.centerMove.x;
+		this.localLiftPos.x = -this.localLiftPos.x * this.lX * alfaCoefX * num4 + this.centerMove.x;
 		this.localLiftPos.y = 0f;
-		this.localLiftPos.z = -this.localLiftPos.z * this.lZ * num3 * num5 + this.centerMove.z;
+		this.localLiftPos.z = -this.localLiftPos.z * this.lZ * alfaCoefZ * num5 + this.centerMove.z;
 		float liftCoefV = this.getLiftCoefV4(this.attackAngle);
 		// Airspeed here is the wash vector's length, so a length of 5 gives lift
 		// 25·wingSize·0.3·liftCoef·table value, applied at the transform's local origin.
 		this.mySpeedMs = this.localSpeedVect.magnitude;
-		float num6 = this.liftCoef * 0.3f * this.mctx.liftCoef;
-		this.lift = this.wingSize * this.mySpeedMs * this.mySpeedMs * num6 * liftCoefV;
+		float liftFactor = this.liftCoef * 0.3f * this.mctx.liftCoef;
+		this.lift = this.wingSize * this.mySpeedMs * this.mySpeedMs * liftFactor * liftCoefV;
 		this.localLiftVect.Normalize();
 		this.localDragVect.Normalize();
 		this.localLiftVect *= this.lift;
@@ -197,17 +197,17 @@ public class Surface1 : MonoBehaviour
 		{
 			this.windVect = this.mctx.getWind().getWindVect(this.pt);
 		}
-		float num = Time.deltaTime;
-		if (num < 0.01f)
+		float dt = Time.deltaTime;
+		if (dt < 0.01f)
 		{
-			num = 0.01f;
+			dt = 0.01f;
 		}
 		// On the first step (ptOld.x of 999) the flow stays zero. After that, the flow is minus
 		// the displacement per second, minus the wind, with the step floored at 0.01 s. Moving 0.2
 		// along +z over 0.02 s gives (0,0,-10).
 		if (this.ptOld.x != 999f)
 		{
-			this.worldSpeedVect = -(this.pt - this.ptOld) / num;
+			this.worldSpeedVect = -(this.pt - this.ptOld) / dt;
 			this.worldSpeedVect -= this.windVect;
 		}
 		else
@@ -221,12 +221,12 @@ public class Surface1 : MonoBehaviour
 		// The flow's elevation in degrees is mirrored to cover -180..180 when the flow comes from
 		// behind: 30° becomes 150° and -30° becomes -150°.
 		this.alfaDeg = -(float)Math.Asin((double)this.localSpeedVectNorml.y) / this.oneDeg;
-		float num2 = this.localSpeedVect.z;
+		float flowAxis = this.localSpeedVect.z;
 		if (Math.Abs(this.localSpeedVect.x) > Math.Abs(this.localSpeedVect.z))
 		{
-			num2 = this.localSpeedVect.x;
+			flowAxis = this.localSpeedVect.x;
 		}
-		if (Math.Sign(num2) < 0)
+		if (Math.Sign(flowAxis) < 0)
 		{
 			if (this.alfaDeg > 0f)
 			{
@@ -256,33 +256,33 @@ public class Surface1 : MonoBehaviour
 			this.localLiftVect = -this.localLiftVect;
 		}
 		this.localDragVect = this.localSpeedVect;
-		float num3 = 1f - Math.Abs(this.alfa90) / 90f;
-		float num4 = num3;
+		float alfaCoefX = 1f - Math.Abs(this.alfa90) / 90f;
+		float alfaCoefZ = alfaCoefX;
 		if (this.liftPosXLocked == 1f)
 		{
-			num3 = 1f;
+			alfaCoefX = 1f;
 		}
 		if (this.liftPosZLocked == 1f)
 		{
-			num4 = 1f;
+			alfaCoefZ = 1f;
 		}
 		float num5 = this.liftPosXCoef;
 		float num6 = this.liftPosZCoef;
 		this.localLiftPos = new Vector3(this.localSpeedVectNorml.x, 0f, this.localSpeedVectNorml.z);
 		this.localLiftPos.Normalize();
-		this.localLiftPos.x = -this.localLiftPos.x * this.lX * num3 * num5 + this.centerMove.x;
+		this.localLiftPos.x = -this.localLiftPos.x * this.lX * alfaCoefX * num5 + this.centerMove.x;
 		this.localLiftPos.y = 0f;
-		this.localLiftPos.z = -this.localLiftPos.z * this.lZ * num4 * num6 + this.centerMove.z;
+		this.localLiftPos.z = -this.localLiftPos.z * this.lZ * alfaCoefZ * num6 + this.centerMove.z;
 		float liftCoefV = this.getLiftCoefV4(this.attackAngle);
 		float dragCoefV = this.getDragCoefV4(this.attackAngle);
 		this.mySpeedMs = this.localSpeedVect.magnitude;
-		float num7 = this.liftCoef * 0.3f * this.mctx.liftCoef;
-		float num8 = this.dragCoef * 0.3f * this.mctx.dragCoef;
-		float num9 = this.inducedDragCoef * 0.3f * this.mctx.inducedDragCoef;
+		float liftFactor = this.liftCoef * 0.3f * this.mctx.liftCoef;
+		float dragFactor = this.dragCoef * 0.3f * this.mctx.dragCoef;
+		float inducedDragFactor = this.inducedDragCoef * 0.3f * this.mctx.inducedDragCoef;
 		// For example, wingSize 0.5, airspeed 10, unit coefficients and table value 0.8 give lift
 		// 12. Drag adds a constant 0.012 induced term to 0.3 times the drag table value.
-		this.lift = this.wingSize * this.mySpeedMs * this.mySpeedMs * num7 * liftCoefV;
-		this.drag = this.wingSize * this.mySpeedMs * this.mySpeedMs * (num8 * dragCoefV + num9 * 0.04f);
+		this.lift = this.wingSize * this.mySpeedMs * this.mySpeedMs * liftFactor * liftCoefV;
+		this.drag = this.wingSize * this.mySpeedMs * this.mySpeedMs * (dragFactor * dragCoefV + inducedDragFactor * 0.04f);
 		this.localLiftVect.Normalize();
 		this.localDragVect.Normalize();
 		this.localLiftVect *= this.lift;
