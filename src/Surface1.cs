@@ -356,10 +356,10 @@ public class Surface1 : MonoBehaviour
 	{
 		this.lInd = this.customLiftIndex180Pos;
 		this.lData = this.customLiftData180Pos;
-		float num = 1f;
+		float sign = 1f;
 		if (angle < 0f)
 		{
-			num = -1f;
+			sign = -1f;
 			angle = -angle;
 			this.lInd = this.customLiftIndex180Neg;
 			this.lData = this.customLiftData180Neg;
@@ -372,19 +372,19 @@ public class Surface1 : MonoBehaviour
 		{
 			angle = 180f;
 		}
-		float num2 = 0f;
-		int num3 = 0;
-		while (num3 < this.lInd.Length)
+		float res = 0f;
+		int i = 0;
+		while (i < this.lInd.Length)
 		{
-			if (angle < this.lInd[num3])
+			if (angle < this.lInd[i])
 			{
-				float num4 = (this.lData[num3] - this.lData[num3 - 1]) / (this.lInd[num3] - this.lInd[num3 - 1]);
-				num2 = this.lData[num3 - 1] + (angle - this.lInd[num3 - 1]) * num4;
-				return num2 * num;
+				float slope = (this.lData[i] - this.lData[i - 1]) / (this.lInd[i] - this.lInd[i - 1]);
+				res = this.lData[i - 1] + (angle - this.lInd[i - 1]) * slope;
+				return res * sign;
 			}
-			num3++;
+			i++;
 		}
-		return num2 * num;
+		return res * sign;
 	}
 
 	/// <summary>
@@ -409,18 +409,18 @@ public class Surface1 : MonoBehaviour
 				angle = 180f;
 			}
 		}
-		float num = 0f;
-		int num2 = 0;
-		while (num2 < this.lInd.Length)
+		float res = 0f;
+		int i = 0;
+		while (i < this.lInd.Length)
 		{
-			if (angle < this.lInd[num2])
+			if (angle < this.lInd[i])
 			{
-				float num3 = (this.lData[num2] - this.lData[num2 - 1]) / (this.lInd[num2] - this.lInd[num2 - 1]);
-				return this.lData[num2 - 1] + (angle - this.lInd[num2 - 1]) * num3;
+				float slope = (this.lData[i] - this.lData[i - 1]) / (this.lInd[i] - this.lInd[i - 1]);
+				return this.lData[i - 1] + (angle - this.lInd[i - 1]) * slope;
 			}
-			num2++;
+			i++;
 		}
-		return num;
+		return res;
 	}
 
 	public string propObjectName = "propeller1";
