@@ -89,17 +89,17 @@ public class Surface1 : MonoBehaviour
 		{
 			j = this.vnum;
 		}
-		int num = 0;
+		int index = 0;
 		if (j > this.vcnt)
 		{
 			j = 1;
 		}
-		num = this.vind - j;
-		if (num >= 0)
+		index = this.vind - j;
+		if (index >= 0)
 		{
-			return this.vects[num];
+			return this.vects[index];
 		}
-		return this.vects[this.vnum + num];
+		return this.vects[this.vnum + index];
 	}
 
 	/// <summary>
