@@ -122,7 +122,7 @@ public class Surface1 : MonoBehaviour
 		this.localSpeedVect = base.transform.InverseTransformDirection(this.thrustVect);
 		this.localSpeedVectNorml = this.localSpeedVect;
 		this.localSpeedVectNorml.Normalize();
-		this.alfaDeg = -(float)Math.Asin((double)this.localSpeedVectNorml.y) / this.oneDeg;
+		this.alfaDeg = -(float)Math.Asin(this.localSpeedVectNorml.y) / this.oneDeg;
 		float flowAxis = this.localSpeedVect.z;
 		if (Math.Abs(this.localSpeedVect.x) > Math.Abs(this.localSpeedVect.z))
 		{
@@ -220,7 +220,7 @@ public class Surface1 : MonoBehaviour
 		this.localSpeedVectNorml.Normalize();
 		// The flow's elevation in degrees is mirrored to cover -180..180 when the flow comes from
 		// behind: 30° becomes 150° and -30° becomes -150°.
-		this.alfaDeg = -(float)Math.Asin((double)this.localSpeedVectNorml.y) / this.oneDeg;
+		this.alfaDeg = -(float)Math.Asin(this.localSpeedVectNorml.y) / this.oneDeg;
 		float flowAxis = this.localSpeedVect.z;
 		if (Math.Abs(this.localSpeedVect.x) > Math.Abs(this.localSpeedVect.z))
 		{
