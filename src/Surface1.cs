@@ -167,13 +167,11 @@ public class Surface1 : MonoBehaviour
 		{
 			alfaCoefZ = 1f;
 		}
-		float num4 = this.liftPosXCoef;
-		float num5 = this.liftPosZCoef;
 		this.localLiftPos = new Vector3(this.localSpeedVectNorml.x, 0f, this.localSpeedVectNorml.z);
 		this.localLiftPos.Normalize();
-		this.localLiftPos.x = -this.localLiftPos.x * this.lX * alfaCoefX * num4 + this.centerMove.x;
+		this.localLiftPos.x = -this.localLiftPos.x * this.lX * alfaCoefX * this.liftPosXCoef + this.centerMove.x;
 		this.localLiftPos.y = 0f;
-		this.localLiftPos.z = -this.localLiftPos.z * this.lZ * alfaCoefZ * num5 + this.centerMove.z;
+		this.localLiftPos.z = -this.localLiftPos.z * this.lZ * alfaCoefZ * this.liftPosZCoef + this.centerMove.z;
 		float liftCoefV = this.getLiftCoefV4(this.attackAngle);
 		// Airspeed here is the wash vector's length, so a length of 5 gives lift
 		// 25·wingSize·0.3·liftCoef·table value, applied at the transform's local origin.
@@ -266,13 +264,11 @@ public class Surface1 : MonoBehaviour
 		{
 			alfaCoefZ = 1f;
 		}
-		float num5 = this.liftPosXCoef;
-		float num6 = this.liftPosZCoef;
 		this.localLiftPos = new Vector3(this.localSpeedVectNorml.x, 0f, this.localSpeedVectNorml.z);
 		this.localLiftPos.Normalize();
-		this.localLiftPos.x = -this.localLiftPos.x * this.lX * alfaCoefX * num5 + this.centerMove.x;
+		this.localLiftPos.x = -this.localLiftPos.x * this.lX * alfaCoefX * this.liftPosXCoef + this.centerMove.x;
 		this.localLiftPos.y = 0f;
-		this.localLiftPos.z = -this.localLiftPos.z * this.lZ * alfaCoefZ * num6 + this.centerMove.z;
+		this.localLiftPos.z = -this.localLiftPos.z * this.lZ * alfaCoefZ * this.liftPosZCoef + this.centerMove.z;
 		float liftCoefV = this.getLiftCoefV4(this.attackAngle);
 		float dragCoefV = this.getDragCoefV4(this.attackAngle);
 		this.mySpeedMs = this.localSpeedVect.magnitude;
