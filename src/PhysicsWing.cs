@@ -280,33 +280,33 @@ public class PhysicsWing : PhysicsPart
 			return;
 		if (gs == null)
 			return;
-		int i1 = gs.test();
-		Vector3 v1 = mctx.body.velocity;
-		float y = v1.y;
-		v1.y = 0;
-		float sp1 = v1.magnitude;
-		float ws1 = wheelSpring;
-		float wd1 = wheelSpring;
-		float ws2 = 4f;
-		float wd2 = wheelDamping;
-		float ws3 = 0f;
-		float wd3 = wheelSpringCompressCoef;
-		float wd4 = 0.05f;
-		float wd5 = wheelBraking;
-		float wd6 = 1f;
-		if (sp1 < wd6)
+		int groundHits = gs.test();
+		Vector3 groundVelocity = mctx.body.velocity;
+		float y = groundVelocity.y;
+		groundVelocity.y = 0;
+		float groundSpeed = groundVelocity.magnitude;
+		float springAtRest = wheelSpring;
+		float springRolling = wheelSpring;
+		float damperAtRest = 4f;
+		float damperRolling = wheelDamping;
+		float targetAtRest = 0f;
+		float targetRolling = wheelSpringCompressCoef;
+		float brakeAtRest = 0.05f;
+		float brakeRolling = wheelBraking;
+		float rollingSpeed = 1f;
+		if (groundSpeed < rollingSpeed)
 		{
-			wcJS.spring = getVal(sp1, 0, wd6, ws1, wd1);
-			wcJS.damper = getVal(sp1, 0, wd6, ws2, wd2);
-			wcJS.targetPosition = getVal(sp1, 0, wd6, ws3, wd3);
-			wc.brakeTorque = getVal(sp1, 0, wd6, wd4, wd5);
+			wcJS.spring = getVal(groundSpeed, 0, rollingSpeed, springAtRest, springRolling);
+			wcJS.damper = getVal(groundSpeed, 0, rollingSpeed, damperAtRest, damperRolling);
+			wcJS.targetPosition = getVal(groundSpeed, 0, rollingSpeed, targetAtRest, targetRolling);
+			wc.brakeTorque = getVal(groundSpeed, 0, rollingSpeed, brakeAtRest, brakeRolling);
 		}
 		else
 		{
-			wcJS.spring = wd1;
-			wcJS.damper = wd2;
-			wcJS.targetPosition = wd3;
-			wc.brakeTorque = wd5;
+			wcJS.spring = springRolling;
+			wcJS.damper = damperRolling;
+			wcJS.targetPosition = targetRolling;
+			wc.brakeTorque = brakeRolling;
 		}
 		float throttle = mctx.curThrot;
 		float throttLimit = 0.3f;
