@@ -91,7 +91,7 @@ public class PhysicsWing : PhysicsPart
 	float propWashDistanceCoef = 0.4f;
 	float rotSpeedLimit = 10f;
 	bool retracted = false;
-	GameObject wheel = null; 
+	GameObject wheelObject = null; 
 	float wcr = 0;
 	GameObject wgo = null;
 	WheelCollider wc = null;
@@ -150,13 +150,13 @@ public class PhysicsWing : PhysicsPart
 			if (c2 != null)
 				c2.parent = c1;
 			Transform c3 = c2.GetChild(0).GetChild(0);
-			wheel = c3.gameObject;
+			wheelObject = c3.gameObject;
 			wcr = c3.collider.bounds.extents.x;
 			if (wcr < c3.collider.bounds.extents.y)
 				wcr = c3.collider.bounds.extents.y;
 			if (wcr < c3.collider.bounds.extents.z)
 				wcr = c3.collider.bounds.extents.z;
-			MeshCollider[] mcs = wheel.GetComponents<MeshCollider>();
+			MeshCollider[] mcs = wheelObject.GetComponents<MeshCollider>();
 			for (int i = 0; i < mcs.Length; i++)
 			{
 				Destroy(mcs[i]);
@@ -240,9 +240,9 @@ public class PhysicsWing : PhysicsPart
 		if (wc == null)
 			return;
 		WheelCollider wheel = wc;
-		if (this.wheel == null)
+		if (this.wheelObject == null)
 			return;
-		Transform visualWheel = this.wheel.transform;
+		Transform visualWheel = this.wheelObject.transform;
 		GameObject obj;
 		if (wheelSuspParent == 1)
 			obj = visualWheel.transform.parent.parent.parent.gameObject;
