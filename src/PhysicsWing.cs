@@ -479,7 +479,7 @@ public class PhysicsWing : PhysicsPart
 			windVect = mctx.getWind().getWindVect(pt);
 		if ((thrustWash != null) && isAttached())
 		{
-			float k1 = 0.4f * propWashCoef;
+			float washFactor = 0.4f * propWashCoef;
 			if (propWashDistanceCoef != 0)
 			{
 				Vector3 relVect = worldSpeedVect - mctx.body.velocity;
@@ -487,13 +487,13 @@ public class PhysicsWing : PhysicsPart
 					propWashDistanceCoef = 0.0001f;
 				if (propWashDistanceCoef > 20f)
 					propWashDistanceCoef = 20f;
-				float range1 = rotSpeedLimit * propWashDistanceCoef;
-				float im = relVect.magnitude;
-				if (im > range1)
-					im = range1;
-				k1 =  k1 * (1f - im/range1);
+				float washSpeedRange = rotSpeedLimit * propWashDistanceCoef;
+				float relSpeed = relVect.magnitude;
+				if (relSpeed > washSpeedRange)
+					relSpeed = washSpeedRange;
+				washFactor =  washFactor * (1f - relSpeed/washSpeedRange);
 			}
-			windVect = windVect + thrustWash.getWorldPropWashVect() * k1;
+			windVect = windVect + thrustWash.getWorldPropWashVect() * washFactor;
 		}
 		float deltaTime = Time.deltaTime;
 		if (deltaTime <0.01f)
@@ -510,10 +510,10 @@ public class PhysicsWing : PhysicsPart
 		localSpeedVectNorml = localSpeedVect;
 		localSpeedVectNorml.Normalize();
 		alfaDeg = -(float) Math.Asin(localSpeedVectNorml.y)/oneDeg;
-		float ff = localSpeedVect.z;
+		float flowAxis = localSpeedVect.z;
 		if (Math.Abs(localSpeedVect.x) > Math.Abs(localSpeedVect.z))
-			ff = localSpeedVect.x;
-		if (Math.Sign(ff) < 0)
+			flowAxis = localSpeedVect.x;
+		if (Math.Sign(flowAxis) < 0)
 		{
 			if (alfaDeg > 0)
 				alfaDeg = 90 + (90 - alfaDeg);
@@ -542,7 +542,7 @@ public class PhysicsWing : PhysicsPart
 		float cz = liftPosZCoef;
 		localLiftPos = new Vector3(localSpeedVectNorml.x, 0, localSpeedVectNorml.z);
 		localLiftPos.Normalize();
-		Vector3 v1 = localLiftPos;
+		Vector3 flowDirXZ = localLiftPos;
 		localLiftPos.x = -localLiftPos.x * lX * alfaCoefX * cx + centerMove.x;
 		localLiftPos.y = 0;
 		localLiftPos.z = -localLiftPos.z * lZ * alfaCoefZ * cz + centerMove.z;
@@ -583,24 +583,24 @@ public class PhysicsWing : PhysicsPart
 		{
 			if (sideBlocked == 1)
 			{
-				if (v1.z > 0)
+				if (flowDirXZ.z > 0)
 				{
-					lift = lift * (1f - v1.z);
-					drag = drag * (1f - v1.z);
+					lift = lift * (1f - flowDirXZ.z);
+					drag = drag * (1f - flowDirXZ.z);
 				}
 			}
 			else if (sideBlocked == 2)
 			{
-				if (v1.z < 0)
+				if (flowDirXZ.z < 0)
 				{
-					lift = lift * (1f + v1.z);
-					drag = drag * (1f + v1.z);
+					lift = lift * (1f + flowDirXZ.z);
+					drag = drag * (1f + flowDirXZ.z);
 				}
 			}
 			else
 			{
-				lift = lift * (1f - Math.Abs(v1.z));
-				drag = drag * (1f - Math.Abs(v1.z));
+				lift = lift * (1f - Math.Abs(flowDirXZ.z));
+				drag = drag * (1f - Math.Abs(flowDirXZ.z));
 			}
 		}
 		if ((Math.Abs(alfa90) < 89.99f) && (Math.Abs(alfa90) > 0.01f))
