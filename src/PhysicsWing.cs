@@ -532,7 +532,7 @@ public class PhysicsWing : PhysicsPart
 
 		if (debug == 2)
 			Debug.Log("attackAngle=" + attackAngle + " alfa90=" + alfa90 + "     " + i);
-		float alfaCoefX = 1f - (float) Math.Abs(alfa90)/90f;
+		float alfaCoefX = 1f - Math.Abs(alfa90)/90f;
 		float alfaCoefZ = alfaCoefX;
 		if (liftPosXLocked == 1)
 			alfaCoefX = 1;
