@@ -538,14 +538,12 @@ public class PhysicsWing : PhysicsPart
 			alfaCoefX = 1;
 		if (liftPosZLocked == 1)
 			alfaCoefZ = 1;
-		float cx = liftPosXCoef;
-		float cz = liftPosZCoef;
 		localLiftPos = new Vector3(localSpeedVectNorml.x, 0, localSpeedVectNorml.z);
 		localLiftPos.Normalize();
 		Vector3 flowDirXZ = localLiftPos;
-		localLiftPos.x = -localLiftPos.x * lX * alfaCoefX * cx + centerMove.x;
+		localLiftPos.x = -localLiftPos.x * lX * alfaCoefX * liftPosXCoef + centerMove.x;
 		localLiftPos.y = 0;
-		localLiftPos.z = -localLiftPos.z * lZ * alfaCoefZ * cz + centerMove.z;
+		localLiftPos.z = -localLiftPos.z * lZ * alfaCoefZ * liftPosZCoef + centerMove.z;
 		if (debug == 2)
 			Debug.Log("centerMove.x=" + centerMove.x + " centerMove.z=" + centerMove.z + " lX=" + lX + " lZ=" + lZ + " alfaCoefX=" + alfaCoefX);
 
