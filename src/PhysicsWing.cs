@@ -133,52 +133,52 @@ public class PhysicsWing : PhysicsPart
 	{
 		if (advanced == 2 && jointCreate == 1 && jointCreateAxis > 0)
 		{
-			string s = jointAttachToName + "_rot";
-			Transform bt = transform.root.gameObject.transform.Find("body");
-			if (bt == null)
+			string attachName = jointAttachToName + "_rot";
+			Transform bodyTr = transform.root.gameObject.transform.Find("body");
+			if (bodyTr == null)
 			{
 				Debug.Log("body object not found");
 				return;
 			}
-			Transform c1 = findChild(bt, s);
-			if (c1 == null)
+			Transform bodyAttach = findChild(bodyTr, attachName);
+			if (bodyAttach == null)
 				return;
-			string mn = transform.parent.parent.name;
-			Transform c2 = findChild(bt, mn);
-			if (c2 == null)
+			string partName = transform.parent.parent.name;
+			Transform partTr = findChild(bodyTr, partName);
+			if (partTr == null)
 				return;
-			if (c2 != null)
-				c2.parent = c1;
-			Transform c3 = c2.GetChild(0).GetChild(0);
-			wheelObject = c3.gameObject;
-			wcr = c3.collider.bounds.extents.x;
-			if (wcr < c3.collider.bounds.extents.y)
-				wcr = c3.collider.bounds.extents.y;
-			if (wcr < c3.collider.bounds.extents.z)
-				wcr = c3.collider.bounds.extents.z;
+			if (partTr != null)
+				partTr.parent = bodyAttach;
+			Transform wheelTr = partTr.GetChild(0).GetChild(0);
+			wheelObject = wheelTr.gameObject;
+			wcr = wheelTr.collider.bounds.extents.x;
+			if (wcr < wheelTr.collider.bounds.extents.y)
+				wcr = wheelTr.collider.bounds.extents.y;
+			if (wcr < wheelTr.collider.bounds.extents.z)
+				wcr = wheelTr.collider.bounds.extents.z;
 			MeshCollider[] mcs = wheelObject.GetComponents<MeshCollider>();
 			for (int i = 0; i < mcs.Length; i++)
 			{
 				Destroy(mcs[i]);
 			}
-			Transform bm = transform.root.gameObject.transform.Find("fmodel");
-			if (bm == null)
+			Transform fmodelTr = transform.root.gameObject.transform.Find("fmodel");
+			if (fmodelTr == null)
 				return;
-			Transform c11 = findChild(bm, s);
-			if (c11 == null)
+			Transform fmodelAttach = findChild(fmodelTr, attachName);
+			if (fmodelAttach == null)
 				return;
-			transform.parent.parent.parent = c11;
-			bool b = false;
-            if (mn.IndexOf("Wheel") >= 0)
-				b = true;
-            if (mn.IndexOf("wheel") >= 0)
-				b = true;
-			if (!b)
+			transform.parent.parent.parent = fmodelAttach;
+			bool isWheel = false;
+            if (partName.IndexOf("Wheel") >= 0)
+				isWheel = true;
+            if (partName.IndexOf("wheel") >= 0)
+				isWheel = true;
+			if (!isWheel)
 				return;
 			wgo = new GameObject();
 			wgo.name = transform.name + "-col";
-			wgo.transform.position = c3.position;
-			wgo.transform.rotation = c3.rotation;
+			wgo.transform.position = wheelTr.position;
+			wgo.transform.rotation = wheelTr.rotation;
 			wgo.transform.parent = transform;
 			wgo.transform.localEulerAngles = new Vector3(0f, 90f, 0f);
 			wc = wgo.AddComponent<WheelCollider>();
