@@ -46,7 +46,7 @@ public class HeliController:MonoBehaviour{
 	
 	public float pitchCoefThrust=2.1f;
 	public float pitchThrustSpd=10;
-	private float pTemp1=1;
+	private float pitchThrust=1;
 	private float pTemp2=1;
 	
 	private Vector3 speedVectHor=new Vector3(0,0,0);
@@ -311,16 +311,16 @@ public class HeliController:MonoBehaviour{
 		
 		transLift=transLift/transLiftSpeed*transLiftCoef;
 		
-		pTemp1=speedVect.y;
+		pitchThrust=speedVect.y;
 		
-		if(pTemp1>0&&pTemp1>pitchThrustSpd){
-			pTemp1=pitchThrustSpd;
+		if(pitchThrust>0&&pitchThrust>pitchThrustSpd){
+			pitchThrust=pitchThrustSpd;
 		}
-		if(pTemp1<0&&pTemp1<-pitchThrustSpd){
-			pTemp1=-pitchThrustSpd;
+		if(pitchThrust<0&&pitchThrust<-pitchThrustSpd){
+			pitchThrust=-pitchThrustSpd;
 		}
-		pTemp1=pTemp1/pitchThrustSpd;
-		pTemp1=pTemp1*pitchCoefThrust;
+		pitchThrust=pitchThrust/pitchThrustSpd;
+		pitchThrust=pitchThrust*pitchCoefThrust;
 		
 		
 		Vector3 upHeli=heliObj.transform.InverseTransformDirection(Vector3.up);
@@ -366,7 +366,7 @@ public class HeliController:MonoBehaviour{
 		float ctp=1;
 		if(fixedPithFlag==0){
 			thrust=9.81f*thrC*(thrustCoef+thrustCoef*mix);
-			thrust=thrust+9.81f*pTemp1;
+			thrust=thrust+9.81f*pitchThrust;
 			thrust=thrust+Math.Sign(thrust)*9.81f*transLift;
 	
 			if(heliObj.audio!=null){
@@ -378,7 +378,7 @@ public class HeliController:MonoBehaviour{
 				ctp=0;
 			}
 			thrust=9.81f*ctp*(thrustCoef+thrustCoef*mix);
-			thrust=thrust+9.81f*pTemp1*ctp;
+			thrust=thrust+9.81f*pitchThrust*ctp;
 			thrust=thrust+Math.Sign(thrust)*9.81f*transLift*ctp;
 	
 			if(heliObj.audio!=null){
