@@ -271,15 +271,15 @@ public class HeliController:MonoBehaviour{
 			oldPos=heliPos;
 		}
 		
-		float ftim=0.016f;
+		float dt=0.016f;
 		
-		ftim=Time.deltaTime;
-		if(ftim==0){
-			ftim=0.016f;
+		dt=Time.deltaTime;
+		if(dt==0){
+			dt=0.016f;
 		}
-		speedVect.x=(oldPos.x-heliPos.x)/ftim;
-		speedVect.y=(oldPos.y-heliPos.y)/ftim;
-		speedVect.z=(oldPos.z-heliPos.z)/ftim;
+		speedVect.x=(oldPos.x-heliPos.x)/dt;
+		speedVect.y=(oldPos.y-heliPos.y)/dt;
+		speedVect.z=(oldPos.z-heliPos.z)/dt;
 		
 		groundSpeed=speedVect.magnitude;
 		
