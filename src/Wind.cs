@@ -126,11 +126,11 @@ public class Wind {
 		pm = windRot.MultiplyPoint(pm);
 
 		// Iterate through all the wind functions
-		float checkVar = 0;
-		float hcheckVar = 0;
-		float vcheckVar = 0;
-		float hvcheckVar = 0;
-		float vvcheckVar = 0;
+		float distShift = 0;
+		float baseSpeed = 0;
+		float verAngle = 0;
+		float angle = 0;
+		float horAngle = 0;
 		float hwinMask = 1;
 		float vwinMask = 1;
 		float xwinMask = 1;
@@ -158,67 +158,67 @@ public class Wind {
 
 			pm2 = windRot2.MultiplyPoint(pm2);
 
-			checkVar = 0;
+			distShift = 0;
 		
 			// This is for small changes in wind vect. Like a river.
 			if ( ws.winDef[ii].winDist != null ) {
 				for ( int jj = 0; jj < ws.winDef[ii].winDist.Length; jj++ ) {
-					checkVar = checkVar + ws.winDef[ii].winDist[jj].getValue( pm.z );
+					distShift = distShift + ws.winDef[ii].winDist[jj].getValue( pm.z );
 				} 
 			}
-			checkVar = checkVar * ws.winDef[ii].winDistScale;
+			distShift = distShift * ws.winDef[ii].winDistScale;
 
 			// Base wind gust
-			hcheckVar = 0;
+			baseSpeed = 0;
 			if ( ws.winDef[ii].winGen != null ) {
 				for ( int jj = 0; jj < ws.winDef[ii].winGen.Length; jj++ ) {
-					hcheckVar = hcheckVar + ws.winDef[ii].winGen[jj].getValue( 0 ) * ws.winDef[ii].winGenSpeed;
+					baseSpeed = baseSpeed + ws.winDef[ii].winGen[jj].getValue( 0 ) * ws.winDef[ii].winGenSpeed;
 				} 
 			}
 
 			// Wind vertical Angle - Tends to use for above tree canopy turbulence
-			hvcheckVar = 0;
+			angle = 0;
 			if ( ws.winDef[ii].winVer != null ) {
 				for ( int jj = 0; jj < ws.winDef[ii].winVer.Length; jj++ ) {
-					hvcheckVar = hvcheckVar + ws.winDef[ii].winVer[jj].getValue( pm.x + checkVar );
+					angle = angle + ws.winDef[ii].winVer[jj].getValue( pm.x + distShift );
 				} 
 			}
 			
 			if ( ws.winDef[ii].winVerClip > 0 ) {
-				if ( hvcheckVar > ws.winDef[ii].winVerClip ) { hvcheckVar = ws.winDef[ii].winVerClip; }
-				if ( hvcheckVar < -ws.winDef[ii].winVerClip ) { hvcheckVar = -ws.winDef[ii].winVerClip; }
+				if ( angle > ws.winDef[ii].winVerClip ) { angle = ws.winDef[ii].winVerClip; }
+				if ( angle < -ws.winDef[ii].winVerClip ) { angle = -ws.winDef[ii].winVerClip; }
 				
-				hvcheckVar = (float)( hvcheckVar / ws.winDef[ii].winVerClip );
+				angle = (float)( angle / ws.winDef[ii].winVerClip );
 				
-				hvcheckVar = ((float)ws.winDef[ii].winVerDeg / 180f ) *  ((float)( hvcheckVar * Math.PI ));
+				angle = ((float)ws.winDef[ii].winVerDeg / 180f ) *  ((float)( angle * Math.PI ));
 			}
 			else {
-				hvcheckVar = 0f;
+				angle = 0f;
 			}
-			vcheckVar = hvcheckVar;
+			verAngle = angle;
 				
-			hvcheckVar = 0;
+			angle = 0;
 			if ( ws.winDef[ii].winHor != null ) {
 				for ( int jj = 0; jj < ws.winDef[ii].winHor.Length; jj++ ) {
-					hvcheckVar = hvcheckVar + ws.winDef[ii].winHor[jj].getValue( pm.x + checkVar );
+					angle = angle + ws.winDef[ii].winHor[jj].getValue( pm.x + distShift );
 				} 
 			}
 			
 			if ( ws.winDef[ii].winHorClip > 0 ) {
-				if ( hvcheckVar > ws.winDef[ii].winHorClip ) { hvcheckVar = ws.winDef[ii].winHorClip; }
-				if ( hvcheckVar < -ws.winDef[ii].winHorClip ) { hvcheckVar = -ws.winDef[ii].winHorClip; }
+				if ( angle > ws.winDef[ii].winHorClip ) { angle = ws.winDef[ii].winHorClip; }
+				if ( angle < -ws.winDef[ii].winHorClip ) { angle = -ws.winDef[ii].winHorClip; }
 				
-				hvcheckVar = (float)( hvcheckVar / ws.winDef[ii].winHorClip );
+				angle = (float)( angle / ws.winDef[ii].winHorClip );
 				
-				hvcheckVar = ((float)ws.winDef[ii].winHorDeg / 180f ) *  ((float)( hvcheckVar * Math.PI ));
+				angle = ((float)ws.winDef[ii].winHorDeg / 180f ) *  ((float)( angle * Math.PI ));
 			}
 			else {
-				hvcheckVar = 0f;
+				angle = 0f;
 			}
-			vvcheckVar = hvcheckVar;
+			horAngle = angle;
 
 			
-			vAngle = new Vector3(0, vvcheckVar, vcheckVar);
+			vAngle = new Vector3(0, horAngle, verAngle);
 			
 			hwinMask = 1f;
 			vwinMask = 1f;
@@ -241,7 +241,7 @@ public class Wind {
 				Console.WriteLine(e1.ToString());
 				Console.Write(e1.StackTrace);
 			}
-			windVect.x = hcheckVar * hwinMask * vwinMask * xwinMask * windCoef;
+			windVect.x = baseSpeed * hwinMask * vwinMask * xwinMask * windCoef;
 			windVect.y = 0;
 			windVect.z = 0;
 			
