@@ -188,9 +188,9 @@ public class Wind {
 				if ( angle > ws.winDef[ii].winVerClip ) { angle = ws.winDef[ii].winVerClip; }
 				if ( angle < -ws.winDef[ii].winVerClip ) { angle = -ws.winDef[ii].winVerClip; }
 				
-				angle = (float)( angle / ws.winDef[ii].winVerClip );
+				angle = angle / ws.winDef[ii].winVerClip;
 				
-				angle = ((float)ws.winDef[ii].winVerDeg / 180f ) *  ((float)( angle * Math.PI ));
+				angle = (ws.winDef[ii].winVerDeg / 180f ) *  ((float)( angle * Math.PI ));
 			}
 			else {
 				angle = 0f;
@@ -208,9 +208,9 @@ public class Wind {
 				if ( angle > ws.winDef[ii].winHorClip ) { angle = ws.winDef[ii].winHorClip; }
 				if ( angle < -ws.winDef[ii].winHorClip ) { angle = -ws.winDef[ii].winHorClip; }
 				
-				angle = (float)( angle / ws.winDef[ii].winHorClip );
+				angle = angle / ws.winDef[ii].winHorClip;
 				
-				angle = ((float)ws.winDef[ii].winHorDeg / 180f ) *  ((float)( angle * Math.PI ));
+				angle = (ws.winDef[ii].winHorDeg / 180f ) *  ((float)( angle * Math.PI ));
 			}
 			else {
 				angle = 0f;
