@@ -120,7 +120,7 @@ public class Wind {
 		// First of all, rotate camera view based on current wind direction
 		// which will change as a sceen changes.
 		windRot = Matrix4x4.identity;
-		windRot = rotXYZ( windRot, new Vector3(0, 0.017453292f*windDir, 0));
+		windRot = rotXYZ( windRot, new Vector3(0, oneDeg*windDir, 0));
 
 		Vector3 pm = new Vector3( pos.x, pos.y, pos.z );
 		pm = windRot.MultiplyPoint(pm);
