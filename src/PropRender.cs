@@ -27,7 +27,7 @@ public class PropRender : MonoBehaviour {
 
 	void Start () {
 		ctx = Context.getContext();
-		mctx = (ModelContext)this.transform.root.gameObject.GetComponent<ModelContext>();
+		mctx = this.transform.root.gameObject.GetComponent<ModelContext>();
 		// Types 1 to 3 replace the inspector values with presets. Any other type keeps them.
 		if(type == 1){
 			rotspd = 666;
