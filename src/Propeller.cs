@@ -45,7 +45,7 @@ public class Propeller : MonoBehaviour {
 	
 	void Start () {
 		ctx = Context.getContext();
-		mctx = (ModelContext)this.transform.root.gameObject.GetComponent<ModelContext>();
+		mctx = this.transform.root.gameObject.GetComponent<ModelContext>();
 
 		localLiftPos = new Vector3(0, 0, 0);	
 		
