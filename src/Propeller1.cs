@@ -55,7 +55,7 @@ public class Propeller1 : MonoBehaviour {
 	
 	void Start () {
 		ctx = Context.getContext();
-		mctx = (ModelContext)this.transform.root.gameObject.GetComponent<ModelContext>();
+		mctx = this.transform.root.gameObject.GetComponent<ModelContext>();
 		
 		localLiftPos = new Vector3(0, 0, 0);	
 		
