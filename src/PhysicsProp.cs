@@ -207,7 +207,7 @@ public class PhysicsProp : PhysicsPart {
                 if (debug == 1f) {
                     Debug.Log("PhysicsProp: findGearBoxPart: FOUND! name=" + name + " " + type + " cpart name,type=" + parts[i].name + " " + parts[i].type);
                 }
-                controllingPartGearBox = (GearBoxInterface)(object)parts[i];
+                controllingPartGearBox = (GearBoxInterface)parts[i];
             } else if (debug == 1f) {
                 Debug.Log("PhysicsProp: findGearBoxPart: look at  name=" + name + " " + type + " cpart name,type=" + parts[i].name + " " + parts[i].type);
             }
