@@ -36,7 +36,7 @@ public class Propeller : MonoBehaviour {
 	public float thrustOpt = 9.8f;
 	
 	
-	float f;
+	float throttle;
 	
 	Vector3 localLiftVect;
 	Vector3 worldLiftVect;
@@ -77,35 +77,35 @@ public class Propeller : MonoBehaviour {
 
 		i++;
 		
-		f = ctx.ctl.getAxis(channel);
-		if(reverse)f = -f;
+		throttle = ctx.ctl.getAxis(channel);
+		if(reverse)throttle = -throttle;
 		
-		// With an axis in the range -1 to 1, f runs from 0 to 2. rpm is half of it, so rpm runs
+		// With an axis in the range -1 to 1, throttle runs from 0 to 2. rpm is half of it, so rpm runs
 		// from 0 to 1.
-		f = 1 + f;
+		throttle = 1 + throttle;
 		
-		if(ctx.crashFlag > 0) f = 0;
+		if(ctx.crashFlag > 0) throttle = 0;
 		
-		mctx.rpm = f/2;
+		mctx.rpm = throttle/2;
 		
 		speedVect = mctx.body.velocity;
 		localSpeedVect = transform.InverseTransformDirection(speedVect);
 		speedMS = speedVect.magnitude;
 		speedY = Math.Abs (localSpeedVect.y);
 		
-		optSpeed1 = optSpeed*f;
-		maxSpeed1 = maxSpeed*f;
+		optSpeed1 = optSpeed*throttle;
+		maxSpeed1 = maxSpeed*throttle;
 		
 		//overturn protection
 		if(speedY > 2*maxSpeed1){
-			// Airspeed is capped at twice the throttle-scaled maximum. With f 0, that cap is 0.
+			// Airspeed is capped at twice the throttle-scaled maximum. With throttle 0, that cap is 0.
 			speedY = 2*maxSpeed1;
 		}
 		
 		// The branch compares against the throttle-scaled maxSpeed1, but the curve itself uses the
 		// unscaled optSpeed and maxSpeed. The curve rises from thrustZero at 0 to thrustOpt at
-		// optSpeed, then falls to 0 at maxSpeed. With the defaults at full throttle (f 2) and
-		// speedY 5, thrust is 6 + 3.8*0.5 = 7.9, then 15.8 after scaling by f.
+		// optSpeed, then falls to 0 at maxSpeed. With the defaults at full throttle (2) and
+		// speedY 5, thrust is 6 + 3.8*0.5 = 7.9, then 15.8 after scaling by throttle.
 		if(speedY <= maxSpeed1){
 			if(speedY <= optSpeed)thrust = linValue(0, optSpeed, thrustZero, thrustOpt, speedY);
 			else thrust = linValue(optSpeed, maxSpeed, thrustOpt, 0, speedY);
@@ -119,7 +119,7 @@ public class Propeller : MonoBehaviour {
 			thrust = -thrust*0.5f;
 		}
 		
-		thrust = thrust*f;
+		thrust = thrust*throttle;
 		
 		// This reassigns from the raw liftVect, so the force grows with liftVect's length. The
 		// normalisation done in Start is not used.
