@@ -34,7 +34,7 @@ public class Propeller1 : MonoBehaviour {
 	public float thrustZero = 6;
 	public float thrustOpt = 9.8f;
 	
-	float f;
+	float throttle;
 	
 	Vector3 localLiftVect;
 	public Vector3 worldLiftVect;
@@ -113,10 +113,10 @@ public class Propeller1 : MonoBehaviour {
 
 		i++;
 		
-		f = ctx.ctl.getAxis(channel);
-		if(reverse)f = -f;
+		throttle = ctx.ctl.getAxis(channel);
+		if(reverse)throttle = -throttle;
 		
-		f = 1 + f;
+		throttle = 1 + throttle;
 
 		worldLiftPos = transform.TransformPoint(localLiftPos);
 		mctx.setPropLevel(worldLiftPos.y);
@@ -129,24 +129,24 @@ public class Propeller1 : MonoBehaviour {
 				float frBound = 0.1f;
 				if(fr > frBound)fr = frBound;
 				fr = 1 - fr/frBound;
-				f = f*fr;
+				throttle = throttle*fr;
 			}
 		}
 		
-		if(ctx.crashFlag > 0) f = 0;
+		if(ctx.crashFlag > 0) throttle = 0;
 		
-		mctx.rpm = f/2;
+		mctx.rpm = throttle/2;
 		
-		// Halving f keeps thrust scaling in the range 0 to 1, where Propeller uses 0 to 2.
-		f = f/2;
+		// Halving throttle keeps thrust scaling in the range 0 to 1, where Propeller uses 0 to 2.
+		throttle = throttle/2;
 		
 		speedVect = mctx.body.velocity;
 		localSpeedVect = transform.InverseTransformDirection(speedVect);
 		speedMS = speedVect.magnitude;
 		speedY = Math.Abs (localSpeedVect.y);
 		
-		optSpeed1 = optSpeed*f;
-		maxSpeed1 = maxSpeed*f;
+		optSpeed1 = optSpeed*throttle;
+		maxSpeed1 = maxSpeed*throttle;
 		
 		//overturn protection
 		if(speedY > 2*maxSpeed1){
@@ -167,7 +167,7 @@ public class Propeller1 : MonoBehaviour {
 			thrust = -thrust*0.5f;
 		}
 		
-		thrust = thrust*f;
+		thrust = thrust*throttle;
 		
 		localLiftVect = liftVect;	
 		localLiftVect = localLiftVect*thrust;
