@@ -293,9 +293,9 @@ public class Airfoil
 		{
 			if (angle<lInd[i]) 
 			{
-				float dx	=lData[i]-lData[i-1];
-				float dy	=lInd[i]-lInd[i-1];
-				float k		=dx/dy;
+				float dCoef	=lData[i]-lData[i-1];
+				float dAngle	=lInd[i]-lInd[i-1];
+				float k		=dCoef/dAngle;
 				res			=lData[i-1]+(angle-lInd[i-1])*k;
 				return res;
 			}
@@ -328,9 +328,9 @@ public class Airfoil
 		{
 			if (angle < lInd[i]) 
 			{
-				float dx	=lData[i]-lData[i-1];
-				float dy	=lInd[i]-lInd[i-1];
-				float k		=dx/dy;
+				float dCoef	=lData[i]-lData[i-1];
+				float dAngle	=lInd[i]-lInd[i-1];
+				float k		=dCoef/dAngle;
 				res=lData[i-1]+(angle-lInd[i-1])*k;
 				return res*sign;
 			}
@@ -370,9 +370,9 @@ public class Airfoil
 		{
 			if (angle<lInd[i]) 
 			{
-				float dx	=lData[i]-lData[i-1];
-				float dy	=lInd[i]-lInd[i-1];
-				float k		=dx/dy;
+				float dCoef	=lData[i]-lData[i-1];
+				float dAngle	=lInd[i]-lInd[i-1];
+				float k		=dCoef/dAngle;
 				res			=lData[i-1]+(angle-lInd[i-1])*k;
 				return res;
 			}
@@ -402,9 +402,9 @@ public class Airfoil
 		{
 			if (angle<lInd[i]) 
 			{
-				float dx	=lData[i]-lData[i-1];
-				float dy	=lInd[i]-lInd[i-1];
-				float k		=dx/dy;
+				float dCoef	=lData[i]-lData[i-1];
+				float dAngle	=lInd[i]-lInd[i-1];
+				float k		=dCoef/dAngle;
 				res			=lData[i-1]+(angle-lInd[i-1])*k;
 				return res;
 			}
@@ -490,9 +490,9 @@ public class Airfoil
 		{
 			if (angle<lInd[i]) 
 			{
-				float dx	=lData[i]-lData[i-1];
-				float dy	=lInd[i]-lInd[i-1];
-				float k		=dx/dy;
+				float dCoef	=lData[i]-lData[i-1];
+				float dAngle	=lInd[i]-lInd[i-1];
+				float k		=dCoef/dAngle;
 				res			=lData[i-1]+(angle-lInd[i-1])*k;
 				return res;
 			}
