@@ -6,8 +6,8 @@ public class WinsockControl : MonoBehaviour {
 	private GameObject windCam;
 	private GameObject gameCam;
 	private GameObject windSock;
-	private Transform rot1;
-	private Transform rot2;
+	private Transform verRot;
+	private Transform horRot;
 	private bool useNewStick;
 	private int k;
 	private Vector3 mpos;
@@ -66,22 +66,22 @@ public class WinsockControl : MonoBehaviour {
 		Quaternion rotation;
 		rotation = Quaternion.LookRotation(-windVect,Vector3.up);
 
-		if(rot1==null){
-			rot1=transform.Find("ver_mov/ver_rot");
+		if(verRot==null){
+			verRot=transform.Find("ver_mov/ver_rot");
 		}
-		if(rot2==null){
-			rot2=transform.Find("ver_mov/ver_rot/hor_mov/hor_rot");
+		if(horRot==null){
+			horRot=transform.Find("ver_mov/ver_rot/hor_mov/hor_rot");
 		}
-		if(rot2!=null){
-			rot2.transform.rotation=rotation;
+		if(horRot!=null){
+			horRot.transform.rotation=rotation;
 		}
 		
 		windVect.y=0;
 		windVect.Normalize();
 		rotation = Quaternion.LookRotation(-windVect,Vector3.up);
 		
-		if(rot1!=null){
-			rot1.transform.rotation=rotation;
+		if(verRot!=null){
+			verRot.transform.rotation=rotation;
 		}
 	}
 }
