@@ -33,7 +33,7 @@ public class PhysicsProp : PhysicsPart {
     private Transform propBladesTg;
     private Transform propDiskTg;
     private Transform propHeadTg;
-    private float legacyPropName;
+    private float legacyGroupIndex;
     private float rotDeg;
     private float rpm;
     private float fdt_;
@@ -158,30 +158,30 @@ public class PhysicsProp : PhysicsPart {
         } else {
             propDampCoef = 0f;
         }
-        legacyPropName = 0f;
+        legacyGroupIndex = 0f;
         if (renderGroupName == "Prop") {
-            legacyPropName = 1f;
+            legacyGroupIndex = 1f;
         }
         if (renderGroupName == "Prop1") {
-            legacyPropName = 2f;
+            legacyGroupIndex = 2f;
         }
         if (renderGroupName == "Prop2") {
-            legacyPropName = 3f;
+            legacyGroupIndex = 3f;
         }
         if (renderGroupName == "Prop3") {
-            legacyPropName = 4f;
+            legacyGroupIndex = 4f;
         }
         if (renderGroupName == "tail") {
-            legacyPropName = 5f;
+            legacyGroupIndex = 5f;
         }
         if (renderGroupName == "tail1") {
-            legacyPropName = 6f;
+            legacyGroupIndex = 6f;
         }
         if (renderGroupName == "rotor") {
-            legacyPropName = 7f;
+            legacyGroupIndex = 7f;
         }
         if (renderGroupName == "rotor1") {
-            legacyPropName = 8f;
+            legacyGroupIndex = 8f;
         }
         af = new Airfoil();
         af.readAirfoils(mctx.appDataPath + mctx.modelDirName + "/", airfoilDataName);
@@ -221,7 +221,7 @@ public class PhysicsProp : PhysicsPart {
             baseName = renderGroupName.Substring(0, renderGroupName.Length - 1);
             suffix = renderGroupName.Substring(renderGroupName.Length - 1);
         }
-        if (!(legacyPropName == 2f || legacyPropName == 3f || legacyPropName == 4f || legacyPropName == 6f || legacyPropName == 8f)) {
+        if (!(legacyGroupIndex == 2f || legacyGroupIndex == 3f || legacyGroupIndex == 4f || legacyGroupIndex == 6f || legacyGroupIndex == 8f)) {
             baseName = renderGroupName;
             suffix = string.Empty;
         }
@@ -264,7 +264,7 @@ public class PhysicsProp : PhysicsPart {
             propTg.transform.localRotation = Quaternion.Euler(0f, rotDeg, 0f);
         }
         Vector3 bladeEuler = new Vector3(0f, rotDeg, 0f);
-        if (legacyPropName >= 5f && legacyPropName <= 6f) {
+        if (legacyGroupIndex >= 5f && legacyGroupIndex <= 6f) {
             bladeEuler = new Vector3(0f, 0f, rotDeg);
         }
         if (propBladesTg != null) {
