@@ -425,7 +425,7 @@ public class PhysicsProp : PhysicsPart {
             propRPM = 0f;
             propMountTorque = 0f;
         }
-        propVelocity = propRPM * 3.1415927f / 30f;
+        propVelocity = propRPM * Mathf.PI / 30f;
         if (propDirection == 0f) {
             propPosition = propPosition - propVelocity * fdt;
         } else {
@@ -451,7 +451,7 @@ public class PhysicsProp : PhysicsPart {
     }
 
     internal static float computeEnergyJ1(float k, float mass, float diam, float rpm) {
-        float angVel = rpm / 60f * 2f * 3.1415927f;
+        float angVel = rpm / 60f * 2f * Mathf.PI;
         float mi = computeMI(k, mass, diam);
         float energy = 0.5f * mi * angVel * angVel;
         return energy;
@@ -626,7 +626,7 @@ public class PhysicsProp : PhysicsPart {
     public virtual void applyGyroPrecForces(float degSecLimit, float gyroForceMax) {
         float gyroForce = gyroForceMax * (propRPM / propMaxRPM);
         float angVel = mctx.localAngularVelocity.z;
-        angVel = angVel / 3.1415927f * 180f;
+        angVel = angVel / Mathf.PI * 180f;
         if (angVel > degSecLimit) {
             angVel = degSecLimit * 0f;
         }
@@ -641,7 +641,7 @@ public class PhysicsProp : PhysicsPart {
         Vector3 force2 = new Vector3(0f, angVel, 0f);
         mctx.body.AddForceAtPosition(transform.TransformDirection(force2), transform.TransformPoint(pos2));
         angVel = mctx.localAngularVelocity.y;
-        angVel = angVel / 3.1415927f * 180f;
+        angVel = angVel / Mathf.PI * 180f;
         if (angVel > degSecLimit) {
             angVel = degSecLimit;
         }
@@ -698,7 +698,7 @@ public class PhysicsProp : PhysicsPart {
     public virtual void applyGyroStabForces(float degSecLimit, float gyroForceMax) {
         float gyroForce = gyroForceMax * (propRPM / propMaxRPM);
         float angVel = mctx.localAngularVelocity.z;
-        angVel = angVel / 3.1415927f * 180f;
+        angVel = angVel / Mathf.PI * 180f;
         if (angVel > degSecLimit) {
             angVel = degSecLimit * 0f;
         }
@@ -713,7 +713,7 @@ public class PhysicsProp : PhysicsPart {
         Vector3 force2 = new Vector3(0f, angVel, 0f);
         mctx.body.AddForceAtPosition(transform.TransformDirection(force2), transform.TransformPoint(pos2));
         angVel = mctx.localAngularVelocity.y;
-        angVel = angVel / 3.1415927f * 180f;
+        angVel = angVel / Mathf.PI * 180f;
         if (angVel > degSecLimit) {
             angVel = degSecLimit;
         }
