@@ -33,7 +33,7 @@ public class PhysicsProp : PhysicsPart {
     private Transform propBladesTg;
     private Transform propDiskTg;
     private Transform propHeadTg;
-    private float legacyPropName;
+    private float legacyGroupIndex;
     private float rotDeg;
     private float rpm;
     private float fdt_;
@@ -158,30 +158,30 @@ public class PhysicsProp : PhysicsPart {
         } else {
             propDampCoef = 0f;
         }
-        legacyPropName = 0f;
+        legacyGroupIndex = 0f;
         if (renderGroupName == "Prop") {
-            legacyPropName = 1f;
+            legacyGroupIndex = 1f;
         }
         if (renderGroupName == "Prop1") {
-            legacyPropName = 2f;
+            legacyGroupIndex = 2f;
         }
         if (renderGroupName == "Prop2") {
-            legacyPropName = 3f;
+            legacyGroupIndex = 3f;
         }
         if (renderGroupName == "Prop3") {
-            legacyPropName = 4f;
+            legacyGroupIndex = 4f;
         }
         if (renderGroupName == "tail") {
-            legacyPropName = 5f;
+            legacyGroupIndex = 5f;
         }
         if (renderGroupName == "tail1") {
-            legacyPropName = 6f;
+            legacyGroupIndex = 6f;
         }
         if (renderGroupName == "rotor") {
-            legacyPropName = 7f;
+            legacyGroupIndex = 7f;
         }
         if (renderGroupName == "rotor1") {
-            legacyPropName = 8f;
+            legacyGroupIndex = 8f;
         }
         af = new Airfoil();
         af.readAirfoils(mctx.appDataPath + mctx.modelDirName + "/", airfoilDataName);
@@ -207,7 +207,7 @@ public class PhysicsProp : PhysicsPart {
                 if (debug == 1f) {
                     Debug.Log("PhysicsProp: findGearBoxPart: FOUND! name=" + name + " " + type + " cpart name,type=" + parts[i].name + " " + parts[i].type);
                 }
-                controllingPartGearBox = (GearBoxInterface)(object)parts[i];
+                controllingPartGearBox = (GearBoxInterface)parts[i];
             } else if (debug == 1f) {
                 Debug.Log("PhysicsProp: findGearBoxPart: look at  name=" + name + " " + type + " cpart name,type=" + parts[i].name + " " + parts[i].type);
             }
@@ -221,7 +221,7 @@ public class PhysicsProp : PhysicsPart {
             baseName = renderGroupName.Substring(0, renderGroupName.Length - 1);
             suffix = renderGroupName.Substring(renderGroupName.Length - 1);
         }
-        if (!(legacyPropName == 2f || legacyPropName == 3f || legacyPropName == 4f || legacyPropName == 6f || legacyPropName == 8f)) {
+        if (!(legacyGroupIndex == 2f || legacyGroupIndex == 3f || legacyGroupIndex == 4f || legacyGroupIndex == 6f || legacyGroupIndex == 8f)) {
             baseName = renderGroupName;
             suffix = string.Empty;
         }
@@ -264,7 +264,7 @@ public class PhysicsProp : PhysicsPart {
             propTg.transform.localRotation = Quaternion.Euler(0f, rotDeg, 0f);
         }
         Vector3 bladeEuler = new Vector3(0f, rotDeg, 0f);
-        if (legacyPropName >= 5f && legacyPropName <= 6f) {
+        if (legacyGroupIndex >= 5f && legacyGroupIndex <= 6f) {
             bladeEuler = new Vector3(0f, 0f, rotDeg);
         }
         if (propBladesTg != null) {
@@ -425,7 +425,7 @@ public class PhysicsProp : PhysicsPart {
             propRPM = 0f;
             propMountTorque = 0f;
         }
-        propVelocity = propRPM * 3.1415927f / 30f;
+        propVelocity = propRPM * Mathf.PI / 30f;
         if (propDirection == 0f) {
             propPosition = propPosition - propVelocity * fdt;
         } else {
@@ -451,7 +451,7 @@ public class PhysicsProp : PhysicsPart {
     }
 
     internal static float computeEnergyJ1(float k, float mass, float diam, float rpm) {
-        float angVel = rpm / 60f * 2f * 3.1415927f;
+        float angVel = rpm / 60f * 2f * Mathf.PI;
         float mi = computeMI(k, mass, diam);
         float energy = 0.5f * mi * angVel * angVel;
         return energy;
@@ -626,7 +626,7 @@ public class PhysicsProp : PhysicsPart {
     public virtual void applyGyroPrecForces(float degSecLimit, float gyroForceMax) {
         float gyroForce = gyroForceMax * (propRPM / propMaxRPM);
         float angVel = mctx.localAngularVelocity.z;
-        angVel = angVel / 3.1415927f * 180f;
+        angVel = angVel / Mathf.PI * 180f;
         if (angVel > degSecLimit) {
             angVel = degSecLimit * 0f;
         }
@@ -641,7 +641,7 @@ public class PhysicsProp : PhysicsPart {
         Vector3 force2 = new Vector3(0f, angVel, 0f);
         mctx.body.AddForceAtPosition(transform.TransformDirection(force2), transform.TransformPoint(pos2));
         angVel = mctx.localAngularVelocity.y;
-        angVel = angVel / 3.1415927f * 180f;
+        angVel = angVel / Mathf.PI * 180f;
         if (angVel > degSecLimit) {
             angVel = degSecLimit;
         }
@@ -698,7 +698,7 @@ public class PhysicsProp : PhysicsPart {
     public virtual void applyGyroStabForces(float degSecLimit, float gyroForceMax) {
         float gyroForce = gyroForceMax * (propRPM / propMaxRPM);
         float angVel = mctx.localAngularVelocity.z;
-        angVel = angVel / 3.1415927f * 180f;
+        angVel = angVel / Mathf.PI * 180f;
         if (angVel > degSecLimit) {
             angVel = degSecLimit * 0f;
         }
@@ -713,7 +713,7 @@ public class PhysicsProp : PhysicsPart {
         Vector3 force2 = new Vector3(0f, angVel, 0f);
         mctx.body.AddForceAtPosition(transform.TransformDirection(force2), transform.TransformPoint(pos2));
         angVel = mctx.localAngularVelocity.y;
-        angVel = angVel / 3.1415927f * 180f;
+        angVel = angVel / Mathf.PI * 180f;
         if (angVel > degSecLimit) {
             angVel = degSecLimit;
         }

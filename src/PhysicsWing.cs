@@ -91,7 +91,7 @@ public class PhysicsWing : PhysicsPart
 	float propWashDistanceCoef = 0.4f;
 	float rotSpeedLimit = 10f;
 	bool retracted = false;
-	GameObject wheel = null; 
+	GameObject wheelObject = null; 
 	float wcr = 0;
 	GameObject wgo = null;
 	WheelCollider wc = null;
@@ -133,52 +133,52 @@ public class PhysicsWing : PhysicsPart
 	{
 		if (advanced == 2 && jointCreate == 1 && jointCreateAxis > 0)
 		{
-			string s = jointAttachToName + "_rot";
-			Transform bt = transform.root.gameObject.transform.Find("body");
-			if (bt == null)
+			string attachName = jointAttachToName + "_rot";
+			Transform bodyTr = transform.root.gameObject.transform.Find("body");
+			if (bodyTr == null)
 			{
 				Debug.Log("body object not found");
 				return;
 			}
-			Transform c1 = findChild(bt, s);
-			if (c1 == null)
+			Transform bodyAttach = findChild(bodyTr, attachName);
+			if (bodyAttach == null)
 				return;
-			string mn = transform.parent.parent.name;
-			Transform c2 = findChild(bt, mn);
-			if (c2 == null)
+			string partName = transform.parent.parent.name;
+			Transform partTr = findChild(bodyTr, partName);
+			if (partTr == null)
 				return;
-			if (c2 != null)
-				c2.parent = c1;
-			Transform c3 = c2.GetChild(0).GetChild(0);
-			wheel = c3.gameObject;
-			wcr = c3.collider.bounds.extents.x;
-			if (wcr < c3.collider.bounds.extents.y)
-				wcr = c3.collider.bounds.extents.y;
-			if (wcr < c3.collider.bounds.extents.z)
-				wcr = c3.collider.bounds.extents.z;
-			MeshCollider[] mcs = wheel.GetComponents<MeshCollider>();
+			if (partTr != null)
+				partTr.parent = bodyAttach;
+			Transform wheelTr = partTr.GetChild(0).GetChild(0);
+			wheelObject = wheelTr.gameObject;
+			wcr = wheelTr.collider.bounds.extents.x;
+			if (wcr < wheelTr.collider.bounds.extents.y)
+				wcr = wheelTr.collider.bounds.extents.y;
+			if (wcr < wheelTr.collider.bounds.extents.z)
+				wcr = wheelTr.collider.bounds.extents.z;
+			MeshCollider[] mcs = wheelObject.GetComponents<MeshCollider>();
 			for (int i = 0; i < mcs.Length; i++)
 			{
 				Destroy(mcs[i]);
 			}
-			Transform bm = transform.root.gameObject.transform.Find("fmodel");
-			if (bm == null)
+			Transform fmodelTr = transform.root.gameObject.transform.Find("fmodel");
+			if (fmodelTr == null)
 				return;
-			Transform c11 = findChild(bm, s);
-			if (c11 == null)
+			Transform fmodelAttach = findChild(fmodelTr, attachName);
+			if (fmodelAttach == null)
 				return;
-			transform.parent.parent.parent = c11;
-			bool b = false;
-            if (mn.IndexOf("Wheel") >= 0)
-				b = true;
-            if (mn.IndexOf("wheel") >= 0)
-				b = true;
-			if (!b)
+			transform.parent.parent.parent = fmodelAttach;
+			bool isWheel = false;
+            if (partName.IndexOf("Wheel") >= 0)
+				isWheel = true;
+            if (partName.IndexOf("wheel") >= 0)
+				isWheel = true;
+			if (!isWheel)
 				return;
 			wgo = new GameObject();
 			wgo.name = transform.name + "-col";
-			wgo.transform.position = c3.position;
-			wgo.transform.rotation = c3.rotation;
+			wgo.transform.position = wheelTr.position;
+			wgo.transform.rotation = wheelTr.rotation;
 			wgo.transform.parent = transform;
 			wgo.transform.localEulerAngles = new Vector3(0f, 90f, 0f);
 			wc = wgo.AddComponent<WheelCollider>();
@@ -240,9 +240,9 @@ public class PhysicsWing : PhysicsPart
 		if (wc == null)
 			return;
 		WheelCollider wheel = wc;
-		if (this.wheel == null)
+		if (this.wheelObject == null)
 			return;
-		Transform visualWheel = this.wheel.transform;
+		Transform visualWheel = this.wheelObject.transform;
 		GameObject obj;
 		if (wheelSuspParent == 1)
 			obj = visualWheel.transform.parent.parent.parent.gameObject;
@@ -280,33 +280,33 @@ public class PhysicsWing : PhysicsPart
 			return;
 		if (gs == null)
 			return;
-		int i1 = gs.test();
-		Vector3 v1 = mctx.body.velocity;
-		float y = v1.y;
-		v1.y = 0;
-		float sp1 = v1.magnitude;
-		float ws1 = wheelSpring;
-		float wd1 = wheelSpring;
-		float ws2 = 4f;
-		float wd2 = wheelDamping;
-		float ws3 = 0f;
-		float wd3 = wheelSpringCompressCoef;
-		float wd4 = 0.05f;
-		float wd5 = wheelBraking;
-		float wd6 = 1f;
-		if (sp1 < wd6)
+		int groundHits = gs.test();
+		Vector3 groundVelocity = mctx.body.velocity;
+		float y = groundVelocity.y;
+		groundVelocity.y = 0;
+		float groundSpeed = groundVelocity.magnitude;
+		float springAtRest = wheelSpring;
+		float springRolling = wheelSpring;
+		float damperAtRest = 4f;
+		float damperRolling = wheelDamping;
+		float targetAtRest = 0f;
+		float targetRolling = wheelSpringCompressCoef;
+		float brakeAtRest = 0.05f;
+		float brakeRolling = wheelBraking;
+		float rollingSpeed = 1f;
+		if (groundSpeed < rollingSpeed)
 		{
-			wcJS.spring = getVal(sp1, 0, wd6, ws1, wd1);
-			wcJS.damper = getVal(sp1, 0, wd6, ws2, wd2);
-			wcJS.targetPosition = getVal(sp1, 0, wd6, ws3, wd3);
-			wc.brakeTorque = getVal(sp1, 0, wd6, wd4, wd5);
+			wcJS.spring = getVal(groundSpeed, 0, rollingSpeed, springAtRest, springRolling);
+			wcJS.damper = getVal(groundSpeed, 0, rollingSpeed, damperAtRest, damperRolling);
+			wcJS.targetPosition = getVal(groundSpeed, 0, rollingSpeed, targetAtRest, targetRolling);
+			wc.brakeTorque = getVal(groundSpeed, 0, rollingSpeed, brakeAtRest, brakeRolling);
 		}
 		else
 		{
-			wcJS.spring = wd1;
-			wcJS.damper = wd2;
-			wcJS.targetPosition = wd3;
-			wc.brakeTorque = wd5;
+			wcJS.spring = springRolling;
+			wcJS.damper = damperRolling;
+			wcJS.targetPosition = targetRolling;
+			wc.brakeTorque = brakeRolling;
 		}
 		float throttle = mctx.curThrot;
 		float throttLimit = 0.3f;
@@ -479,7 +479,7 @@ public class PhysicsWing : PhysicsPart
 			windVect = mctx.getWind().getWindVect(pt);
 		if ((thrustWash != null) && isAttached())
 		{
-			float k1 = 0.4f * propWashCoef;
+			float washFactor = 0.4f * propWashCoef;
 			if (propWashDistanceCoef != 0)
 			{
 				Vector3 relVect = worldSpeedVect - mctx.body.velocity;
@@ -487,13 +487,13 @@ public class PhysicsWing : PhysicsPart
 					propWashDistanceCoef = 0.0001f;
 				if (propWashDistanceCoef > 20f)
 					propWashDistanceCoef = 20f;
-				float range1 = rotSpeedLimit * propWashDistanceCoef;
-				float im = relVect.magnitude;
-				if (im > range1)
-					im = range1;
-				k1 =  k1 * (1f - im/range1);
+				float washSpeedRange = rotSpeedLimit * propWashDistanceCoef;
+				float relSpeed = relVect.magnitude;
+				if (relSpeed > washSpeedRange)
+					relSpeed = washSpeedRange;
+				washFactor =  washFactor * (1f - relSpeed/washSpeedRange);
 			}
-			windVect = windVect + thrustWash.getWorldPropWashVect() * k1;
+			windVect = windVect + thrustWash.getWorldPropWashVect() * washFactor;
 		}
 		float deltaTime = Time.deltaTime;
 		if (deltaTime <0.01f)
@@ -510,10 +510,10 @@ public class PhysicsWing : PhysicsPart
 		localSpeedVectNorml = localSpeedVect;
 		localSpeedVectNorml.Normalize();
 		alfaDeg = -(float) Math.Asin(localSpeedVectNorml.y)/oneDeg;
-		float ff = localSpeedVect.z;
+		float flowAxis = localSpeedVect.z;
 		if (Math.Abs(localSpeedVect.x) > Math.Abs(localSpeedVect.z))
-			ff = localSpeedVect.x;
-		if (Math.Sign(ff) < 0)
+			flowAxis = localSpeedVect.x;
+		if (Math.Sign(flowAxis) < 0)
 		{
 			if (alfaDeg > 0)
 				alfaDeg = 90 + (90 - alfaDeg);
@@ -532,20 +532,18 @@ public class PhysicsWing : PhysicsPart
 
 		if (debug == 2)
 			Debug.Log("attackAngle=" + attackAngle + " alfa90=" + alfa90 + "     " + i);
-		float alfaCoefX = 1f - (float) Math.Abs(alfa90)/90f;
+		float alfaCoefX = 1f - Math.Abs(alfa90)/90f;
 		float alfaCoefZ = alfaCoefX;
 		if (liftPosXLocked == 1)
 			alfaCoefX = 1;
 		if (liftPosZLocked == 1)
 			alfaCoefZ = 1;
-		float cx = liftPosXCoef;
-		float cz = liftPosZCoef;
 		localLiftPos = new Vector3(localSpeedVectNorml.x, 0, localSpeedVectNorml.z);
 		localLiftPos.Normalize();
-		Vector3 v1 = localLiftPos;
-		localLiftPos.x = -localLiftPos.x * lX * alfaCoefX * cx + centerMove.x;
+		Vector3 flowDirXZ = localLiftPos;
+		localLiftPos.x = -localLiftPos.x * lX * alfaCoefX * liftPosXCoef + centerMove.x;
 		localLiftPos.y = 0;
-		localLiftPos.z = -localLiftPos.z * lZ * alfaCoefZ * cz + centerMove.z;
+		localLiftPos.z = -localLiftPos.z * lZ * alfaCoefZ * liftPosZCoef + centerMove.z;
 		if (debug == 2)
 			Debug.Log("centerMove.x=" + centerMove.x + " centerMove.z=" + centerMove.z + " lX=" + lX + " lZ=" + lZ + " alfaCoefX=" + alfaCoefX);
 
@@ -583,24 +581,24 @@ public class PhysicsWing : PhysicsPart
 		{
 			if (sideBlocked == 1)
 			{
-				if (v1.z > 0)
+				if (flowDirXZ.z > 0)
 				{
-					lift = lift * (1f - v1.z);
-					drag = drag * (1f - v1.z);
+					lift = lift * (1f - flowDirXZ.z);
+					drag = drag * (1f - flowDirXZ.z);
 				}
 			}
 			else if (sideBlocked == 2)
 			{
-				if (v1.z < 0)
+				if (flowDirXZ.z < 0)
 				{
-					lift = lift * (1f + v1.z);
-					drag = drag * (1f + v1.z);
+					lift = lift * (1f + flowDirXZ.z);
+					drag = drag * (1f + flowDirXZ.z);
 				}
 			}
 			else
 			{
-				lift = lift * (1f - Math.Abs(v1.z));
-				drag = drag * (1f - Math.Abs(v1.z));
+				lift = lift * (1f - Math.Abs(flowDirXZ.z));
+				drag = drag * (1f - Math.Abs(flowDirXZ.z));
 			}
 		}
 		if ((Math.Abs(alfa90) < 89.99f) && (Math.Abs(alfa90) > 0.01f))
