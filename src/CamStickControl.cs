@@ -121,7 +121,7 @@ public class CamStickControl : MonoBehaviour
     {
       cls.camera.enabled = false;
     }
-    if(ctx.camMode == 4F)
+    if(ctx.camMode == Context.CM_OBJECT1)
     {
       if(cls != null)
       {
