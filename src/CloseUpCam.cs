@@ -31,7 +31,7 @@ public class CloseUpCam : MonoBehaviour {
 
 		camera.farClipPlane=1000;
 		if(ctx.mobj!=null) {
-			if(ctx.camMode!=4) {
+			if(ctx.camMode!=Context.CM_OBJECT1) {
 
 			Vector3 wpos=ctx.mobj.transform.position;
 
