@@ -14,7 +14,7 @@ public class CamStickControl : MonoBehaviour
   private GameObject rs;
   private GameObject lsb;
   private GameObject rsb;
-  private GameObject cls;
+  private GameObject closeUpCam;
   private GameObject camLJS;
   private GameObject camRJS;
   private Transform rot1;
@@ -44,7 +44,7 @@ public class CamStickControl : MonoBehaviour
     rs = GameObject.Find("RStick");
     lsb = GameObject.Find("LStickBase");
     rsb = GameObject.Find("RStickBase");
-    cls = GameObject.Find("CloseUpCam");
+    closeUpCam = GameObject.Find("CloseUpCam");
     camLJS = GameObject.Find("CamLJS");
     camRJS = GameObject.Find("CamRJS");
     // Seeding fps at 100 keeps Update from switching to textures until something lowers ctx.fps.
@@ -100,16 +100,16 @@ public class CamStickControl : MonoBehaviour
         lsb.guiTexture.enabled = false;
         rsb.guiTexture.enabled = false;
         camera.enabled = true;
-        cls.camera.enabled = true;
+        closeUpCam.camera.enabled = true;
         if(ctx.showCloseCam == false)
         {
-          cls.camera.enabled = false;
+          closeUpCam.camera.enabled = false;
         }
       }
       else
       {
         camera.enabled = false;
-        cls.camera.enabled = false;
+        closeUpCam.camera.enabled = false;
         ls.guiTexture.enabled = true;
         rs.guiTexture.enabled = true;
         lsb.guiTexture.enabled = true;
@@ -119,13 +119,13 @@ public class CamStickControl : MonoBehaviour
     // Boats and cars never get the close-up camera, whatever was chosen above.
     if((ctx.mType == Context.M_BOAT) || (ctx.mType == Context.M_CAR))
     {
-      cls.camera.enabled = false;
+      closeUpCam.camera.enabled = false;
     }
     if(ctx.camMode == Context.CM_OBJECT1)
     {
-      if(cls != null)
+      if(closeUpCam != null)
       {
-        cls.camera.enabled = false;
+        closeUpCam.camera.enabled = false;
       }
       if(ctx.mobj != null)
       {
