@@ -35,11 +35,11 @@ public class CloseUpCam : MonoBehaviour {
 
 			Vector3 wpos=ctx.mobj.transform.position;
 
-			float dd=wpos.magnitude;
+			float modelDist=wpos.magnitude;
 
 			
-			if(dd>20) {
-				camera.nearClipPlane=dd-10;
+			if(modelDist>20) {
+				camera.nearClipPlane=modelDist-10;
 			} else {
 				camera.nearClipPlane=1;
 			}
