@@ -73,8 +73,8 @@ public class LookAtCamera : MonoBehaviour
 			}
 		} else {
 			light.active = false;
-			float twice = 0.95f * camera.farClipPlane;
-            sky.transform.localScale = new Vector3(twice, twice, twice);
+			float skyScale = 0.95f * camera.farClipPlane;
+            sky.transform.localScale = new Vector3(skyScale, skyScale, skyScale);
             sky.transform.position = transform.position;
 		}
 	}
