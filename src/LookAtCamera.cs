@@ -405,15 +405,15 @@ public class LookAtCamera : MonoBehaviour
 			
 			// size of grass background is based on height of
 			// player object
-				float dist4 = mpos.y;
-                if (dist4 < 10)
+				float floorScale = mpos.y;
+                if (floorScale < 10)
                 {
-                    dist4 = 10;
+                    floorScale = 10;
                 }
-                dist4 = dist4 / 10;
+                floorScale = floorScale / 10;
 			if (floor != null)
 				{
-                floor.transform.localScale = new Vector3(dist4, 1, dist4);
+                floor.transform.localScale = new Vector3(floorScale, 1, floorScale);
 				}
 			
 			if (chaseMode == 1) {
