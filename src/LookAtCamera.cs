@@ -28,7 +28,7 @@ public class LookAtCamera : MonoBehaviour
 	private Vector3 pos1, pos2, pos3;
 	private Vector3 mpos, mposFollow, mposFollow1, mposLookAt, mposLookAt1;
 	
-	private int range1;
+	private int floorSection;
 	private float oldX, oldZ;
 	private float savedY;
 	private float seeOnce;
@@ -379,9 +379,9 @@ public class LookAtCamera : MonoBehaviour
 			float range = transform.localPosition.magnitude;
 			
 			range = range / 100; // 100=sections
-			int range1a = (int)(range);
-			if (range1a != range1) {
-				range1 = range1a;
+			int section = (int)(range);
+			if (section != floorSection) {
+				floorSection = section;
 				
 				if (floor != null)
 				{
