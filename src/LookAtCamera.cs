@@ -370,7 +370,7 @@ public class LookAtCamera : MonoBehaviour
 			
 			mposFollow1 = tp1 + mpos;
 			
-			float chaseDist1 = 0;
+			float catchUpSpeed = 0;
 			float dist1 = 0;
 			float dist2 = 0;
 			float distNear = 5;
@@ -421,12 +421,12 @@ public class LookAtCamera : MonoBehaviour
 					closeCam.camera.enabled = false;
 				}
 				if (dist2 > chaseDist) {
-					chaseDist1 = (chaseSpeed * (dist2 - chaseDist));
+					catchUpSpeed = (chaseSpeed * (dist2 - chaseDist));
 					
 					pos2.Normalize();
-					pos2.x = pos2.x * chaseDist1 * Time.deltaTime;
-					pos2.y = pos2.y * chaseDist1 * Time.deltaTime;
-					pos2.z = pos2.z * chaseDist1 * Time.deltaTime;
+					pos2.x = pos2.x * catchUpSpeed * Time.deltaTime;
+					pos2.y = pos2.y * catchUpSpeed * Time.deltaTime;
+					pos2.z = pos2.z * catchUpSpeed * Time.deltaTime;
 					
 					pos1 = transform.localPosition;
 					pos1.x = pos1.x + pos2.x;
