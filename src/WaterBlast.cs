@@ -56,33 +56,33 @@ public class WaterBlast : MonoBehaviour
 		}
 		// Maps the axis from -1..1 to 0..1, so -1 gives 0 and 0 gives 0.5.
 		axis = (axis + 1f) / 2f;
-		float num = this.ctx.fps1;
-		if (num > 60f)
+		float fpsFactor = this.ctx.fps1;
+		if (fpsFactor > 60f)
 		{
-			num = 60f;
+			fpsFactor = 60f;
 		}
 		// This frame-rate factor is capped at 1; 30 fps gives 0.5.
-		num /= 60f;
+		fpsFactor /= 60f;
 		if (this.mode == 0f)
 		{
-			this.maxEmission = this.maxEmission1 * num;
-			this.maxEnergy = this.maxEnergy1 * num;
-			this.maxVelocity = this.maxVelocity1 * num;
+			this.maxEmission = this.maxEmission1 * fpsFactor;
+			this.maxEnergy = this.maxEnergy1 * fpsFactor;
+			this.maxVelocity = this.maxVelocity1 * fpsFactor;
 			if (this.mctx.getMType() == Context.M_BOAT)
 			{
 				// The propeller's height above the water, capped at 0.1, fades the spray to zero,
 				// so a height of 0.05 gives a factor of 0.5. At or below the water the axis is
 				// unchanged.
-				num = this.mctx.getPropLevel() - this.mctx.getWaterLevel();
-				if (num > 0f)
+				float propHeight = this.mctx.getPropLevel() - this.mctx.getWaterLevel();
+				if (propHeight > 0f)
 				{
-					float num2 = 0.1f;
-					if (num > num2)
+					float fadeHeight = 0.1f;
+					if (propHeight > fadeHeight)
 					{
-						num = num2;
+						propHeight = fadeHeight;
 					}
-					num = 1f - num / num2;
-					axis *= num;
+					float fade = 1f - propHeight / fadeHeight;
+					axis *= fade;
 				}
 			}
 			this.pa.force = new Vector3(0f, -1.81f, 0f);
@@ -104,16 +104,16 @@ public class WaterBlast : MonoBehaviour
 		}
 		if (this.mode == 1f)
 		{
-			this.maxEmission = this.maxEmission2 * num;
-			this.maxEnergy = this.maxEnergy2 * num;
-			this.maxVelocity = this.maxVelocity2 * num;
-			float num3 = this.mctx.body.velocity.magnitude;
-			float num4 = 5f;
-			if (num3 > num4)
+			this.maxEmission = this.maxEmission2 * fpsFactor;
+			this.maxEnergy = this.maxEnergy2 * fpsFactor;
+			this.maxVelocity = this.maxVelocity2 * fpsFactor;
+			float speed = this.mctx.body.velocity.magnitude;
+			float maxSpeed = 5f;
+			if (speed > maxSpeed)
 			{
-				num3 = num4;
+				speed = maxSpeed;
 			}
-			if (num3 > 0.1f)
+			if (speed > 0.1f)
 			{
 				this.pe.emit = true;
 			}
@@ -123,8 +123,8 @@ public class WaterBlast : MonoBehaviour
 			}
 			// The energy factor falls from 2 at rest to 1 at speed 5 or more. The throttle test
 			// below overrides the speed-based emit choice.
-			num3 = 1f - (num3 - 5f) / num4;
-			this.pe.maxEnergy = this.maxEnergy * num3;
+			float energyFactor = 1f - (speed - 5f) / maxSpeed;
+			this.pe.maxEnergy = this.maxEnergy * energyFactor;
 			this.pe.maxEmission = this.maxEmission * axis;
 			this.pe.localVelocity = new Vector3(0f, 0f, 0f);
 			if (axis > 0.1f)
