@@ -244,7 +244,7 @@ public class WaterSurface : MonoBehaviour {
 		localDragVect=localSpeedVect;
 		// Coeficient that reduces lift and lift posX coefficient
 		// to zero at 90, -90 and 180 degrees.
-		float liftPosXAttackCoef=(float)(1-Math.Abs((float)alfa90/90));
+		float liftPosXAttackCoef=1-Math.Abs(alfa90/90);
 		// Same for liftPosZ
 		float liftPosZAttackCoef=liftPosXAttackCoef;
 		if(liftPosXLocked==1) {
@@ -356,7 +356,7 @@ public class WaterSurface : MonoBehaviour {
 		localDragVect=localSpeedVect;
 		// Coeficient that reduces lift and lift posX coefficient
 		// to zero at 90, -90 and 180 degrees.
-		float liftPosXAttackCoef=(float)(1-Math.Abs((float)alfa90/90));
+		float liftPosXAttackCoef=1-Math.Abs(alfa90/90);
 		// Same for liftPosZ
 		float liftPosZAttackCoef=liftPosXAttackCoef;
 		if(liftPosXLocked==1) {
