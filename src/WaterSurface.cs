@@ -254,14 +254,11 @@ public class WaterSurface : MonoBehaviour {
 			liftPosZAttackCoef=1;
 		}
 		
-		float locLiftCoefX=liftPosXCoef;
-		float localLiftCoefZ=liftPosZCoef;
-		
 		localLiftPos=new Vector3(localSpeedVectNorml.x,0,localSpeedVectNorml.z);
 		localLiftPos.Normalize();
-		localLiftPos.x=-localLiftPos.x*lX*liftPosXAttackCoef*locLiftCoefX+centerMove.x;
+		localLiftPos.x=-localLiftPos.x*lX*liftPosXAttackCoef*liftPosXCoef+centerMove.x;
 		localLiftPos.y=0;
-		localLiftPos.z=-localLiftPos.z*lZ*liftPosZAttackCoef*localLiftCoefZ+centerMove.z;
+		localLiftPos.z=-localLiftPos.z*lZ*liftPosZAttackCoef*liftPosZCoef+centerMove.z;
 		
 		float li=getLiftCoefV4(attackAngle);
 		
@@ -367,14 +364,11 @@ public class WaterSurface : MonoBehaviour {
 		}
 
 		//calc lift mult coef
-		float locLiftCoefX=liftPosXCoef;
-		float localLiftCoefZ=liftPosZCoef;
-		
 		localLiftPos=new Vector3(localSpeedVectNorml.x,0,localSpeedVectNorml.z);
 		localLiftPos.Normalize();
-		localLiftPos.x=-localLiftPos.x*lX*liftPosXAttackCoef*locLiftCoefX+centerMove.x;
+		localLiftPos.x=-localLiftPos.x*lX*liftPosXAttackCoef*liftPosXCoef+centerMove.x;
 		localLiftPos.y=0;
-		localLiftPos.z=-localLiftPos.z*lZ*liftPosZAttackCoef*localLiftCoefZ+centerMove.z;
+		localLiftPos.z=-localLiftPos.z*lZ*liftPosZAttackCoef*liftPosZCoef+centerMove.z;
 		
 		float li=getLiftCoefV4(attackAngle);
 		float dr=getDragCoefV4(attackAngle);
