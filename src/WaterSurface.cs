@@ -79,7 +79,7 @@ public class WaterSurface : MonoBehaviour {
 	int vnum=100;
 	Vector3 pt;
 	ModelContext mctx;
-	int i;
+	int stepCount;
 	Vector3 worldSpeedVect;
 	Vector3 windVect=new Vector3();
 	Vector3 localSpeedVect;
@@ -130,7 +130,7 @@ public class WaterSurface : MonoBehaviour {
 		if(mctx==null) {
 			return;
 		}
-		i++;
+		stepCount++;
 		// The propeller is looked up by name every step, so one that appears later is picked up;
 		// if the lookup fails, the previously found prop is kept.
 		propObject=GameObject.Find(propObjectName);
@@ -139,7 +139,7 @@ public class WaterSurface : MonoBehaviour {
 		}
 		if(prop==null) {
 			if(Context.debugFlag) {
-				Debug.Log("name "+gameObject.name+" prop is null !!!"+i);
+				Debug.Log("name "+gameObject.name+" prop is null !!!"+stepCount);
 			}
 		}
 		// Order matters: updateForces sets pt, which updatePropForces reads to decide whether the
