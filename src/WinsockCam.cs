@@ -14,7 +14,7 @@ public class WinsockCam : MonoBehaviour
 	private Transform target;
 	private Transform rot1;
 	private Transform rot2;
-	private bool useNewStick;
+	private bool fastEnough;
 	private int k;
 	private Vector3 mpos;
 
@@ -35,7 +35,7 @@ public class WinsockCam : MonoBehaviour
 		// we turn off and on the camera depending on FPS
 		ctx.fps = 100;
 		ctx.timeleft = 0;
-		useNewStick = true;
+		fastEnough = true;
 	}
 
 	void Update()
@@ -44,8 +44,8 @@ public class WinsockCam : MonoBehaviour
 		if (ctx == null)
 			return;
 		if (ctx.fps <= 23) 
-			useNewStick = false;
-		if (useNewStick) {
+			fastEnough = false;
+		if (fastEnough) {
 			camera.enabled = true;
 			if (!ctx.showWindsock)
 				camera.enabled = false;
