@@ -70,9 +70,9 @@ public class WinsockCam : MonoBehaviour
         if(windSock != null)
 		{
             if (target != null) {
-	        Vector3 o = target.transform.localPosition;
-		o = target.transform.parent.TransformPoint(o);
-   	    	transform.LookAt(o);
+	        Vector3 armPos = target.transform.localPosition;
+		armPos = target.transform.parent.TransformPoint(armPos);
+   	    	transform.LookAt(armPos);
             }
             else
                 transform.LookAt(windSock.transform.localPosition);
