@@ -60,8 +60,8 @@ public class WinsockCam : MonoBehaviour
 		if (!camera.enabled) { 
 			return;
 		}
-		float aspect = ((float)Screen.width / (float)Screen.height);
-		float invAspect= ((float)Screen.height / (float)Screen.width);
+		float aspect = ((float)Screen.width / Screen.height);
+		float invAspect= ((float)Screen.height / Screen.width);
 		camera.aspect = 1.0f; 
 		float len = 0.3f * invAspect;
 		camera.rect = new Rect(0.43f - len, 0.0f, len, len * aspect); 
