@@ -35,9 +35,7 @@ public class ShowFPS : MonoBehaviour
 		{
 			// display two fractional digits 
 			float fps = accum/frames;
-			string format = System.String.Format("{0:F2} FPS",fps);
-
-			GetComponent<GUIText>().text = format ;
+			GetComponent<GUIText>().text = System.String.Format("{0:F2} FPS",fps) ;
 			
 			if(fps < 10)
 				GetComponent<GUIText>().material.color = Color.red;
