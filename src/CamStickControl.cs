@@ -149,17 +149,17 @@ public class CamStickControl : MonoBehaviour
     // For 1600x900 the size is 0.16875, and the rect is 0.16875 by 0.3, which is 270x270 pixels.
     // This square matches aspect 1.
     float ratio = (float)Screen.width / Screen.height;
-    float ratio2 = (float)Screen.height / Screen.width;
+    float invRatio = (float)Screen.height / Screen.width;
     camera.aspect = 1F;
-    float size = 0.3f * ratio2;
+    float size = 0.3f * invRatio;
     if(name == "CamLJS")
     {
-      camera.rect = new Rect(0.1f * ratio2, 0.1f, size * 1f, size * ratio);
+      camera.rect = new Rect(0.1f * invRatio, 0.1f, size * 1f, size * ratio);
     }
     if(name == "CamRJS")
     {
       // Mirrors the left rect, so the right edge sits the same margin from the screen edge.
-      camera.rect = new Rect(1f - (0.1f * ratio2 + size), 0.1f, size * 1f, size * ratio);
+      camera.rect = new Rect(1f - (0.1f * invRatio + size), 0.1f, size * 1f, size * ratio);
     }
     // An axis value of 0.5 with deg1 30 tilts the stick 15 degrees about X; ch1 is negated for the
     // Z tilt.
