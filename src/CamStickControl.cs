@@ -163,8 +163,8 @@ public class CamStickControl : MonoBehaviour
     }
     // An axis value of 0.5 with deg1 30 tilts the stick 15 degrees about X; ch1 is negated for the
     // Z tilt.
-    float v = ctx.ctl.getAxis(trans(ctx, ch2));
-    float v2 = - ctx.ctl.getAxis(trans(ctx, ch1));
+    float axisX = ctx.ctl.getAxis(trans(ctx, ch2));
+    float axisZ = - ctx.ctl.getAxis(trans(ctx, ch1));
     // The gimbal lookups are cached, and retried each frame while they are not found.
     if(rot1 == null)
     {
@@ -180,11 +180,11 @@ public class CamStickControl : MonoBehaviour
     }
     if(rot1 != null)
     {
-      rot1.localRotation = Quaternion.Euler(deg1 * v, 0F, 0F);
+      rot1.localRotation = Quaternion.Euler(deg1 * axisX, 0F, 0F);
     }
     if(rot2 != null)
     {
-      rot2.localRotation = Quaternion.Euler(0F, 0F, deg2 * v2);
+      rot2.localRotation = Quaternion.Euler(0F, 0F, deg2 * axisZ);
     }
   }
   /// <summary>
