@@ -28,13 +28,13 @@ public class GateControl : MonoBehaviour {
 		WorldControl wc = ctx.getGX().wc;
 		if(wc.curentTile == null) return;
 		
-		TileObject to = wc.curentTile;
+		TileObject curTile = wc.curentTile;
 		if(wc.curentTile.tile.name.CompareTo(this.gameObject.name) != 0) return;
 	
 		Vector3 pos = ctx.mobj.transform.position;
-		Vector3 posl = to.tile.transform.worldToLocalMatrix.MultiplyPoint(pos);
+		Vector3 posl = curTile.tile.transform.worldToLocalMatrix.MultiplyPoint(pos);
 		float  z = 0;
-		if(to.getEntryAxis().x == 1){ posl.x = 0; z = posl.z; }else{ posl.z = 0; z = posl.x; }
+		if(curTile.getEntryAxis().x == 1){ posl.x = 0; z = posl.z; }else{ posl.z = 0; z = posl.x; }
 		if(z > 0 && z < 1 && flagPos == 0 ){ 
 		   if(flagNeg == 0) flagPos = 1;
 		   else flagPos = 2;
