@@ -49,7 +49,7 @@ public class WaterBlast : MonoBehaviour
 		{
 			return;
 		}
-		float axis = this.ctx.ctl.getAxis(this.tc);
+		float axis = this.ctx.ctl.getAxis(this.throttleChannel);
 		if (this.reverse)
 		{
 			axis = -axis;
@@ -159,7 +159,7 @@ public class WaterBlast : MonoBehaviour
 
 	private ParticleAnimator pa;
 
-	private int tc = 3;
+	private int throttleChannel = 3;
 
 	private float maxEmission1 = 500f;
 
