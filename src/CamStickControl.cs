@@ -14,7 +14,7 @@ public class CamStickControl : MonoBehaviour
   private GameObject rs;
   private GameObject lsb;
   private GameObject rsb;
-  private GameObject cls;
+  private GameObject closeUpCam;
   private GameObject camLJS;
   private GameObject camRJS;
   private Transform rot1;
@@ -44,7 +44,7 @@ public class CamStickControl : MonoBehaviour
     rs = GameObject.Find("RStick");
     lsb = GameObject.Find("LStickBase");
     rsb = GameObject.Find("RStickBase");
-    cls = GameObject.Find("CloseUpCam");
+    closeUpCam = GameObject.Find("CloseUpCam");
     camLJS = GameObject.Find("CamLJS");
     camRJS = GameObject.Find("CamRJS");
     // Seeding fps at 100 keeps Update from switching to textures until something lowers ctx.fps.
@@ -100,16 +100,16 @@ public class CamStickControl : MonoBehaviour
         lsb.guiTexture.enabled = false;
         rsb.guiTexture.enabled = false;
         camera.enabled = true;
-        cls.camera.enabled = true;
+        closeUpCam.camera.enabled = true;
         if(ctx.showCloseCam == false)
         {
-          cls.camera.enabled = false;
+          closeUpCam.camera.enabled = false;
         }
       }
       else
       {
         camera.enabled = false;
-        cls.camera.enabled = false;
+        closeUpCam.camera.enabled = false;
         ls.guiTexture.enabled = true;
         rs.guiTexture.enabled = true;
         lsb.guiTexture.enabled = true;
@@ -119,13 +119,13 @@ public class CamStickControl : MonoBehaviour
     // Boats and cars never get the close-up camera, whatever was chosen above.
     if((ctx.mType == Context.M_BOAT) || (ctx.mType == Context.M_CAR))
     {
-      cls.camera.enabled = false;
+      closeUpCam.camera.enabled = false;
     }
-    if(ctx.camMode == 4F)
+    if(ctx.camMode == Context.CM_OBJECT1)
     {
-      if(cls != null)
+      if(closeUpCam != null)
       {
-        cls.camera.enabled = false;
+        closeUpCam.camera.enabled = false;
       }
       if(ctx.mobj != null)
       {
@@ -149,22 +149,22 @@ public class CamStickControl : MonoBehaviour
     // For 1600x900 the size is 0.16875, and the rect is 0.16875 by 0.3, which is 270x270 pixels.
     // This square matches aspect 1.
     float ratio = (float)Screen.width / Screen.height;
-    float ratio2 = (float)Screen.height / Screen.width;
+    float invRatio = (float)Screen.height / Screen.width;
     camera.aspect = 1F;
-    float size = 0.3f * ratio2;
+    float size = 0.3f * invRatio;
     if(name == "CamLJS")
     {
-      camera.rect = new Rect(0.1f * ratio2, 0.1f, size * 1f, size * ratio);
+      camera.rect = new Rect(0.1f * invRatio, 0.1f, size * 1f, size * ratio);
     }
     if(name == "CamRJS")
     {
       // Mirrors the left rect, so the right edge sits the same margin from the screen edge.
-      camera.rect = new Rect(1f - (0.1f * ratio2 + size), 0.1f, size * 1f, size * ratio);
+      camera.rect = new Rect(1f - (0.1f * invRatio + size), 0.1f, size * 1f, size * ratio);
     }
     // An axis value of 0.5 with deg1 30 tilts the stick 15 degrees about X; ch1 is negated for the
     // Z tilt.
-    float v = ctx.ctl.getAxis(trans(ctx, ch2));
-    float v2 = - ctx.ctl.getAxis(trans(ctx, ch1));
+    float axisX = ctx.ctl.getAxis(trans(ctx, ch2));
+    float axisZ = - ctx.ctl.getAxis(trans(ctx, ch1));
     // The gimbal lookups are cached, and retried each frame while they are not found.
     if(rot1 == null)
     {
@@ -180,11 +180,11 @@ public class CamStickControl : MonoBehaviour
     }
     if(rot1 != null)
     {
-      rot1.localRotation = Quaternion.Euler(deg1 * v, 0F, 0F);
+      rot1.localRotation = Quaternion.Euler(deg1 * axisX, 0F, 0F);
     }
     if(rot2 != null)
     {
-      rot2.localRotation = Quaternion.Euler(0F, 0F, deg2 * v2);
+      rot2.localRotation = Quaternion.Euler(0F, 0F, deg2 * axisZ);
     }
   }
   /// <summary>

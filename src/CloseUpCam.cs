@@ -31,15 +31,15 @@ public class CloseUpCam : MonoBehaviour {
 
 		camera.farClipPlane=1000;
 		if(ctx.mobj!=null) {
-			if(ctx.camMode!=4) {
+			if(ctx.camMode!=Context.CM_OBJECT1) {
 
 			Vector3 wpos=ctx.mobj.transform.position;
 
-			float dd=wpos.magnitude;
+			float modelDist=wpos.magnitude;
 
 			
-			if(dd>20) {
-				camera.nearClipPlane=dd-10;
+			if(modelDist>20) {
+				camera.nearClipPlane=modelDist-10;
 			} else {
 				camera.nearClipPlane=1;
 			}

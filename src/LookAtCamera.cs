@@ -28,7 +28,7 @@ public class LookAtCamera : MonoBehaviour
 	private Vector3 pos1, pos2, pos3;
 	private Vector3 mpos, mposFollow, mposFollow1, mposLookAt, mposLookAt1;
 	
-	private int range1;
+	private int floorSection;
 	private float oldX, oldZ;
 	private float savedY;
 	private float seeOnce;
@@ -73,8 +73,8 @@ public class LookAtCamera : MonoBehaviour
 			}
 		} else {
 			light.active = false;
-			float twice = 0.95f * camera.farClipPlane;
-            sky.transform.localScale = new Vector3(twice, twice, twice);
+			float skyScale = 0.95f * camera.farClipPlane;
+            sky.transform.localScale = new Vector3(skyScale, skyScale, skyScale);
             sky.transform.position = transform.position;
 		}
 	}
@@ -370,7 +370,7 @@ public class LookAtCamera : MonoBehaviour
 			
 			mposFollow1 = tp1 + mpos;
 			
-			float chaseDist1 = 0;
+			float catchUpSpeed = 0;
 			float dist1 = 0;
 			float dist2 = 0;
 			float distNear = 5;
@@ -379,9 +379,9 @@ public class LookAtCamera : MonoBehaviour
 			float range = transform.localPosition.magnitude;
 			
 			range = range / 100; // 100=sections
-			int range1a = (int)(range);
-			if (range1a != range1) {
-				range1 = range1a;
+			int section = (int)(range);
+			if (section != floorSection) {
+				floorSection = section;
 				
 				if (floor != null)
 				{
@@ -405,15 +405,15 @@ public class LookAtCamera : MonoBehaviour
 			
 			// size of grass background is based on height of
 			// player object
-				float dist4 = mpos.y;
-                if (dist4 < 10)
+				float floorScale = mpos.y;
+                if (floorScale < 10)
                 {
-                    dist4 = 10;
+                    floorScale = 10;
                 }
-                dist4 = dist4 / 10;
+                floorScale = floorScale / 10;
 			if (floor != null)
 				{
-                floor.transform.localScale = new Vector3(dist4, 1, dist4);
+                floor.transform.localScale = new Vector3(floorScale, 1, floorScale);
 				}
 			
 			if (chaseMode == 1) {
@@ -421,12 +421,12 @@ public class LookAtCamera : MonoBehaviour
 					closeCam.camera.enabled = false;
 				}
 				if (dist2 > chaseDist) {
-					chaseDist1 = (chaseSpeed * (dist2 - chaseDist));
+					catchUpSpeed = (chaseSpeed * (dist2 - chaseDist));
 					
 					pos2.Normalize();
-					pos2.x = pos2.x * chaseDist1 * Time.deltaTime;
-					pos2.y = pos2.y * chaseDist1 * Time.deltaTime;
-					pos2.z = pos2.z * chaseDist1 * Time.deltaTime;
+					pos2.x = pos2.x * catchUpSpeed * Time.deltaTime;
+					pos2.y = pos2.y * catchUpSpeed * Time.deltaTime;
+					pos2.z = pos2.z * catchUpSpeed * Time.deltaTime;
 					
 					pos1 = transform.localPosition;
 					pos1.x = pos1.x + pos2.x;

@@ -79,7 +79,7 @@ public class WaterSurface : MonoBehaviour {
 	int vnum=100;
 	Vector3 pt;
 	ModelContext mctx;
-	int i;
+	int stepCount;
 	Vector3 worldSpeedVect;
 	Vector3 windVect=new Vector3();
 	Vector3 localSpeedVect;
@@ -130,7 +130,7 @@ public class WaterSurface : MonoBehaviour {
 		if(mctx==null) {
 			return;
 		}
-		i++;
+		stepCount++;
 		// The propeller is looked up by name every step, so one that appears later is picked up;
 		// if the lookup fails, the previously found prop is kept.
 		propObject=GameObject.Find(propObjectName);
@@ -139,7 +139,7 @@ public class WaterSurface : MonoBehaviour {
 		}
 		if(prop==null) {
 			if(Context.debugFlag) {
-				Debug.Log("name "+gameObject.name+" prop is null !!!"+i);
+				Debug.Log("name "+gameObject.name+" prop is null !!!"+stepCount);
 			}
 		}
 		// Order matters: updateForces sets pt, which updatePropForces reads to decide whether the
@@ -244,7 +244,7 @@ public class WaterSurface : MonoBehaviour {
 		localDragVect=localSpeedVect;
 		// Coeficient that reduces lift and lift posX coefficient
 		// to zero at 90, -90 and 180 degrees.
-		float liftPosXAttackCoef=(float)(1-Math.Abs((float)alfa90/90));
+		float liftPosXAttackCoef=1-Math.Abs(alfa90/90);
 		// Same for liftPosZ
 		float liftPosZAttackCoef=liftPosXAttackCoef;
 		if(liftPosXLocked==1) {
@@ -254,14 +254,11 @@ public class WaterSurface : MonoBehaviour {
 			liftPosZAttackCoef=1;
 		}
 		
-		float locLiftCoefX=liftPosXCoef;
-		float localLiftCoefZ=liftPosZCoef;
-		
 		localLiftPos=new Vector3(localSpeedVectNorml.x,0,localSpeedVectNorml.z);
 		localLiftPos.Normalize();
-		localLiftPos.x=-localLiftPos.x*lX*liftPosXAttackCoef*locLiftCoefX+centerMove.x;
+		localLiftPos.x=-localLiftPos.x*lX*liftPosXAttackCoef*liftPosXCoef+centerMove.x;
 		localLiftPos.y=0;
-		localLiftPos.z=-localLiftPos.z*lZ*liftPosZAttackCoef*localLiftCoefZ+centerMove.z;
+		localLiftPos.z=-localLiftPos.z*lZ*liftPosZAttackCoef*liftPosZCoef+centerMove.z;
 		
 		float li=getLiftCoefV4(attackAngle);
 		
@@ -356,7 +353,7 @@ public class WaterSurface : MonoBehaviour {
 		localDragVect=localSpeedVect;
 		// Coeficient that reduces lift and lift posX coefficient
 		// to zero at 90, -90 and 180 degrees.
-		float liftPosXAttackCoef=(float)(1-Math.Abs((float)alfa90/90));
+		float liftPosXAttackCoef=1-Math.Abs(alfa90/90);
 		// Same for liftPosZ
 		float liftPosZAttackCoef=liftPosXAttackCoef;
 		if(liftPosXLocked==1) {
@@ -367,14 +364,11 @@ public class WaterSurface : MonoBehaviour {
 		}
 
 		//calc lift mult coef
-		float locLiftCoefX=liftPosXCoef;
-		float localLiftCoefZ=liftPosZCoef;
-		
 		localLiftPos=new Vector3(localSpeedVectNorml.x,0,localSpeedVectNorml.z);
 		localLiftPos.Normalize();
-		localLiftPos.x=-localLiftPos.x*lX*liftPosXAttackCoef*locLiftCoefX+centerMove.x;
+		localLiftPos.x=-localLiftPos.x*lX*liftPosXAttackCoef*liftPosXCoef+centerMove.x;
 		localLiftPos.y=0;
-		localLiftPos.z=-localLiftPos.z*lZ*liftPosZAttackCoef*localLiftCoefZ+centerMove.z;
+		localLiftPos.z=-localLiftPos.z*lZ*liftPosZAttackCoef*liftPosZCoef+centerMove.z;
 		
 		float li=getLiftCoefV4(attackAngle);
 		float dr=getDragCoefV4(attackAngle);

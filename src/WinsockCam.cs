@@ -14,7 +14,7 @@ public class WinsockCam : MonoBehaviour
 	private Transform target;
 	private Transform rot1;
 	private Transform rot2;
-	private bool useNewStick;
+	private bool fastEnough;
 	private int k;
 	private Vector3 mpos;
 
@@ -35,7 +35,7 @@ public class WinsockCam : MonoBehaviour
 		// we turn off and on the camera depending on FPS
 		ctx.fps = 100;
 		ctx.timeleft = 0;
-		useNewStick = true;
+		fastEnough = true;
 	}
 
 	void Update()
@@ -44,8 +44,8 @@ public class WinsockCam : MonoBehaviour
 		if (ctx == null)
 			return;
 		if (ctx.fps <= 23) 
-			useNewStick = false;
-		if (useNewStick) {
+			fastEnough = false;
+		if (fastEnough) {
 			camera.enabled = true;
 			if (!ctx.showWindsock)
 				camera.enabled = false;
@@ -60,8 +60,8 @@ public class WinsockCam : MonoBehaviour
 		if (!camera.enabled) { 
 			return;
 		}
-		float aspect = ((float)Screen.width / (float)Screen.height);
-		float invAspect= ((float)Screen.height / (float)Screen.width);
+		float aspect = ((float)Screen.width / Screen.height);
+		float invAspect= ((float)Screen.height / Screen.width);
 		camera.aspect = 1.0f; 
 		float len = 0.3f * invAspect;
 		camera.rect = new Rect(0.43f - len, 0.0f, len, len * aspect); 
@@ -70,9 +70,9 @@ public class WinsockCam : MonoBehaviour
         if(windSock != null)
 		{
             if (target != null) {
-	        Vector3 o = target.transform.localPosition;
-		o = target.transform.parent.TransformPoint(o);
-   	    	transform.LookAt(o);
+	        Vector3 armPos = target.transform.localPosition;
+		armPos = target.transform.parent.TransformPoint(armPos);
+   	    	transform.LookAt(armPos);
             }
             else
                 transform.LookAt(windSock.transform.localPosition);
