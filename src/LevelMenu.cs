@@ -10,7 +10,7 @@ public class LevelMenu : MonoBehaviour {
 	private float time1;
 	
     private ScreenShot pic = new ScreenShot();
-    private float menuState = Context.G_DEFAULT;
+    private float gameType = Context.G_DEFAULT;
     private float flag = 1.0f;
     private float cam = 1.0f;
     private float time = -1.0f;
@@ -87,10 +87,10 @@ public class LevelMenu : MonoBehaviour {
             }
         }
 
-        menuState = ctx.gType;
+        gameType = ctx.gType;
 
         //Popping Balls FlatLand1
-        if (menuState == Context.G_BALPOP1)
+        if (gameType == Context.G_BALPOP1)
         {
             if (start == 1 && (balTot - balPop) > 0)
             {
@@ -109,7 +109,7 @@ public class LevelMenu : MonoBehaviour {
         }
 
         //Popping Balls Sector
-        if (menuState == Context.G_BALPOP2)
+        if (gameType == Context.G_BALPOP2)
         {
 
             if (wc == null)
@@ -146,26 +146,26 @@ public class LevelMenu : MonoBehaviour {
               new Vector3(Screen.width / Context.getDesignWidth(), Screen.height / Context.getDesignHeight(), 1));
         ctx.setGUIStyle();
 
-        if (menuState == Context.G_DEFAULT)
+        if (gameType == Context.G_DEFAULT)
         {
             OnGUI_Default();
             return;
         }
 
-        if (ctx.mType != 3 && menuState == Context.G_BALPOP2)
+        if (ctx.mType != 3 && gameType == Context.G_BALPOP2)
         {
             OnGUI_Default();
             return;
         }
 
 
-        if (menuState == Context.G_BALPOP1)
+        if (gameType == Context.G_BALPOP1)
         {
             OnGUI_Balpop1();
             return;
         }
 
-        if (menuState == Context.G_BALPOP2)
+        if (gameType == Context.G_BALPOP2)
         {
             OnGUI_Balpop2();
             return;
