@@ -63,7 +63,7 @@ public class BoatGameLevelMenu : MonoBehaviour
       Application.LoadLevel(Context.LEVEL_MENU);
     }
     // OnGUI picks its layout from this copy of the game type.
-    menuState = ctx.gType;
+    gameType = ctx.gType;
     // The timer only accumulates while running and while at least one balloon remains unpopped.
     if(start == 1F && (balTot - balPop) > 0)
     {
@@ -93,7 +93,7 @@ public class BoatGameLevelMenu : MonoBehaviour
   {
     balPop = balPop + 1;
   }
-  private float menuState = Context.G_DEFAULT;
+  private float gameType = Context.G_DEFAULT;
   private float natWidth = 600F;
   private float natHeight = 400F;
   private void OnGUI()
@@ -108,11 +108,11 @@ public class BoatGameLevelMenu : MonoBehaviour
         new Vector3(0f, 0f, 0f),
         Quaternion.identity,
         new Vector3((float)Screen.width / natWidth, (float)Screen.height / natHeight, 1f));
-    if(menuState == Context.G_DEFAULT)
+    if(gameType == Context.G_DEFAULT)
     {
       OnGUI_Default();
     }
-    else if(menuState == Context.G_BALPOP1)
+    else if(gameType == Context.G_BALPOP1)
     {
       OnGUI_Balpop1();
     }
