@@ -11,7 +11,7 @@ public class LevelMenu : MonoBehaviour {
 	
     private ScreenShot pic = new ScreenShot();
     private float gameType = Context.G_DEFAULT;
-    private float flag = 1.0f;
+    private float showHints = 1.0f;
     private float cam = 1.0f;
     private float time = -1.0f;
 
@@ -188,7 +188,7 @@ public class LevelMenu : MonoBehaviour {
 
     void OnGUI_Balpop1()
     {
-        flag = 0;
+        showHints = 0;
 
         if (start == 0)
         {
@@ -245,7 +245,7 @@ public class LevelMenu : MonoBehaviour {
             return;
         }
 
-        flag = 0;
+        showHints = 0;
 
         if (start == 0)
         {
@@ -536,7 +536,7 @@ public class LevelMenu : MonoBehaviour {
                         else
                         {
                             ctx.crashFlag = 2;
-                            flag = 0;
+                            showHints = 0;
                             GUI.Button(new Rect(getX(0.30f), getY(0.15f), getX(0.40f), getY(0.25f)), 
                                 "Model batteries discharged.\nCharging now.........\nCharge Time Left: " + ctx.getWaitTimeTS().ToString());
                             if (GUI.Button(new Rect(getX(0.30f), getY(0.45f), getX(0.40f), getY(0.15f)), "Get 1 hour run time"))
@@ -630,7 +630,7 @@ public class LevelMenu : MonoBehaviour {
 		}
 GUI.Label(new Rect(getX(0.00f),getY(0.94f),getX(0.10f),getY(0.10f)),"FPS: "+(int)(ctx.fps));
 		
-        if (flag == 0)
+        if (showHints == 0)
             return;
 
         string lfStr = string.Empty;
@@ -689,7 +689,7 @@ GUI.Label(new Rect(getX(0.00f),getY(0.94f),getX(0.10f),getY(0.10f)),"FPS: "+(int
         {
             if (ctx.ctl.getAxis(3) != 0 && ctx.ctl.getAxis(3) != -1)
             {
-                flag = 0;
+                showHints = 0;
             }               
         }
 
@@ -697,7 +697,7 @@ GUI.Label(new Rect(getX(0.00f),getY(0.94f),getX(0.10f),getY(0.10f)),"FPS: "+(int
         {
             if (ctx.ctl.getAxis(3) != 0)
             {
-                flag = 0;
+                showHints = 0;
             }
         }
 
@@ -705,29 +705,29 @@ GUI.Label(new Rect(getX(0.00f),getY(0.94f),getX(0.10f),getY(0.10f)),"FPS: "+(int
         {
 			if(ctx.ctl.getAxis(3) != 0 && ctx.ctl.getAxis(3) != -1 )
 			{
-				flag=0;
+				showHints=0;
 			}
 			else if(ctx.ctl.getAxis(1) != 0 ||
 				ctx.ctl.getAxis(2) != 0 ||
 				ctx.ctl.getAxis(4) != 0)
 			{
-				flag = 0;
+				showHints = 0;
 			}
         	if (GUI.Button(new Rect(getX(0.20f), getY(0.1f), 
 				getX(0.60f), getY(0.20f)), "MOGA Controller Detected\n\n"
 			+"Tip: Trim or control the throttle onscreen."))
         	{
-            	flag = 0;
+            	showHints = 0;
         	}
         }
 
         if (GUI.Button(new Rect(getX(0.01f), getY(0.39f), getX(0.40f), getY(0.60f)), lfStr))
         {
-            flag = 0;
+            showHints = 0;
         }
         if (GUI.Button(new Rect(getX(0.59f), getY(0.39f), getX(0.40f), getY(0.60f)), ltStr))
         {
-            flag = 0;
+            showHints = 0;
         }
 
     }
