@@ -31,7 +31,7 @@ public class BoatGameLevelMenu : MonoBehaviour
   /// 1 shows the control-area hints. Any stick movement or tap on a hint sets it to 0, and
   /// OnGUI_Default then returns after the readouts.
   /// </summary>
-  private float flag = 1F;
+  private float showHints = 1F;
   private ScreenShot pic = new ScreenShot();
   private void Start()
   {
@@ -121,7 +121,7 @@ public class BoatGameLevelMenu : MonoBehaviour
   {
     // Cleared every frame in this mode, so the trailing OnGUI_Default call never draws the
     // control-area hints here.
-    flag = 0F;
+    showHints = 0F;
     if(start == 0F)
     {
       // LockThrottle(-1, 1) is applied every frame until Start is pressed; pressing Start switches
@@ -189,7 +189,7 @@ public class BoatGameLevelMenu : MonoBehaviour
       v = (v / 10f);
       GUI.Label(new Rect(getX(0.58f), getY(0.9f), getX(0.1f), getY(0.1f)), "" + v + "\nmph");
     }
-    if(flag == 0F)
+    if(showHints == 0F)
     {
       return;
     }
@@ -237,14 +237,14 @@ public class BoatGameLevelMenu : MonoBehaviour
     {
       if((ctx.ctl.getAxis(3) != 0F) && (ctx.ctl.getAxis(3) != -1F))
       {
-        flag = 0F;
+        showHints = 0F;
       }
     }
     if(SystemInfo.operatingSystem.IndexOf("Mac OS X") >= 0)
     {
       if((ctx.ctl.getAxis(3) != 0F))
       {
-        flag = 0F;
+        showHints = 0F;
       }
     }
     // When mogaConnected is 2, any input on axes 1 to 4 or a tap on the notice hides the hints.
@@ -252,24 +252,24 @@ public class BoatGameLevelMenu : MonoBehaviour
     {
       if((ctx.ctl.getAxis(3) != 0F) && (ctx.ctl.getAxis(3) != -1F))
       {
-        flag = 0F;
+        showHints = 0F;
       }
       else if((ctx.ctl.getAxis(1) != 0F) || (ctx.ctl.getAxis(2) != 0F) || (ctx.ctl.getAxis(4) != 0F))
       {
-        flag = 0F;
+        showHints = 0F;
       }
       if(GUI.Button(new Rect(getX(0.2f), getY(0.1f), getX(0.6f), getY(0.2f)), "MOGA Controller Detected\n\nTip: Trim or control the throttle onscreen."))
       {
-        flag = 0F;
+        showHints = 0F;
       }
     }
     if(GUI.Button(new Rect(getX(0.01f), getY(0.39f), getX(0.4f), getY(0.6f)), s3))
     {
-      flag = 0F;
+      showHints = 0F;
     }
     if(GUI.Button(new Rect(getX(0.59f), getY(0.39f), getX(0.4f), getY(0.6f)), s4))
     {
-      flag = 0F;
+      showHints = 0F;
     }
   }
   /// <summary>
