@@ -111,8 +111,8 @@ public class Joystick : MonoBehaviour {
 		if(Screen.dpi <= 0) {
 			return 4.0f;
 		}
-		float width1 = ((float)Screen.width) / Screen.dpi;
-		float height1 = ((float)Screen.height) / Screen.dpi;
+		float width1 = Screen.width / Screen.dpi;
+		float height1 = Screen.height / Screen.dpi;
 		float f10 = Mathf.Sqrt(Mathf.Pow(width1,2) + Mathf.Pow(height1,2));
 		if(f10 < 4.0f) {
 			return 4.0f;
