@@ -111,13 +111,13 @@ public class Joystick : MonoBehaviour {
 		if(Screen.dpi <= 0) {
 			return 4.0f;
 		}
-		float width1 = Screen.width / Screen.dpi;
-		float height1 = Screen.height / Screen.dpi;
-		float f10 = Mathf.Sqrt(Mathf.Pow(width1,2) + Mathf.Pow(height1,2));
-		if(f10 < 4.0f) {
+		float widthInches = Screen.width / Screen.dpi;
+		float heightInches = Screen.height / Screen.dpi;
+		float diagonal = Mathf.Sqrt(Mathf.Pow(widthInches,2) + Mathf.Pow(heightInches,2));
+		if(diagonal < 4.0f) {
 			return 4.0f;
 		}
-		return f10;
+		return diagonal;
 	}
 		
 		
