@@ -73,8 +73,7 @@ public class Joystick : MonoBehaviour {
 		transform.position = transform.position * 0;
 		
 		float f10 = 0.4f;
-		float few = getDiagSize();
-		if(few < 6) {
+		if(getDiagSize() < 6) {
 			f10 = 0.5f;
 		}
 		else {
