@@ -72,15 +72,15 @@ public class Joystick : MonoBehaviour {
 		guiCenter.y = transform.position.y * Screen.height;
 		transform.position = transform.position * 0;
 		
-		float f10 = 0.4f;
+		float moveShare = 0.4f;
 		if(getDiagSize() < 6) {
-			f10 = 0.5f;
+			moveShare = 0.5f;
 		}
 		else {
-			f10 = 0.3f;
+			moveShare = 0.3f;
 		}
-		touchzoneMaxMoveX = (int)(Screen.height * f10);
-		touchzoneMaxMoveY = (int)(Screen.height * f10);
+		touchzoneMaxMoveX = (int)(Screen.height * moveShare);
+		touchzoneMaxMoveY = (int)(Screen.height * moveShare);
 		stickMoveX = (int)((touchzoneMaxMoveX/2) * 0.8f);
 		stickMoveY = (int)((touchzoneMaxMoveY/2) * 0.8f);
 
