@@ -360,8 +360,8 @@ public class Joystick : MonoBehaviour {
 			position.y = 0;
 		}
 		
-		float f1 = 0.0f;
-		float f2 = 0.0f;
+		float xOffset = 0.0f;
+		float yOffset = 0.0f;
 		if(ctx.demoMode == 1) {
 			if(ctx != null && ctx.ctl != null) {
 				ctx.ctl.setAxis(xChannel, position.x);
@@ -383,12 +383,12 @@ public class Joystick : MonoBehaviour {
 				if(ctx != null && ctx.ctl != null) {
 					if(xChannel == 1) {
 						if(ctx.getGX().getWorldControl() != null) {//ailerons and rudder combined
-							f1 = ctx.getGX().getWorldControl().ctl;  
+							xOffset = ctx.getGX().getWorldControl().ctl;  
 						}
 					}
 						
-					ctx.ctl.setAxis(xChannel,position.x + f1);
-					ctx.ctl.setAxis(yChannel,position.y + f2);
+					ctx.ctl.setAxis(xChannel,position.x + xOffset);
+					ctx.ctl.setAxis(yChannel,position.y + yOffset);
 						
 					if(ctx.getGX().getWorldControl() != null && ctx.getGX().getWorldControl().getAutoPilot() != null && xChannel == 1) {//only roll
 						if(myTouch == 1.0f) {
