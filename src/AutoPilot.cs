@@ -150,30 +150,30 @@ public class AutoPilot : MonoBehaviour {
 	private void CheckSwipe()
 	{
        int swCode = ctx.getGX().getSwipeControl().getSwipe();
-       if(swCode != 0){
+       if(swCode != (int)SwipeControl.Swipe.NONE){
 	     Debug.Log("get swipe=" + swCode);
 	   }
-	   if(swCode == 0) return;
+	   if(swCode == (int)SwipeControl.Swipe.NONE) return;
 
-	   if(swCode == 4){
+	   if(swCode == (int)SwipeControl.Swipe.LEFT){
 	   	  dirInd = dirInd - 1;
 	      rot = Quaternion.Euler(0.0f, rotStep * dirInd, 0.0f);
 	      toDir = rot * xDir;
 	      toDir.Normalize();
 	   }       
 
-	   if(swCode == 3){
+	   if(swCode == (int)SwipeControl.Swipe.RIGHT){
 	   	  dirInd = dirInd + 1;
 	      rot = Quaternion.Euler(0.0f, rotStep * dirInd, 0.0f);
 	      toDir = rot * xDir;
 	      toDir.Normalize();
 	   }       
 
-	   if(swCode == 1){
+	   if(swCode == (int)SwipeControl.Swipe.UP){
 	   	  flyTime = flyTime1;
 	   }
 	   
-	   if(swCode == 2){
+	   if(swCode == (int)SwipeControl.Swipe.DOWN){
 	   	  diveTime = diveTime1;
 	   }
 	}
