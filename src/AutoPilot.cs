@@ -23,7 +23,7 @@ public class AutoPilot : MonoBehaviour {
    private float toDirAngle;
    private int dirInd = 0;
    public  float controlOn = 0.0f;
-   private float one1 = 0.0f;
+   private float resumeCountdown = 0.0f;
    private int k;
 	
 	void Start () {
@@ -41,10 +41,10 @@ public class AutoPilot : MonoBehaviour {
 	   if(ctx.getGX().getSwipeControl() == null) { return; }
 	   if(ctx.getGX().getControlSource() == 3){
 		   if(controlOn == 1.0f){
-		      one1 = 20.0f;
+		      resumeCountdown = 20.0f;
 		   }else{
-		      if(one1 == 1.0f){ setCurrentDir(); one1 = 0.0f; }
-		      if(one1 > 1.0f){ one1 = one1 - 1; }
+		      if(resumeCountdown == 1.0f){ setCurrentDir(); resumeCountdown = 0.0f; }
+		      if(resumeCountdown > 1.0f){ resumeCountdown = resumeCountdown - 1; }
 		   }
 	   }	                  
 
@@ -75,7 +75,7 @@ public class AutoPilot : MonoBehaviour {
 	   if(ctx.getGX().getControlSource() == 1){
 	       ctx.ctl.setAxis(1, rudVal);
 	   }
-       if(ctx.getGX().getControlSource() == 3 && one1 == 0.0f){
+       if(ctx.getGX().getControlSource() == 3 && resumeCountdown == 0.0f){
 			ctx.getGX().getWorldControl().ctl = rudVal;
 	   }else{
 	   	    ctx.getGX().getWorldControl().ctl = 0.0f;
