@@ -97,28 +97,28 @@ public class AutoPilot : MonoBehaviour {
 	     toDir.Normalize();
 	   }	   
 
-       float del,del1;
-	   del = flyTime1/2.0f;
+       float halfTime,ramp;
+	   halfTime = flyTime1/2.0f;
 	   flyTime = flyTime - Time.fixedDeltaTime;
-	   if(flyTime > del){
+	   if(flyTime > halfTime){
 	       ctx.ctl.setAxis(6, 0.4f);
 	   }else
 	   if(flyTime > 0){
-		   del1 = flyTime / del - 1.0f;
-	       ctx.ctl.setAxis(6, del1);
+		   ramp = flyTime / halfTime - 1.0f;
+	       ctx.ctl.setAxis(6, ramp);
 	   }else{
 	       ctx.ctl.setAxis(6, -1.0f);
 	   }
 
-	   del = diveTime1 * 0.5f;
+	   halfTime = diveTime1 * 0.5f;
 	   diveTime = diveTime - Time.fixedDeltaTime;
-	   if(diveTime > del){
+	   if(diveTime > halfTime){
 	       ctx.ctl.setAxis(7, 1.0f);
 	       ctx.ctl.setAxis(2, 0.1f);
 	   }else
 	   if(diveTime > 0){
-		   del1 = diveTime / del * 2.0f - 1.0f;
-	       ctx.ctl.setAxis(7, del1);
+		   ramp = diveTime / halfTime * 2.0f - 1.0f;
+	       ctx.ctl.setAxis(7, ramp);
 	   }else{
 	       ctx.ctl.setAxis(7, -1.0f);
 	       ctx.ctl.setAxis(2, 0.0f);
