@@ -11,8 +11,8 @@ public class AutoPilot : MonoBehaviour {
    private Vector3 xDir = new Vector3(1.0f, 0.0f, 0.0f);
    private PIDController pid = new PIDController();
    private float dirAngle = 0.0f;
-   private float acc1;
-   private float acc2 = 0.0f;
+   private float tilt;
+   private float tiltTurn = 0.0f;
    private float flyTime = 0.0f;
    private float diveTime = 0.0f;
    private float flyTime1 = 1.0f;
@@ -80,19 +80,19 @@ public class AutoPilot : MonoBehaviour {
 	   }else{
 	   	    ctx.getGX().getWorldControl().ctl = 0.0f;
 	   }
-	   acc1 = -acc.y; 
-	   if(acc1 > 1.0f){ acc1 = 1.0f; }
-	   if(acc1 < -1.0f){ acc1 = -1.0f; }
-	   acc2 = acc1 * 100.0f;
+	   tilt = -acc.y; 
+	   if(tilt > 1.0f){ tilt = 1.0f; }
+	   if(tilt < -1.0f){ tilt = -1.0f; }
+	   tiltTurn = tilt * 100.0f;
 
 	   if(ctx.getGX().getControlSource() == 1){
-	     rot = Quaternion.Euler(0.0f, rotStep * dirInd + acc2, 0.0f);
+	     rot = Quaternion.Euler(0.0f, rotStep * dirInd + tiltTurn, 0.0f);
 	     toDir = rot * xDir;
 	     toDir.Normalize();
 	   }	   
 
 	   if(ctx.getGX().getControlSource() == 3){
-	     rot = Quaternion.Euler(0.0f, -toDirAngle + acc2 * 0.2f, 0.0f);
+	     rot = Quaternion.Euler(0.0f, -toDirAngle + tiltTurn * 0.2f, 0.0f);
 	     toDir = rot * xDir;
 	     toDir.Normalize();
 	   }	   
