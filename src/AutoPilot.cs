@@ -24,7 +24,7 @@ public class AutoPilot : MonoBehaviour {
    private int dirInd = 0;
    public  float controlOn = 0.0f;
    private float resumeCountdown = 0.0f;
-   private int k;
+   private int setDirCount;
 	
 	void Start () {
 	   ctx = Context.getContext();
@@ -138,8 +138,8 @@ public class AutoPilot : MonoBehaviour {
 	   toDir1 = td;
 	   toDirAngle = Vector3.Angle(toDir1, xDir);
 	   if(Vector3.Cross(toDir1, xDir).y < 0.0){ toDirAngle = -toDirAngle; }
-	   Debug.Log("to dir angle=" + toDirAngle + " current dir1=" + toDir1 + "        k=" + k);
-	   k = k + 1;
+	   Debug.Log("to dir angle=" + toDirAngle + " current dir1=" + toDir1 + "        k=" + setDirCount);
+	   setDirCount = setDirCount + 1;
 	}
 //-------------------------------------------
 	public void setToDir(Vector3 tdir)
