@@ -15,7 +15,7 @@ public class Controller : MonoBehaviour {
 	public float mogaConnected = 0.0f;
 
 	private float thrStartVal = -1.0f;
-	private int j = 0;
+	private int frameCount = 0;
 
 	public float expo = -0.25f;  //[-1..0..0.95]
 
@@ -157,7 +157,7 @@ public class Controller : MonoBehaviour {
 //------------------------------------------
 	void Update()
 	{
-		j++;
+		frameCount++;
 		     
 		//if game mode override flight control mode -> due to docking at carrier
 		if(ctx.getGX().getControlSource() != 0){
@@ -175,7 +175,7 @@ public class Controller : MonoBehaviour {
 			ctrlMode = 0.0f;
 		}
 
-        if(mogaConnected == 0.0f && j < 60
+        if(mogaConnected == 0.0f && frameCount < 60
            && MogaInput.GetControllerState () == ControllerState.Connected){
 			//success
 
