@@ -166,7 +166,7 @@ public class ImportMenu : MonoBehaviour
 	
 	public void setTextStyle() {
 		GUIStyle tfStyle;
-		tfStyle = (GUIStyle)GUI.skin.GetStyle("TextField") ;
+		tfStyle = GUI.skin.GetStyle("TextField") ;
 		tfStyle.font = ctx.font1;
 
 
@@ -175,9 +175,9 @@ public class ImportMenu : MonoBehaviour
 	
 	public void setLabelStyle1() {
 		GUIStyle tfStyle;
-		tfStyle = (GUIStyle)GUI.skin.GetStyle("TextField");
+		tfStyle = GUI.skin.GetStyle("TextField");
 		
-		tfStyle = (GUIStyle)GUI.skin.GetStyle("Label") ;
+		tfStyle = GUI.skin.GetStyle("Label") ;
 		tfStyle.font = ctx.font1;
 		tfStyle.alignment = TextAnchor.MiddleLeft;
 		tfStyle.contentOffset = new Vector2(0.0f,0.0f);
@@ -209,7 +209,7 @@ public class ImportMenu : MonoBehaviour
 	}
 	
 	private GUIStyle getStyle1(float f) {
-		GUIStyle style = (GUIStyle)GUI.skin.GetStyle("Button");
+		GUIStyle style = GUI.skin.GetStyle("Button");
 		GUIStyle style1 = new GUIStyle(style);
 		if(f == 1) {
 			style1.normal.textColor = new Color(1.0f,1.0f,1.0f,1.0f);
@@ -257,7 +257,7 @@ public class ImportMenu : MonoBehaviour
 	}
 	
 	GUIStyle getLabelStyle() {
-		GUIStyle style = (GUIStyle)GUI.skin.GetStyle("Label");
+		GUIStyle style = GUI.skin.GetStyle("Label");
 		GUIStyle style1 = new GUIStyle(style);
 		style1.normal.textColor = new Color(1,1,1,1);
 		style1.hover.textColor = new Color(1,1,1,1);
@@ -265,7 +265,7 @@ public class ImportMenu : MonoBehaviour
 	}
 	
 	GUIStyle getLabelStyle1() {
-		GUIStyle style = (GUIStyle)GUI.skin.GetStyle("Label");
+		GUIStyle style = GUI.skin.GetStyle("Label");
 		GUIStyle style1 = new GUIStyle(style);
 		style1.normal.textColor = new Color(1,1,0,1);
 		style1.hover.textColor = new Color(1,1,0,1);
