@@ -42,7 +42,6 @@ public class ImportMenu : MonoBehaviour
 		
 		Debug.Log ("MainMenu PurchaseMenu.modelTypeStart=" + PurchaseMenu.modelTypeStart + " PurchaseMenu.landTypeStart=" + PurchaseMenu.landTypeStart);	
 		
-		GameItem gItem = ctx.getLandGameItem(ctx.curLandscape);
 		myJob = new Job();
 	}
 	
@@ -110,8 +109,6 @@ public class ImportMenu : MonoBehaviour
 		ctx.setGUIStyle();
 		setTextStyle();
 		setLabelStyle1();
-		string model = string.Empty;
-		string land = string.Empty;
 		
 		if(ctx.getExitFlag() == 1.0f) {
 			menuState = Context.LEVEL_EXIT;
