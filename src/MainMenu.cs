@@ -35,7 +35,6 @@ public class MainMenu: MonoBehaviour {
         }
         Debug.Log("MainMenu PurchaseMenu.modelTypeStart=" + PurchaseMenu.modelTypeStart +
            " PurchaseMenu.landTypeStart=" + PurchaseMenu.landTypeStart);
-        GameItem itm = ctx.getLandGameItem(ctx.curLandscape); 
     }
 
     void Update() {
@@ -86,8 +85,6 @@ public class MainMenu: MonoBehaviour {
      GUI.matrix = Matrix4x4.TRS (new Vector3 (0, 0, 0), Quaternion.identity, new Vector3 (Screen.width / Context.getDesignWidth (),
           Screen.height / Context.getDesignHeight (), 1));
           ctx.setGUIStyle();
-          string s = string.Empty;
-          string s1 = string.Empty;
           if(ctx.getExitFlag() == 1) menuState = Context.LEVEL_EXIT;
 
           if(menuState == Context.LEVEL_MENU) {
