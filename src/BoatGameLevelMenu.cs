@@ -148,8 +148,6 @@ public class BoatGameLevelMenu : MonoBehaviour
       }
       GUI.Label(new Rect(getX(0.35f), getY(0.7f), getX(0.4f), getY(0.1f)), "Your time=" + lapTime.ToString("0.00") + s);
     }
-    float modTime = (int)(timeSecF * 100F);
-    modTime = (modTime / 100F);
     if(start == 1F)
     {
       GUI.Button(new Rect(getX(0.3f), getY(0.8f), getX(0.4f), getY(0.1f)), "Total=" + balTot + " Popped=" + balPop + " Seconds=" + timeSecF.ToString("0.00"));
