@@ -107,7 +107,7 @@ public class BoatGameLevelMenu : MonoBehaviour
     GUI.matrix = Matrix4x4.TRS(
         new Vector3(0f, 0f, 0f),
         Quaternion.identity,
-        new Vector3((float)Screen.width / natWidth, (float)Screen.height / natHeight, 1f));
+        new Vector3(Screen.width / natWidth, Screen.height / natHeight, 1f));
     if(gameType == Context.G_DEFAULT)
     {
       OnGUI_Default();
