@@ -140,13 +140,13 @@ public class BoatGameLevelMenu : MonoBehaviour
     }
     if(start == 2F)
     {
-      string s = string.Empty;
+      string bestStr = string.Empty;
       string s2 = " - Reset for new run.";
       if(bestTime != 999F)
       {
-        s = " Best time=" + bestTime.ToString("0.00");
+        bestStr = " Best time=" + bestTime.ToString("0.00");
       }
-      GUI.Label(new Rect(getX(0.35f), getY(0.7f), getX(0.4f), getY(0.1f)), "Your time=" + lapTime.ToString("0.00") + s);
+      GUI.Label(new Rect(getX(0.35f), getY(0.7f), getX(0.4f), getY(0.1f)), "Your time=" + lapTime.ToString("0.00") + bestStr);
     }
     if(start == 1F)
     {
