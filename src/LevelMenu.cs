@@ -256,8 +256,7 @@ public class LevelMenu : MonoBehaviour {
 
         if (start == 5)
         {
-            bool tflag = GUI.Button(new Rect(getX(0.30f), getY(0.01f), getX(0.40f), getY(0.1f)), "Hit all targets to finish the sector");
-            if (tflag)
+            if (GUI.Button(new Rect(getX(0.30f), getY(0.01f), getX(0.40f), getY(0.1f)), "Hit all targets to finish the sector"))
             {
                 ctx.landItems[ctx.curLandscape].curInd++;
                 Application.LoadLevel(Context.LEVEL_PLAY);
