@@ -404,20 +404,20 @@ public class LevelMenu : MonoBehaviour {
                 if (GUI.Button(new Rect(getX(0.58f), getY(0.7f), getX(0.22f), getY(0.1f)), "Try another field"))
                 {
                     PurchaseMenu.gInd = ctx.curLandscape; PurchaseMenu.gItems = ctx.landItems; PurchaseMenu.type = 1;
-                    GameItem gI1 = ctx.getLandGameItem(ctx.curLandscape);
-                    if (gI1.landBoatFlag == 0f)
+                    GameItem land = ctx.getLandGameItem(ctx.curLandscape);
+                    if (land.landBoatFlag == 0f)
                     {
                         PurchaseMenu.landTypeStart = 1;
                     }
-                    if (gI1.landHeliFlag == 1f && gI1.landPlaneFlag == 0f && gI1.landBoatFlag == 0f && gI1.landCarFlag == 0f)
+                    if (land.landHeliFlag == 1f && land.landPlaneFlag == 0f && land.landBoatFlag == 0f && land.landCarFlag == 0f)
                     {
                         PurchaseMenu.landTypeStart = 2;
                     }
-                    if (gI1.landBoatFlag == 1f)
+                    if (land.landBoatFlag == 1f)
                     {
                         PurchaseMenu.landTypeStart = 3;
                     }
-                    if (gI1.landCarFlag == 1f)
+                    if (land.landCarFlag == 1f)
                     {
                         PurchaseMenu.landTypeStart = 4;
                     }
