@@ -407,19 +407,19 @@ public class LevelMenu : MonoBehaviour {
                     GameItem land = ctx.getLandGameItem(ctx.curLandscape);
                     if (land.landBoatFlag == 0f)
                     {
-                        PurchaseMenu.landTypeStart = 1;
+                        PurchaseMenu.landTypeStart = Context.APP_SAILING_TYPE_LAND;
                     }
                     if (land.landHeliFlag == 1f && land.landPlaneFlag == 0f && land.landBoatFlag == 0f && land.landCarFlag == 0f)
                     {
-                        PurchaseMenu.landTypeStart = 2;
+                        PurchaseMenu.landTypeStart = Context.APP_SAILING_TYPE_AIR;
                     }
                     if (land.landBoatFlag == 1f)
                     {
-                        PurchaseMenu.landTypeStart = 3;
+                        PurchaseMenu.landTypeStart = Context.APP_SAILING_TYPE_WATER;
                     }
                     if (land.landCarFlag == 1f)
                     {
-                        PurchaseMenu.landTypeStart = 4;
+                        PurchaseMenu.landTypeStart = Context.APP_SAILING_TYPE_RALL;
                     }
                     Application.LoadLevel(Context.LEVEL_PURCHASE);
                 }
