@@ -179,13 +179,13 @@ public class MainMenu: MonoBehaviour {
              PurchaseMenu.type = 1;
              GameItem land = ctx.getLandGameItem(ctx.curLandscape); 
              if(land.landBoatFlag == 0)
-                 PurchaseMenu.landTypeStart = 1;
+                 PurchaseMenu.landTypeStart = Context.APP_SAILING_TYPE_LAND;
              if((land.landHeliFlag == 1) && (land.landPlaneFlag == 0) && (land.landBoatFlag == 0) && (land.landCarFlag == 0))
-                 PurchaseMenu.landTypeStart = 2;
+                 PurchaseMenu.landTypeStart = Context.APP_SAILING_TYPE_AIR;
              if(land.landBoatFlag == 1)
-                 PurchaseMenu.landTypeStart = 3;
+                 PurchaseMenu.landTypeStart = Context.APP_SAILING_TYPE_WATER;
              if(land.landCarFlag == 1)
-                 PurchaseMenu.landTypeStart = 4;
+                 PurchaseMenu.landTypeStart = Context.APP_SAILING_TYPE_RALL;
              Application.LoadLevel(Context.LEVEL_PURCHASE); 
           } 
           s = "Wind: " + ctx.wName[ctx.curWind];
