@@ -82,7 +82,7 @@ public class PurchaseMenu : MonoBehaviour
 			modelType = modelTypeStart ;
 			Debug.Log("PurchaseMenu **** modelTypeStart="+modelTypeStart) ;
 		}
-		else if (type == 1)
+		else if (type == Context.CONTENT_TYPE_LAND)
 		{
 			modelType = landTypeStart ;
 			Debug.Log("PurchaseMenu **** landTypeStart="+landTypeStart) ;
@@ -108,7 +108,7 @@ public class PurchaseMenu : MonoBehaviour
 			gInd = ctx.curModel ;
 			gItems = ctx.modelItems ;
 		}
-		if (type == 1)
+		if (type == Context.CONTENT_TYPE_LAND)
 		{
 			gInd = ctx.curLandscape ;
 			gItems = ctx.landItems ;
@@ -362,7 +362,7 @@ public class PurchaseMenu : MonoBehaviour
 			}
 
         }
-		else if (type == 1)
+		else if (type == Context.CONTENT_TYPE_LAND)
 		{
 	         if (GUI.Button(new Rect(getX(0.05f), getY(0.59f), getX(0.2f), getY(0.09f)), "Plane/Heli Fileds", newstyle1))
     	     {
