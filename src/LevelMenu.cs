@@ -321,12 +321,12 @@ public class LevelMenu : MonoBehaviour {
 
             if (GUI.Button(new Rect(getX(0.00f), getY(0.01f), getX(0.10f), getY(0.05f)), l1))
             {
-                PurchaseMenu.gInd = ctx.curLandscape; PurchaseMenu.gItems = ctx.landItems; PurchaseMenu.type = 1; 
+                PurchaseMenu.gInd = ctx.curLandscape; PurchaseMenu.gItems = ctx.landItems; PurchaseMenu.type = Context.CONTENT_TYPE_LAND; 
                 Application.LoadLevel(Context.LEVEL_PURCHASE);
             }
             if (GUI.Button(new Rect(getX(0.00f), getY(0.10f), getX(0.10f), getY(0.05f)), l2))
             {
-                PurchaseMenu.gInd = ctx.curModel; PurchaseMenu.gItems = ctx.modelItems; PurchaseMenu.type = 0;
+                PurchaseMenu.gInd = ctx.curModel; PurchaseMenu.gItems = ctx.modelItems; PurchaseMenu.type = Context.CONTENT_TYPE_MODEL;
                 Application.LoadLevel(Context.LEVEL_PURCHASE);
             }
             if (GUI.Button(new Rect(getX(0.00f), getY(0.20f), getX(0.10f), getY(0.05f)), "Cam " + cam))
@@ -397,13 +397,13 @@ public class LevelMenu : MonoBehaviour {
                 GUI.Label(new Rect(getX(0.40f), getY(0.6f), getX(0.20f), getY(0.1f)), "Crash!!!");
                 if (GUI.Button(new Rect(getX(0.2f), getY(0.7f), getX(0.22f), getY(0.1f)), "Try another model"))
                 {
-                    PurchaseMenu.gInd = ctx.curModel; PurchaseMenu.gItems = ctx.modelItems; PurchaseMenu.type = 0;
+                    PurchaseMenu.gInd = ctx.curModel; PurchaseMenu.gItems = ctx.modelItems; PurchaseMenu.type = Context.CONTENT_TYPE_MODEL;
                     PurchaseMenu.modelTypeStart = ctx.getModelGameItem(ctx.curModel).mType;
                     Application.LoadLevel(Context.LEVEL_PURCHASE);
                 }
                 if (GUI.Button(new Rect(getX(0.58f), getY(0.7f), getX(0.22f), getY(0.1f)), "Try another field"))
                 {
-                    PurchaseMenu.gInd = ctx.curLandscape; PurchaseMenu.gItems = ctx.landItems; PurchaseMenu.type = 1;
+                    PurchaseMenu.gInd = ctx.curLandscape; PurchaseMenu.gItems = ctx.landItems; PurchaseMenu.type = Context.CONTENT_TYPE_LAND;
                     GameItem land = ctx.getLandGameItem(ctx.curLandscape);
                     if (land.landBoatFlag == 0f)
                     {
