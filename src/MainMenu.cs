@@ -148,7 +148,7 @@ public class MainMenu: MonoBehaviour {
           if (GUI.Button (r1,  s)) {
              PurchaseMenu.gInd = ctx.curModel;
              PurchaseMenu.gItems = ctx.modelItems;
-             PurchaseMenu.type = 0;
+             PurchaseMenu.type = Context.CONTENT_TYPE_MODEL;
              PurchaseMenu.modelTypeStart = ctx.getModelGameItem(ctx.curModel).mType;
              Application.LoadLevel(Context.LEVEL_PURCHASE); 
           }
@@ -176,7 +176,7 @@ public class MainMenu: MonoBehaviour {
           if (GUI.Button (r7,  s)) {
              PurchaseMenu.gInd = ctx.curLandscape;
              PurchaseMenu.gItems = ctx.landItems;
-             PurchaseMenu.type = 1;
+             PurchaseMenu.type = Context.CONTENT_TYPE_LAND;
              GameItem land = ctx.getLandGameItem(ctx.curLandscape); 
              if(land.landBoatFlag == 0)
                  PurchaseMenu.landTypeStart = Context.APP_SAILING_TYPE_LAND;
@@ -231,7 +231,7 @@ public class MainMenu: MonoBehaviour {
           if (GUI.Button (new Rect (getX (0.15f), getY(0.15f), getX(0.3f), getY(0.1f)),  s)) {
              PurchaseMenu.gInd = ctx.curModel;
              PurchaseMenu.gItems = ctx.modelItems;
-             PurchaseMenu.type = 0;
+             PurchaseMenu.type = Context.CONTENT_TYPE_MODEL;
              Application.LoadLevel(Context.LEVEL_PURCHASE); 
           }
           if(ctx.curSkill == 1) s = "Control rates: Low";
@@ -244,7 +244,7 @@ public class MainMenu: MonoBehaviour {
           if (GUI.Button (new Rect (getX (0.15f), getY(0.45f), getX(0.3f), getY(0.1f)),  s)) {
              PurchaseMenu.gInd = ctx.curLandscape;
              PurchaseMenu.gItems = ctx.landItems;
-             PurchaseMenu.type = 1;
+             PurchaseMenu.type = Context.CONTENT_TYPE_LAND;
              Application.LoadLevel(Context.LEVEL_PURCHASE); 
           } 
           s = "Wind: " + ctx.wName[ctx.curWind];
