@@ -153,7 +153,7 @@ public class ImportMenu : MonoBehaviour
 		if(myJob.Finish()) {
 			PurchaseMenu.gInd = ctx.curModel;
 			PurchaseMenu.gItems = ctx.modelItems;
-			PurchaseMenu.type = 0;
+			PurchaseMenu.type = Context.CONTENT_TYPE_MODEL;
 			PurchaseMenu.modelTypeStart = ctx.getModelGameItem(ctx.curModel).mType;
 
 			Application.LoadLevel(Context.LEVEL_PURCHASE);
