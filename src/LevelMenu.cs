@@ -338,19 +338,19 @@ public class LevelMenu : MonoBehaviour {
                 }
                 if (cam == 1)
                 {
-                    ctx.camMode = 8;
+                    ctx.camMode = Context.CM_PLAYER;
                 }
                 if (cam == 2)
                 {
-                    ctx.camMode = 5;
+                    ctx.camMode = Context.CM_OBJECT2;
                 }
                 if (cam == 3)
                 {
-                    ctx.camMode = 6;
+                    ctx.camMode = Context.CM_OBJECT3;
                 }
                 if (cam == 4)
                 {
-                    ctx.camMode = 7;
+                    ctx.camMode = Context.CM_OBJECT4;
                 }
             }
             if (GUI.Button(new Rect(getX(0.9f),getY(0.01f),getX(0.10f),getY(0.05f)), "Reset"))
@@ -588,19 +588,19 @@ public class LevelMenu : MonoBehaviour {
                     }
                     if (cam == 1)
                     {
-                        ctx.camMode = 8;
+                        ctx.camMode = Context.CM_PLAYER;
                     }
                     if (cam == 2)
                     {
-                        ctx.camMode = 5;
+                        ctx.camMode = Context.CM_OBJECT2;
                     }
                     if (cam == 3)
                     {
-                        ctx.camMode = 6;
+                        ctx.camMode = Context.CM_OBJECT3;
                     }
                     if (cam == 4)
                     {
-                        ctx.camMode = 7;
+                        ctx.camMode = Context.CM_OBJECT4;
                     }
                 }
 
