@@ -152,7 +152,7 @@ public class LevelMenu : MonoBehaviour {
             return;
         }
 
-        if (ctx.mType != 3 && gameType == Context.G_BALPOP2)
+        if (ctx.mType != Context.M_BOAT && gameType == Context.G_BALPOP2)
         {
             OnGUI_Default();
             return;
