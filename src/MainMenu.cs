@@ -192,28 +192,28 @@ public class MainMenu: MonoBehaviour {
           if (GUI.Button (r8,  s)) {
              menuState = Context.LEVEL_WEATHER;
           }  
-          if((ctx.getGX().getGameMode() == 0) && (ctx.camMode == 8)) ctx.camMode = 1;
-          if((ctx.getGX().getGameMode() == 1) && (ctx.camMode == 1)) ctx.camMode = 8; 
-          if((ctx.gType == 1) && (ctx.camMode == 1)) ctx.camMode = 8;
+          if((ctx.getGX().getGameMode() == 0) && (ctx.camMode == Context.CM_PLAYER)) ctx.camMode = Context.CM_NORMAL;
+          if((ctx.getGX().getGameMode() == 1) && (ctx.camMode == Context.CM_NORMAL)) ctx.camMode = Context.CM_PLAYER; 
+          if((ctx.gType == 1) && (ctx.camMode == Context.CM_NORMAL)) ctx.camMode = Context.CM_PLAYER;
            if((ctx.mType == Context.M_HELI) || (ctx.mType == Context.M_PLANE)) { 
-              if(ctx.camMode == 5) ctx.camMode = 2;
-              if(ctx.camMode == 6) ctx.camMode = 3;
-              if(ctx.camMode == 7) ctx.camMode = 4;
+              if(ctx.camMode == Context.CM_OBJECT2) ctx.camMode = Context.CM_TOP;
+              if(ctx.camMode == Context.CM_OBJECT3) ctx.camMode = Context.CM_FRONT;
+              if(ctx.camMode == Context.CM_OBJECT4) ctx.camMode = Context.CM_OBJECT1;
               
            }
            else {
-              if(ctx.camMode == 2) ctx.camMode = 5;
-              if(ctx.camMode == 3) ctx.camMode = 6;
-              if(ctx.camMode == 4) ctx.camMode = 7;
+              if(ctx.camMode == Context.CM_TOP) ctx.camMode = Context.CM_OBJECT2;
+              if(ctx.camMode == Context.CM_FRONT) ctx.camMode = Context.CM_OBJECT3;
+              if(ctx.camMode == Context.CM_OBJECT1) ctx.camMode = Context.CM_OBJECT4;
            }
-           if(ctx.camMode == 1) s = ctx.camMode1;
-           if(ctx.camMode == 2) s = ctx.camMode2;
-           if(ctx.camMode == 3) s = ctx.camMode3;
-           if(ctx.camMode == 4) s = ctx.camMode4;
-           if(ctx.camMode == 5) s = ctx.camMode5;
-           if(ctx.camMode == 6) s = ctx.camMode6;
-           if(ctx.camMode == 7) s = ctx.camMode7;
-           if(ctx.camMode == 8) s = ctx.camMode8;
+           if(ctx.camMode == Context.CM_NORMAL) s = ctx.camMode1;
+           if(ctx.camMode == Context.CM_TOP) s = ctx.camMode2;
+           if(ctx.camMode == Context.CM_FRONT) s = ctx.camMode3;
+           if(ctx.camMode == Context.CM_OBJECT1) s = ctx.camMode4;
+           if(ctx.camMode == Context.CM_OBJECT2) s = ctx.camMode5;
+           if(ctx.camMode == Context.CM_OBJECT3) s = ctx.camMode6;
+           if(ctx.camMode == Context.CM_OBJECT4) s = ctx.camMode7;
+           if(ctx.camMode == Context.CM_PLAYER) s = ctx.camMode8;
            if (GUI.Button (r9, "Camera: " + s)) {
               menuState = Context.LEVEL_CAMERA;
           }
@@ -278,24 +278,24 @@ public class MainMenu: MonoBehaviour {
           }
 
         if((ctx.mType != Context.M_BOAT) && (ctx.mType != Context.M_CAR)) { 
-              if(ctx.camMode == 5) ctx.camMode = 2;
-              if(ctx.camMode == 6) ctx.camMode = 3;
-              if(ctx.camMode == 7) ctx.camMode = 4;
+              if(ctx.camMode == Context.CM_OBJECT2) ctx.camMode = Context.CM_TOP;
+              if(ctx.camMode == Context.CM_OBJECT3) ctx.camMode = Context.CM_FRONT;
+              if(ctx.camMode == Context.CM_OBJECT4) ctx.camMode = Context.CM_OBJECT1;
               
            }
            else {
-              if(ctx.camMode == 2) ctx.camMode = 5;
-              if(ctx.camMode == 3) ctx.camMode = 6;
-              if(ctx.camMode == 4) ctx.camMode = 7;
+              if(ctx.camMode == Context.CM_TOP) ctx.camMode = Context.CM_OBJECT2;
+              if(ctx.camMode == Context.CM_FRONT) ctx.camMode = Context.CM_OBJECT3;
+              if(ctx.camMode == Context.CM_OBJECT1) ctx.camMode = Context.CM_OBJECT4;
            }
-           if(ctx.camMode == 1) s = ctx.camMode1;
-           if(ctx.camMode == 2) s = ctx.camMode2;
-           if(ctx.camMode == 3) s = ctx.camMode3;
-           if(ctx.camMode == 4) s = ctx.camMode4;
-           if(ctx.camMode == 5) s = ctx.camMode5;
-           if(ctx.camMode == 6) s = ctx.camMode6;
-           if(ctx.camMode == 7) s = ctx.camMode7;
-           if(ctx.camMode == 8) s = ctx.camMode8;
+           if(ctx.camMode == Context.CM_NORMAL) s = ctx.camMode1;
+           if(ctx.camMode == Context.CM_TOP) s = ctx.camMode2;
+           if(ctx.camMode == Context.CM_FRONT) s = ctx.camMode3;
+           if(ctx.camMode == Context.CM_OBJECT1) s = ctx.camMode4;
+           if(ctx.camMode == Context.CM_OBJECT2) s = ctx.camMode5;
+           if(ctx.camMode == Context.CM_OBJECT3) s = ctx.camMode6;
+           if(ctx.camMode == Context.CM_OBJECT4) s = ctx.camMode7;
+           if(ctx.camMode == Context.CM_PLAYER) s = ctx.camMode8;
            if (GUI.Button (new Rect (getX (0.55f), getY(0.6f), getX(0.3f), getY(0.1f)), "Camera: " + s)) {
               menuState = Context.LEVEL_CAMERA;
           }
@@ -447,7 +447,7 @@ public class MainMenu: MonoBehaviour {
           if(ctx.getGX().getGameMode() == 0) 
                 s = ctx.camMode1;
           if(ctx.gType == 1) {
-              ctx.camMode = 8;
+              ctx.camMode = Context.CM_PLAYER;
               s = ctx.camMode8;
           }
          if(ctx.getGX().getGameMode() == 1)       
@@ -456,42 +456,42 @@ public class MainMenu: MonoBehaviour {
          GUIStyle style = getCStyle(1);
          if (GUI.Button (new Rect (getX (0.15f), getY(0.3f), getX(0.3f), getY(0.1f)), s, style)) {
               if(ctx.getGX().getGameMode() == 0) 
-                     ctx.camMode = 1;
+                     ctx.camMode = Context.CM_NORMAL;
               if(ctx.getGX().getGameMode() == 1)       
-                     ctx.camMode = 8;
+                     ctx.camMode = Context.CM_PLAYER;
              menuState = Context.LEVEL_MENU;
           }
          if((ctx.mType == Context.M_BOAT) || (ctx.mType == Context.M_CAR)) { 
                style = getCStyle(5);
               if (GUI.Button (new Rect (getX (0.55f), getY(0.3f), getX(0.3f), getY(0.1f)), ctx.camMode5, style)) {
-                 ctx.camMode = 5;
+                 ctx.camMode = Context.CM_OBJECT2;
                  menuState = Context.LEVEL_MENU;
               }
               style = getCStyle(6);
               if (GUI.Button (new Rect (getX (0.15f), getY(0.5f), getX(0.3f), getY(0.1f)), ctx.camMode6, style)) {
-                 ctx.camMode = 6;
+                 ctx.camMode = Context.CM_OBJECT3;
                  menuState = Context.LEVEL_MENU;
               }
               style = getCStyle(7);
               if (GUI.Button (new Rect (getX (0.55f), getY(0.5f), getX(0.3f), getY(0.1f)), ctx.camMode7, style)) {
-                 ctx.camMode = 7;
+                 ctx.camMode = Context.CM_OBJECT4;
                  menuState = Context.LEVEL_MENU;
               }
             }
             else {
                style = getCStyle(2);
                if (GUI.Button (new Rect (getX (0.55f), getY(0.3f), getX(0.3f), getY(0.1f)), ctx.camMode2, style)) {
-                   ctx.camMode = 2;
+                   ctx.camMode = Context.CM_TOP;
                    menuState = Context.LEVEL_MENU;
                }
                style = getCStyle(3);
                if (GUI.Button (new Rect (getX (0.15f), getY(0.5f), getX(0.3f), getY(0.1f)), ctx.camMode3, style)) {
-                   ctx.camMode = 3;
+                   ctx.camMode = Context.CM_FRONT;
                    menuState = Context.LEVEL_MENU;
                }
                style = getCStyle(4);
                if (GUI.Button (new Rect (getX (0.55f), getY(0.5f), getX(0.3f), getY(0.1f)), ctx.camMode4, style)) {
-                   ctx.camMode = 4;
+                   ctx.camMode = Context.CM_OBJECT1;
                    menuState = Context.LEVEL_MENU;
                }
             }
