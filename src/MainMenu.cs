@@ -194,7 +194,7 @@ public class MainMenu: MonoBehaviour {
           }  
           if((ctx.getGX().getGameMode() == 0) && (ctx.camMode == Context.CM_PLAYER)) ctx.camMode = Context.CM_NORMAL;
           if((ctx.getGX().getGameMode() == 1) && (ctx.camMode == Context.CM_NORMAL)) ctx.camMode = Context.CM_PLAYER; 
-          if((ctx.gType == 1) && (ctx.camMode == Context.CM_NORMAL)) ctx.camMode = Context.CM_PLAYER;
+          if((ctx.gType == Context.G_BALPOP1) && (ctx.camMode == Context.CM_NORMAL)) ctx.camMode = Context.CM_PLAYER;
            if((ctx.mType == Context.M_HELI) || (ctx.mType == Context.M_PLANE)) { 
               if(ctx.camMode == Context.CM_OBJECT2) ctx.camMode = Context.CM_TOP;
               if(ctx.camMode == Context.CM_OBJECT3) ctx.camMode = Context.CM_FRONT;
@@ -446,7 +446,7 @@ public class MainMenu: MonoBehaviour {
           string s = string.Empty;
           if(ctx.getGX().getGameMode() == 0) 
                 s = ctx.camMode1;
-          if(ctx.gType == 1) {
+          if(ctx.gType == Context.G_BALPOP1) {
               ctx.camMode = Context.CM_PLAYER;
               s = ctx.camMode8;
           }
