@@ -145,37 +145,37 @@ public class HomeMenu : MonoBehaviour {
 	
 	private void OnGUI_ControlsHelp()
 	{
-		String sms = string.Empty;
-		String smsb = string.Empty;
-		String smsl = string.Empty;
+		String leftText = string.Empty;
+		String rightText = string.Empty;
+		String topText = string.Empty;
 		
 		if(ctx.mType == Context.M_BOAT)
 		{
 			if(ctx.controlModeBoat == 5)	// on right
 			{
-				sms = "Rudder Control Area\n\nSlide sideways controls steering";
-				smsb = "Throttle Control Area\n\nSlide Up/Down controls Throttle";
+				leftText = "Rudder Control Area\n\nSlide sideways controls steering";
+				rightText = "Throttle Control Area\n\nSlide Up/Down controls Throttle";
 			}
 			
 			if(ctx.controlModeBoat == 6) // on left
 			{
-				smsb = "Rudder Control Area\n\nSlide sideways controls steering";
-				sms = "Throttle Control Area\n\nSlide Up/Down controls Throttle";
+				rightText = "Rudder Control Area\n\nSlide sideways controls steering";
+				leftText = "Throttle Control Area\n\nSlide Up/Down controls Throttle";
 			}
 			
-			smsl = "RC Boats use Throttle and Rudder.";
+			topText = "RC Boats use Throttle and Rudder.";
 			
-			if(GUI.Button(new Rect(getX(0.2f), getY(0.1f), getX(0.6f), getY(0.2f)), smsl) == true)
+			if(GUI.Button(new Rect(getX(0.2f), getY(0.1f), getX(0.6f), getY(0.2f)), topText) == true)
 			{
 				menuState = Context.LEVEL_MENU;
 			}
 		
-			if(GUI.Button(new Rect(getX(0.01f), getY(0.39f), getX(0.4f), getY(0.6f)), sms) == true)
+			if(GUI.Button(new Rect(getX(0.01f), getY(0.39f), getX(0.4f), getY(0.6f)), leftText) == true)
 			{
 				menuState = Context.LEVEL_MENU;
 			}
 		
-			if(GUI.Button(new Rect(getX(0.59f), getY(0.39f), getX(0.4f), getY(0.6f)), smsb) == true)
+			if(GUI.Button(new Rect(getX(0.59f), getY(0.39f), getX(0.4f), getY(0.6f)), rightText) == true)
 			{
 				menuState = Context.LEVEL_MENU;
 			}
@@ -190,32 +190,32 @@ public class HomeMenu : MonoBehaviour {
 		
 		if(ctx.controlMode == 1)
 		{
-			sms = "Left Stick Control Area\n\nThumb slide here to move the left stick.\n\nUp/Down - Elevator\nSideways - Rudder";
-			smsb = "Right Stick Control Area\n\nThumb slide here to move the right stick.\n\nUp/Down - Throttle\nSideways - Ailerons";
+			leftText = "Left Stick Control Area\n\nThumb slide here to move the left stick.\n\nUp/Down - Elevator\nSideways - Rudder";
+			rightText = "Right Stick Control Area\n\nThumb slide here to move the right stick.\n\nUp/Down - Throttle\nSideways - Ailerons";
 		}
 		if(ctx.controlMode == 2)
 		{	
-			sms = "Left Stick Control Area\n\nThumb slide here to move the left stick.\n\nUp/Down - Throttle\nSideways - Rudder";
-			smsb = "Right Stick Control Area\n\nThumb slide here to move the right stick.\n\nUp/Down - Elevator\nSideways - Ailerons";
+			leftText = "Left Stick Control Area\n\nThumb slide here to move the left stick.\n\nUp/Down - Throttle\nSideways - Rudder";
+			rightText = "Right Stick Control Area\n\nThumb slide here to move the right stick.\n\nUp/Down - Elevator\nSideways - Ailerons";
 		}
 		if(ctx.controlMode == 3)
 		{	
-			sms = "Left Stick Control Area\n\nThumb slide here to move the left stick.\n\nUp/Down - Elevator\nSideways - Ailerons";
-			smsb = "Right Stick Control Area\n\nThumb slide here to move the right stick.\n\nUp/Down - Throttle\nSideways - Rudder";
+			leftText = "Left Stick Control Area\n\nThumb slide here to move the left stick.\n\nUp/Down - Elevator\nSideways - Ailerons";
+			rightText = "Right Stick Control Area\n\nThumb slide here to move the right stick.\n\nUp/Down - Throttle\nSideways - Rudder";
 		}
 		if(ctx.controlMode == 4)
 		{	
-			sms = "Left Stick Control Area\n\nThumb slide here to move the left stick.\n\nUp/Down - Throttle\nSideways - Ailerons";
-			smsb = "Right Stick Control Area\n\nThumb slide here to move the right stick.\n\nUp/Down - Elevator\nSideways - Rudder";
+			leftText = "Left Stick Control Area\n\nThumb slide here to move the left stick.\n\nUp/Down - Throttle\nSideways - Ailerons";
+			rightText = "Right Stick Control Area\n\nThumb slide here to move the right stick.\n\nUp/Down - Elevator\nSideways - Rudder";
 		}
 		
 	
-		if(GUI.Button(new Rect(getX(0.01f), getY(0.39f), getX(0.4f), getY(0.6f)), sms) == true)
+		if(GUI.Button(new Rect(getX(0.01f), getY(0.39f), getX(0.4f), getY(0.6f)), leftText) == true)
 		{
 			menuState = Context.LEVEL_MENU;
 		}
 		
-		if(GUI.Button(new Rect(getX(0.59f), getY(0.39f), getX(0.4f), getY(0.6f)), smsb) == true)
+		if(GUI.Button(new Rect(getX(0.59f), getY(0.39f), getX(0.4f), getY(0.6f)), rightText) == true)
 		{
 			menuState = Context.LEVEL_MENU;
 		}
