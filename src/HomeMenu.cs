@@ -286,17 +286,17 @@ public class HomeMenu : MonoBehaviour {
 				menuState = Context.LEVEL_RESTRICTED;
 		}
 		
-		string cts = string.Empty;
+		string crashTestText = string.Empty;
 		if(ctx.crashTest == true)
 		{
-			cts = "Blades Crash Test On";
+			crashTestText = "Blades Crash Test On";
 		}
 		else
 		{
-			cts = "Blades CrashTest Off";
+			crashTestText = "Blades CrashTest Off";
 		}
 		
-		ctx.crashTest = GUI.Toggle(new Rect(getX(0.42f), getY(0.9f), getX(0.3f), getY(0.1f)), ctx.crashTest, cts);
+		ctx.crashTest = GUI.Toggle(new Rect(getX(0.42f), getY(0.9f), getX(0.3f), getY(0.1f)), ctx.crashTest, crashTestText);
 		
 	}
 	
