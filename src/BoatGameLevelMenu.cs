@@ -191,42 +191,42 @@ public class BoatGameLevelMenu : MonoBehaviour
     {
       return;
     }
-    string s3 = string.Empty;
-    string s4 = string.Empty;
+    string leftText = string.Empty;
+    string rightText = string.Empty;
     // Control modes 1 to 4 choose the stick layout text; any other value leaves both hint buttons
     // blank.
     if(ctx.controlMode == 1)
     {
-      s3 = "Left Stick Control Area\n\nThumb slide here to move the left stick.\n\nUp/Down - Elevator\nSideways - Rudder";
-      s4 = "Right Stick Control Area\n\nThumb slide here to move the right stick.\n\nUp/Down - Throttle\nSideways - Ailerons";
+      leftText = "Left Stick Control Area\n\nThumb slide here to move the left stick.\n\nUp/Down - Elevator\nSideways - Rudder";
+      rightText = "Right Stick Control Area\n\nThumb slide here to move the right stick.\n\nUp/Down - Throttle\nSideways - Ailerons";
     }
     if(ctx.controlMode == 2)
     {
-      s3 = "Left Stick Control Area\n\nThumb slide here to move the left stick.\n\nUp/Down - Throttle\nSideways - Rudder";
-      s4 = "Right Stick Control Area\n\nThumb slide here to move the right stick.\n\nUp/Down - Elevator\nSideways - Ailerons";
+      leftText = "Left Stick Control Area\n\nThumb slide here to move the left stick.\n\nUp/Down - Throttle\nSideways - Rudder";
+      rightText = "Right Stick Control Area\n\nThumb slide here to move the right stick.\n\nUp/Down - Elevator\nSideways - Ailerons";
     }
     if(ctx.controlMode == 3)
     {
-      s3 = "Left Stick Control Area\n\nThumb slide here to move the left stick.\n\nUp/Down - Elevator\nSideways - Ailerons";
-      s4 = "Right Stick Control Area\n\nThumb slide here to move the right stick.\n\nUp/Down - Throttle\nSideways - Rudder";
+      leftText = "Left Stick Control Area\n\nThumb slide here to move the left stick.\n\nUp/Down - Elevator\nSideways - Ailerons";
+      rightText = "Right Stick Control Area\n\nThumb slide here to move the right stick.\n\nUp/Down - Throttle\nSideways - Rudder";
     }
     if(ctx.controlMode == 4)
     {
-      s3 = "Left Stick Control Area\n\nThumb slide here to move the left stick.\n\nUp/Down - Throttle\nSideways - Ailerons";
-      s4 = "Right Stick Control Area\n\nThumb slide here to move the right stick.\n\nUp/Down - Elevator\nSideways - Rudder";
+      leftText = "Left Stick Control Area\n\nThumb slide here to move the left stick.\n\nUp/Down - Throttle\nSideways - Ailerons";
+      rightText = "Right Stick Control Area\n\nThumb slide here to move the right stick.\n\nUp/Down - Elevator\nSideways - Rudder";
     }
     // For boats, modes 5 and 6 replace the stick text, and the two modes swap which side steers.
     if(ctx.mType == Context.M_BOAT)
     {
       if(ctx.controlModeBoat == 5)
       {
-        s3 = "Rudder Control Area\n\nSlide sideways controls steering";
-        s4 = "Throttle Control Area\n\nSlide Up/Down controls Throttle";
+        leftText = "Rudder Control Area\n\nSlide sideways controls steering";
+        rightText = "Throttle Control Area\n\nSlide Up/Down controls Throttle";
       }
       if(ctx.controlModeBoat == 6)
       {
-        s4 = "Rudder Control Area\n\nSlide sideways controls steering";
-        s3 = "Throttle Control Area\n\nSlide Up/Down controls Throttle";
+        rightText = "Rudder Control Area\n\nSlide sideways controls steering";
+        leftText = "Throttle Control Area\n\nSlide Up/Down controls Throttle";
       }
     }
     // Axis 3 moving away from rest hides the hints. On Windows both 0 and -1 count as rest; on Mac
@@ -261,11 +261,11 @@ public class BoatGameLevelMenu : MonoBehaviour
         showHints = 0F;
       }
     }
-    if(GUI.Button(new Rect(getX(0.01f), getY(0.39f), getX(0.4f), getY(0.6f)), s3))
+    if(GUI.Button(new Rect(getX(0.01f), getY(0.39f), getX(0.4f), getY(0.6f)), leftText))
     {
       showHints = 0F;
     }
-    if(GUI.Button(new Rect(getX(0.59f), getY(0.39f), getX(0.4f), getY(0.6f)), s4))
+    if(GUI.Button(new Rect(getX(0.59f), getY(0.39f), getX(0.4f), getY(0.6f)), rightText))
     {
       showHints = 0F;
     }
