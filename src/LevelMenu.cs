@@ -632,55 +632,55 @@ GUI.Label(new Rect(getX(0.00f),getY(0.94f),getX(0.10f),getY(0.10f)),"FPS: "+(int
         if (showHints == 0)
             return;
 
-        string lfStr = string.Empty;
-        string ltStr = string.Empty;
+        string leftText = string.Empty;
+        string rightText = string.Empty;
 
         if (ctx.controlMode == 1)
         {
-            lfStr = "Left Stick Control Area" + "\n\n" + "Thumb slide here to\n move the left stick.\n\nUp/Down - Elevator\nSideways - Rudder";
-            ltStr = "Right Stick Control Area" + "\n\n" + "Thumb slide here to\n move the right stick.\n\nUp/Down - Throttle\nSideways - Ailerons";
+            leftText = "Left Stick Control Area" + "\n\n" + "Thumb slide here to\n move the left stick.\n\nUp/Down - Elevator\nSideways - Rudder";
+            rightText = "Right Stick Control Area" + "\n\n" + "Thumb slide here to\n move the right stick.\n\nUp/Down - Throttle\nSideways - Ailerons";
         }
         if (ctx.controlMode == 2)
         {
-            lfStr = "Left Stick Control Area" + "\n\n" + "Thumb slide here to\n move the left stick.\n\nUp/Down - Throttle\nSideways - Rudder";
-            ltStr = "Right Stick Control Area" + "\n\n" + "Thumb slide here to\n move the right stick.\n\nUp/Down - Elevator\nSideways - Ailerons";
+            leftText = "Left Stick Control Area" + "\n\n" + "Thumb slide here to\n move the left stick.\n\nUp/Down - Throttle\nSideways - Rudder";
+            rightText = "Right Stick Control Area" + "\n\n" + "Thumb slide here to\n move the right stick.\n\nUp/Down - Elevator\nSideways - Ailerons";
         }
         if (ctx.controlMode == 3)
         {
-            lfStr = "Left Stick Control Area" + "\n\n" + "Thumb slide here to\n move the left stick.\n\nUp/Down - Elevator\nSideways - Ailerons";
-            ltStr = "Right Stick Control Area" + "\n\n" + "Thumb slide here to\n move the right stick.\n\nUp/Down - Throttle\nSideways - Rudder";
+            leftText = "Left Stick Control Area" + "\n\n" + "Thumb slide here to\n move the left stick.\n\nUp/Down - Elevator\nSideways - Ailerons";
+            rightText = "Right Stick Control Area" + "\n\n" + "Thumb slide here to\n move the right stick.\n\nUp/Down - Throttle\nSideways - Rudder";
         }
         if (ctx.controlMode == 4)
         {
-            lfStr = "Left Stick Control Area" + "\n\n" + "Thumb slide here to\n move the left stick.\n\nUp/Down - Throttle\nSideways - Ailerons";
-            ltStr = "Right Stick Control Area" + "\n\n" + "Thumb slide here to\n move the right stick.\n\nUp/Down - Elevator\nSideways - Rudder";
+            leftText = "Left Stick Control Area" + "\n\n" + "Thumb slide here to\n move the left stick.\n\nUp/Down - Throttle\nSideways - Ailerons";
+            rightText = "Right Stick Control Area" + "\n\n" + "Thumb slide here to\n move the right stick.\n\nUp/Down - Elevator\nSideways - Rudder";
         }
         if (ctx.mType == Context.M_BOAT)
         {
             if (ctx.controlModeBoat == 5)
             {
-                lfStr = "Rudder Control Area" + "\n\n" + "Slide sideways controls steering";
-                ltStr = "Throttle Control Area" + "\n\n" + "Slide Up/Down controls Throttle";
+                leftText = "Rudder Control Area" + "\n\n" + "Slide sideways controls steering";
+                rightText = "Throttle Control Area" + "\n\n" + "Slide Up/Down controls Throttle";
             }
 
             if (ctx.controlModeBoat == 6)
             {
-                ltStr = "Rudder Control Area" + "\n\n" + "Slide sideways controls steering";
-                lfStr = "Throttle Control Area" + "\n\n" + "Slide Up/Down controls Throttle";
+                rightText = "Rudder Control Area" + "\n\n" + "Slide sideways controls steering";
+                leftText = "Throttle Control Area" + "\n\n" + "Slide Up/Down controls Throttle";
             }
         }
         if (ctx.mType == Context.M_CAR)
         {
             if (ctx.controlModeBoat == 5)
             {
-                lfStr = "Steering Control Area" + "\n\n" + "Slide sideways controls steering";
-                ltStr = "Throttle Control Area" + "\n\n" + "Slide Up/Down controls Throttle";
+                leftText = "Steering Control Area" + "\n\n" + "Slide sideways controls steering";
+                rightText = "Throttle Control Area" + "\n\n" + "Slide Up/Down controls Throttle";
             }
 
             if (ctx.controlModeBoat == 6)
             {
-                ltStr = "Steering Control Area" + "\n\n" + "Slide sideways controls steering";
-                lfStr = "Throttle Control Area" + "\n\n" + "Slide Up/Down controls Throttle";
+                rightText = "Steering Control Area" + "\n\n" + "Slide sideways controls steering";
+                leftText = "Throttle Control Area" + "\n\n" + "Slide Up/Down controls Throttle";
             }
         }
 
@@ -720,11 +720,11 @@ GUI.Label(new Rect(getX(0.00f),getY(0.94f),getX(0.10f),getY(0.10f)),"FPS: "+(int
         	}
         }
 
-        if (GUI.Button(new Rect(getX(0.01f), getY(0.39f), getX(0.40f), getY(0.60f)), lfStr))
+        if (GUI.Button(new Rect(getX(0.01f), getY(0.39f), getX(0.40f), getY(0.60f)), leftText))
         {
             showHints = 0;
         }
-        if (GUI.Button(new Rect(getX(0.59f), getY(0.39f), getX(0.40f), getY(0.60f)), ltStr))
+        if (GUI.Button(new Rect(getX(0.59f), getY(0.39f), getX(0.40f), getY(0.60f)), rightText))
         {
             showHints = 0;
         }
