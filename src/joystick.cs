@@ -50,8 +50,8 @@ public class Joystick : MonoBehaviour {
 	
 	private float one1 = 0;
 	private AutoPilot ap;
-	private Vector2 touchPos2;
-	private Vector2 touchPos1;
+	private Vector2 touchPos;
+	private Vector2 touchOrigin;
 	private Vector2 touchPosOld;
 	private float flagX;
 	private float flagY;
@@ -204,10 +204,10 @@ public class Joystick : MonoBehaviour {
 		}
 		
 		
-		touchPos2 = guiCenter;
+		touchPos = guiCenter;
 		for(int i = 0; i < count; i++) {
 			Touch curTouch = Input.GetTouch(i);
-			touchPos2 = curTouch.position;
+			touchPos = curTouch.position;
 			
 			if(touchzoneInset.Contains(curTouch.position)) {
 				
@@ -215,12 +215,12 @@ public class Joystick : MonoBehaviour {
 					lastFingerId = curTouch.fingerId;
 					
 					if(fixedStickPosition) {
-						touchPos1.x = guiCenter.x;
-						touchPos1.y = guiCenter.y;
+						touchOrigin.x = guiCenter.x;
+						touchOrigin.y = guiCenter.y;
 					}
 					else {
-						touchPos1.x = curTouch.position.x;
-						touchPos1.y = curTouch.position.y;
+						touchOrigin.x = curTouch.position.x;
+						touchOrigin.y = curTouch.position.y;
 					}
 
 					time1x = 0.0f;
@@ -230,12 +230,12 @@ public class Joystick : MonoBehaviour {
 			}
 			if(lastFingerId == curTouch.fingerId)
 			{
-				touchPos2.x = Mathf.Clamp(touchPos2.x , touchPos1.x - touchzoneMaxMoveX, touchPos1.x + touchzoneMaxMoveX);
-				touchPos2.y = Mathf.Clamp(touchPos2.y , touchPos1.y - touchzoneMaxMoveY, touchPos1.y + touchzoneMaxMoveY);
+				touchPos.x = Mathf.Clamp(touchPos.x , touchOrigin.x - touchzoneMaxMoveX, touchOrigin.x + touchzoneMaxMoveX);
+				touchPos.y = Mathf.Clamp(touchPos.y , touchOrigin.y - touchzoneMaxMoveY, touchOrigin.y + touchzoneMaxMoveY);
 				
 				
-				position.x = (touchPos2.x - touchPos1.x) / (touchzoneMaxMoveX * 0.5f) + positionLeft.x ;
-				position.y = (touchPos2.y - touchPos1.y) / (touchzoneMaxMoveY * 0.5f) + positionLeft.y ;
+				position.x = (touchPos.x - touchOrigin.x) / (touchzoneMaxMoveX * 0.5f) + positionLeft.x ;
+				position.y = (touchPos.y - touchOrigin.y) / (touchzoneMaxMoveY * 0.5f) + positionLeft.y ;
 				
 				time1x = time1x + Time.deltaTime;
 				if(time1x > timeX) {
@@ -255,42 +255,42 @@ public class Joystick : MonoBehaviour {
 				float deadx = 0;
 				
 				
-				// if previous position is > current 2 position, flag to move center stick
-				if(touchPosOld.x > touchPos2.x + deadx && touchPos2.x >= touchPos1.x){
+				// if previous position is > current position, flag to move center stick
+				if(touchPosOld.x > touchPos.x + deadx && touchPos.x >= touchOrigin.x){
 					flagX = 1;
 				}
 		
-				// if previous position is < current 2 position, flag to move center stick
-				if(touchPosOld.x < touchPos2.x - deadx && touchPos2.x <= touchPos1.x) {
+				// if previous position is < current position, flag to move center stick
+				if(touchPosOld.x < touchPos.x - deadx && touchPos.x <= touchOrigin.x) {
 					flagX = 1;
 				}
 				
-				// if previous position is > current 2 position, flag to move center stick
-				if(touchPosOld.y > touchPos2.y + deadx && touchPos2.y >= touchPos1.y){
+				// if previous position is > current position, flag to move center stick
+				if(touchPosOld.y > touchPos.y + deadx && touchPos.y >= touchOrigin.y){
 					flagY = 1;
 				}
 		
-				// if previous position is < current 2 position, flag to move center stick
-				if(touchPosOld.y < touchPos2.y - deadx && touchPos2.y <= touchPos1.y) {
+				// if previous position is < current position, flag to move center stick
+				if(touchPosOld.y < touchPos.y - deadx && touchPos.y <= touchOrigin.y) {
 					flagY = 1;
 				}
 				
 				
 				
-				// if previous touch is > current 2 touch, they swept past a zero point and center stick
+				// if previous touch is > current touch, they swept past a zero point and center stick
 				if(timeX > 0 && flagX == 1) {
-					touchPos1.x = touchPos2.x;
-					touchPosOld.x = touchPos2.x;
+					touchOrigin.x = touchPos.x;
+					touchPosOld.x = touchPos.x;
 				}
 				
-				// if previous touch is > current 2 touch, they swept past a zero point and center stick
+				// if previous touch is > current touch, they swept past a zero point and center stick
 				if(timeY > 0 && flagY == 1) {
-					touchPos1.y = touchPos2.y;
-					touchPosOld.y = touchPos2.y;
+					touchOrigin.y = touchPos.y;
+					touchPosOld.y = touchPos.y;
 				}
 				
-				touchPosOld.x = touchPos2.x; //previous position for next update
-				touchPosOld.y = touchPos2.y; //previous position for next update
+				touchPosOld.x = touchPos.x; //previous position for next update
+				touchPosOld.y = touchPos.y; //previous position for next update
 				
 				
 				tmprect = gui.pixelInset;
