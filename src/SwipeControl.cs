@@ -47,8 +47,8 @@ public class SwipeControl : MonoBehaviour
 	private Controller ctl;
 	private Context ctx;
 	
-	private Vector2 touchPos2;
-	private Vector2 touchPos1;
+	private Vector2 touchPos;
+	private Vector2 touchOrigin;
 	private Vector2 touchPosOld;
 	private float flagX;
 	private float flagY;
@@ -207,18 +207,18 @@ public class SwipeControl : MonoBehaviour
 		}
 		for (int i = 0; i < cnt; i++) {
 			Touch t = Input.GetTouch(i);
-			touchPos2 = t.position;
+			touchPos = t.position;
 			if (lastFingerId == -1) {
 				lastFingerId = t.fingerId;
-				touchPos1.x = t.position.x;
-				touchPos1.y = t.position.y;
+				touchOrigin.x = t.position.x;
+				touchOrigin.y = t.position.y;
 			}
 			// get the finger pos for that finger (i)
 			if (lastFingerId == t.fingerId) {
-				position.x = (touchPos2.x - touchPos1.x)/Screen.width;
-				position.y = (touchPos2.y - touchPos1.y)/Screen.height;
-				touchPosOld.x = touchPos2.x;
-				touchPosOld.y = touchPos2.y;
+				position.x = (touchPos.x - touchOrigin.x)/Screen.width;
+				position.y = (touchPos.y - touchOrigin.y)/Screen.height;
+				touchPosOld.x = touchPos.x;
+				touchPosOld.y = touchPos.y;
 			}
 		}
 		// clip stick pos
