@@ -13,7 +13,7 @@ public class LevelMenu : MonoBehaviour {
     private float gameType = Context.G_DEFAULT;
     private float showHints = 1.0f;
     private float cam = 1.0f;
-    private float time = -1.0f;
+    private float crashTime = -1.0f;
 
     private static float bestTime = 999;
     private WorldControl wc;
@@ -392,7 +392,7 @@ public class LevelMenu : MonoBehaviour {
         }
         else
         {
-            if (time > 2)
+            if (crashTime > 2)
             {
                 GUI.Label(new Rect(getX(0.40f), getY(0.6f), getX(0.20f), getY(0.1f)), "Crash!!!");
                 if (GUI.Button(new Rect(getX(0.2f), getY(0.7f), getX(0.22f), getY(0.1f)), "Try another model"))
@@ -822,21 +822,21 @@ GUI.Label(new Rect(getX(0.00f),getY(0.94f),getX(0.10f),getY(0.10f)),"FPS: "+(int
 				o1.name ="ModelObject";
 				if(Context.debugFlag)
                     Debug.Log("Loaded crashed model " + o1.name);
-				time = 0;
+				crashTime = 0;
 				ctx.crashFlag = 2;
 				
 			}
 			else
 			{
-				time = 0;
+				crashTime = 0;
 				ctx.crashFlag = 2;
 			}
 		}
 		
-	    if (time >=0)
+	    if (crashTime >=0)
 	    {
-	        time = time + Time.deltaTime;
-	        if (time > 3)
+	        crashTime = crashTime + Time.deltaTime;
+	        if (crashTime > 3)
 	        {
 	            Time.timeScale = 0f;
 	        }
