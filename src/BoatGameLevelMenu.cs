@@ -273,7 +273,7 @@ public class BoatGameLevelMenu : MonoBehaviour
   /// <summary>
   /// Stays at -1 until a crash is handled; afterwards it counts seconds toward the reload.
   /// </summary>
-  private float time = -1F;
+  private float crashTime = -1F;
   /// <summary>
   /// Clamps f to [0,1] and scales it to the virtual width: 0.3 gives 180, and 1.5 is clamped to
   /// 600.
@@ -330,24 +330,24 @@ public class BoatGameLevelMenu : MonoBehaviour
           model.name = "ModelObject";
           if (Context.debugFlag)
               Debug.Log ("Loaded crashed model " + model.name);
-          time = 0F;
+          crashTime = 0F;
           ctx.crashFlag = 2F;
         }
         else
         {
-          time = 0F;
+          crashTime = 0F;
           ctx.crashFlag = 2F;
         }
       }
     }
-    // The timer only runs once a crash has set it to 0; the reload rebuilds this object with time
+    // The timer only runs once a crash has set it to 0; the reload rebuilds this object with crashTime
     // back at -1.
-    if(time >= 0F)
+    if(crashTime >= 0F)
     {
-      time = time + Time.deltaTime;
-      if(time > 3F)
+      crashTime = crashTime + Time.deltaTime;
+      if(crashTime > 3F)
       {
-        time = 0F;
+        crashTime = 0F;
         Application.LoadLevel(Context.LEVEL_PLAY);
       }
     }
