@@ -27,7 +27,7 @@ public class LevelMenu : MonoBehaviour {
     private float timeSecF;
     private float lapTime;
     private float start;
-    private int lev;
+    private int sectorInd;
     private float ctrlMode;
 
     // Use this for initialization
@@ -291,9 +291,9 @@ public class LevelMenu : MonoBehaviour {
 
         if (start == 1)
         {
-            lev = ctx.getGX().getWorldControl().getSectorInd();
+            sectorInd = ctx.getGX().getWorldControl().getSectorInd();
 
-            GUI.Button(new Rect(getX(0.30f), getY(0.01f), getX(0.40f), getY(0.1f)), "Sector" + lev + " Targets: " + (balTot - balPop) + " Time=" + timeSecF.ToString("0.00"));
+            GUI.Button(new Rect(getX(0.30f), getY(0.01f), getX(0.40f), getY(0.1f)), "Sector" + sectorInd + " Targets: " + (balTot - balPop) + " Time=" + timeSecF.ToString("0.00"));
 
         }
 
