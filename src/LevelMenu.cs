@@ -443,7 +443,7 @@ public class LevelMenu : MonoBehaviour {
                     {
                         Application.LoadLevel(Context.LEVEL_PLAY);
                     }
-                    string t1 = "Gear", t2="Flaps";
+                    string holdText = "Gear", idleText="Flaps";
 					if(ctx.model != null)
 					{
                     	ModelControl mc1 = ctx.model.GetComponent<ModelControl>();
@@ -451,25 +451,25 @@ public class LevelMenu : MonoBehaviour {
 						{
 							if(mc1.modelType == 0)
 							{
-								t1 = "ThrHld"; t2 = "IdlUp";
+								holdText = "ThrHld"; idleText = "IdlUp";
 							}
 						}
 					}
 					if(ctx.throttleHold == 1)
-						t1 += " On";
+						holdText += " On";
 					else
-						t1 += " Off";
+						holdText += " Off";
 					
                     if (ctx.idleUp == 1)
                     {
-                        t2 += " On";
+                        idleText += " On";
                     }
                     else
                     {
-                        t2 += " Off";
+                        idleText += " Off";
                     }
 					
-                    if (GUI.Button(new Rect(getX(0.86f), getY(0.01f), getX(0.13f), getY(0.1f)), t1))
+                    if (GUI.Button(new Rect(getX(0.86f), getY(0.01f), getX(0.13f), getY(0.1f)), holdText))
                     {
                         if (ctx.throttleHold == 0)
                         {
@@ -481,7 +481,7 @@ public class LevelMenu : MonoBehaviour {
                         }
                     }
 
-                    if (GUI.Button(new Rect(getX(0.86f), getY(0.12f), getX(0.13f), getY(0.1f)), t2))
+                    if (GUI.Button(new Rect(getX(0.86f), getY(0.12f), getX(0.13f), getY(0.1f)), idleText))
                     {
                         if (ctx.idleUp == 0)
                         {
