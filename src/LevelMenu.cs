@@ -818,10 +818,10 @@ GUI.Label(new Rect(getX(0.00f),getY(0.94f),getX(0.10f),getY(0.10f)),"FPS: "+(int
 					Destroy(so1.shadow);
 				}
 				Destroy(ctx.modelObject);
-				UnityEngine.Object o1=Instantiate(ctx.getModelC(ctx.curModel),pos,rot);
-				o1.name ="ModelObject";
+				UnityEngine.Object crashedModel=Instantiate(ctx.getModelC(ctx.curModel),pos,rot);
+				crashedModel.name ="ModelObject";
 				if(Context.debugFlag)
-                    Debug.Log("Loaded crashed model " + o1.name);
+                    Debug.Log("Loaded crashed model " + crashedModel.name);
 				crashTime = 0;
 				ctx.crashFlag = 2;
 				
