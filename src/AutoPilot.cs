@@ -11,8 +11,8 @@ public class AutoPilot : MonoBehaviour {
    private Vector3 xDir = new Vector3(1.0f, 0.0f, 0.0f);
    private PIDController pid = new PIDController();
    private float dirAngle = 0.0f;
-   private float acc1;
-   private float acc2 = 0.0f;
+   private float tilt;
+   private float tiltTurn = 0.0f;
    private float flyTime = 0.0f;
    private float diveTime = 0.0f;
    private float flyTime1 = 1.0f;
@@ -23,8 +23,8 @@ public class AutoPilot : MonoBehaviour {
    private float toDirAngle;
    private int dirInd = 0;
    public  float controlOn = 0.0f;
-   private float one1 = 0.0f;
-   private int k;
+   private float resumeCountdown = 0.0f;
+   private int setDirCount;
 	
 	void Start () {
 	   ctx = Context.getContext();
@@ -41,10 +41,10 @@ public class AutoPilot : MonoBehaviour {
 	   if(ctx.getGX().getSwipeControl() == null) { return; }
 	   if(ctx.getGX().getControlSource() == 3){
 		   if(controlOn == 1.0f){
-		      one1 = 20.0f;
+		      resumeCountdown = 20.0f;
 		   }else{
-		      if(one1 == 1.0f){ setCurrentDir(); one1 = 0.0f; }
-		      if(one1 > 1.0f){ one1 = one1 - 1; }
+		      if(resumeCountdown == 1.0f){ setCurrentDir(); resumeCountdown = 0.0f; }
+		      if(resumeCountdown > 1.0f){ resumeCountdown = resumeCountdown - 1; }
 		   }
 	   }	                  
 
@@ -75,50 +75,50 @@ public class AutoPilot : MonoBehaviour {
 	   if(ctx.getGX().getControlSource() == 1){
 	       ctx.ctl.setAxis(1, rudVal);
 	   }
-       if(ctx.getGX().getControlSource() == 3 && one1 == 0.0f){
+       if(ctx.getGX().getControlSource() == 3 && resumeCountdown == 0.0f){
 			ctx.getGX().getWorldControl().ctl = rudVal;
 	   }else{
 	   	    ctx.getGX().getWorldControl().ctl = 0.0f;
 	   }
-	   acc1 = -acc.y; 
-	   if(acc1 > 1.0f){ acc1 = 1.0f; }
-	   if(acc1 < -1.0f){ acc1 = -1.0f; }
-	   acc2 = acc1 * 100.0f;
+	   tilt = -acc.y; 
+	   if(tilt > 1.0f){ tilt = 1.0f; }
+	   if(tilt < -1.0f){ tilt = -1.0f; }
+	   tiltTurn = tilt * 100.0f;
 
 	   if(ctx.getGX().getControlSource() == 1){
-	     rot = Quaternion.Euler(0.0f, rotStep * dirInd + acc2, 0.0f);
+	     rot = Quaternion.Euler(0.0f, rotStep * dirInd + tiltTurn, 0.0f);
 	     toDir = rot * xDir;
 	     toDir.Normalize();
 	   }	   
 
 	   if(ctx.getGX().getControlSource() == 3){
-	     rot = Quaternion.Euler(0.0f, -toDirAngle + acc2 * 0.2f, 0.0f);
+	     rot = Quaternion.Euler(0.0f, -toDirAngle + tiltTurn * 0.2f, 0.0f);
 	     toDir = rot * xDir;
 	     toDir.Normalize();
 	   }	   
 
-       float del,del1;
-	   del = flyTime1/2.0f;
+       float halfTime,ramp;
+	   halfTime = flyTime1/2.0f;
 	   flyTime = flyTime - Time.fixedDeltaTime;
-	   if(flyTime > del){
+	   if(flyTime > halfTime){
 	       ctx.ctl.setAxis(6, 0.4f);
 	   }else
 	   if(flyTime > 0){
-		   del1 = flyTime / del - 1.0f;
-	       ctx.ctl.setAxis(6, del1);
+		   ramp = flyTime / halfTime - 1.0f;
+	       ctx.ctl.setAxis(6, ramp);
 	   }else{
 	       ctx.ctl.setAxis(6, -1.0f);
 	   }
 
-	   del = diveTime1 * 0.5f;
+	   halfTime = diveTime1 * 0.5f;
 	   diveTime = diveTime - Time.fixedDeltaTime;
-	   if(diveTime > del){
+	   if(diveTime > halfTime){
 	       ctx.ctl.setAxis(7, 1.0f);
 	       ctx.ctl.setAxis(2, 0.1f);
 	   }else
 	   if(diveTime > 0){
-		   del1 = diveTime / del * 2.0f - 1.0f;
-	       ctx.ctl.setAxis(7, del1);
+		   ramp = diveTime / halfTime * 2.0f - 1.0f;
+	       ctx.ctl.setAxis(7, ramp);
 	   }else{
 	       ctx.ctl.setAxis(7, -1.0f);
 	       ctx.ctl.setAxis(2, 0.0f);
@@ -138,8 +138,8 @@ public class AutoPilot : MonoBehaviour {
 	   toDir1 = td;
 	   toDirAngle = Vector3.Angle(toDir1, xDir);
 	   if(Vector3.Cross(toDir1, xDir).y < 0.0){ toDirAngle = -toDirAngle; }
-	   Debug.Log("to dir angle=" + toDirAngle + " current dir1=" + toDir1 + "        k=" + k);
-	   k = k + 1;
+	   Debug.Log("to dir angle=" + toDirAngle + " current dir1=" + toDir1 + "        k=" + setDirCount);
+	   setDirCount = setDirCount + 1;
 	}
 //-------------------------------------------
 	public void setToDir(Vector3 tdir)
@@ -150,30 +150,30 @@ public class AutoPilot : MonoBehaviour {
 	private void CheckSwipe()
 	{
        int swCode = ctx.getGX().getSwipeControl().getSwipe();
-       if(swCode != 0){
+       if(swCode != (int)SwipeControl.Swipe.NONE){
 	     Debug.Log("get swipe=" + swCode);
 	   }
-	   if(swCode == 0) return;
+	   if(swCode == (int)SwipeControl.Swipe.NONE) return;
 
-	   if(swCode == 4){
+	   if(swCode == (int)SwipeControl.Swipe.LEFT){
 	   	  dirInd = dirInd - 1;
 	      rot = Quaternion.Euler(0.0f, rotStep * dirInd, 0.0f);
 	      toDir = rot * xDir;
 	      toDir.Normalize();
 	   }       
 
-	   if(swCode == 3){
+	   if(swCode == (int)SwipeControl.Swipe.RIGHT){
 	   	  dirInd = dirInd + 1;
 	      rot = Quaternion.Euler(0.0f, rotStep * dirInd, 0.0f);
 	      toDir = rot * xDir;
 	      toDir.Normalize();
 	   }       
 
-	   if(swCode == 1){
+	   if(swCode == (int)SwipeControl.Swipe.UP){
 	   	  flyTime = flyTime1;
 	   }
 	   
-	   if(swCode == 2){
+	   if(swCode == (int)SwipeControl.Swipe.DOWN){
 	   	  diveTime = diveTime1;
 	   }
 	}

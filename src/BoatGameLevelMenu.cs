@@ -31,7 +31,7 @@ public class BoatGameLevelMenu : MonoBehaviour
   /// 1 shows the control-area hints. Any stick movement or tap on a hint sets it to 0, and
   /// OnGUI_Default then returns after the readouts.
   /// </summary>
-  private float flag = 1F;
+  private float showHints = 1F;
   private ScreenShot pic = new ScreenShot();
   private void Start()
   {
@@ -63,7 +63,7 @@ public class BoatGameLevelMenu : MonoBehaviour
       Application.LoadLevel(Context.LEVEL_MENU);
     }
     // OnGUI picks its layout from this copy of the game type.
-    menuState = ctx.gType;
+    gameType = ctx.gType;
     // The timer only accumulates while running and while at least one balloon remains unpopped.
     if(start == 1F && (balTot - balPop) > 0)
     {
@@ -93,7 +93,7 @@ public class BoatGameLevelMenu : MonoBehaviour
   {
     balPop = balPop + 1;
   }
-  private float menuState = Context.G_DEFAULT;
+  private float gameType = Context.G_DEFAULT;
   private float natWidth = 600F;
   private float natHeight = 400F;
   private void OnGUI()
@@ -107,12 +107,12 @@ public class BoatGameLevelMenu : MonoBehaviour
     GUI.matrix = Matrix4x4.TRS(
         new Vector3(0f, 0f, 0f),
         Quaternion.identity,
-        new Vector3((float)Screen.width / natWidth, (float)Screen.height / natHeight, 1f));
-    if(menuState == Context.G_DEFAULT)
+        new Vector3(Screen.width / natWidth, Screen.height / natHeight, 1f));
+    if(gameType == Context.G_DEFAULT)
     {
       OnGUI_Default();
     }
-    else if(menuState == Context.G_BALPOP1)
+    else if(gameType == Context.G_BALPOP1)
     {
       OnGUI_Balpop1();
     }
@@ -121,7 +121,7 @@ public class BoatGameLevelMenu : MonoBehaviour
   {
     // Cleared every frame in this mode, so the trailing OnGUI_Default call never draws the
     // control-area hints here.
-    flag = 0F;
+    showHints = 0F;
     if(start == 0F)
     {
       // LockThrottle(-1, 1) is applied every frame until Start is pressed; pressing Start switches
@@ -140,16 +140,14 @@ public class BoatGameLevelMenu : MonoBehaviour
     }
     if(start == 2F)
     {
-      string s = string.Empty;
+      string bestStr = string.Empty;
       string s2 = " - Reset for new run.";
       if(bestTime != 999F)
       {
-        s = " Best time=" + bestTime.ToString("0.00");
+        bestStr = " Best time=" + bestTime.ToString("0.00");
       }
-      GUI.Label(new Rect(getX(0.35f), getY(0.7f), getX(0.4f), getY(0.1f)), "Your time=" + lapTime.ToString("0.00") + s);
+      GUI.Label(new Rect(getX(0.35f), getY(0.7f), getX(0.4f), getY(0.1f)), "Your time=" + lapTime.ToString("0.00") + bestStr);
     }
-    float modTime = (int)(timeSecF * 100F);
-    modTime = (modTime / 100F);
     if(start == 1F)
     {
       GUI.Button(new Rect(getX(0.3f), getY(0.8f), getX(0.4f), getY(0.1f)), "Total=" + balTot + " Popped=" + balPop + " Seconds=" + timeSecF.ToString("0.00"));
@@ -189,46 +187,46 @@ public class BoatGameLevelMenu : MonoBehaviour
       v = (v / 10f);
       GUI.Label(new Rect(getX(0.58f), getY(0.9f), getX(0.1f), getY(0.1f)), "" + v + "\nmph");
     }
-    if(flag == 0F)
+    if(showHints == 0F)
     {
       return;
     }
-    string s3 = string.Empty;
-    string s4 = string.Empty;
+    string leftText = string.Empty;
+    string rightText = string.Empty;
     // Control modes 1 to 4 choose the stick layout text; any other value leaves both hint buttons
     // blank.
     if(ctx.controlMode == 1)
     {
-      s3 = "Left Stick Control Area\n\nThumb slide here to move the left stick.\n\nUp/Down - Elevator\nSideways - Rudder";
-      s4 = "Right Stick Control Area\n\nThumb slide here to move the right stick.\n\nUp/Down - Throttle\nSideways - Ailerons";
+      leftText = "Left Stick Control Area\n\nThumb slide here to move the left stick.\n\nUp/Down - Elevator\nSideways - Rudder";
+      rightText = "Right Stick Control Area\n\nThumb slide here to move the right stick.\n\nUp/Down - Throttle\nSideways - Ailerons";
     }
     if(ctx.controlMode == 2)
     {
-      s3 = "Left Stick Control Area\n\nThumb slide here to move the left stick.\n\nUp/Down - Throttle\nSideways - Rudder";
-      s4 = "Right Stick Control Area\n\nThumb slide here to move the right stick.\n\nUp/Down - Elevator\nSideways - Ailerons";
+      leftText = "Left Stick Control Area\n\nThumb slide here to move the left stick.\n\nUp/Down - Throttle\nSideways - Rudder";
+      rightText = "Right Stick Control Area\n\nThumb slide here to move the right stick.\n\nUp/Down - Elevator\nSideways - Ailerons";
     }
     if(ctx.controlMode == 3)
     {
-      s3 = "Left Stick Control Area\n\nThumb slide here to move the left stick.\n\nUp/Down - Elevator\nSideways - Ailerons";
-      s4 = "Right Stick Control Area\n\nThumb slide here to move the right stick.\n\nUp/Down - Throttle\nSideways - Rudder";
+      leftText = "Left Stick Control Area\n\nThumb slide here to move the left stick.\n\nUp/Down - Elevator\nSideways - Ailerons";
+      rightText = "Right Stick Control Area\n\nThumb slide here to move the right stick.\n\nUp/Down - Throttle\nSideways - Rudder";
     }
     if(ctx.controlMode == 4)
     {
-      s3 = "Left Stick Control Area\n\nThumb slide here to move the left stick.\n\nUp/Down - Throttle\nSideways - Ailerons";
-      s4 = "Right Stick Control Area\n\nThumb slide here to move the right stick.\n\nUp/Down - Elevator\nSideways - Rudder";
+      leftText = "Left Stick Control Area\n\nThumb slide here to move the left stick.\n\nUp/Down - Throttle\nSideways - Ailerons";
+      rightText = "Right Stick Control Area\n\nThumb slide here to move the right stick.\n\nUp/Down - Elevator\nSideways - Rudder";
     }
     // For boats, modes 5 and 6 replace the stick text, and the two modes swap which side steers.
     if(ctx.mType == Context.M_BOAT)
     {
       if(ctx.controlModeBoat == 5)
       {
-        s3 = "Rudder Control Area\n\nSlide sideways controls steering";
-        s4 = "Throttle Control Area\n\nSlide Up/Down controls Throttle";
+        leftText = "Rudder Control Area\n\nSlide sideways controls steering";
+        rightText = "Throttle Control Area\n\nSlide Up/Down controls Throttle";
       }
       if(ctx.controlModeBoat == 6)
       {
-        s4 = "Rudder Control Area\n\nSlide sideways controls steering";
-        s3 = "Throttle Control Area\n\nSlide Up/Down controls Throttle";
+        rightText = "Rudder Control Area\n\nSlide sideways controls steering";
+        leftText = "Throttle Control Area\n\nSlide Up/Down controls Throttle";
       }
     }
     // Axis 3 moving away from rest hides the hints. On Windows both 0 and -1 count as rest; on Mac
@@ -237,14 +235,14 @@ public class BoatGameLevelMenu : MonoBehaviour
     {
       if((ctx.ctl.getAxis(3) != 0F) && (ctx.ctl.getAxis(3) != -1F))
       {
-        flag = 0F;
+        showHints = 0F;
       }
     }
     if(SystemInfo.operatingSystem.IndexOf("Mac OS X") >= 0)
     {
       if((ctx.ctl.getAxis(3) != 0F))
       {
-        flag = 0F;
+        showHints = 0F;
       }
     }
     // When mogaConnected is 2, any input on axes 1 to 4 or a tap on the notice hides the hints.
@@ -252,30 +250,30 @@ public class BoatGameLevelMenu : MonoBehaviour
     {
       if((ctx.ctl.getAxis(3) != 0F) && (ctx.ctl.getAxis(3) != -1F))
       {
-        flag = 0F;
+        showHints = 0F;
       }
       else if((ctx.ctl.getAxis(1) != 0F) || (ctx.ctl.getAxis(2) != 0F) || (ctx.ctl.getAxis(4) != 0F))
       {
-        flag = 0F;
+        showHints = 0F;
       }
       if(GUI.Button(new Rect(getX(0.2f), getY(0.1f), getX(0.6f), getY(0.2f)), "MOGA Controller Detected\n\nTip: Trim or control the throttle onscreen."))
       {
-        flag = 0F;
+        showHints = 0F;
       }
     }
-    if(GUI.Button(new Rect(getX(0.01f), getY(0.39f), getX(0.4f), getY(0.6f)), s3))
+    if(GUI.Button(new Rect(getX(0.01f), getY(0.39f), getX(0.4f), getY(0.6f)), leftText))
     {
-      flag = 0F;
+      showHints = 0F;
     }
-    if(GUI.Button(new Rect(getX(0.59f), getY(0.39f), getX(0.4f), getY(0.6f)), s4))
+    if(GUI.Button(new Rect(getX(0.59f), getY(0.39f), getX(0.4f), getY(0.6f)), rightText))
     {
-      flag = 0F;
+      showHints = 0F;
     }
   }
   /// <summary>
   /// Stays at -1 until a crash is handled; afterwards it counts seconds toward the reload.
   /// </summary>
-  private float time = -1F;
+  private float crashTime = -1F;
   /// <summary>
   /// Clamps f to [0,1] and scales it to the virtual width: 0.3 gives 180, and 1.5 is clamped to
   /// 600.
@@ -332,24 +330,24 @@ public class BoatGameLevelMenu : MonoBehaviour
           model.name = "ModelObject";
           if (Context.debugFlag)
               Debug.Log ("Loaded crashed model " + model.name);
-          time = 0F;
+          crashTime = 0F;
           ctx.crashFlag = 2F;
         }
         else
         {
-          time = 0F;
+          crashTime = 0F;
           ctx.crashFlag = 2F;
         }
       }
     }
-    // The timer only runs once a crash has set it to 0; the reload rebuilds this object with time
+    // The timer only runs once a crash has set it to 0; the reload rebuilds this object with crashTime
     // back at -1.
-    if(time >= 0F)
+    if(crashTime >= 0F)
     {
-      time = time + Time.deltaTime;
-      if(time > 3F)
+      crashTime = crashTime + Time.deltaTime;
+      if(crashTime > 3F)
       {
-        time = 0F;
+        crashTime = 0F;
         Application.LoadLevel(Context.LEVEL_PLAY);
       }
     }

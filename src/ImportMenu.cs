@@ -42,7 +42,6 @@ public class ImportMenu : MonoBehaviour
 		
 		Debug.Log ("MainMenu PurchaseMenu.modelTypeStart=" + PurchaseMenu.modelTypeStart + " PurchaseMenu.landTypeStart=" + PurchaseMenu.landTypeStart);	
 		
-		GameItem gItem = ctx.getLandGameItem(ctx.curLandscape);
 		myJob = new Job();
 	}
 	
@@ -110,8 +109,6 @@ public class ImportMenu : MonoBehaviour
 		ctx.setGUIStyle();
 		setTextStyle();
 		setLabelStyle1();
-		string model = string.Empty;
-		string land = string.Empty;
 		
 		if(ctx.getExitFlag() == 1.0f) {
 			menuState = Context.LEVEL_EXIT;
@@ -156,7 +153,7 @@ public class ImportMenu : MonoBehaviour
 		if(myJob.Finish()) {
 			PurchaseMenu.gInd = ctx.curModel;
 			PurchaseMenu.gItems = ctx.modelItems;
-			PurchaseMenu.type = 0;
+			PurchaseMenu.type = Context.CONTENT_TYPE_MODEL;
 			PurchaseMenu.modelTypeStart = ctx.getModelGameItem(ctx.curModel).mType;
 
 			Application.LoadLevel(Context.LEVEL_PURCHASE);
@@ -166,7 +163,7 @@ public class ImportMenu : MonoBehaviour
 	
 	public void setTextStyle() {
 		GUIStyle tfStyle;
-		tfStyle = (GUIStyle)GUI.skin.GetStyle("TextField") ;
+		tfStyle = GUI.skin.GetStyle("TextField") ;
 		tfStyle.font = ctx.font1;
 
 
@@ -175,9 +172,9 @@ public class ImportMenu : MonoBehaviour
 	
 	public void setLabelStyle1() {
 		GUIStyle tfStyle;
-		tfStyle = (GUIStyle)GUI.skin.GetStyle("TextField");
+		tfStyle = GUI.skin.GetStyle("TextField");
 		
-		tfStyle = (GUIStyle)GUI.skin.GetStyle("Label") ;
+		tfStyle = GUI.skin.GetStyle("Label") ;
 		tfStyle.font = ctx.font1;
 		tfStyle.alignment = TextAnchor.MiddleLeft;
 		tfStyle.contentOffset = new Vector2(0.0f,0.0f);
@@ -209,7 +206,7 @@ public class ImportMenu : MonoBehaviour
 	}
 	
 	private GUIStyle getStyle1(float f) {
-		GUIStyle style = (GUIStyle)GUI.skin.GetStyle("Button");
+		GUIStyle style = GUI.skin.GetStyle("Button");
 		GUIStyle style1 = new GUIStyle(style);
 		if(f == 1) {
 			style1.normal.textColor = new Color(1.0f,1.0f,1.0f,1.0f);
@@ -257,7 +254,7 @@ public class ImportMenu : MonoBehaviour
 	}
 	
 	GUIStyle getLabelStyle() {
-		GUIStyle style = (GUIStyle)GUI.skin.GetStyle("Label");
+		GUIStyle style = GUI.skin.GetStyle("Label");
 		GUIStyle style1 = new GUIStyle(style);
 		style1.normal.textColor = new Color(1,1,1,1);
 		style1.hover.textColor = new Color(1,1,1,1);
@@ -265,7 +262,7 @@ public class ImportMenu : MonoBehaviour
 	}
 	
 	GUIStyle getLabelStyle1() {
-		GUIStyle style = (GUIStyle)GUI.skin.GetStyle("Label");
+		GUIStyle style = GUI.skin.GetStyle("Label");
 		GUIStyle style1 = new GUIStyle(style);
 		style1.normal.textColor = new Color(1,1,0,1);
 		style1.hover.textColor = new Color(1,1,0,1);

@@ -10,10 +10,10 @@ public class LevelMenu : MonoBehaviour {
 	private float time1;
 	
     private ScreenShot pic = new ScreenShot();
-    private float menuState = Context.G_DEFAULT;
-    private float flag = 1.0f;
+    private float gameType = Context.G_DEFAULT;
+    private float showHints = 1.0f;
     private float cam = 1.0f;
-    private float time = -1.0f;
+    private float crashTime = -1.0f;
 
     private static float bestTime = 999;
     private WorldControl wc;
@@ -27,7 +27,7 @@ public class LevelMenu : MonoBehaviour {
     private float timeSecF;
     private float lapTime;
     private float start;
-    private int lev;
+    private int sectorInd;
     private float ctrlMode;
 
     // Use this for initialization
@@ -87,10 +87,10 @@ public class LevelMenu : MonoBehaviour {
             }
         }
 
-        menuState = ctx.gType;
+        gameType = ctx.gType;
 
         //Popping Balls FlatLand1
-        if (menuState == Context.G_BALPOP1)
+        if (gameType == Context.G_BALPOP1)
         {
             if (start == 1 && (balTot - balPop) > 0)
             {
@@ -109,7 +109,7 @@ public class LevelMenu : MonoBehaviour {
         }
 
         //Popping Balls Sector
-        if (menuState == Context.G_BALPOP2)
+        if (gameType == Context.G_BALPOP2)
         {
 
             if (wc == null)
@@ -146,26 +146,26 @@ public class LevelMenu : MonoBehaviour {
               new Vector3(Screen.width / Context.getDesignWidth(), Screen.height / Context.getDesignHeight(), 1));
         ctx.setGUIStyle();
 
-        if (menuState == Context.G_DEFAULT)
+        if (gameType == Context.G_DEFAULT)
         {
             OnGUI_Default();
             return;
         }
 
-        if (ctx.mType != 3 && menuState == Context.G_BALPOP2)
+        if (ctx.mType != Context.M_BOAT && gameType == Context.G_BALPOP2)
         {
             OnGUI_Default();
             return;
         }
 
 
-        if (menuState == Context.G_BALPOP1)
+        if (gameType == Context.G_BALPOP1)
         {
             OnGUI_Balpop1();
             return;
         }
 
-        if (menuState == Context.G_BALPOP2)
+        if (gameType == Context.G_BALPOP2)
         {
             OnGUI_Balpop2();
             return;
@@ -188,7 +188,7 @@ public class LevelMenu : MonoBehaviour {
 
     void OnGUI_Balpop1()
     {
-        flag = 0;
+        showHints = 0;
 
         if (start == 0)
         {
@@ -245,7 +245,7 @@ public class LevelMenu : MonoBehaviour {
             return;
         }
 
-        flag = 0;
+        showHints = 0;
 
         if (start == 0)
         {
@@ -256,8 +256,7 @@ public class LevelMenu : MonoBehaviour {
 
         if (start == 5)
         {
-            bool tflag = GUI.Button(new Rect(getX(0.30f), getY(0.01f), getX(0.40f), getY(0.1f)), "Hit all targets to finish the sector");
-            if (tflag)
+            if (GUI.Button(new Rect(getX(0.30f), getY(0.01f), getX(0.40f), getY(0.1f)), "Hit all targets to finish the sector"))
             {
                 ctx.landItems[ctx.curLandscape].curInd++;
                 Application.LoadLevel(Context.LEVEL_PLAY);
@@ -292,9 +291,9 @@ public class LevelMenu : MonoBehaviour {
 
         if (start == 1)
         {
-            lev = ctx.getGX().getWorldControl().getSectorInd();
+            sectorInd = ctx.getGX().getWorldControl().getSectorInd();
 
-            GUI.Button(new Rect(getX(0.30f), getY(0.01f), getX(0.40f), getY(0.1f)), "Sector" + lev + " Targets: " + (balTot - balPop) + " Time=" + timeSecF.ToString("0.00"));
+            GUI.Button(new Rect(getX(0.30f), getY(0.01f), getX(0.40f), getY(0.1f)), "Sector" + sectorInd + " Targets: " + (balTot - balPop) + " Time=" + timeSecF.ToString("0.00"));
 
         }
 
@@ -322,12 +321,12 @@ public class LevelMenu : MonoBehaviour {
 
             if (GUI.Button(new Rect(getX(0.00f), getY(0.01f), getX(0.10f), getY(0.05f)), l1))
             {
-                PurchaseMenu.gInd = ctx.curLandscape; PurchaseMenu.gItems = ctx.landItems; PurchaseMenu.type = 1; 
+                PurchaseMenu.gInd = ctx.curLandscape; PurchaseMenu.gItems = ctx.landItems; PurchaseMenu.type = Context.CONTENT_TYPE_LAND; 
                 Application.LoadLevel(Context.LEVEL_PURCHASE);
             }
             if (GUI.Button(new Rect(getX(0.00f), getY(0.10f), getX(0.10f), getY(0.05f)), l2))
             {
-                PurchaseMenu.gInd = ctx.curModel; PurchaseMenu.gItems = ctx.modelItems; PurchaseMenu.type = 0;
+                PurchaseMenu.gInd = ctx.curModel; PurchaseMenu.gItems = ctx.modelItems; PurchaseMenu.type = Context.CONTENT_TYPE_MODEL;
                 Application.LoadLevel(Context.LEVEL_PURCHASE);
             }
             if (GUI.Button(new Rect(getX(0.00f), getY(0.20f), getX(0.10f), getY(0.05f)), "Cam " + cam))
@@ -339,19 +338,19 @@ public class LevelMenu : MonoBehaviour {
                 }
                 if (cam == 1)
                 {
-                    ctx.camMode = 8;
+                    ctx.camMode = Context.CM_PLAYER;
                 }
                 if (cam == 2)
                 {
-                    ctx.camMode = 5;
+                    ctx.camMode = Context.CM_OBJECT2;
                 }
                 if (cam == 3)
                 {
-                    ctx.camMode = 6;
+                    ctx.camMode = Context.CM_OBJECT3;
                 }
                 if (cam == 4)
                 {
-                    ctx.camMode = 7;
+                    ctx.camMode = Context.CM_OBJECT4;
                 }
             }
             if (GUI.Button(new Rect(getX(0.9f),getY(0.01f),getX(0.10f),getY(0.05f)), "Reset"))
@@ -393,34 +392,34 @@ public class LevelMenu : MonoBehaviour {
         }
         else
         {
-            if (time > 2)
+            if (crashTime > 2)
             {
                 GUI.Label(new Rect(getX(0.40f), getY(0.6f), getX(0.20f), getY(0.1f)), "Crash!!!");
                 if (GUI.Button(new Rect(getX(0.2f), getY(0.7f), getX(0.22f), getY(0.1f)), "Try another model"))
                 {
-                    PurchaseMenu.gInd = ctx.curModel; PurchaseMenu.gItems = ctx.modelItems; PurchaseMenu.type = 0;
+                    PurchaseMenu.gInd = ctx.curModel; PurchaseMenu.gItems = ctx.modelItems; PurchaseMenu.type = Context.CONTENT_TYPE_MODEL;
                     PurchaseMenu.modelTypeStart = ctx.getModelGameItem(ctx.curModel).mType;
                     Application.LoadLevel(Context.LEVEL_PURCHASE);
                 }
                 if (GUI.Button(new Rect(getX(0.58f), getY(0.7f), getX(0.22f), getY(0.1f)), "Try another field"))
                 {
-                    PurchaseMenu.gInd = ctx.curLandscape; PurchaseMenu.gItems = ctx.landItems; PurchaseMenu.type = 1;
-                    GameItem gI1 = ctx.getLandGameItem(ctx.curLandscape);
-                    if (gI1.landBoatFlag == 0f)
+                    PurchaseMenu.gInd = ctx.curLandscape; PurchaseMenu.gItems = ctx.landItems; PurchaseMenu.type = Context.CONTENT_TYPE_LAND;
+                    GameItem land = ctx.getLandGameItem(ctx.curLandscape);
+                    if (land.landBoatFlag == 0f)
                     {
-                        PurchaseMenu.landTypeStart = 1;
+                        PurchaseMenu.landTypeStart = Context.APP_SAILING_TYPE_LAND;
                     }
-                    if (gI1.landHeliFlag == 1f && gI1.landPlaneFlag == 0f && gI1.landBoatFlag == 0f && gI1.landCarFlag == 0f)
+                    if (land.landHeliFlag == 1f && land.landPlaneFlag == 0f && land.landBoatFlag == 0f && land.landCarFlag == 0f)
                     {
-                        PurchaseMenu.landTypeStart = 2;
+                        PurchaseMenu.landTypeStart = Context.APP_SAILING_TYPE_AIR;
                     }
-                    if (gI1.landBoatFlag == 1f)
+                    if (land.landBoatFlag == 1f)
                     {
-                        PurchaseMenu.landTypeStart = 3;
+                        PurchaseMenu.landTypeStart = Context.APP_SAILING_TYPE_WATER;
                     }
-                    if (gI1.landCarFlag == 1f)
+                    if (land.landCarFlag == 1f)
                     {
-                        PurchaseMenu.landTypeStart = 4;
+                        PurchaseMenu.landTypeStart = Context.APP_SAILING_TYPE_RALL;
                     }
                     Application.LoadLevel(Context.LEVEL_PURCHASE);
                 }
@@ -444,7 +443,7 @@ public class LevelMenu : MonoBehaviour {
                     {
                         Application.LoadLevel(Context.LEVEL_PLAY);
                     }
-                    string t1 = "Gear", t2="Flaps";
+                    string holdText = "Gear", idleText="Flaps";
 					if(ctx.model != null)
 					{
                     	ModelControl mc1 = ctx.model.GetComponent<ModelControl>();
@@ -452,25 +451,25 @@ public class LevelMenu : MonoBehaviour {
 						{
 							if(mc1.modelType == 0)
 							{
-								t1 = "ThrHld"; t2 = "IdlUp";
+								holdText = "ThrHld"; idleText = "IdlUp";
 							}
 						}
 					}
 					if(ctx.throttleHold == 1)
-						t1 += " On";
+						holdText += " On";
 					else
-						t1 += " Off";
+						holdText += " Off";
 					
                     if (ctx.idleUp == 1)
                     {
-                        t2 += " On";
+                        idleText += " On";
                     }
                     else
                     {
-                        t2 += " Off";
+                        idleText += " Off";
                     }
 					
-                    if (GUI.Button(new Rect(getX(0.86f), getY(0.01f), getX(0.13f), getY(0.1f)), t1))
+                    if (GUI.Button(new Rect(getX(0.86f), getY(0.01f), getX(0.13f), getY(0.1f)), holdText))
                     {
                         if (ctx.throttleHold == 0)
                         {
@@ -482,7 +481,7 @@ public class LevelMenu : MonoBehaviour {
                         }
                     }
 
-                    if (GUI.Button(new Rect(getX(0.86f), getY(0.12f), getX(0.13f), getY(0.1f)), t2))
+                    if (GUI.Button(new Rect(getX(0.86f), getY(0.12f), getX(0.13f), getY(0.1f)), idleText))
                     {
                         if (ctx.idleUp == 0)
                         {
@@ -536,7 +535,7 @@ public class LevelMenu : MonoBehaviour {
                         else
                         {
                             ctx.crashFlag = 2;
-                            flag = 0;
+                            showHints = 0;
                             GUI.Button(new Rect(getX(0.30f), getY(0.15f), getX(0.40f), getY(0.25f)), 
                                 "Model batteries discharged.\nCharging now.........\nCharge Time Left: " + ctx.getWaitTimeTS().ToString());
                             if (GUI.Button(new Rect(getX(0.30f), getY(0.45f), getX(0.40f), getY(0.15f)), "Get 1 hour run time"))
@@ -589,19 +588,19 @@ public class LevelMenu : MonoBehaviour {
                     }
                     if (cam == 1)
                     {
-                        ctx.camMode = 8;
+                        ctx.camMode = Context.CM_PLAYER;
                     }
                     if (cam == 2)
                     {
-                        ctx.camMode = 5;
+                        ctx.camMode = Context.CM_OBJECT2;
                     }
                     if (cam == 3)
                     {
-                        ctx.camMode = 6;
+                        ctx.camMode = Context.CM_OBJECT3;
                     }
                     if (cam == 4)
                     {
-                        ctx.camMode = 7;
+                        ctx.camMode = Context.CM_OBJECT4;
                     }
                 }
 
@@ -630,58 +629,58 @@ public class LevelMenu : MonoBehaviour {
 		}
 GUI.Label(new Rect(getX(0.00f),getY(0.94f),getX(0.10f),getY(0.10f)),"FPS: "+(int)(ctx.fps));
 		
-        if (flag == 0)
+        if (showHints == 0)
             return;
 
-        string lfStr = string.Empty;
-        string ltStr = string.Empty;
+        string leftText = string.Empty;
+        string rightText = string.Empty;
 
         if (ctx.controlMode == 1)
         {
-            lfStr = "Left Stick Control Area" + "\n\n" + "Thumb slide here to\n move the left stick.\n\nUp/Down - Elevator\nSideways - Rudder";
-            ltStr = "Right Stick Control Area" + "\n\n" + "Thumb slide here to\n move the right stick.\n\nUp/Down - Throttle\nSideways - Ailerons";
+            leftText = "Left Stick Control Area" + "\n\n" + "Thumb slide here to\n move the left stick.\n\nUp/Down - Elevator\nSideways - Rudder";
+            rightText = "Right Stick Control Area" + "\n\n" + "Thumb slide here to\n move the right stick.\n\nUp/Down - Throttle\nSideways - Ailerons";
         }
         if (ctx.controlMode == 2)
         {
-            lfStr = "Left Stick Control Area" + "\n\n" + "Thumb slide here to\n move the left stick.\n\nUp/Down - Throttle\nSideways - Rudder";
-            ltStr = "Right Stick Control Area" + "\n\n" + "Thumb slide here to\n move the right stick.\n\nUp/Down - Elevator\nSideways - Ailerons";
+            leftText = "Left Stick Control Area" + "\n\n" + "Thumb slide here to\n move the left stick.\n\nUp/Down - Throttle\nSideways - Rudder";
+            rightText = "Right Stick Control Area" + "\n\n" + "Thumb slide here to\n move the right stick.\n\nUp/Down - Elevator\nSideways - Ailerons";
         }
         if (ctx.controlMode == 3)
         {
-            lfStr = "Left Stick Control Area" + "\n\n" + "Thumb slide here to\n move the left stick.\n\nUp/Down - Elevator\nSideways - Ailerons";
-            ltStr = "Right Stick Control Area" + "\n\n" + "Thumb slide here to\n move the right stick.\n\nUp/Down - Throttle\nSideways - Rudder";
+            leftText = "Left Stick Control Area" + "\n\n" + "Thumb slide here to\n move the left stick.\n\nUp/Down - Elevator\nSideways - Ailerons";
+            rightText = "Right Stick Control Area" + "\n\n" + "Thumb slide here to\n move the right stick.\n\nUp/Down - Throttle\nSideways - Rudder";
         }
         if (ctx.controlMode == 4)
         {
-            lfStr = "Left Stick Control Area" + "\n\n" + "Thumb slide here to\n move the left stick.\n\nUp/Down - Throttle\nSideways - Ailerons";
-            ltStr = "Right Stick Control Area" + "\n\n" + "Thumb slide here to\n move the right stick.\n\nUp/Down - Elevator\nSideways - Rudder";
+            leftText = "Left Stick Control Area" + "\n\n" + "Thumb slide here to\n move the left stick.\n\nUp/Down - Throttle\nSideways - Ailerons";
+            rightText = "Right Stick Control Area" + "\n\n" + "Thumb slide here to\n move the right stick.\n\nUp/Down - Elevator\nSideways - Rudder";
         }
         if (ctx.mType == Context.M_BOAT)
         {
             if (ctx.controlModeBoat == 5)
             {
-                lfStr = "Rudder Control Area" + "\n\n" + "Slide sideways controls steering";
-                ltStr = "Throttle Control Area" + "\n\n" + "Slide Up/Down controls Throttle";
+                leftText = "Rudder Control Area" + "\n\n" + "Slide sideways controls steering";
+                rightText = "Throttle Control Area" + "\n\n" + "Slide Up/Down controls Throttle";
             }
 
             if (ctx.controlModeBoat == 6)
             {
-                ltStr = "Rudder Control Area" + "\n\n" + "Slide sideways controls steering";
-                lfStr = "Throttle Control Area" + "\n\n" + "Slide Up/Down controls Throttle";
+                rightText = "Rudder Control Area" + "\n\n" + "Slide sideways controls steering";
+                leftText = "Throttle Control Area" + "\n\n" + "Slide Up/Down controls Throttle";
             }
         }
         if (ctx.mType == Context.M_CAR)
         {
             if (ctx.controlModeBoat == 5)
             {
-                lfStr = "Steering Control Area" + "\n\n" + "Slide sideways controls steering";
-                ltStr = "Throttle Control Area" + "\n\n" + "Slide Up/Down controls Throttle";
+                leftText = "Steering Control Area" + "\n\n" + "Slide sideways controls steering";
+                rightText = "Throttle Control Area" + "\n\n" + "Slide Up/Down controls Throttle";
             }
 
             if (ctx.controlModeBoat == 6)
             {
-                ltStr = "Steering Control Area" + "\n\n" + "Slide sideways controls steering";
-                lfStr = "Throttle Control Area" + "\n\n" + "Slide Up/Down controls Throttle";
+                rightText = "Steering Control Area" + "\n\n" + "Slide sideways controls steering";
+                leftText = "Throttle Control Area" + "\n\n" + "Slide Up/Down controls Throttle";
             }
         }
 
@@ -689,7 +688,7 @@ GUI.Label(new Rect(getX(0.00f),getY(0.94f),getX(0.10f),getY(0.10f)),"FPS: "+(int
         {
             if (ctx.ctl.getAxis(3) != 0 && ctx.ctl.getAxis(3) != -1)
             {
-                flag = 0;
+                showHints = 0;
             }               
         }
 
@@ -697,7 +696,7 @@ GUI.Label(new Rect(getX(0.00f),getY(0.94f),getX(0.10f),getY(0.10f)),"FPS: "+(int
         {
             if (ctx.ctl.getAxis(3) != 0)
             {
-                flag = 0;
+                showHints = 0;
             }
         }
 
@@ -705,29 +704,29 @@ GUI.Label(new Rect(getX(0.00f),getY(0.94f),getX(0.10f),getY(0.10f)),"FPS: "+(int
         {
 			if(ctx.ctl.getAxis(3) != 0 && ctx.ctl.getAxis(3) != -1 )
 			{
-				flag=0;
+				showHints=0;
 			}
 			else if(ctx.ctl.getAxis(1) != 0 ||
 				ctx.ctl.getAxis(2) != 0 ||
 				ctx.ctl.getAxis(4) != 0)
 			{
-				flag = 0;
+				showHints = 0;
 			}
         	if (GUI.Button(new Rect(getX(0.20f), getY(0.1f), 
 				getX(0.60f), getY(0.20f)), "MOGA Controller Detected\n\n"
 			+"Tip: Trim or control the throttle onscreen."))
         	{
-            	flag = 0;
+            	showHints = 0;
         	}
         }
 
-        if (GUI.Button(new Rect(getX(0.01f), getY(0.39f), getX(0.40f), getY(0.60f)), lfStr))
+        if (GUI.Button(new Rect(getX(0.01f), getY(0.39f), getX(0.40f), getY(0.60f)), leftText))
         {
-            flag = 0;
+            showHints = 0;
         }
-        if (GUI.Button(new Rect(getX(0.59f), getY(0.39f), getX(0.40f), getY(0.60f)), ltStr))
+        if (GUI.Button(new Rect(getX(0.59f), getY(0.39f), getX(0.40f), getY(0.60f)), rightText))
         {
-            flag = 0;
+            showHints = 0;
         }
 
     }
@@ -819,25 +818,25 @@ GUI.Label(new Rect(getX(0.00f),getY(0.94f),getX(0.10f),getY(0.10f)),"FPS: "+(int
 					Destroy(so1.shadow);
 				}
 				Destroy(ctx.modelObject);
-				UnityEngine.Object o1=Instantiate(ctx.getModelC(ctx.curModel),pos,rot);
-				o1.name ="ModelObject";
+				UnityEngine.Object crashedModel=Instantiate(ctx.getModelC(ctx.curModel),pos,rot);
+				crashedModel.name ="ModelObject";
 				if(Context.debugFlag)
-                    Debug.Log("Loaded crashed model " + o1.name);
-				time = 0;
+                    Debug.Log("Loaded crashed model " + crashedModel.name);
+				crashTime = 0;
 				ctx.crashFlag = 2;
 				
 			}
 			else
 			{
-				time = 0;
+				crashTime = 0;
 				ctx.crashFlag = 2;
 			}
 		}
 		
-	    if (time >=0)
+	    if (crashTime >=0)
 	    {
-	        time = time + Time.deltaTime;
-	        if (time > 3)
+	        crashTime = crashTime + Time.deltaTime;
+	        if (crashTime > 3)
 	        {
 	            Time.timeScale = 0f;
 	        }
