@@ -10,12 +10,12 @@ namespace com.evnero.loaders.ac3d
         public const int CLOSED_LINE = 1;
         public const int LINE = 2;
 
-        private int type_Renamed;
-        private bool twoSided_Renamed;
-        private bool shading_Renamed;
-        private int material_Renamed;
-        private int[] surfVerts_Renamed;
-        private float[][] textCoords_Renamed;
+        private int type;
+        private bool twoSided;
+        private bool shading_;
+        private int material_;
+        private int[] surfVerts_;
+        private float[][] textCoords_;
 
         /// <summary>
         /// Create a surface
@@ -28,12 +28,12 @@ namespace com.evnero.loaders.ac3d
         /// <param name="textCoords">Texture coordinates (u, v) of each vertex reference</param>
         public AC3DSurface(int type, bool suf2, bool shading, int material, int[] surfVerts, float[][] textCoords)
         {
-            this.type_Renamed = type;
-            this.twoSided_Renamed = suf2;
-            this.shading_Renamed = shading;
-            this.material_Renamed = material;
-            this.surfVerts_Renamed = surfVerts;
-            this.textCoords_Renamed = textCoords;
+            this.type = type;
+            this.twoSided = suf2;
+            this.shading_ = shading;
+            this.material_ = material;
+            this.surfVerts_ = surfVerts;
+            this.textCoords_ = textCoords;
         }
 
         /// <summary>
@@ -43,7 +43,7 @@ namespace com.evnero.loaders.ac3d
         {
             get
             {
-                return type_Renamed == CLOSED_LINE || type_Renamed == LINE;
+                return type == CLOSED_LINE || type == LINE;
             }
         }
 
@@ -54,7 +54,7 @@ namespace com.evnero.loaders.ac3d
         {
             get
             {
-                return shading_Renamed;
+                return shading_;
             }
         }
 
@@ -62,7 +62,7 @@ namespace com.evnero.loaders.ac3d
         {
             get
             {
-                return material_Renamed;
+                return material_;
             }
         }
 
@@ -70,7 +70,7 @@ namespace com.evnero.loaders.ac3d
         {
             get
             {
-                return surfVerts_Renamed.Length;
+                return surfVerts_.Length;
             }
         }
 
@@ -78,11 +78,11 @@ namespace com.evnero.loaders.ac3d
         {
             get
             {
-                return surfVerts_Renamed;
+                return surfVerts_;
             }
             set
             {
-                surfVerts_Renamed = value;
+                surfVerts_ = value;
             }
         }
 
@@ -90,11 +90,11 @@ namespace com.evnero.loaders.ac3d
         {
             get
             {
-                return textCoords_Renamed;
+                return textCoords_;
             }
             set
             {
-                textCoords_Renamed = value;
+                textCoords_ = value;
             }
         }
 
@@ -105,7 +105,7 @@ namespace com.evnero.loaders.ac3d
         {
             get
             {
-                return new AC3DSurface(type_Renamed, twoSided_Renamed, shading_Renamed, material_Renamed, surfVerts_Renamed, textCoords_Renamed);
+                return new AC3DSurface(type, twoSided, shading_, material_, surfVerts_, textCoords_);
             }
         }
     }
