@@ -545,7 +545,7 @@ namespace com.evnero.loaders.ac3d
         public virtual AC3DSurface loadSurface(StreamReader reader)
         {
             int type;
-            bool suf2;
+            bool twoSided;
             bool shading;
             int material = -1;
             int[] surfVerts;
@@ -558,7 +558,7 @@ namespace com.evnero.loaders.ac3d
             int flags = Convert.ToInt32(tokenizer.nextToken().Substring(2), 16);
             type = flags & 0x0F;
             shading = ((flags >> 4) & 0x01) == 1;
-            suf2 = ((flags >> 5) & 0x01) == 1;
+            twoSided = ((flags >> 5) & 0x01) == 1;
 
             line = reader.ReadLine();
             tokenizer = new StringTokenizer(line, " ");
@@ -583,7 +583,7 @@ namespace com.evnero.loaders.ac3d
                 textCoords[i][0] = Convert.ToSingle(tokenizer.nextToken(), System.Globalization.CultureInfo.InvariantCulture);
                 textCoords[i][1] = Convert.ToSingle(tokenizer.nextToken(), System.Globalization.CultureInfo.InvariantCulture);
             }
-            return new AC3DSurface(type, suf2, shading, material, surfVerts, textCoords);
+            return new AC3DSurface(type, twoSided, shading, material, surfVerts, textCoords);
         }
     }
 }

@@ -21,15 +21,15 @@ namespace com.evnero.loaders.ac3d
         /// Create a surface
         /// </summary>
         /// <param name="type">Low nibble of the SURF flags: 0 polygon, 1 closed line, 2 line</param>
-        /// <param name="suf2">Two-sided surface</param>
+        /// <param name="twoSided">Two-sided surface</param>
         /// <param name="shading">Smooth shading (flat when false)</param>
         /// <param name="material">Index of the material, in the order the materials were read (-1: none)</param>
         /// <param name="surfVerts">Indices of the object's vertices</param>
         /// <param name="textCoords">Texture coordinates (u, v) of each vertex reference</param>
-        public AC3DSurface(int type, bool suf2, bool shading, int material, int[] surfVerts, float[][] textCoords)
+        public AC3DSurface(int type, bool twoSided, bool shading, int material, int[] surfVerts, float[][] textCoords)
         {
             this.type = type;
-            this.twoSided = suf2;
+            this.twoSided = twoSided;
             this.shading_ = shading;
             this.material_ = material;
             this.surfVerts_ = surfVerts;
