@@ -3,32 +3,32 @@ using UnityEngine;
 namespace com.evnero.loaders.ac3d{
 public class AC3DMaterial
 {
-	private int index_Renamed;
+	private int index_;
 	private string name;
-	private Color colour_Renamed;
+	private Color colour_;
 	private Color amb;
 	private Color emis;
 	private Color spec;
-	private float shininess_Renamed;
-	private float translucency_Renamed;
+	private float shininess_;
+	private float translucency_;
 
 	public AC3DMaterial(int index, string name, Color colour, Color ambient, Color emissive, Color specular, float shininess, float translucency)
 	{
-		index_Renamed = index;
+		index_ = index;
 		this.name = name;
-		this.colour_Renamed = new Color(colour.r, colour.g, colour.b, translucency);
+		this.colour_ = new Color(colour.r, colour.g, colour.b, translucency);
 		this.amb = new Color(ambient.r, ambient.g, ambient.b);
 		this.emis = new Color(emissive.r, emissive.g, emissive.b);
 		this.spec = new Color(specular.r, specular.g, specular.b);
-		this.shininess_Renamed = shininess;
-		this.translucency_Renamed = translucency;
+		this.shininess_ = shininess;
+		this.translucency_ = translucency;
 	}
 	
 	public Material GetMaterial(){
 		Material mat = new Material(Shader.Find("Specular"));
 		mat.SetColor ("_SpecColor", spec);
 		mat.SetFloat ("_Shininess", shininess);
-		mat.SetColor ("_Color", colour_Renamed);
+		mat.SetColor ("_Color", colour_);
 		
 		return mat;
 	}
@@ -37,16 +37,16 @@ public class AC3DMaterial
 	{
 		get
 		{
-			return index_Renamed;
+			return index_;
 		}
 	}
 
 	virtual public Color colour {
 		get {
-			return colour_Renamed;
+			return colour_;
 		}
 		set {
-			colour_Renamed = value;
+			colour_ = value;
 		}
 	}
 	public virtual Color ambience
@@ -76,7 +76,7 @@ public class AC3DMaterial
 	{
 		get
 		{
-			return shininess_Renamed;
+			return shininess_;
 		}
 	}
 
@@ -84,7 +84,7 @@ public class AC3DMaterial
 	{
 		get
 		{
-			return translucency_Renamed;
+			return translucency_;
 		}
 	}
 }
