@@ -4,19 +4,19 @@ namespace com.evnero.loaders.ac3d
 {
     public class AC3DHeader
     {
-        private String filetype_Renamed;
-        private int version_Renamed;
+        private String filetype_;
+        private int version_;
 
         public AC3DHeader(String filetype, int version)
         {
-            this.filetype_Renamed = filetype;
-            this.version_Renamed = version;
+            this.filetype_ = filetype;
+            this.version_ = version;
         }
         public virtual String filetype
         {
             get
             {
-                return filetype_Renamed;
+                return filetype_;
             }
         }
 
@@ -24,7 +24,7 @@ namespace com.evnero.loaders.ac3d
         {
             get
             {
-                return version_Renamed;
+                return version_;
             }
         }
     }
