@@ -32,9 +32,9 @@ namespace com.evnero.loaders.ac3d
         private float crease;
 
         private ArrayList surfaces = new ArrayList();
-        private ArrayList kids_Renamed = new ArrayList();
+        private ArrayList kids_ = new ArrayList();
 
-        private Texture2D texture_Renamed;
+        private Texture2D texture;
         private bool textureLoaded = false;
 
         // Mesh data made by organizeSurfaces (null when the object has no faces).
@@ -101,7 +101,7 @@ namespace com.evnero.loaders.ac3d
         public virtual void addObject(AC3DObject kid)
         {
             kid.parent = this;
-            kids_Renamed.Add(kid);
+            kids_.Add(kid);
         }
 
         /// <summary>
@@ -131,7 +131,7 @@ namespace com.evnero.loaders.ac3d
         {
             get
             {
-                return kids_Renamed;
+                return kids_;
             }
         }
 
@@ -156,7 +156,7 @@ namespace com.evnero.loaders.ac3d
                 }
             }
 
-            foreach (AC3DObject kid in kids_Renamed)
+            foreach (AC3DObject kid in kids_)
             {
                 kid.adjustVertices();
             }
@@ -186,7 +186,7 @@ namespace com.evnero.loaders.ac3d
         {
             buildMesh();
 
-            foreach (AC3DObject kid in kids_Renamed)
+            foreach (AC3DObject kid in kids_)
             {
                 kid.organizeSurfaces();
             }
@@ -307,7 +307,7 @@ namespace com.evnero.loaders.ac3d
         {
             loadTexture();
 
-            foreach (AC3DObject kid in kids_Renamed)
+            foreach (AC3DObject kid in kids_)
             {
                 kid.preloadTextures();
             }
@@ -320,7 +320,7 @@ namespace com.evnero.loaders.ac3d
         {
             if (textureLoaded)
             {
-                return texture_Renamed;
+                return texture;
             }
             textureLoaded = true;
 
@@ -329,10 +329,10 @@ namespace com.evnero.loaders.ac3d
                 return null;
             }
 
-            texture_Renamed = new Texture2D(2, 2);
-            texture_Renamed.LoadImage(File.ReadAllBytes(Path.Combine(texturePath, textureFilename)));
-            texture_Renamed.name = textureFilename;
-            return texture_Renamed;
+            texture = new Texture2D(2, 2);
+            texture.LoadImage(File.ReadAllBytes(Path.Combine(texturePath, textureFilename)));
+            texture.name = textureFilename;
+            return texture;
         }
     }
 }
