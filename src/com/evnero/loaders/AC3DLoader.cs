@@ -289,12 +289,12 @@ namespace com.evnero.loaders.ac3d
             return loadObject(line, reader);
         }
 
-        private static float scale_Renamed = 1;
+        private static float scale_ = 1;
 
         public static float scale
         {
-            get { return AC3DLoader.scale_Renamed; }
-            set { AC3DLoader.scale_Renamed = value; }
+            get { return AC3DLoader.scale_; }
+            set { AC3DLoader.scale_ = value; }
         }
 
         public virtual AC3DObject loadObject(String line, StreamReader reader)
