@@ -590,12 +590,12 @@ namespace com.evnero.loaders.ac3d
 
 internal static class RectangularArrays
 {
-    internal static float[][] ReturnRectangularFloatArray(int Size1, int Size2)
+    internal static float[][] ReturnRectangularFloatArray(int rows, int columns)
     {
-        float[][] newArray = new float[Size1][];
-        for (int array1 = 0; array1 < Size1; array1++)
+        float[][] newArray = new float[rows][];
+        for (int row = 0; row < rows; row++)
         {
-            newArray[array1] = new float[Size2];
+            newArray[row] = new float[columns];
         }
 
         return newArray;
