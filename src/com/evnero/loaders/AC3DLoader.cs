@@ -536,7 +536,7 @@ namespace com.evnero.loaders.ac3d
             }
             else
             {
-                throw new FileFormatException("\"" + val.ToString() + "\" found where only a 'kids' should be");
+                throw new FileFormatException("\"" + val + "\" found where only a 'kids' should be");
             }
 
             return ac3dObject;
@@ -578,8 +578,7 @@ namespace com.evnero.loaders.ac3d
                 line = reader.ReadLine();
                 tokenizer = new StringTokenizer(line, " ");
                 data = tokenizer.nextToken();
-                int refr = Convert.ToInt32(data);//(Vertex, not number)
-                surfVerts[i] = refr;
+                surfVerts[i] = Convert.ToInt32(data);//(Vertex, not number)
                 textCoords[i][0] = Convert.ToSingle(tokenizer.nextToken(), System.Globalization.CultureInfo.InvariantCulture);
                 textCoords[i][1] = Convert.ToSingle(tokenizer.nextToken(), System.Globalization.CultureInfo.InvariantCulture);
             }
