@@ -6,7 +6,7 @@
 public class CVParamsWriter
 {
   internal int lineNum = 0;
-  internal System.Collections.ArrayList lines_Renamed = new System.Collections.ArrayList();
+  internal System.Collections.ArrayList lines_ = new System.Collections.ArrayList();
   internal string paramsName = "none";
   internal string data = string.Empty;
   public CVParamsWriter(string s)
@@ -16,7 +16,7 @@ public class CVParamsWriter
   public void println(string s)
   {
     s = data + s;
-    lines_Renamed.Insert(lineNum, s);
+    lines_.Insert(lineNum, s);
     lineNum++;
     data = string.Empty;
   }
@@ -26,11 +26,11 @@ public class CVParamsWriter
   }
   public string[] lines()
   {
-    string[] lines2 = new string[lines_Renamed.Count];
-    for(int i = 0; i < lines_Renamed.Count; i++)
+    string[] result = new string[lines_.Count];
+    for(int i = 0; i < lines_.Count; i++)
     {
-      lines2[i] = (string) lines_Renamed[i];
+      result[i] = (string) lines_[i];
     }
-    return lines2;
+    return result;
   }
 }
