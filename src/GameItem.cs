@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.IO;
 using System.Collections;
-using extIO = System.IO;
 using com.evnero.loaders.ac3d;
 using System;
 
@@ -468,12 +467,12 @@ public class GameItem
         Context context = Context.getContext();
         if (context.deleteCache)
         {
-            extIO.File.Delete(fileName);
+            File.Delete(fileName);
         }
 
         url = url + "/" + productLocation + "/" + name;
 
-        if (extIO.File.Exists(fileName))
+        if (File.Exists(fileName))
         {
             if (Context.debugFlag) Debug.Log("download: ************ File Read: " + productIdentifier + " fname=" + fileName);
             download = new WWW("file://" + fileName);
@@ -483,7 +482,7 @@ public class GameItem
             if (download.error != null)
             {
                 if (Context.debugFlag) Debug.Log("getWWW: read file error " + download.error);
-                extIO.File.Delete(fileName);
+                File.Delete(fileName);
                 dflag = 1;
             }
             else
@@ -542,7 +541,7 @@ public class GameItem
             if (outStream != null)
             {
                 outStream.Close();
-                extIO.File.Delete(fileName);
+                File.Delete(fileName);
             }
         }
     }
