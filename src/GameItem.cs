@@ -118,11 +118,11 @@ public class GameItem
 		
 		if(modelType == 1)
 		{
-			mType = 2;
+			mType = Context.M_PLANE;
 		}
 		if(modelType == 0)
 		{
-			mType = 1;
+			mType = Context.M_HELI;
 		}
         if (modelType >= 0)
         {
@@ -341,7 +341,7 @@ public class GameItem
 		}
         else if (dflag == 1)
         {
-			showState = 0;
+			showState = Context.IMG_NEW;
 		}
         else if (dflag == 2)
         {
@@ -386,11 +386,11 @@ public class GameItem
 		
 		if(dflag == 1)
 		{
-			state = 5;
+			state = Context.GS_WAITING;
 		}
 		else if(dflag == 2)
 		{
-			state = 4;
+			state = Context.GS_FAILED;
 			if(Context.debugFlag)Debug.Log("objHandler: download is NULL ");
 		}
 		else
@@ -450,7 +450,7 @@ public class GameItem
 		intObjWater = (GameObject)modelBundle.Load("ObjectsWater", typeof(GameObject));
         skyMat = (Material)modelBundle.Load("SkyMat", typeof(Material));
 
-        state = 1;
+        state = Context.GS_READY;
 		if(Context.debugFlag)Debug.Log("objHandler: download activated for "+productIdentifier+" state= "+state);
 	}
 
