@@ -163,24 +163,24 @@ public class GameItem
 				}
 				
 				char []cseps = {' '};
-				String []sa1 = line.Split(cseps, StringSplitOptions.RemoveEmptyEntries);
-				if(sa1 == null)
+				String []tokens = line.Split(cseps, StringSplitOptions.RemoveEmptyEntries);
+				if(tokens == null)
                 {
                     continue;
                 }
 				
-				if(sa1.Length < 2)
+				if(tokens.Length < 2)
                 {
                     continue;
                 }
 				
-				String []sv = new String[sa1.Length-1];
-                for (int j = 0; j < sv.Length; j++)
+				String []values = new String[tokens.Length-1];
+                for (int j = 0; j < values.Length; j++)
                 {
-					sv[j] = sa1[j+1];
+					values[j] = tokens[j+1];
 				}
 				
-				paramsHT.Add(sa1[0], sv);
+				paramsHT.Add(tokens[0], values);
 			}
 			catch(Exception)
 			{
