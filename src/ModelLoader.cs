@@ -8,8 +8,8 @@ using com.evnero.loaders.ac3d;
 
 public class ModelLoader 
 {
-	private long tm;
-	private long tm1;
+	private long totalStart;
+	private long stepStart;
 	private string lData=string.Empty;
 
 	public ModelLoader() 
@@ -20,20 +20,20 @@ public class ModelLoader
 
 	public void startTimer()
 	{
-		tm=DateTime.Now.Ticks;
-		tm1=tm;
+		totalStart=DateTime.Now.Ticks;
+		stepStart=totalStart;
 	}
 
 	public float getDeltaTime()
 	{
-		float t=(DateTime.Now.Ticks-tm1)/10000000f;
-		tm1=DateTime.Now.Ticks;
+		float t=(DateTime.Now.Ticks-stepStart)/10000000f;
+		stepStart=DateTime.Now.Ticks;
 		return t;
 	}
 
 	public float getTotalTime()
 	{
-		float t=(DateTime.Now.Ticks-tm)/10000000f;
+		float t=(DateTime.Now.Ticks-totalStart)/10000000f;
 		startTimer();
 		return t;
 	}
