@@ -79,7 +79,7 @@ public class ModelLoader
 
 	public void loadModel(AC3DModel model)
 	{
-		GameObject mdl=model.createGameObject();
+		model.createGameObject();
 		logData("loadMdl="+getDeltaTime());
 	}
 
