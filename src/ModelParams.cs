@@ -94,7 +94,7 @@ public class ModelParams {
             string curType = string.Empty;
             string curComp = string.Empty;
             string curOption = string.Empty;
-            int pind = 0;
+            int breakPartCount = 0;
 
             for (i=0; i < paramLines.Length; i++) {
                 line1 = paramLines[i].Trim();
@@ -110,33 +110,33 @@ public class ModelParams {
                     line = line1;
                 }
                 char[] charSeparators = new char[] { ' ' };
-                string[] lines = line.Split(charSeparators, StringSplitOptions.RemoveEmptyEntries);
-                if (lines == null) continue;
+                string[] tokens = line.Split(charSeparators, StringSplitOptions.RemoveEmptyEntries);
+                if (tokens == null) continue;
                 // Every kept line needs a key plus at least one value. The same holds for #begin
                 // and #end, which take effect only with a second token.
-                if (lines.Length < 2) continue;
-                if (lines[0] == "#begin") {
-                    curOption = lines[1];
+                if (tokens.Length < 2) continue;
+                if (tokens[0] == "#begin") {
+                    curOption = tokens[1];
                     continue;		
                 }
-                if (lines[0] == "#end") {
+                if (tokens[0] == "#end") {
                     curOption = string.Empty;
                     continue;		
                 }
                 // Lines outside a #begin/#end section carry no component, so they are ignored.
                 if (curOption == string.Empty) continue;
-                // lines1 holds only the values; the key in lines[0] is dropped from it.
-                string[] lines1 = new string[lines.Length-1];
-                for (j=0; j<lines1.Length; j++) {
-                    lines1[j]= lines[j+1];
+                // values holds only the values; the key in tokens[0] is dropped from it.
+                string[] values = new string[tokens.Length-1];
+                for (j=0; j<values.Length; j++) {
+                    values[j]= tokens[j+1];
                 }
 
                 // Each breakPart key gets a running suffix (breakPart0, breakPart1, ...) so
                 // several parts can coexist in one record. The counter runs across all sections of
                 // the text, and it advances even if the section header is rejected below.
-                if (lines[0] == "breakPart") {
-                    lines[0] = lines[0]+pind;
-                    pind ++;
+                if (tokens[0] == "breakPart") {
+                    tokens[0] = tokens[0]+breakPartCount;
+                    breakPartCount ++;
                 }
 
 		        // The special section "params" is filed under type "params" and component
@@ -175,7 +175,7 @@ public class ModelParams {
                 // Hashtable.Add throws on a repeated key; the exception is swallowed, so the first
                 // occurrence of a key in a component wins.
                 try {
-                    componentPR.ht.Add(lines[0],lines1);
+                    componentPR.ht.Add(tokens[0],values);
                 } catch (Exception e) {}
             }
         } catch(Exception e) {
