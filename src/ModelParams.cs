@@ -73,7 +73,6 @@ public class ModelParams {
     /// </summary>
     public float loadParams(string[] plines) { 
         Hashtable componentTypeHT = null;
-        Hashtable componentNameHT = null;
         paramLines = plines;
         try { 
             paramsHT = new Hashtable();  //     главный параметрический хеш
@@ -90,7 +89,6 @@ public class ModelParams {
             int k = 0;
             string line;
             string line1;
-            string line2;
             string curType = string.Empty;
             string curComp = string.Empty;
             string curOption = string.Empty;
@@ -193,8 +191,6 @@ public class ModelParams {
     /// for absent keys.
     /// </summary>
     public void loadGONodes() {
-        Hashtable componentTypeHT = null;
-        Hashtable componentNameHT = null;
         string[] types = getComponentTypes();
         for (int i=0; i<types.Length; i++) {
             string[] comps = getComponentNames(types[i]);
@@ -213,7 +209,6 @@ public class ModelParams {
     /// Logs only the first value of each key, so extra tokens are not shown.
     /// </summary>
     public void listParams() {
-        Hashtable componentTypeHT = null;
         Hashtable componentNameHT = null;
         string[] types = getComponentTypes();
         for (int i=0; i<types.Length; i++) {
@@ -235,7 +230,6 @@ public class ModelParams {
     /// </summary>
     public ParamsRecord getComponentPR(string compType, string compName) {
         Hashtable componentTypeHT = null;
-        Hashtable componentNameHT = null;
         componentTypeHT = (Hashtable)paramsHT[compType];
         if (componentTypeHT == null) return null;
         ParamsRecord componentPR = (ParamsRecord)componentTypeHT[compName];
@@ -338,7 +332,6 @@ public class ModelParams {
     /// does.
     /// </summary>
     public string getParamVal(string compType, string compName, string key, int ind) {
-        string stringVal1 = "";
         if (key == null) return null;
         Hashtable componentNameHT = getComponentHT(compType, compName);
         if (componentNameHT == null) return null;
@@ -504,7 +497,6 @@ public class ParamsRecord {
     /// Clamps the index to the last token, so a present key always returns some value.
     /// </summary>
     public string getParamVal(string key, int ind) { 
-        string stringVal1 = "";
         if (key == null) return null;
         Hashtable  hashTable1 = this.ht_;
         string[] stringLine1 = (string[])hashTable1[key];
