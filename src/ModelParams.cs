@@ -232,8 +232,7 @@ public class ModelParams {
         Hashtable componentTypeHT = null;
         componentTypeHT = (Hashtable)paramsHT[compType];
         if (componentTypeHT == null) return null;
-        ParamsRecord componentPR = (ParamsRecord)componentTypeHT[compName];
-        return componentPR;
+        return (ParamsRecord)componentTypeHT[compName];
     }
 
     public Hashtable getComponentHT(string compType, string compName) {
@@ -242,8 +241,7 @@ public class ModelParams {
         if (componentTypeHT == null) return null;
         ParamsRecord componentPR = (ParamsRecord)componentTypeHT[compName];
         if (componentPR==null) return null;
-        Hashtable componentNameHT = componentPR.ht;
-        return componentNameHT;
+        return componentPR.ht;
     }
 
     /// <summary>
@@ -319,8 +317,7 @@ public class ModelParams {
         catch (Exception e) {
             return ModelParams.vErr;
         }
-        Vector3 vVal = new Vector3(val1,val2,val3);
-        return vVal;
+        return new Vector3(val1,val2,val3);
     }
 
     public string getParamVal(string compType, string compName, string key) {
@@ -360,8 +357,7 @@ public class ModelParams {
             lines.Add(line);
         }
         if (lines.Count==0) return null;
-        string[] paramLinesTmp = lines.ToArray();
-        return paramLinesTmp;
+        return lines.ToArray();
     }
 
 }
@@ -436,8 +432,7 @@ public class ParamsRecord {
     public float getParamNum (string key, int ind) { 
         if (key == null) return ParamsRecord.P_ERR;
         float val1 = 0;
-        Hashtable  hashTable1 = this.ht_;
-        string[] stringLine1 = (string[])hashTable1[key];
+        string[] stringLine1 = (string[])this.ht_[key];
         if (stringLine1 == null) return ParamsRecord.P_ERR;
         if (stringLine1.Length == 0) return ParamsRecord.P_ERR;
         if (ind >= stringLine1.Length ) return ParamsRecord.P_ERR;
@@ -460,8 +455,7 @@ public class ParamsRecord {
         float val1 = 0;
         float val2 = 0;
         float val3 = 0;
-        Hashtable  hashTable1 = this.ht_;
-        string[] stringLine1 = (string[])hashTable1[key];
+        string[] stringLine1 = (string[])this.ht_[key];
         if (stringLine1 == null) return ParamsRecord.vErr;
         if (stringLine1.Length == 0) return ParamsRecord.vErr;
         if (ind >= stringLine1.Length/3 ) ind = stringLine1.Length/3 -1;
@@ -473,8 +467,7 @@ public class ParamsRecord {
         catch (Exception e) {
             return notFound;
         }
-        Vector3 vVal = new Vector3(val1,val2,val3);
-        return vVal;
+        return new Vector3(val1,val2,val3);
     }
 
     /// <summary>
@@ -498,8 +491,7 @@ public class ParamsRecord {
     /// </summary>
     public string getParamVal(string key, int ind) { 
         if (key == null) return null;
-        Hashtable  hashTable1 = this.ht_;
-        string[] stringLine1 = (string[])hashTable1[key];
+        string[] stringLine1 = (string[])this.ht_[key];
         if (stringLine1 == null) return null;
         if (stringLine1.Length == 0) return null;
         if (ind >= stringLine1.Length ) ind = stringLine1.Length -1;
