@@ -279,13 +279,13 @@ public class ModelParams {
         float val1 = 0;
         Hashtable componentNameHT = getComponentHT(compType, compName);
         if (componentNameHT == null) return ModelParams.P_ERR;
-        string[] stringLine1 = (string[])componentNameHT[key];
-        if (stringLine1 == null) return ModelParams.P_ERR;
-        if (stringLine1.Length == 0) return ModelParams.P_ERR;
-        if (ind >= stringLine1.Length ) ind = stringLine1.Length -1;
+        string[] values = (string[])componentNameHT[key];
+        if (values == null) return ModelParams.P_ERR;
+        if (values.Length == 0) return ModelParams.P_ERR;
+        if (ind >= values.Length ) ind = values.Length -1;
         val1 = 0;
         try {
-            val1 = float.Parse(stringLine1[ind], System.Globalization.CultureInfo.InvariantCulture);
+            val1 = float.Parse(values[ind], System.Globalization.CultureInfo.InvariantCulture);
         }
         catch (Exception e) {
             val1 = ModelParams.P_ERR;
@@ -305,14 +305,14 @@ public class ModelParams {
         float val3 = 0;
         Hashtable componentNameHT = getComponentHT(compType, compName);
         if (componentNameHT == null) return ModelParams.vErr;
-        string[] stringLine1 = (string[])componentNameHT[key];
-        if (stringLine1 == null) return ModelParams.vErr;
-        if (stringLine1.Length == 0) return ModelParams.vErr;
-        if (ind >= stringLine1.Length/3 ) ind = stringLine1.Length/3 -1;
+        string[] values = (string[])componentNameHT[key];
+        if (values == null) return ModelParams.vErr;
+        if (values.Length == 0) return ModelParams.vErr;
+        if (ind >= values.Length/3 ) ind = values.Length/3 -1;
         try {
-            val1 = float.Parse(stringLine1[ind*3], System.Globalization.CultureInfo.InvariantCulture);
-            val2 = float.Parse(stringLine1[ind*3+1], System.Globalization.CultureInfo.InvariantCulture);
-            val3 = float.Parse(stringLine1[ind*3+2], System.Globalization.CultureInfo.InvariantCulture);
+            val1 = float.Parse(values[ind*3], System.Globalization.CultureInfo.InvariantCulture);
+            val2 = float.Parse(values[ind*3+1], System.Globalization.CultureInfo.InvariantCulture);
+            val3 = float.Parse(values[ind*3+2], System.Globalization.CultureInfo.InvariantCulture);
         }
         catch (Exception e) {
             return ModelParams.vErr;
@@ -332,11 +332,11 @@ public class ModelParams {
         if (key == null) return null;
         Hashtable componentNameHT = getComponentHT(compType, compName);
         if (componentNameHT == null) return null;
-        string[] stringLine1 = (string[])componentNameHT[key];
-        if (stringLine1 == null) return null;
-        if (stringLine1.Length == 0) return null;
-        if (ind >= stringLine1.Length ) ind = stringLine1.Length -1;
-        return stringLine1[ind];
+        string[] values = (string[])componentNameHT[key];
+        if (values == null) return null;
+        if (values.Length == 0) return null;
+        if (ind >= values.Length ) ind = values.Length -1;
+        return values[ind];
     }
 
 
@@ -432,13 +432,13 @@ public class ParamsRecord {
     public float getParamNum (string key, int ind) { 
         if (key == null) return ParamsRecord.P_ERR;
         float val1 = 0;
-        string[] stringLine1 = (string[])this.ht_[key];
-        if (stringLine1 == null) return ParamsRecord.P_ERR;
-        if (stringLine1.Length == 0) return ParamsRecord.P_ERR;
-        if (ind >= stringLine1.Length ) return ParamsRecord.P_ERR;
+        string[] values = (string[])this.ht_[key];
+        if (values == null) return ParamsRecord.P_ERR;
+        if (values.Length == 0) return ParamsRecord.P_ERR;
+        if (ind >= values.Length ) return ParamsRecord.P_ERR;
         val1 = 0;
         try {
-            val1 = float.Parse(stringLine1[ind], System.Globalization.CultureInfo.InvariantCulture);
+            val1 = float.Parse(values[ind], System.Globalization.CultureInfo.InvariantCulture);
         }
         catch (Exception e) {
             val1 = ParamsRecord.P_ERR;
@@ -455,14 +455,14 @@ public class ParamsRecord {
         float val1 = 0;
         float val2 = 0;
         float val3 = 0;
-        string[] stringLine1 = (string[])this.ht_[key];
-        if (stringLine1 == null) return ParamsRecord.vErr;
-        if (stringLine1.Length == 0) return ParamsRecord.vErr;
-        if (ind >= stringLine1.Length/3 ) ind = stringLine1.Length/3 -1;
+        string[] values = (string[])this.ht_[key];
+        if (values == null) return ParamsRecord.vErr;
+        if (values.Length == 0) return ParamsRecord.vErr;
+        if (ind >= values.Length/3 ) ind = values.Length/3 -1;
         try {
-            val1 = float.Parse(stringLine1[ind*3], System.Globalization.CultureInfo.InvariantCulture);
-            val2 = float.Parse(stringLine1[ind*3+1], System.Globalization.CultureInfo.InvariantCulture);
-            val3 = float.Parse(stringLine1[ind*3+2], System.Globalization.CultureInfo.InvariantCulture);
+            val1 = float.Parse(values[ind*3], System.Globalization.CultureInfo.InvariantCulture);
+            val2 = float.Parse(values[ind*3+1], System.Globalization.CultureInfo.InvariantCulture);
+            val3 = float.Parse(values[ind*3+2], System.Globalization.CultureInfo.InvariantCulture);
         }
         catch (Exception e) {
             return notFound;
@@ -491,11 +491,11 @@ public class ParamsRecord {
     /// </summary>
     public string getParamVal(string key, int ind) { 
         if (key == null) return null;
-        string[] stringLine1 = (string[])this.ht_[key];
-        if (stringLine1 == null) return null;
-        if (stringLine1.Length == 0) return null;
-        if (ind >= stringLine1.Length ) ind = stringLine1.Length -1;
-        return stringLine1[ind];
+        string[] values = (string[])this.ht_[key];
+        if (values == null) return null;
+        if (values.Length == 0) return null;
+        if (ind >= values.Length ) ind = values.Length -1;
+        return values[ind];
     }
 }
 
