@@ -1089,18 +1089,12 @@ public class PhysicsMainRotor: PhysicsTailRotor {
         // pure torque with no net lift. The elevator pair sits on the x axis and the aileron pair
         // on the z axis. Example: elevForce 0.045 pushes up at +x and down at -x, giving a torque
         // of 0.09.
-        Vector3 force;
-        force = new Vector3();
-        Vector3 force1;
-        force1 = new Vector3();
-        Vector3 force2;
-        force2 = new Vector3();
-        Vector3 v1;
-        v1 = new Vector3();
-        Vector3 v2;
-        v2 = new Vector3();
-        Vector3 v3;
-        v3 = new Vector3();
+        Vector3 force = new Vector3();
+        Vector3 force1 = new Vector3();
+        Vector3 force2 = new Vector3();
+        Vector3 v1 = new Vector3();
+        Vector3 v2 = new Vector3();
+        Vector3 v3 = new Vector3();
         v1 = new Vector3(1, 0, 0);
         force = new Vector3(0, elevForce, 0);
         mctx.body.AddForceAtPosition(this.transform.TransformDirection(force), this.transform.TransformPoint(v1));
