@@ -121,10 +121,10 @@ public class ModelControl : MonoBehaviour {
 		shadow = (GameObject)Instantiate(Resources.Load("Shadow1"));
 		shadow.name = this.gameObject.name + "Shadow";
 
-		var xx = getModelBoundsMax().x - getModelBoundsMin().x;
-		var zz = getModelBoundsMax().z - getModelBoundsMin().z;
-		var ss = (xx + zz) / 2.0f;
-		s_scale1 = ss * 0.1f * s_scale;
+		var sizeX = getModelBoundsMax().x - getModelBoundsMin().x;
+		var sizeZ = getModelBoundsMax().z - getModelBoundsMin().z;
+		var meanSize = (sizeX + sizeZ) / 2.0f;
+		s_scale1 = meanSize * 0.1f * s_scale;
 				
 		AudioListener.volume = 1.0f;		
 	}
