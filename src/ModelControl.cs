@@ -98,7 +98,7 @@ public class ModelControl : MonoBehaviour {
 	private Vector3 max = new Vector3();
 
 
-	private float f1 = 0;
+	private float mainBladesBroken = 0;
 	private int i11 = 0;
 
 
@@ -1480,10 +1480,10 @@ public class ModelControl : MonoBehaviour {
 				}	
 			}
 			
-			if(mainRotorCrash == 1 && rpm < 0.1f && f1 == 0)
+			if(mainRotorCrash == 1 && rpm < 0.1f && mainBladesBroken == 0)
 			{
 				breakMainBlades();
-				f1 = 1;
+				mainBladesBroken = 1;
 			}
 		}
 	}
