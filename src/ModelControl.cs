@@ -1534,7 +1534,7 @@ public class ModelControl : MonoBehaviour {
 			jl.max = 25;
 			hj1.limits = jl;
 
-			float rr = 0;
+			float tipX = 0;
 			MeshFilter mf = gMb1.GetComponent<MeshFilter>();
 			if(mf != null)
 			{
@@ -1546,8 +1546,8 @@ public class ModelControl : MonoBehaviour {
 					{
 						for(int i=0; i<vv.Length; i++)
 						{
-							if(Math.Abs(vv[i].x) > Math.Abs(rr))
-								rr = vv[i].x;
+							if(Math.Abs(vv[i].x) > Math.Abs(tipX))
+								tipX = vv[i].x;
 						}
 					}
 				}
@@ -1572,7 +1572,7 @@ public class ModelControl : MonoBehaviour {
 			
 			hj1a.connectedBody = rb1;
 			hj1a.axis = new Vector3(0,0,1);
-			hj1a.anchor = new Vector3(rr,0,0);
+			hj1a.anchor = new Vector3(tipX,0,0);
 			hj1a.useLimits = true;
 			JointLimits jl1a = hj1a.limits;
 			jl1a.min = -25;
