@@ -1274,11 +1274,9 @@ public class ModelControl : MonoBehaviour {
 			
 		pd = new PartData[n];
 		
-		int talleyCnt = n;
-		
 		maxPartsCrashSpeed = 0;
 		int z;
-		for(z=0; z<talleyCnt; z++)
+		for(z=0; z<n; z++)
 		{
 			pd[z] = new PartData();
 			pd[z].loadData( "breakPart" + z, pr );
@@ -1457,8 +1455,7 @@ public class ModelControl : MonoBehaviour {
 				
 				for(int i=0; i<pd.Length; i++)
 				{
-					PartData t1 = pd[i];
-					breakPart(t1);
+					breakPart(pd[i]);
 				}
 				
 				ctx.crashFlag = 1;
