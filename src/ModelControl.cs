@@ -1263,7 +1263,7 @@ public class ModelControl : MonoBehaviour {
 		int n = 0;
 		for(n=0; n<100; n++)
 		{
-			if(pr.getParamVal((string)null, "breakPart"+n) == null)
+			if(pr.getParamVal(null, "breakPart"+n) == null)
 			{
 				break;
 			}
