@@ -37,15 +37,15 @@ public class UpdateProducts
 
 			Hashtable ht = parseLines(ctx.readFileLines(basePath + "ProductID/" + ctx.modelList));
 			if (ht != null) {
-				foreach (string e in ht.Keys) {
-					string pl = (string)ht[e];
-					if (pl != null) {
-						int n = pl.IndexOf("/");
-						pl = pl.Substring(n+1);
-						pl = "models/" + pl + "/productId.txt";
-						ctx.writeFileLines(basePath+pl,
+				foreach (string productId in ht.Keys) {
+					string location = (string)ht[productId];
+					if (location != null) {
+						int n = location.IndexOf("/");
+						location = location.Substring(n+1);
+						location = "models/" + location + "/productId.txt";
+						ctx.writeFileLines(basePath+location,
 						new string [] {
-							e,
+							productId,
 							"\n" } );
 					}
 				}
@@ -53,12 +53,12 @@ public class UpdateProducts
 
 			ht = parseLines(ctx.readFileLines(basePath + "ProductID/" + ctx.landscapeList));
 			if (ht != null) {
-				foreach (string e in ht.Keys) {
-					string pl = (string)ht[e];
-					if (pl != null) {
-						int n = pl.IndexOf("/");
-						pl = pl.Substring(n+2);
-						pl = "l" + pl + "/productId.txt";
+				foreach (string productId in ht.Keys) {
+					string location = (string)ht[productId];
+					if (location != null) {
+						int n = location.IndexOf("/");
+						location = location.Substring(n+2);
+						location = "l" + location + "/productId.txt";
 					}
 				}
 			}
