@@ -1579,11 +1579,11 @@ public class ModelControl : MonoBehaviour {
 	
 	private void breakPart(PartData pt)
 	{
-		string poi = "  go is null";
+		string goNote = "  go is null";
 		if(pt.go != null)
-			poi = " go is NOT NULL";
+			goNote = " go is NOT NULL";
 		
-		Debug.Log("BreakPart name="+pt.partName + poi);
+		Debug.Log("BreakPart name="+pt.partName + goNote);
 
 		if(pt.go == null)
 			return;
