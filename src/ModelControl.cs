@@ -1082,7 +1082,7 @@ public class ModelControl : MonoBehaviour {
 				if(liftsurName.IndexOf("Sphere") == 0)
 					type = 4;
 					
-				Hashtable hh = null;
+				Hashtable partHT = null;
 				ParamsRecord prTmp = null;
 				
 				if(type == 0)
@@ -1113,9 +1113,9 @@ public class ModelControl : MonoBehaviour {
 				if(prTmp == null)
 					continue;
 				
-				hh = prTmp.ht;
+				partHT = prTmp.ht;
 				
-				if(hh == null)
+				if(partHT == null)
 					continue;
 				
 				
