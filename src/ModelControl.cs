@@ -998,14 +998,14 @@ public class ModelControl : MonoBehaviour {
 					}
 					mf.mesh.vertices = vv;
 
-					GameObject nxtGo = new GameObject();
-					nxtGo.name = g.name + "_mov";
-					nxtGo.transform.position = this.transform.position + gearCenter;
-					nxtGo.transform.rotation = g.transform.rotation;
-					nxtGo.transform.parent = g.transform.parent;
+					GameObject movGo = new GameObject();
+					movGo.name = g.name + "_mov";
+					movGo.transform.position = this.transform.position + gearCenter;
+					movGo.transform.rotation = g.transform.rotation;
+					movGo.transform.parent = g.transform.parent;
 					
 					g.transform.position = gearCenter;
-					g.transform.parent = nxtGo.transform;
+					g.transform.parent = movGo.transform;
 			
 					BasicGear bg = g.AddComponent<BasicGear>();
 					bg.pr = mParams.getComponentPR("params", "params");
