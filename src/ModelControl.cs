@@ -255,33 +255,33 @@ public class ModelControl : MonoBehaviour {
 	
 	private void initRenderParts()
 	{
-		string ids = "renderPart";
+		string key = "renderPart";
 		
 		Transform body = findTransform( "body", model.transform );
-		Transform cs = null;
+		Transform partTr = null;
 		if(body == null)
 			return;
 		
 		for(int i=0; i<20; i++)
 		{
-			ids = "renderPart";
+			key = "renderPart";
 			if(i > 0)
-				ids = ids + i;
+				key = key + i;
 
-			string s = pr.getParamVal(ids, 1);
+			string partName = pr.getParamVal(key, 1);
 
-			if(s == null)
+			if(partName == null)
 				break;
 				
-			float rendFlag = pr.getParamNum(ids, 2);
-			float rendAlpha = pr.getParamNum(ids, 3);
+			float rendFlag = pr.getParamNum(key, 2);
+			float rendAlpha = pr.getParamNum(key, 3);
 			
 			if(rendFlag == 2)
 			{	
-				cs = findTransform(s, body);
-				if(cs != null)
+				partTr = findTransform(partName, body);
+				if(partTr != null)
 				{
-					GameObject go = cs.gameObject;
+					GameObject go = partTr.gameObject;
 					
 					if(go == null)
 						return;
