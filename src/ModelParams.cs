@@ -959,13 +959,13 @@ public class PhysicsMainRotor: PhysicsTailRotor {
 
         // Converts the body's angular velocity into this rotor's local axes and multiplies it by
         // fdt, giving the rotation during this tick that the flybar accumulates.
-        Vector3 vtmp1 = transform.InverseTransformDirection (mctx.body.angularVelocity);
-        vtmp1 = vtmp1 * fdt;
+        Vector3 bodyTurn = transform.InverseTransformDirection (mctx.body.angularVelocity);
+        bodyTurn = bodyTurn * fdt;
 
         // Full stick of 1 with a paddle coefficient of 1 feeds 10 degrees (about 0.1745 rad) of
         // swash into the flybar, and the lag delay is 0.15 times the weight coefficient.
         float coef1 = this.flybarPaddleCoef*10f*oneDeg;  // coefficient to power of paddle (weight effect to control of the rotor)
-        pFlyBar.updateV3 (fdt, vtmp1 , ailControl*coef1 , elevControl*coef1, this.flybarWeightCoef*0.15f);  // "0.15f"  - coeff of inertial delay of fly bar compared to main rotor control
+        pFlyBar.updateV3 (fdt, bodyTurn , ailControl*coef1 , elevControl*coef1, this.flybarWeightCoef*0.15f);  // "0.15f"  - coeff of inertial delay of fly bar compared to main rotor control
 
         // The normalized flybar angles (-1 to 1) are scaled by twice the Hiller coefficient,
         // giving -1 to 1 at the default of 0.5. The z angle damps the elevator and the x angle
