@@ -1083,37 +1083,37 @@ public class ModelControl : MonoBehaviour {
 					type = 4;
 					
 				Hashtable partHT = null;
-				ParamsRecord prTmp = null;
+				ParamsRecord partPR = null;
 				
 				if(type == 0)
 				{
-					prTmp = mParams.getComponentPR("propeller", liftsurName);
+					partPR = mParams.getComponentPR("propeller", liftsurName);
 				}
 					
 				if(type == 1)
 				{
-					prTmp = mParams.getComponentPR("liftsurface", liftsurName);
+					partPR = mParams.getComponentPR("liftsurface", liftsurName);
 				}
 					
 				if(type == 2)
 				{
-					prTmp = mParams.getComponentPR("tailrotor", liftsurName);
+					partPR = mParams.getComponentPR("tailrotor", liftsurName);
 				}
 					
 				if(type == 3)
 				{
-					prTmp = mParams.getComponentPR("mainrotor", liftsurName);
+					partPR = mParams.getComponentPR("mainrotor", liftsurName);
 				}
 				
 				if(type == 4)
 				{
-					prTmp = mParams.getComponentPR("dragsphere", liftsurName);
+					partPR = mParams.getComponentPR("dragsphere", liftsurName);
 				}
 				
-				if(prTmp == null)
+				if(partPR == null)
 					continue;
 				
-				partHT = prTmp.ht;
+				partHT = partPR.ht;
 				
 				if(partHT == null)
 					continue;
@@ -1126,9 +1126,9 @@ public class ModelControl : MonoBehaviour {
 					PhysicsProp prp = g.GetComponent<PhysicsProp>();
 					prp.name = liftsurName;
 					prp.type = "propeller";
-					prTmp.pType = type;
-					prTmp.pPart = prp;
-					prp.pr = prTmp;
+					partPR.pType = type;
+					partPR.pPart = prp;
+					prp.pr = partPR;
 					prp.mctx = this;
 					
 					propList.Add(prp);
@@ -1140,9 +1140,9 @@ public class ModelControl : MonoBehaviour {
 					PhysicsWing prp = g.GetComponent<PhysicsWing>();
 					prp.name = liftsurName;
 					prp.type = "liftsurface";
-					prTmp.pType = type;
-					prTmp.pPart = prp;
-					prp.pr = prTmp;
+					partPR.pType = type;
+					partPR.pPart = prp;
+					prp.pr = partPR;
 					prp.mctx = this;
 					wingList.Add(prp);
 				}
@@ -1153,9 +1153,9 @@ public class ModelControl : MonoBehaviour {
 					PhysicsTailRotor prp = g.GetComponent<PhysicsTailRotor>();
 					prp.name = liftsurName;
 					prp.type = "tailrotor";
-					prTmp.pType = type;
-					prTmp.pPart = prp;
-					prp.pr = prTmp;
+					partPR.pType = type;
+					partPR.pPart = prp;
+					prp.pr = partPR;
 					prp.mctx = this;
 					tailRotList.Add(prp);
 				}
@@ -1166,9 +1166,9 @@ public class ModelControl : MonoBehaviour {
 					PhysicsMainRotor prp = g.GetComponent<PhysicsMainRotor>();
 					prp.name = liftsurName;
 					prp.type = "mainrotor";
-					prTmp.pType = type;
-					prTmp.pPart = prp;
-					prp.pr = prTmp;
+					partPR.pType = type;
+					partPR.pPart = prp;
+					prp.pr = partPR;
 					prp.mctx = this;
 					mainRotList.Add(prp);
 				}
@@ -1179,9 +1179,9 @@ public class ModelControl : MonoBehaviour {
 					PhysicsSphere prp = g.GetComponent<PhysicsSphere>();
 					prp.name = liftsurName;
 					prp.type = "dragsphere";
-					prTmp.pType = type;
-					prTmp.pPart = prp;
-					prp.pr = prTmp;
+					partPR.pType = type;
+					partPR.pPart = prp;
+					prp.pr = partPR;
 					prp.mctx = this;
 					dragSphereList.Add(prp);
 				}
