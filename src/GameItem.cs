@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.IO;
 using System.Collections;
-using extIO = System.IO;
 using com.evnero.loaders.ac3d;
 using System;
 
@@ -119,11 +118,11 @@ public class GameItem
 		
 		if(modelType == 1)
 		{
-			mType = 2;
+			mType = Context.M_PLANE;
 		}
 		if(modelType == 0)
 		{
-			mType = 1;
+			mType = Context.M_HELI;
 		}
         if (modelType >= 0)
         {
@@ -164,24 +163,24 @@ public class GameItem
 				}
 				
 				char []cseps = {' '};
-				String []sa1 = line.Split(cseps, StringSplitOptions.RemoveEmptyEntries);
-				if(sa1 == null)
+				String []tokens = line.Split(cseps, StringSplitOptions.RemoveEmptyEntries);
+				if(tokens == null)
                 {
                     continue;
                 }
 				
-				if(sa1.Length < 2)
+				if(tokens.Length < 2)
                 {
                     continue;
                 }
 				
-				String []sv = new String[sa1.Length-1];
-                for (int j = 0; j < sv.Length; j++)
+				String []values = new String[tokens.Length-1];
+                for (int j = 0; j < values.Length; j++)
                 {
-					sv[j] = sa1[j+1];
+					values[j] = tokens[j+1];
 				}
 				
-				paramsHT.Add(sa1[0], sv);
+				paramsHT.Add(tokens[0], values);
 			}
 			catch(Exception)
 			{
@@ -342,7 +341,7 @@ public class GameItem
 		}
         else if (dflag == 1)
         {
-			showState = 0;
+			showState = Context.IMG_NEW;
 		}
         else if (dflag == 2)
         {
@@ -387,11 +386,11 @@ public class GameItem
 		
 		if(dflag == 1)
 		{
-			state = 5;
+			state = Context.GS_WAITING;
 		}
 		else if(dflag == 2)
 		{
-			state = 4;
+			state = Context.GS_FAILED;
 			if(Context.debugFlag)Debug.Log("objHandler: download is NULL ");
 		}
 		else
@@ -451,7 +450,7 @@ public class GameItem
 		intObjWater = (GameObject)modelBundle.Load("ObjectsWater", typeof(GameObject));
         skyMat = (Material)modelBundle.Load("SkyMat", typeof(Material));
 
-        state = 1;
+        state = Context.GS_READY;
 		if(Context.debugFlag)Debug.Log("objHandler: download activated for "+productIdentifier+" state= "+state);
 	}
 
@@ -468,12 +467,12 @@ public class GameItem
         Context context = Context.getContext();
         if (context.deleteCache)
         {
-            extIO.File.Delete(fileName);
+            File.Delete(fileName);
         }
 
         url = url + "/" + productLocation + "/" + name;
 
-        if (extIO.File.Exists(fileName))
+        if (File.Exists(fileName))
         {
             if (Context.debugFlag) Debug.Log("download: ************ File Read: " + productIdentifier + " fname=" + fileName);
             download = new WWW("file://" + fileName);
@@ -483,7 +482,7 @@ public class GameItem
             if (download.error != null)
             {
                 if (Context.debugFlag) Debug.Log("getWWW: read file error " + download.error);
-                extIO.File.Delete(fileName);
+                File.Delete(fileName);
                 dflag = 1;
             }
             else
@@ -542,7 +541,7 @@ public class GameItem
             if (outStream != null)
             {
                 outStream.Close();
-                extIO.File.Delete(fileName);
+                File.Delete(fileName);
             }
         }
     }

@@ -98,7 +98,7 @@ public class ModelControl : MonoBehaviour {
 	private Vector3 max = new Vector3();
 
 
-	private float f1 = 0;
+	private float mainBladesBroken = 0;
 	private int i11 = 0;
 
 
@@ -121,10 +121,10 @@ public class ModelControl : MonoBehaviour {
 		shadow = (GameObject)Instantiate(Resources.Load("Shadow1"));
 		shadow.name = this.gameObject.name + "Shadow";
 
-		var xx = getModelBoundsMax().x - getModelBoundsMin().x;
-		var zz = getModelBoundsMax().z - getModelBoundsMin().z;
-		var ss = (xx + zz) / 2.0f;
-		s_scale1 = ss * 0.1f * s_scale;
+		var sizeX = getModelBoundsMax().x - getModelBoundsMin().x;
+		var sizeZ = getModelBoundsMax().z - getModelBoundsMin().z;
+		var meanSize = (sizeX + sizeZ) / 2.0f;
+		s_scale1 = meanSize * 0.1f * s_scale;
 				
 		AudioListener.volume = 1.0f;		
 	}
@@ -255,33 +255,33 @@ public class ModelControl : MonoBehaviour {
 	
 	private void initRenderParts()
 	{
-		string ids = "renderPart";
+		string key = "renderPart";
 		
 		Transform body = findTransform( "body", model.transform );
-		Transform cs = null;
+		Transform partTr = null;
 		if(body == null)
 			return;
 		
 		for(int i=0; i<20; i++)
 		{
-			ids = "renderPart";
+			key = "renderPart";
 			if(i > 0)
-				ids = ids + i;
+				key = key + i;
 
-			string s = pr.getParamVal(ids, 1);
+			string partName = pr.getParamVal(key, 1);
 
-			if(s == null)
+			if(partName == null)
 				break;
 				
-			float rendFlag = pr.getParamNum(ids, 2);
-			float rendAlpha = pr.getParamNum(ids, 3);
+			float rendFlag = pr.getParamNum(key, 2);
+			float rendAlpha = pr.getParamNum(key, 3);
 			
 			if(rendFlag == 2)
 			{	
-				cs = findTransform(s, body);
-				if(cs != null)
+				partTr = findTransform(partName, body);
+				if(partTr != null)
 				{
-					GameObject go = cs.gameObject;
+					GameObject go = partTr.gameObject;
 					
 					if(go == null)
 						return;
@@ -998,14 +998,14 @@ public class ModelControl : MonoBehaviour {
 					}
 					mf.mesh.vertices = vv;
 
-					GameObject nxtGo = new GameObject();
-					nxtGo.name = g.name + "_mov";
-					nxtGo.transform.position = this.transform.position + gearCenter;
-					nxtGo.transform.rotation = g.transform.rotation;
-					nxtGo.transform.parent = g.transform.parent;
+					GameObject movGo = new GameObject();
+					movGo.name = g.name + "_mov";
+					movGo.transform.position = this.transform.position + gearCenter;
+					movGo.transform.rotation = g.transform.rotation;
+					movGo.transform.parent = g.transform.parent;
 					
 					g.transform.position = gearCenter;
-					g.transform.parent = nxtGo.transform;
+					g.transform.parent = movGo.transform;
 			
 					BasicGear bg = g.AddComponent<BasicGear>();
 					bg.pr = mParams.getComponentPR("params", "params");
@@ -1082,40 +1082,40 @@ public class ModelControl : MonoBehaviour {
 				if(liftsurName.IndexOf("Sphere") == 0)
 					type = 4;
 					
-				Hashtable hh = null;
-				ParamsRecord prTmp = null;
+				Hashtable partHT = null;
+				ParamsRecord partPR = null;
 				
 				if(type == 0)
 				{
-					prTmp = mParams.getComponentPR("propeller", liftsurName);
+					partPR = mParams.getComponentPR("propeller", liftsurName);
 				}
 					
 				if(type == 1)
 				{
-					prTmp = mParams.getComponentPR("liftsurface", liftsurName);
+					partPR = mParams.getComponentPR("liftsurface", liftsurName);
 				}
 					
 				if(type == 2)
 				{
-					prTmp = mParams.getComponentPR("tailrotor", liftsurName);
+					partPR = mParams.getComponentPR("tailrotor", liftsurName);
 				}
 					
 				if(type == 3)
 				{
-					prTmp = mParams.getComponentPR("mainrotor", liftsurName);
+					partPR = mParams.getComponentPR("mainrotor", liftsurName);
 				}
 				
 				if(type == 4)
 				{
-					prTmp = mParams.getComponentPR("dragsphere", liftsurName);
+					partPR = mParams.getComponentPR("dragsphere", liftsurName);
 				}
 				
-				if(prTmp == null)
+				if(partPR == null)
 					continue;
 				
-				hh = prTmp.ht;
+				partHT = partPR.ht;
 				
-				if(hh == null)
+				if(partHT == null)
 					continue;
 				
 				
@@ -1126,9 +1126,9 @@ public class ModelControl : MonoBehaviour {
 					PhysicsProp prp = g.GetComponent<PhysicsProp>();
 					prp.name = liftsurName;
 					prp.type = "propeller";
-					prTmp.pType = type;
-					prTmp.pPart = prp;
-					prp.pr = prTmp;
+					partPR.pType = type;
+					partPR.pPart = prp;
+					prp.pr = partPR;
 					prp.mctx = this;
 					
 					propList.Add(prp);
@@ -1140,9 +1140,9 @@ public class ModelControl : MonoBehaviour {
 					PhysicsWing prp = g.GetComponent<PhysicsWing>();
 					prp.name = liftsurName;
 					prp.type = "liftsurface";
-					prTmp.pType = type;
-					prTmp.pPart = prp;
-					prp.pr = prTmp;
+					partPR.pType = type;
+					partPR.pPart = prp;
+					prp.pr = partPR;
 					prp.mctx = this;
 					wingList.Add(prp);
 				}
@@ -1153,9 +1153,9 @@ public class ModelControl : MonoBehaviour {
 					PhysicsTailRotor prp = g.GetComponent<PhysicsTailRotor>();
 					prp.name = liftsurName;
 					prp.type = "tailrotor";
-					prTmp.pType = type;
-					prTmp.pPart = prp;
-					prp.pr = prTmp;
+					partPR.pType = type;
+					partPR.pPart = prp;
+					prp.pr = partPR;
 					prp.mctx = this;
 					tailRotList.Add(prp);
 				}
@@ -1166,9 +1166,9 @@ public class ModelControl : MonoBehaviour {
 					PhysicsMainRotor prp = g.GetComponent<PhysicsMainRotor>();
 					prp.name = liftsurName;
 					prp.type = "mainrotor";
-					prTmp.pType = type;
-					prTmp.pPart = prp;
-					prp.pr = prTmp;
+					partPR.pType = type;
+					partPR.pPart = prp;
+					prp.pr = partPR;
 					prp.mctx = this;
 					mainRotList.Add(prp);
 				}
@@ -1179,9 +1179,9 @@ public class ModelControl : MonoBehaviour {
 					PhysicsSphere prp = g.GetComponent<PhysicsSphere>();
 					prp.name = liftsurName;
 					prp.type = "dragsphere";
-					prTmp.pType = type;
-					prTmp.pPart = prp;
-					prp.pr = prTmp;
+					partPR.pType = type;
+					partPR.pPart = prp;
+					prp.pr = partPR;
 					prp.mctx = this;
 					dragSphereList.Add(prp);
 				}
@@ -1263,7 +1263,7 @@ public class ModelControl : MonoBehaviour {
 		int n = 0;
 		for(n=0; n<100; n++)
 		{
-			if(pr.getParamVal((string)null, "breakPart"+n) == null)
+			if(pr.getParamVal(null, "breakPart"+n) == null)
 			{
 				break;
 			}
@@ -1274,11 +1274,9 @@ public class ModelControl : MonoBehaviour {
 			
 		pd = new PartData[n];
 		
-		int talleyCnt = n;
-		
 		maxPartsCrashSpeed = 0;
 		int z;
-		for(z=0; z<talleyCnt; z++)
+		for(z=0; z<n; z++)
 		{
 			pd[z] = new PartData();
 			pd[z].loadData( "breakPart" + z, pr );
@@ -1457,8 +1455,7 @@ public class ModelControl : MonoBehaviour {
 				
 				for(int i=0; i<pd.Length; i++)
 				{
-					PartData t1 = pd[i];
-					breakPart(t1);
+					breakPart(pd[i]);
 				}
 				
 				ctx.crashFlag = 1;
@@ -1480,10 +1477,10 @@ public class ModelControl : MonoBehaviour {
 				}	
 			}
 			
-			if(mainRotorCrash == 1 && rpm < 0.1f && f1 == 0)
+			if(mainRotorCrash == 1 && rpm < 0.1f && mainBladesBroken == 0)
 			{
 				breakMainBlades();
-				f1 = 1;
+				mainBladesBroken = 1;
 			}
 		}
 	}
@@ -1534,7 +1531,7 @@ public class ModelControl : MonoBehaviour {
 			jl.max = 25;
 			hj1.limits = jl;
 
-			float rr = 0;
+			float tipX = 0;
 			MeshFilter mf = gMb1.GetComponent<MeshFilter>();
 			if(mf != null)
 			{
@@ -1546,8 +1543,8 @@ public class ModelControl : MonoBehaviour {
 					{
 						for(int i=0; i<vv.Length; i++)
 						{
-							if(Math.Abs(vv[i].x) > Math.Abs(rr))
-								rr = vv[i].x;
+							if(Math.Abs(vv[i].x) > Math.Abs(tipX))
+								tipX = vv[i].x;
 						}
 					}
 				}
@@ -1572,7 +1569,7 @@ public class ModelControl : MonoBehaviour {
 			
 			hj1a.connectedBody = rb1;
 			hj1a.axis = new Vector3(0,0,1);
-			hj1a.anchor = new Vector3(rr,0,0);
+			hj1a.anchor = new Vector3(tipX,0,0);
 			hj1a.useLimits = true;
 			JointLimits jl1a = hj1a.limits;
 			jl1a.min = -25;
@@ -1582,11 +1579,11 @@ public class ModelControl : MonoBehaviour {
 	
 	private void breakPart(PartData pt)
 	{
-		string poi = "  go is null";
+		string goNote = "  go is null";
 		if(pt.go != null)
-			poi = " go is NOT NULL";
+			goNote = " go is NOT NULL";
 		
-		Debug.Log("BreakPart name="+pt.partName + poi);
+		Debug.Log("BreakPart name="+pt.partName + goNote);
 
 		if(pt.go == null)
 			return;

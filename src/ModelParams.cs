@@ -73,7 +73,6 @@ public class ModelParams {
     /// </summary>
     public float loadParams(string[] plines) { 
         Hashtable componentTypeHT = null;
-        Hashtable componentNameHT = null;
         paramLines = plines;
         try { 
             paramsHT = new Hashtable();  //     главный параметрический хеш
@@ -90,11 +89,10 @@ public class ModelParams {
             int k = 0;
             string line;
             string line1;
-            string line2;
             string curType = string.Empty;
             string curComp = string.Empty;
             string curOption = string.Empty;
-            int pind = 0;
+            int breakPartCount = 0;
 
             for (i=0; i < paramLines.Length; i++) {
                 line1 = paramLines[i].Trim();
@@ -110,33 +108,33 @@ public class ModelParams {
                     line = line1;
                 }
                 char[] charSeparators = new char[] { ' ' };
-                string[] lines = line.Split(charSeparators, StringSplitOptions.RemoveEmptyEntries);
-                if (lines == null) continue;
+                string[] tokens = line.Split(charSeparators, StringSplitOptions.RemoveEmptyEntries);
+                if (tokens == null) continue;
                 // Every kept line needs a key plus at least one value. The same holds for #begin
                 // and #end, which take effect only with a second token.
-                if (lines.Length < 2) continue;
-                if (lines[0] == "#begin") {
-                    curOption = lines[1];
+                if (tokens.Length < 2) continue;
+                if (tokens[0] == "#begin") {
+                    curOption = tokens[1];
                     continue;		
                 }
-                if (lines[0] == "#end") {
+                if (tokens[0] == "#end") {
                     curOption = string.Empty;
                     continue;		
                 }
                 // Lines outside a #begin/#end section carry no component, so they are ignored.
                 if (curOption == string.Empty) continue;
-                // lines1 holds only the values; the key in lines[0] is dropped from it.
-                string[] lines1 = new string[lines.Length-1];
-                for (j=0; j<lines1.Length; j++) {
-                    lines1[j]= lines[j+1];
+                // values holds only the values; the key in tokens[0] is dropped from it.
+                string[] values = new string[tokens.Length-1];
+                for (j=0; j<values.Length; j++) {
+                    values[j]= tokens[j+1];
                 }
 
                 // Each breakPart key gets a running suffix (breakPart0, breakPart1, ...) so
                 // several parts can coexist in one record. The counter runs across all sections of
                 // the text, and it advances even if the section header is rejected below.
-                if (lines[0] == "breakPart") {
-                    lines[0] = lines[0]+pind;
-                    pind ++;
+                if (tokens[0] == "breakPart") {
+                    tokens[0] = tokens[0]+breakPartCount;
+                    breakPartCount ++;
                 }
 
 		        // The special section "params" is filed under type "params" and component
@@ -175,7 +173,7 @@ public class ModelParams {
                 // Hashtable.Add throws on a repeated key; the exception is swallowed, so the first
                 // occurrence of a key in a component wins.
                 try {
-                    componentPR.ht.Add(lines[0],lines1);
+                    componentPR.ht.Add(tokens[0],values);
                 } catch (Exception e) {}
             }
         } catch(Exception e) {
@@ -193,8 +191,6 @@ public class ModelParams {
     /// for absent keys.
     /// </summary>
     public void loadGONodes() {
-        Hashtable componentTypeHT = null;
-        Hashtable componentNameHT = null;
         string[] types = getComponentTypes();
         for (int i=0; i<types.Length; i++) {
             string[] comps = getComponentNames(types[i]);
@@ -213,7 +209,6 @@ public class ModelParams {
     /// Logs only the first value of each key, so extra tokens are not shown.
     /// </summary>
     public void listParams() {
-        Hashtable componentTypeHT = null;
         Hashtable componentNameHT = null;
         string[] types = getComponentTypes();
         for (int i=0; i<types.Length; i++) {
@@ -235,11 +230,9 @@ public class ModelParams {
     /// </summary>
     public ParamsRecord getComponentPR(string compType, string compName) {
         Hashtable componentTypeHT = null;
-        Hashtable componentNameHT = null;
         componentTypeHT = (Hashtable)paramsHT[compType];
         if (componentTypeHT == null) return null;
-        ParamsRecord componentPR = (ParamsRecord)componentTypeHT[compName];
-        return componentPR;
+        return (ParamsRecord)componentTypeHT[compName];
     }
 
     public Hashtable getComponentHT(string compType, string compName) {
@@ -248,8 +241,7 @@ public class ModelParams {
         if (componentTypeHT == null) return null;
         ParamsRecord componentPR = (ParamsRecord)componentTypeHT[compName];
         if (componentPR==null) return null;
-        Hashtable componentNameHT = componentPR.ht;
-        return componentNameHT;
+        return componentPR.ht;
     }
 
     /// <summary>
@@ -287,13 +279,13 @@ public class ModelParams {
         float val1 = 0;
         Hashtable componentNameHT = getComponentHT(compType, compName);
         if (componentNameHT == null) return ModelParams.P_ERR;
-        string[] stringLine1 = (string[])componentNameHT[key];
-        if (stringLine1 == null) return ModelParams.P_ERR;
-        if (stringLine1.Length == 0) return ModelParams.P_ERR;
-        if (ind >= stringLine1.Length ) ind = stringLine1.Length -1;
+        string[] values = (string[])componentNameHT[key];
+        if (values == null) return ModelParams.P_ERR;
+        if (values.Length == 0) return ModelParams.P_ERR;
+        if (ind >= values.Length ) ind = values.Length -1;
         val1 = 0;
         try {
-            val1 = float.Parse(stringLine1[ind], System.Globalization.CultureInfo.InvariantCulture);
+            val1 = float.Parse(values[ind], System.Globalization.CultureInfo.InvariantCulture);
         }
         catch (Exception e) {
             val1 = ModelParams.P_ERR;
@@ -313,20 +305,19 @@ public class ModelParams {
         float val3 = 0;
         Hashtable componentNameHT = getComponentHT(compType, compName);
         if (componentNameHT == null) return ModelParams.vErr;
-        string[] stringLine1 = (string[])componentNameHT[key];
-        if (stringLine1 == null) return ModelParams.vErr;
-        if (stringLine1.Length == 0) return ModelParams.vErr;
-        if (ind >= stringLine1.Length/3 ) ind = stringLine1.Length/3 -1;
+        string[] values = (string[])componentNameHT[key];
+        if (values == null) return ModelParams.vErr;
+        if (values.Length == 0) return ModelParams.vErr;
+        if (ind >= values.Length/3 ) ind = values.Length/3 -1;
         try {
-            val1 = float.Parse(stringLine1[ind*3], System.Globalization.CultureInfo.InvariantCulture);
-            val2 = float.Parse(stringLine1[ind*3+1], System.Globalization.CultureInfo.InvariantCulture);
-            val3 = float.Parse(stringLine1[ind*3+2], System.Globalization.CultureInfo.InvariantCulture);
+            val1 = float.Parse(values[ind*3], System.Globalization.CultureInfo.InvariantCulture);
+            val2 = float.Parse(values[ind*3+1], System.Globalization.CultureInfo.InvariantCulture);
+            val3 = float.Parse(values[ind*3+2], System.Globalization.CultureInfo.InvariantCulture);
         }
         catch (Exception e) {
             return ModelParams.vErr;
         }
-        Vector3 vVal = new Vector3(val1,val2,val3);
-        return vVal;
+        return new Vector3(val1,val2,val3);
     }
 
     public string getParamVal(string compType, string compName, string key) {
@@ -338,15 +329,14 @@ public class ModelParams {
     /// does.
     /// </summary>
     public string getParamVal(string compType, string compName, string key, int ind) {
-        string stringVal1 = "";
         if (key == null) return null;
         Hashtable componentNameHT = getComponentHT(compType, compName);
         if (componentNameHT == null) return null;
-        string[] stringLine1 = (string[])componentNameHT[key];
-        if (stringLine1 == null) return null;
-        if (stringLine1.Length == 0) return null;
-        if (ind >= stringLine1.Length ) ind = stringLine1.Length -1;
-        return stringLine1[ind];
+        string[] values = (string[])componentNameHT[key];
+        if (values == null) return null;
+        if (values.Length == 0) return null;
+        if (ind >= values.Length ) ind = values.Length -1;
+        return values[ind];
     }
 
 
@@ -367,8 +357,7 @@ public class ModelParams {
             lines.Add(line);
         }
         if (lines.Count==0) return null;
-        string[] paramLinesTmp = lines.ToArray();
-        return paramLinesTmp;
+        return lines.ToArray();
     }
 
 }
@@ -443,14 +432,13 @@ public class ParamsRecord {
     public float getParamNum (string key, int ind) { 
         if (key == null) return ParamsRecord.P_ERR;
         float val1 = 0;
-        Hashtable  hashTable1 = this.ht_;
-        string[] stringLine1 = (string[])hashTable1[key];
-        if (stringLine1 == null) return ParamsRecord.P_ERR;
-        if (stringLine1.Length == 0) return ParamsRecord.P_ERR;
-        if (ind >= stringLine1.Length ) return ParamsRecord.P_ERR;
+        string[] values = (string[])this.ht_[key];
+        if (values == null) return ParamsRecord.P_ERR;
+        if (values.Length == 0) return ParamsRecord.P_ERR;
+        if (ind >= values.Length ) return ParamsRecord.P_ERR;
         val1 = 0;
         try {
-            val1 = float.Parse(stringLine1[ind], System.Globalization.CultureInfo.InvariantCulture);
+            val1 = float.Parse(values[ind], System.Globalization.CultureInfo.InvariantCulture);
         }
         catch (Exception e) {
             val1 = ParamsRecord.P_ERR;
@@ -467,21 +455,19 @@ public class ParamsRecord {
         float val1 = 0;
         float val2 = 0;
         float val3 = 0;
-        Hashtable  hashTable1 = this.ht_;
-        string[] stringLine1 = (string[])hashTable1[key];
-        if (stringLine1 == null) return ParamsRecord.vErr;
-        if (stringLine1.Length == 0) return ParamsRecord.vErr;
-        if (ind >= stringLine1.Length/3 ) ind = stringLine1.Length/3 -1;
+        string[] values = (string[])this.ht_[key];
+        if (values == null) return ParamsRecord.vErr;
+        if (values.Length == 0) return ParamsRecord.vErr;
+        if (ind >= values.Length/3 ) ind = values.Length/3 -1;
         try {
-            val1 = float.Parse(stringLine1[ind*3], System.Globalization.CultureInfo.InvariantCulture);
-            val2 = float.Parse(stringLine1[ind*3+1], System.Globalization.CultureInfo.InvariantCulture);
-            val3 = float.Parse(stringLine1[ind*3+2], System.Globalization.CultureInfo.InvariantCulture);
+            val1 = float.Parse(values[ind*3], System.Globalization.CultureInfo.InvariantCulture);
+            val2 = float.Parse(values[ind*3+1], System.Globalization.CultureInfo.InvariantCulture);
+            val3 = float.Parse(values[ind*3+2], System.Globalization.CultureInfo.InvariantCulture);
         }
         catch (Exception e) {
             return notFound;
         }
-        Vector3 vVal = new Vector3(val1,val2,val3);
-        return vVal;
+        return new Vector3(val1,val2,val3);
     }
 
     /// <summary>
@@ -504,14 +490,12 @@ public class ParamsRecord {
     /// Clamps the index to the last token, so a present key always returns some value.
     /// </summary>
     public string getParamVal(string key, int ind) { 
-        string stringVal1 = "";
         if (key == null) return null;
-        Hashtable  hashTable1 = this.ht_;
-        string[] stringLine1 = (string[])hashTable1[key];
-        if (stringLine1 == null) return null;
-        if (stringLine1.Length == 0) return null;
-        if (ind >= stringLine1.Length ) ind = stringLine1.Length -1;
-        return stringLine1[ind];
+        string[] values = (string[])this.ht_[key];
+        if (values == null) return null;
+        if (values.Length == 0) return null;
+        if (ind >= values.Length ) ind = values.Length -1;
+        return values[ind];
     }
 }
 
@@ -975,13 +959,13 @@ public class PhysicsMainRotor: PhysicsTailRotor {
 
         // Converts the body's angular velocity into this rotor's local axes and multiplies it by
         // fdt, giving the rotation during this tick that the flybar accumulates.
-        Vector3 vtmp1 = transform.InverseTransformDirection (mctx.body.angularVelocity);
-        vtmp1 = vtmp1 * fdt;
+        Vector3 bodyTurn = transform.InverseTransformDirection (mctx.body.angularVelocity);
+        bodyTurn = bodyTurn * fdt;
 
         // Full stick of 1 with a paddle coefficient of 1 feeds 10 degrees (about 0.1745 rad) of
         // swash into the flybar, and the lag delay is 0.15 times the weight coefficient.
         float coef1 = this.flybarPaddleCoef*10f*oneDeg;  // coefficient to power of paddle (weight effect to control of the rotor)
-        pFlyBar.updateV3 (fdt, vtmp1 , ailControl*coef1 , elevControl*coef1, this.flybarWeightCoef*0.15f);  // "0.15f"  - coeff of inertial delay of fly bar compared to main rotor control
+        pFlyBar.updateV3 (fdt, bodyTurn , ailControl*coef1 , elevControl*coef1, this.flybarWeightCoef*0.15f);  // "0.15f"  - coeff of inertial delay of fly bar compared to main rotor control
 
         // The normalized flybar angles (-1 to 1) are scaled by twice the Hiller coefficient,
         // giving -1 to 1 at the default of 0.5. The z angle damps the elevator and the x angle
@@ -1105,18 +1089,12 @@ public class PhysicsMainRotor: PhysicsTailRotor {
         // pure torque with no net lift. The elevator pair sits on the x axis and the aileron pair
         // on the z axis. Example: elevForce 0.045 pushes up at +x and down at -x, giving a torque
         // of 0.09.
-        Vector3 force;
-        force = new Vector3();
-        Vector3 force1;
-        force1 = new Vector3();
-        Vector3 force2;
-        force2 = new Vector3();
-        Vector3 v1;
-        v1 = new Vector3();
-        Vector3 v2;
-        v2 = new Vector3();
-        Vector3 v3;
-        v3 = new Vector3();
+        Vector3 force = new Vector3();
+        Vector3 force1 = new Vector3();
+        Vector3 force2 = new Vector3();
+        Vector3 v1 = new Vector3();
+        Vector3 v2 = new Vector3();
+        Vector3 v3 = new Vector3();
         v1 = new Vector3(1, 0, 0);
         force = new Vector3(0, elevForce, 0);
         mctx.body.AddForceAtPosition(this.transform.TransformDirection(force), this.transform.TransformPoint(v1));

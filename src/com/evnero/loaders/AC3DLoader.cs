@@ -289,12 +289,12 @@ namespace com.evnero.loaders.ac3d
             return loadObject(line, reader);
         }
 
-        private static float scale_Renamed = 1;
+        private static float scale_ = 1;
 
         public static float scale
         {
-            get { return AC3DLoader.scale_Renamed; }
-            set { AC3DLoader.scale_Renamed = value; }
+            get { return AC3DLoader.scale_; }
+            set { AC3DLoader.scale_ = value; }
         }
 
         public virtual AC3DObject loadObject(String line, StreamReader reader)
@@ -536,7 +536,7 @@ namespace com.evnero.loaders.ac3d
             }
             else
             {
-                throw new FileFormatException("\"" + val.ToString() + "\" found where only a 'kids' should be");
+                throw new FileFormatException("\"" + val + "\" found where only a 'kids' should be");
             }
 
             return ac3dObject;
@@ -545,7 +545,7 @@ namespace com.evnero.loaders.ac3d
         public virtual AC3DSurface loadSurface(StreamReader reader)
         {
             int type;
-            bool suf2;
+            bool twoSided;
             bool shading;
             int material = -1;
             int[] surfVerts;
@@ -558,7 +558,7 @@ namespace com.evnero.loaders.ac3d
             int flags = Convert.ToInt32(tokenizer.nextToken().Substring(2), 16);
             type = flags & 0x0F;
             shading = ((flags >> 4) & 0x01) == 1;
-            suf2 = ((flags >> 5) & 0x01) == 1;
+            twoSided = ((flags >> 5) & 0x01) == 1;
 
             line = reader.ReadLine();
             tokenizer = new StringTokenizer(line, " ");
@@ -578,24 +578,23 @@ namespace com.evnero.loaders.ac3d
                 line = reader.ReadLine();
                 tokenizer = new StringTokenizer(line, " ");
                 data = tokenizer.nextToken();
-                int refr = Convert.ToInt32(data);//(Vertex, not number)
-                surfVerts[i] = refr;
+                surfVerts[i] = Convert.ToInt32(data);//(Vertex, not number)
                 textCoords[i][0] = Convert.ToSingle(tokenizer.nextToken(), System.Globalization.CultureInfo.InvariantCulture);
                 textCoords[i][1] = Convert.ToSingle(tokenizer.nextToken(), System.Globalization.CultureInfo.InvariantCulture);
             }
-            return new AC3DSurface(type, suf2, shading, material, surfVerts, textCoords);
+            return new AC3DSurface(type, twoSided, shading, material, surfVerts, textCoords);
         }
     }
 }
 
 internal static class RectangularArrays
 {
-    internal static float[][] ReturnRectangularFloatArray(int Size1, int Size2)
+    internal static float[][] ReturnRectangularFloatArray(int rows, int columns)
     {
-        float[][] newArray = new float[Size1][];
-        for (int array1 = 0; array1 < Size1; array1++)
+        float[][] newArray = new float[rows][];
+        for (int row = 0; row < rows; row++)
         {
-            newArray[array1] = new float[Size2];
+            newArray[row] = new float[columns];
         }
 
         return newArray;
