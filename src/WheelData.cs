@@ -33,7 +33,7 @@ public class WheelData {
     private float			wrot = 0f;
 
     // Holds data for the condiguration parameters
-    WheelFrictionCurve 		ffcxx = new WheelFrictionCurve();
+    WheelFrictionCurve 		forwardFriction = new WheelFrictionCurve();
     WheelFrictionCurve 		sfcxx = new WheelFrictionCurve();
     JointSpring 			jsxx = new JointSpring();
 
@@ -115,7 +115,7 @@ public class WheelData {
     	}
 
     	// Step 2 - Read the config parameters
-    	ffcxx = new WheelFrictionCurve();
+    	forwardFriction = new WheelFrictionCurve();
     	sfcxx = new WheelFrictionCurve();
     	jsxx = new JointSpring();
 
@@ -155,11 +155,11 @@ public class WheelData {
     	    suspensionDistance = fl;
     	}
 
-    ffcxx.extremumSlip = 1f;
-    ffcxx.extremumValue = 20000f;
-    ffcxx.asymptoteSlip = 2f;
-    ffcxx.asymptoteValue = 10000f;
-    ffcxx.stiffness = 1f;
+    forwardFriction.extremumSlip = 1f;
+    forwardFriction.extremumValue = 20000f;
+    forwardFriction.asymptoteSlip = 2f;
+    forwardFriction.asymptoteValue = 10000f;
+    forwardFriction.stiffness = 1f;
 
     sfcxx.extremumSlip = 1f;
     sfcxx.extremumValue = 20000f;
@@ -171,31 +171,31 @@ public class WheelData {
 
     	fl = myGA.getParamNum( pname + ".wc.ffc", 0 );
     	if ( fl > GameItem.P_ERR ) {
-    		ffcxx.extremumSlip = fl; 
+    		forwardFriction.extremumSlip = fl; 
     	}
     	fl = myGA.getParamNum( pname + ".wc.ffc", 1 );
     	if ( fl > GameItem.P_ERR ) {
-    		ffcxx.extremumValue = fl; 
+    		forwardFriction.extremumValue = fl; 
     	}
     	fl = myGA.getParamNum( pname + ".wc.ffc", 2 );
     	if ( fl > GameItem.P_ERR ) {
-    		ffcxx.asymptoteSlip = fl; 
+    		forwardFriction.asymptoteSlip = fl; 
     	}
     	fl = myGA.getParamNum( pname + ".wc.ffc", 3 );
     	if ( fl > GameItem.P_ERR ) {
-    		ffcxx.asymptoteValue = fl; 
+    		forwardFriction.asymptoteValue = fl; 
     	}
     	fl = myGA.getParamNum( pname + ".wc.ffc", 4 );
     	if ( fl > GameItem.P_ERR ) {
-    		ffcxx.stiffness = fl; 
+    		forwardFriction.stiffness = fl; 
     	}
     	if (Context.debugFlag) {
     		Debug.Log("getFC " + pname + " "
-    		+ ffcxx.extremumSlip  + " "
-    		+ ffcxx.extremumValue + " " 
-    		+ ffcxx.asymptoteSlip + " "
-    		+ ffcxx.asymptoteValue + " "
-    		+ ffcxx.stiffness);
+    		+ forwardFriction.extremumSlip  + " "
+    		+ forwardFriction.extremumValue + " " 
+    		+ forwardFriction.asymptoteSlip + " "
+    		+ forwardFriction.asymptoteValue + " "
+    		+ forwardFriction.stiffness);
     	}
 
     	fl = myGA.getParamNum( pname + ".wc.sfc", 0 );
@@ -235,7 +235,7 @@ public class WheelData {
     	col.mass = wcmass;
 
 		col.sidewaysFriction = sfcxx;
-		col.forwardFriction = ffcxx;
+		col.forwardFriction = forwardFriction;
 
 		col.suspensionSpring = jsxx;
 		col.suspensionDistance = suspensionDistance;
