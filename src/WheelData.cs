@@ -34,7 +34,7 @@ public class WheelData {
 
     // Holds data for the condiguration parameters
     WheelFrictionCurve 		forwardFriction = new WheelFrictionCurve();
-    WheelFrictionCurve 		sfcxx = new WheelFrictionCurve();
+    WheelFrictionCurve 		sidewaysFriction = new WheelFrictionCurve();
     JointSpring 			jsxx = new JointSpring();
 
     // Suspension and rendering parameters
@@ -116,7 +116,7 @@ public class WheelData {
 
     	// Step 2 - Read the config parameters
     	forwardFriction = new WheelFrictionCurve();
-    	sfcxx = new WheelFrictionCurve();
+    	sidewaysFriction = new WheelFrictionCurve();
     	jsxx = new JointSpring();
 
         float wcmass = 0.01f;
@@ -161,11 +161,11 @@ public class WheelData {
     forwardFriction.asymptoteValue = 10000f;
     forwardFriction.stiffness = 1f;
 
-    sfcxx.extremumSlip = 1f;
-    sfcxx.extremumValue = 20000f;
-    sfcxx.asymptoteSlip = 2f;
-    sfcxx.asymptoteValue = 10000f;
-    sfcxx.stiffness = 1f;
+    sidewaysFriction.extremumSlip = 1f;
+    sidewaysFriction.extremumValue = 20000f;
+    sidewaysFriction.asymptoteSlip = 2f;
+    sidewaysFriction.asymptoteValue = 10000f;
+    sidewaysFriction.stiffness = 1f;
 
         Context.debugFlag = true;
 
@@ -200,31 +200,31 @@ public class WheelData {
 
     	fl = myGA.getParamNum( pname + ".wc.sfc", 0 );
     	if ( fl > GameItem.P_ERR ) {
-    		sfcxx.extremumSlip = fl; 
+    		sidewaysFriction.extremumSlip = fl; 
     	}
     	fl = myGA.getParamNum( pname + ".wc.sfc", 1 );
     	if ( fl > GameItem.P_ERR ) {
-    		sfcxx.extremumValue = fl; 
+    		sidewaysFriction.extremumValue = fl; 
     	}
     	fl = myGA.getParamNum( pname + ".wc.sfc", 2 );
     	if ( fl > GameItem.P_ERR ) {
-    		sfcxx.asymptoteSlip = fl; 
+    		sidewaysFriction.asymptoteSlip = fl; 
     	}
     	fl = myGA.getParamNum( pname + ".wc.sfc", 3 );
     	if ( fl > GameItem.P_ERR ) {
-    		sfcxx.asymptoteValue = fl; 
+    		sidewaysFriction.asymptoteValue = fl; 
     	}
     	fl = myGA.getParamNum( pname + ".wc.sfc", 4 );
     	if ( fl > GameItem.P_ERR ) {
-    		sfcxx.stiffness = fl; 
+    		sidewaysFriction.stiffness = fl; 
     	}
     	if (Context.debugFlag) {
     		Debug.Log("getFC " + pname + " "
-    		+ sfcxx.extremumSlip  + " "
-    		+ sfcxx.extremumValue + " " 
-    		+ sfcxx.asymptoteSlip + " "
-    		+ sfcxx.asymptoteValue + " "
-    		+ sfcxx.stiffness);
+    		+ sidewaysFriction.extremumSlip  + " "
+    		+ sidewaysFriction.extremumValue + " " 
+    		+ sidewaysFriction.asymptoteSlip + " "
+    		+ sidewaysFriction.asymptoteValue + " "
+    		+ sidewaysFriction.stiffness);
     	}
 
         Context.debugFlag = false;
@@ -234,7 +234,7 @@ public class WheelData {
     	// For each variable configurtation parameter
     	col.mass = wcmass;
 
-		col.sidewaysFriction = sfcxx;
+		col.sidewaysFriction = sidewaysFriction;
 		col.forwardFriction = forwardFriction;
 
 		col.suspensionSpring = jsxx;
