@@ -35,7 +35,7 @@ public class WheelData {
     // Holds data for the condiguration parameters
     WheelFrictionCurve 		forwardFriction = new WheelFrictionCurve();
     WheelFrictionCurve 		sidewaysFriction = new WheelFrictionCurve();
-    JointSpring 			jsxx = new JointSpring();
+    JointSpring 			suspensionSpring = new JointSpring();
 
     // Suspension and rendering parameters
     private float suspensionDistance = 0.01f;
@@ -117,14 +117,14 @@ public class WheelData {
     	// Step 2 - Read the config parameters
     	forwardFriction = new WheelFrictionCurve();
     	sidewaysFriction = new WheelFrictionCurve();
-    	jsxx = new JointSpring();
+    	suspensionSpring = new JointSpring();
 
         float wcmass = 0.01f;
     	float fl;
 
-        jsxx.damper = 0f;
-        jsxx.spring = 60f;
-        jsxx.targetPosition = 0f;
+        suspensionSpring.damper = 0f;
+        suspensionSpring.spring = 60f;
+        suspensionSpring.targetPosition = 0f;
         fl = myGA.getParamNum( pname + ".wc.mass", 0 );
         
         if ( fl > GameItem.P_ERR ) {
@@ -134,19 +134,19 @@ public class WheelData {
         fl = myGA.getParamNum( pname + ".wc.damper", 0 );
 
         if (fl > GameItem.P_ERR ) {
-            jsxx.damper = fl;
+            suspensionSpring.damper = fl;
         }
 
     	fl = myGA.getParamNum( pname + ".wc.spring", 0 );
 		
     	if ( fl > GameItem.P_ERR ) {
-    		jsxx.spring = fl;
+    		suspensionSpring.spring = fl;
     	}
 
     	fl = myGA.getParamNum( pname + ".wc.targetPosition", 0 );
 		
     	if ( fl > GameItem.P_ERR ) {
-    	    jsxx.targetPosition = fl;
+    	    suspensionSpring.targetPosition = fl;
     	}
 
     	fl = myGA.getParamNum( pname + ".wc.suspensionDistance", 0 );
@@ -237,7 +237,7 @@ public class WheelData {
 		col.sidewaysFriction = sidewaysFriction;
 		col.forwardFriction = forwardFriction;
 
-		col.suspensionSpring = jsxx;
+		col.suspensionSpring = suspensionSpring;
 		col.suspensionDistance = suspensionDistance;
 
     	if ( wheel != null ) {
