@@ -41,7 +41,7 @@ public class SimMixer: SimPart
 	/// <summary>
 	/// Last computed output, overwritten on every getControlData call.
 	/// </summary>
-	private float cval;
+	private float output;
 
 	
 	
@@ -101,7 +101,7 @@ public class SimMixer: SimPart
 		// The channel argument only appears in the log line: every channel gets the same mix. For
 		// example, both ratios 1 with inputs 0.6 and 0.7 give 1.3, which the final clamp cuts to
 		// 1.
-		cval=linkRatio1*controlData1+linkRatio2*controlData2;
+		output=linkRatio1*controlData1+linkRatio2*controlData2;
 		if(controlMode==1 && mctx!=null){
 			try{
 			float speed=mctx.body.velocity.magnitude;
@@ -114,11 +114,11 @@ public class SimMixer: SimPart
 			// mode1LinkRatio, replacing the input mix entirely. With the defaults low 0 and high
 			// 0.5, a speed of 0.25 gives 0. A narrower range keeps the weighted sum.
 			if(Mathf.Abs(mode1HighSpeedMPH-mode1LowSpeedMPH)>0.1f){
-				cval=(speed-mode1LowSpeedMPH)*2/(mode1HighSpeedMPH-mode1LowSpeedMPH) -1;
-				cval=cval*mode1LinkRatio;
+				output=(speed-mode1LowSpeedMPH)*2/(mode1HighSpeedMPH-mode1LowSpeedMPH) -1;
+				output=output*mode1LinkRatio;
 			}
 			// NaN is the only value not equal to itself, so this resets a NaN result to 0.
-			if(cval!=cval){cval=0;}
+			if(output!=output){output=0;}
 			}catch(System.Exception ex){
 				Debug.Log(ex.Message);
 			}
@@ -139,16 +139,16 @@ public class SimMixer: SimPart
 			modCval=modCval*(1-absCval);
 			absCval=absCval+modCval;
 			
-			cval=linkRatio1*controlData1*absCval;
+			output=linkRatio1*controlData1*absCval;
 		}
 		
-		if(cval>1){cval=1;}
-		if(cval<-1){cval=-1;}
+		if(output>1){output=1;}
+		if(output<-1){output=-1;}
 		
 		if(debug==1){
-			UnityEngine.Debug.Log ("SimMixer "+name+" ch="+channel+" ret="+cval+" controlData1="+controlData1+" controlData2="+controlData2);
+			UnityEngine.Debug.Log ("SimMixer "+name+" ch="+channel+" ret="+output+" controlData1="+controlData1+" controlData2="+controlData2);
 		}
-		return cval;
+		return output;
 	}
 	//---------------------------------------
 	public override void findControllingPart(ControlDataInterface[] parts){
