@@ -126,20 +126,20 @@ public class SimMixer: SimPart
 		if(controlMode==3){
 			// Mix mode
 			// Allow to mix two comands, by using link ratio as a % of base input
-			float absCval=Mathf.Abs(linkRatio2);
+			float share=Mathf.Abs(linkRatio2);
 			// controlData2 is mapped from [-1, 1] to [0, 1], inverted when linkRatio2 is negative.
 			// |linkRatio2|, capped at 1, is a fixed share, and input 2 fills the remaining share.
 			// With linkRatio2 0.5, controlData2 values of -1, 0 and 1 give factors 0.5, 0.75 and
 			// 1.0. linkRatio1 times input 1 is multiplied by that factor.
-			float modCval=(controlData2+1)/2;
+			float input2Share=(controlData2+1)/2;
 			if(linkRatio2<0){
-				modCval=(-controlData2+1)/2;
+				input2Share=(-controlData2+1)/2;
 			}
-			if(absCval>1){absCval=1;}
-			modCval=modCval*(1-absCval);
-			absCval=absCval+modCval;
+			if(share>1){share=1;}
+			input2Share=input2Share*(1-share);
+			share=share+input2Share;
 			
-			output=linkRatio1*controlData1*absCval;
+			output=linkRatio1*controlData1*share;
 		}
 		
 		if(output>1){output=1;}
