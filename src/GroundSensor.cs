@@ -1,10 +1,10 @@
 public class GroundSensor
 {
 	// ground contact history.
-	// data table[num] for history. Indicates if undercarriage touched anything each timestep
+	// data table[historyLength] for history. Indicates if undercarriage touched anything each timestep
 
-	private static int num = 50;
-	private float[] colPoints = new float[num];
+	private static int historyLength = 50;
+	private float[] colPoints = new float[historyLength];
 	private int tk = 2;
 
 	public GroundSensor()
@@ -14,7 +14,7 @@ public class GroundSensor
 
 	public void init()
 	{
-		for (int i=0;i<num;i++)
+		for (int i=0;i<historyLength;i++)
 		{
 			colPoints[i] = 0.0f;
 		}
@@ -23,14 +23,14 @@ public class GroundSensor
 	public void colided()
 	{
 		//	push everything up one from previous
-		for (int i=1;i<num;i++)
-			colPoints[num-i] = colPoints[num-i-1];
+		for (int i=1;i<historyLength;i++)
+			colPoints[historyLength-i] = colPoints[historyLength-i-1];
 		// flag this time as colision
 		colPoints[0] = 1.0f;
 		
 		int a = 0;
 		
-		for (int i=0;i<num;i++)
+		for (int i=0;i<historyLength;i++)
 		{
 			if (colPoints[i]==1.0f) a++;
 		}
@@ -41,7 +41,7 @@ public class GroundSensor
 	public int test()
 	{
 		int a = 0;
-		for (int i=0;i<num;i++)
+		for (int i=0;i<historyLength;i++)
 		{
 			if (colPoints[i]==1.0f) a++;
 		}
@@ -49,8 +49,8 @@ public class GroundSensor
 		if (tk==0)
 		{
 			tk = 20;
-			for (int i=1;i<num;i++)
-				colPoints[num-i] = colPoints[num-i-1];
+			for (int i=1;i<historyLength;i++)
+				colPoints[historyLength-i] = colPoints[historyLength-i-1];
 			colPoints[0] = 0.0f;
 		}
 		return(a);
