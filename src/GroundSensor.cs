@@ -28,11 +28,11 @@ public class GroundSensor
 		// flag this time as colision
 		colPoints[0] = 1.0f;
 		
-		int a = 0;
+		int count = 0;
 		
 		for (int i=0;i<historyLength;i++)
 		{
-			if (colPoints[i]==1.0f) a++;
+			if (colPoints[i]==1.0f) count++;
 		}
 	}
 
@@ -40,10 +40,10 @@ public class GroundSensor
 	// every 20 calls shift the history on by one to represent time ticking on.
 	public int test()
 	{
-		int a = 0;
+		int count = 0;
 		for (int i=0;i<historyLength;i++)
 		{
-			if (colPoints[i]==1.0f) a++;
+			if (colPoints[i]==1.0f) count++;
 		}
 		tk--;
 		if (tk==0)
@@ -53,7 +53,7 @@ public class GroundSensor
 				colPoints[historyLength-i] = colPoints[historyLength-i-1];
 			colPoints[0] = 0.0f;
 		}
-		return(a);
+		return(count);
 	}
 
 }
