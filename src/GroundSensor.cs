@@ -5,7 +5,7 @@ public class GroundSensor
 
 	private static int historyLength = 50;
 	private float[] colPoints = new float[historyLength];
-	private int tk = 2;
+	private int callsToShift = 2;
 
 	public GroundSensor()
 	{
@@ -45,10 +45,10 @@ public class GroundSensor
 		{
 			if (colPoints[i]==1.0f) count++;
 		}
-		tk--;
-		if (tk==0)
+		callsToShift--;
+		if (callsToShift==0)
 		{
-			tk = 20;
+			callsToShift = 20;
 			for (int i=1;i<historyLength;i++)
 				colPoints[historyLength-i] = colPoints[historyLength-i-1];
 			colPoints[0] = 0.0f;
