@@ -18,7 +18,7 @@ public class Servo : MonoBehaviour {
 	
 	public Vector3 rotAxis = new Vector3(0, 0, 1);
 	
-	float f;
+	float deflection;
 
     public bool visual;
 
@@ -68,16 +68,16 @@ public class Servo : MonoBehaviour {
 		if(ctx == null) return;
 		if(ctx.ctl == null) return;
 		
-		f = ctx.ctl.getAxis(channel);
+		deflection = ctx.ctl.getAxis(channel);
 		if(reverse){
-			f = -f;
+			deflection = -deflection;
 		}
 		
 		// With an axis of 0.5 and an angle of 8, the servo turns 4 degrees.
-		f = f*angle;
+		deflection = deflection*angle;
 		
 		// rotAxis weights each Euler component separately and is not normalised. Setting
 		// localRotation outright replaces any rest rotation the object had.
-		this.transform.localRotation = Quaternion.Euler(rotAxis.x*f, rotAxis.y*f, rotAxis.z*f);
+		this.transform.localRotation = Quaternion.Euler(rotAxis.x*deflection, rotAxis.y*deflection, rotAxis.z*deflection);
 	}
 }
