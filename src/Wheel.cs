@@ -12,7 +12,7 @@ public class Wheel : MonoBehaviour {
 	
 	Context ctx;
 	ModelContext mctx;
-	float f;
+	float steer;
 	WheelCollider col;
 	int i;
 	WheelFrictionCurve ffc=new WheelFrictionCurve();
@@ -202,12 +202,12 @@ public class Wheel : MonoBehaviour {
 		
 		mctx.wheels[gameObject.name]=col;
 		i++;
-		f=ctx.ctl.getAxis(channel);
+		steer=ctx.ctl.getAxis(channel);
 		if(reverse==1) {
-			f=-f;
+			steer=-steer;
 		}
 		// An axis value of 0.5 with maxAngle 30 steers 15 degrees; reverse=1 flips the side.
-		steerAngle= f * maxAngle;
+		steerAngle= steer * maxAngle;
 		col.steerAngle=steerAngle;
 		col.radius=radius;
 		col.suspensionDistance=travel;
