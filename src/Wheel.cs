@@ -14,7 +14,7 @@ public class Wheel : MonoBehaviour {
 	ModelContext mctx;
 	float steer;
 	WheelCollider col;
-	int i;
+	int stepCount;
 	WheelFrictionCurve ffc=new WheelFrictionCurve();
 	WheelFrictionCurve sfc=new WheelFrictionCurve();
 	JointSpring js=new JointSpring();
@@ -201,7 +201,7 @@ public class Wheel : MonoBehaviour {
 		}
 		
 		mctx.wheels[gameObject.name]=col;
-		i++;
+		stepCount++;
 		steer=ctx.ctl.getAxis(channel);
 		if(reverse==1) {
 			steer=-steer;
