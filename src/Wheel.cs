@@ -222,7 +222,7 @@ public class Wheel : MonoBehaviour {
 		
 		Vector3 sp=mctx.body.velocity;
 		sp.y=0;
-		float mx=0.5f;
+		float fullDampSpeed=0.5f;
 		float spd=sp.magnitude;
 		// Below 0.3 m/s horizontal speed, a positive reading on channel 3 gives a small motor
 		// torque so the wheel can start rolling.
@@ -236,16 +236,16 @@ public class Wheel : MonoBehaviour {
 			col.motorTorque=0;
 		}
 		
-		if( spd > mx) {
-			spd=mx;
+		if( spd > fullDampSpeed) {
+			spd=fullDampSpeed;
 		}
 		// When channel 3 reads above -0.5, the full configured damper is used. Otherwise damping
 		// blends from 100 at rest to damper at 0.5 m/s (damper 1000 at 0.25 m/s gives 550), and it
 		// is pinned at 100 below 0.05 m/s.
 		if(ctx.ctl.getAxis(3)> -0.5f) {
-			spd=mx;
+			spd=fullDampSpeed;
 		}
-		js.damper=100f*(1-spd/mx)+damper*spd/mx;
+		js.damper=100f*(1-spd/fullDampSpeed)+damper*spd/fullDampSpeed;
 		if(spd<0.05f) {
 			js.damper=100;
 		}	
