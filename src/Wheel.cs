@@ -251,13 +251,13 @@ public class Wheel : MonoBehaviour {
 		}	
 		
 		float stopspd=5;
-		float sp2=sp.magnitude;
-		if(sp2>stopspd) {
-			sp2=stopspd;
+		float brakeSpeed=sp.magnitude;
+		if(brakeSpeed>stopspd) {
+			brakeSpeed=stopspd;
 		}
 		// Brake torque blends linearly from loBrake at rest to hiBrake at 5 m/s and above; at 2.5
 		// m/s the defaults give 0.001+0.003 = 0.004.
-		col.brakeTorque=loBrake*(1-sp2/stopspd) + hiBrake*sp2 / stopspd;	
+		col.brakeTorque=loBrake*(1-brakeSpeed/stopspd) + hiBrake*brakeSpeed / stopspd;	
 	}
 	
 }
