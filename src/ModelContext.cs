@@ -175,7 +175,7 @@ public class ModelContext : MonoBehaviour {
 		if(Context.debugFlag)Debug.Log("model context start"); 
 	}
 
-	int i;
+	int updateCount;
 	int k;
 
 	// Update is called once per frame
@@ -189,10 +189,10 @@ public class ModelContext : MonoBehaviour {
 
 		setWind(ctx.wind);
 
-		i++;
+		updateCount++;
 		// The counter makes the "fmodel" renderers hide once more on the first frame only, after
 		// Awake has hidden them once.
-		if(i == 1)hideGO(false, GameObject.Find("fmodel"));
+		if(updateCount == 1)hideGO(false, GameObject.Find("fmodel"));
 
 		if(mType == Context.M_CAR)carUpdate();
 	}
