@@ -176,7 +176,7 @@ public class ModelContext : MonoBehaviour {
 	}
 
 	int updateCount;
-	int k;
+	int contactCount;
 
 	// Update is called once per frame
 	void Update () {
@@ -240,7 +240,7 @@ public class ModelContext : MonoBehaviour {
 		// ctx.crashFlag.
 		if(ctx.crashFlag != 0)return;
 
-		k++;
+		contactCount++;
 
 		for(int i = 0; i < collision.contacts.Length; i++){
 			ContactPoint contact = collision.contacts[i];
