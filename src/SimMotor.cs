@@ -79,7 +79,7 @@ public class SimMotor: SimPart, GearBoxInterface
 	/// Index of the reference shaft whose gear ratio all torques and inertias are referred to;
 	/// nothing shown ever changes it from 0.
 	/// </summary>
-	private int sid1=0;
+	private int refShaft=0;
 
 	//--- Methods (constructor)
 	public SimMotor(string t,string n): base(t,n) { }
@@ -220,7 +220,7 @@ public class SimMotor: SimPart, GearBoxInterface
 		
 		// Motor torque is scaled by maxRPM1/maxRPM (2000/7000 by default) and referred to the
 		// reference shaft's ratio before the load is subtracted.
-		float acc=(currentTorque*(maxRPM1/maxRPM)/gearRatio[sid1]-totalAppliedTorque)/totalRotMI;
+		float acc=(currentTorque*(maxRPM1/maxRPM)/gearRatio[refShaft]-totalAppliedTorque)/totalRotMI;
 		if(debug==2){
 			Debug.Log("acc="+acc);
 		}
@@ -318,14 +318,14 @@ public class SimMotor: SimPart, GearBoxInterface
 		// Load torque is referred to the reference shaft through the gear ratio and inertia through
 		// its square, both stored for the next FixedUpdate. A one-way shaft drops negative torque,
 		// so the load cannot drive the motor.
-		appliedT[shaftId]=appliedTorque*gearRatio[shaftId]/gearRatio[sid1];
+		appliedT[shaftId]=appliedTorque*gearRatio[shaftId]/gearRatio[refShaft];
 		if(oneWayBB[shaftId]==1){
 			if(appliedTorque<0){
 				appliedT[shaftId]=0;
 			}
 		}
 
-		rotMI[shaftId]=rMI*gearRatio[shaftId]/gearRatio[sid1]*gearRatio[shaftId]/gearRatio[sid1];
+		rotMI[shaftId]=rMI*gearRatio[shaftId]/gearRatio[refShaft]*gearRatio[shaftId]/gearRatio[refShaft];
 		shaftRPM[shaftId]=currentRPM*gearRatio[shaftId];
 		// For a one-way shaft, oneWayRPM follows the motor while the motor turns the shaft faster.
 		// Otherwise the shaft coasts and slows by appliedTorque/rMI each step. The reported speed
