@@ -186,13 +186,13 @@ public class SimMotor: SimPart, GearBoxInterface
 		// This is a governor. The speed ratio is divided by the throttle fraction, and power fades
 		// linearly to zero as that value goes from 0.95 to 1.05. At half throttle, 1000 of 2000
 		// gives 1.0 and keeps half the power.
-		float tmp=Mathf.Abs(currentRPM1)/maxRPM1/((throtControl+1)*0.5f);
-		tmp=1-getPropValue(tmp,0.95f,1.05f);
-		currentPowerWatts=currentPowerWatts*tmp;
+		float governorFactor=Mathf.Abs(currentRPM1)/maxRPM1/((throtControl+1)*0.5f);
+		governorFactor=1-getPropValue(governorFactor,0.95f,1.05f);
+		currentPowerWatts=currentPowerWatts*governorFactor;
 
 		if(debug==2){
 			Debug.Log ("currentMaxPowerWatts="+currentMaxPowerWatts+" currentPowerWatts="+currentPowerWatts+
-			           " t="+tmp+" throt="+(throtControl+1)*0.5f+" rpm="+currentRPM1);
+			           " t="+governorFactor+" throt="+(throtControl+1)*0.5f+" rpm="+currentRPM1);
 		}
 		
 		totalAppliedTorque=0;
