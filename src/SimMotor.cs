@@ -232,9 +232,9 @@ public class SimMotor: SimPart, GearBoxInterface
 		if(acc!=acc){acc=0;}
 		if(acc==Mathf.Infinity || acc==Mathf.NegativeInfinity){acc=0;}
 
-		float bigNum=1000;
-		if(acc>bigNum){acc=bigNum;}
-		if(acc<-bigNum){acc=-bigNum;}
+		float maxAcc=1000;
+		if(acc>maxAcc){acc=maxAcc;}
+		if(acc<-maxAcc){acc=-maxAcc;}
 
 
 		currentVelocity=currentVelocity+acc*fdt;
