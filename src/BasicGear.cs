@@ -120,26 +120,26 @@ public class BasicGear : PhysicsPart
 	{
 		if (receivers != null) 
 		{
-			float mj = 0.0f;
+			float steerAngle = 0.0f;
 			if (gearType == 2) //tail gear
 			{
 				
-				if (tailGearControlChannel == 1) mj = receivers[0].getControlData(1.0f);
-				if (tailGearControlChannel == 3) mj = receivers[0].getControlData(4.0f);
+				if (tailGearControlChannel == 1) steerAngle = receivers[0].getControlData(1.0f);
+				if (tailGearControlChannel == 3) steerAngle = receivers[0].getControlData(4.0f);
 				
-				mj = mj * tailGearTurnRatio * 45.0f;
+				steerAngle = steerAngle * tailGearTurnRatio * 45.0f;
 				
-				gameObject.transform.parent.localEulerAngles = new Vector3(0, 0 + mj, 0);
+				gameObject.transform.parent.localEulerAngles = new Vector3(0, 0 + steerAngle, 0);
 			}
 			if (gearType == 3) //nose gear
 			{
 				
-				if (noseGearControlChannel == 1) mj = receivers[0].getControlData(1.0f);
-				if (noseGearControlChannel == 3) mj = receivers[0].getControlData(4.0f);
+				if (noseGearControlChannel == 1) steerAngle = receivers[0].getControlData(1.0f);
+				if (noseGearControlChannel == 3) steerAngle = receivers[0].getControlData(4.0f);
 				
-				mj = mj * noseGearTurnRatio * 45.0f;
+				steerAngle = steerAngle * noseGearTurnRatio * 45.0f;
 				
-				gameObject.transform.parent.localEulerAngles = new Vector3(0, 0 + mj, 0);
+				gameObject.transform.parent.localEulerAngles = new Vector3(0, 0 + steerAngle, 0);
 			}
 		} else {
 			receivers = mctx.getReceivers();
