@@ -74,7 +74,7 @@ public class BasicGear : PhysicsPart
 		
 		wc = this.gameObject.AddComponent<WheelCollider>();
 		wc.center = new Vector3(0,0,0);
-		float cr = wc.radius;
+		float radius = wc.radius;
 		
 		Destroy(wc);
 		
@@ -92,7 +92,7 @@ public class BasicGear : PhysicsPart
 		colgear.AddComponent<WheelCollider>();
 		wc = colgear.GetComponent<WheelCollider>();
 		
-		wc.radius = cr * 1.0f;
+		wc.radius = radius * 1.0f;
 		wc.mass = 0.011f;
 		
 		wc.brakeTorque = brakeTorque;
