@@ -79,25 +79,25 @@ public class SimServo : SimPart{
 		float control=servoSignal;
 
 		if (controlledPartMovement == "move"){
-			if (controlledAxisName == "x"){ if ((bool)controlledPart_.pr.bObj) controlledPart_.pr.bObj.transform.localPosition = new Vector3(control,0f,0f);
-											if ((bool)controlledPart_.pr.fObj) controlledPart_.pr.fObj.transform.localPosition = new Vector3(control,0f,0f);}
-			if (controlledAxisName == "y"){ if ((bool)controlledPart_.pr.bObj) controlledPart_.pr.bObj.transform.localPosition = new Vector3(0f,control,0f);
-											if ((bool)controlledPart_.pr.fObj) controlledPart_.pr.fObj.transform.localPosition = new Vector3(0f,control,0f);}
-			if (controlledAxisName == "z"){ if ((bool)controlledPart_.pr.bObj) controlledPart_.pr.bObj.transform.localPosition = new Vector3(0f,0f,control);
-											if ((bool)controlledPart_.pr.fObj) controlledPart_.pr.fObj.transform.localPosition = new Vector3(0f,0f,control);}
+			if (controlledAxisName == "x"){ if (controlledPart_.pr.bObj) controlledPart_.pr.bObj.transform.localPosition = new Vector3(control,0f,0f);
+											if (controlledPart_.pr.fObj) controlledPart_.pr.fObj.transform.localPosition = new Vector3(control,0f,0f);}
+			if (controlledAxisName == "y"){ if (controlledPart_.pr.bObj) controlledPart_.pr.bObj.transform.localPosition = new Vector3(0f,control,0f);
+											if (controlledPart_.pr.fObj) controlledPart_.pr.fObj.transform.localPosition = new Vector3(0f,control,0f);}
+			if (controlledAxisName == "z"){ if (controlledPart_.pr.bObj) controlledPart_.pr.bObj.transform.localPosition = new Vector3(0f,0f,control);
+											if (controlledPart_.pr.fObj) controlledPart_.pr.fObj.transform.localPosition = new Vector3(0f,0f,control);}
 		}
 		if (controlledPartMovement == "rotate"){
 			control*=degree;
 			if (controlledAxisName == "x")
-			{ if ((bool)controlledPart_.pr.bObj) controlledPart_.pr.bObj.transform.localEulerAngles = new Vector3(control, 0f, 0f);
-			  if ((bool)controlledPart_.pr.fObj) controlledPart_.pr.fObj.transform.localEulerAngles = new Vector3(control, 0f, 0f);}
+			{ if (controlledPart_.pr.bObj) controlledPart_.pr.bObj.transform.localEulerAngles = new Vector3(control, 0f, 0f);
+			  if (controlledPart_.pr.fObj) controlledPart_.pr.fObj.transform.localEulerAngles = new Vector3(control, 0f, 0f);}
 			if (controlledAxisName == "y")
-			{ if ((bool)controlledPart_.pr.bObj) controlledPart_.pr.bObj.transform.localEulerAngles = new Vector3(0f, control, 0f);
-			  if ((bool)controlledPart_.pr.fObj) controlledPart_.pr.fObj.transform.localEulerAngles = new Vector3(0f, control, 0f);
+			{ if (controlledPart_.pr.bObj) controlledPart_.pr.bObj.transform.localEulerAngles = new Vector3(0f, control, 0f);
+			  if (controlledPart_.pr.fObj) controlledPart_.pr.fObj.transform.localEulerAngles = new Vector3(0f, control, 0f);
 			}
 			if (controlledAxisName == "z")
-			{ if ((bool)controlledPart_.pr.bObj) controlledPart_.pr.bObj.transform.localEulerAngles = new Vector3(0, 0, -control);
-			  if ((bool)controlledPart_.pr.fObj) controlledPart_.pr.fObj.transform.localEulerAngles = new Vector3(0, 0, -control);
+			{ if (controlledPart_.pr.bObj) controlledPart_.pr.bObj.transform.localEulerAngles = new Vector3(0, 0, -control);
+			  if (controlledPart_.pr.fObj) controlledPart_.pr.fObj.transform.localEulerAngles = new Vector3(0, 0, -control);
 			}
 		}
 	}
