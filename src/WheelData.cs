@@ -585,7 +585,7 @@ public class WheelsRender: MonoBehaviour {
 	void Start() {
 
 		ctx = Context.getContext();
-		mctx = (ModelContext)gameObject.transform.root.gameObject.GetComponent<ModelContext>();
+		mctx = gameObject.transform.root.gameObject.GetComponent<ModelContext>();
 
 		// Get the name of the wheel collider
 		colname = gameObject.name + "Col";
