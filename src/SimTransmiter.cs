@@ -413,7 +413,7 @@ public class SimTransmiter  : SimPart{
 			var i = (int) System.Math.Floor(f);
 			if (i == (size - 1))
 			{
-				@in = curve[(int)size - 1];
+				@in = curve[size - 1];
 			}
 			else
 			{
