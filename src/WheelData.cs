@@ -83,11 +83,11 @@ public class WheelData {
     	// Step 1. Get the config file and create the wheel 
 
     	// Create wheel collider
-    	GameObject pob = GameObject.Find( name + "Col" );
-    	if (pob == null) {
+    	GameObject colObject = GameObject.Find( name + "Col" );
+    	if (colObject == null) {
     		return -1;
     	}
-    	col = pob.GetComponent<WheelCollider>();
+    	col = colObject.GetComponent<WheelCollider>();
 
     	if (col == null) {
     		return -1;
