@@ -111,11 +111,11 @@ public class SimServo : SimPart{
 		if (controllingPart == null) return;
 
 		if (servoType == 9){ //neg one bit servo
-			float a = controllingPart.getControlData(inputChanel);
-			if (a > 0.2){ a = 0f; } else { a = 1f;}
-			if (a == 1f) { servo.setServoSpeed(servoSpeed);}
-			if (a == 0f) { servo.setServoSpeed(servoSpeed1);}
-			signal = a;
+			float bit = controllingPart.getControlData(inputChanel);
+			if (bit > 0.2){ bit = 0f; } else { bit = 1f;}
+			if (bit == 1f) { servo.setServoSpeed(servoSpeed);}
+			if (bit == 0f) { servo.setServoSpeed(servoSpeed1);}
+			signal = bit;
 			signal = servo.getPosition(signal, fdt); 
 			servoSignal =  servoLinkRatio * signal + servoLinkTrim;
 		}
