@@ -221,7 +221,7 @@ public class SimTransmiter  : SimPart{
 
 	public override float getControlData(float channel){
 		
-		float x =  getControlData1(channel); //-1 to 1;
+		float x =  getUnscaledControlData(channel); //-1 to 1;
 		
 		if (ctx == null) ctx = Context.getContext();
 
@@ -238,7 +238,7 @@ public class SimTransmiter  : SimPart{
 
 	}
 
-	public float getControlData1(float channel){
+	public float getUnscaledControlData(float channel){
 
 		if (gamePadCtrl == null) {return 0f;}
 
