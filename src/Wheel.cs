@@ -220,10 +220,10 @@ public class Wheel : MonoBehaviour {
 		col.suspensionSpring=js;
 		js.damper=damper;
 		
-		Vector3 sp=mctx.body.velocity;
-		sp.y=0;
+		Vector3 velocity=mctx.body.velocity;
+		velocity.y=0;
 		float fullDampSpeed=0.5f;
-		float spd=sp.magnitude;
+		float spd=velocity.magnitude;
 		// Below 0.3 m/s horizontal speed, a positive reading on channel 3 gives a small motor
 		// torque so the wheel can start rolling.
 		if(spd<0.3f) {
@@ -251,7 +251,7 @@ public class Wheel : MonoBehaviour {
 		}	
 		
 		float stopspd=5;
-		float brakeSpeed=sp.magnitude;
+		float brakeSpeed=velocity.magnitude;
 		if(brakeSpeed>stopspd) {
 			brakeSpeed=stopspd;
 		}
