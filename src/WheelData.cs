@@ -546,7 +546,7 @@ public class WheelsRender: MonoBehaviour {
 	private ModelContext	mctx = null;
 
 	private RaycastHit		hit1;
-	private int 			i = 0;
+	private int 			frameCount = 0;
 
 
 	// Only use this to find Hit stuff
@@ -615,7 +615,7 @@ public class WheelsRender: MonoBehaviour {
 	/// Update is called once per frame
 	/// </summary>
 	void Update() {
-		i++;
+		frameCount++;
 		
 		if (ctx == null) {
 			return;
