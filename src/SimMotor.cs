@@ -390,8 +390,7 @@ public class SimMotor: SimPart, GearBoxInterface
 		// k*m*r². For example, k 0.5, mass 1 and diameter 2 give about 1.46e-4.
 		float p=diam*0.0254f;
 		float r=p/2;
-		float MI=k*mass*0.45359f*r*r;
-		return MI;
+		return k*mass*0.45359f*r*r;
 	}
 	//---------------------------------------
 	public static float checkInf(float u){
