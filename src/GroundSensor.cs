@@ -1,11 +1,11 @@
 public class GroundSensor
 {
 	// ground contact history.
-	// data table[num] for history. Indicates if undercarriage touched anything each timestep
+	// data table[historyLength] for history. Indicates if undercarriage touched anything each timestep
 
-	private static int num = 50;
-	private float[] colPoints = new float[num];
-	private int tk = 2;
+	private static int historyLength = 50;
+	private float[] colPoints = new float[historyLength];
+	private int callsToShift = 2;
 
 	public GroundSensor()
 	{
@@ -14,7 +14,7 @@ public class GroundSensor
 
 	public void init()
 	{
-		for (int i=0;i<num;i++)
+		for (int i=0;i<historyLength;i++)
 		{
 			colPoints[i] = 0.0f;
 		}
@@ -23,16 +23,16 @@ public class GroundSensor
 	public void colided()
 	{
 		//	push everything up one from previous
-		for (int i=1;i<num;i++)
-			colPoints[num-i] = colPoints[num-i-1];
+		for (int i=1;i<historyLength;i++)
+			colPoints[historyLength-i] = colPoints[historyLength-i-1];
 		// flag this time as colision
 		colPoints[0] = 1.0f;
 		
-		int a = 0;
+		int count = 0;
 		
-		for (int i=0;i<num;i++)
+		for (int i=0;i<historyLength;i++)
 		{
-			if (colPoints[i]==1.0f) a++;
+			if (colPoints[i]==1.0f) count++;
 		}
 	}
 
@@ -40,20 +40,20 @@ public class GroundSensor
 	// every 20 calls shift the history on by one to represent time ticking on.
 	public int test()
 	{
-		int a = 0;
-		for (int i=0;i<num;i++)
+		int count = 0;
+		for (int i=0;i<historyLength;i++)
 		{
-			if (colPoints[i]==1.0f) a++;
+			if (colPoints[i]==1.0f) count++;
 		}
-		tk--;
-		if (tk==0)
+		callsToShift--;
+		if (callsToShift==0)
 		{
-			tk = 20;
-			for (int i=1;i<num;i++)
-				colPoints[num-i] = colPoints[num-i-1];
+			callsToShift = 20;
+			for (int i=1;i<historyLength;i++)
+				colPoints[historyLength-i] = colPoints[historyLength-i-1];
 			colPoints[0] = 0.0f;
 		}
-		return(a);
+		return(count);
 	}
 
 }

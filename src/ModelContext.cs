@@ -175,8 +175,8 @@ public class ModelContext : MonoBehaviour {
 		if(Context.debugFlag)Debug.Log("model context start"); 
 	}
 
-	int i;
-	int k;
+	int updateCount;
+	int contactCount;
 
 	// Update is called once per frame
 	void Update () {
@@ -189,10 +189,10 @@ public class ModelContext : MonoBehaviour {
 
 		setWind(ctx.wind);
 
-		i++;
+		updateCount++;
 		// The counter makes the "fmodel" renderers hide once more on the first frame only, after
 		// Awake has hidden them once.
-		if(i == 1)hideGO(false, GameObject.Find("fmodel"));
+		if(updateCount == 1)hideGO(false, GameObject.Find("fmodel"));
 
 		if(mType == Context.M_CAR)carUpdate();
 	}
@@ -240,7 +240,7 @@ public class ModelContext : MonoBehaviour {
 		// ctx.crashFlag.
 		if(ctx.crashFlag != 0)return;
 
-		k++;
+		contactCount++;
 
 		for(int i = 0; i < collision.contacts.Length; i++){
 			ContactPoint contact = collision.contacts[i];

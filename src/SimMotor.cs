@@ -79,7 +79,7 @@ public class SimMotor: SimPart, GearBoxInterface
 	/// Index of the reference shaft whose gear ratio all torques and inertias are referred to;
 	/// nothing shown ever changes it from 0.
 	/// </summary>
-	private int sid1=0;
+	private int refShaft=0;
 
 	//--- Methods (constructor)
 	public SimMotor(string t,string n): base(t,n) { }
@@ -186,13 +186,13 @@ public class SimMotor: SimPart, GearBoxInterface
 		// This is a governor. The speed ratio is divided by the throttle fraction, and power fades
 		// linearly to zero as that value goes from 0.95 to 1.05. At half throttle, 1000 of 2000
 		// gives 1.0 and keeps half the power.
-		float tmp=Mathf.Abs(currentRPM1)/maxRPM1/((throtControl+1)*0.5f);
-		tmp=1-getPropValue(tmp,0.95f,1.05f);
-		currentPowerWatts=currentPowerWatts*tmp;
+		float governorFactor=Mathf.Abs(currentRPM1)/maxRPM1/((throtControl+1)*0.5f);
+		governorFactor=1-getPropValue(governorFactor,0.95f,1.05f);
+		currentPowerWatts=currentPowerWatts*governorFactor;
 
 		if(debug==2){
 			Debug.Log ("currentMaxPowerWatts="+currentMaxPowerWatts+" currentPowerWatts="+currentPowerWatts+
-			           " t="+tmp+" throt="+(throtControl+1)*0.5f+" rpm="+currentRPM1);
+			           " t="+governorFactor+" throt="+(throtControl+1)*0.5f+" rpm="+currentRPM1);
 		}
 		
 		totalAppliedTorque=0;
@@ -220,7 +220,7 @@ public class SimMotor: SimPart, GearBoxInterface
 		
 		// Motor torque is scaled by maxRPM1/maxRPM (2000/7000 by default) and referred to the
 		// reference shaft's ratio before the load is subtracted.
-		float acc=(currentTorque*(maxRPM1/maxRPM)/gearRatio[sid1]-totalAppliedTorque)/totalRotMI;
+		float acc=(currentTorque*(maxRPM1/maxRPM)/gearRatio[refShaft]-totalAppliedTorque)/totalRotMI;
 		if(debug==2){
 			Debug.Log("acc="+acc);
 		}
@@ -232,9 +232,9 @@ public class SimMotor: SimPart, GearBoxInterface
 		if(acc!=acc){acc=0;}
 		if(acc==Mathf.Infinity || acc==Mathf.NegativeInfinity){acc=0;}
 
-		float bigNum=1000;
-		if(acc>bigNum){acc=bigNum;}
-		if(acc<-bigNum){acc=-bigNum;}
+		float maxAcc=1000;
+		if(acc>maxAcc){acc=maxAcc;}
+		if(acc<-maxAcc){acc=-maxAcc;}
 
 
 		currentVelocity=currentVelocity+acc*fdt;
@@ -318,14 +318,14 @@ public class SimMotor: SimPart, GearBoxInterface
 		// Load torque is referred to the reference shaft through the gear ratio and inertia through
 		// its square, both stored for the next FixedUpdate. A one-way shaft drops negative torque,
 		// so the load cannot drive the motor.
-		appliedT[shaftId]=appliedTorque*gearRatio[shaftId]/gearRatio[sid1];
+		appliedT[shaftId]=appliedTorque*gearRatio[shaftId]/gearRatio[refShaft];
 		if(oneWayBB[shaftId]==1){
 			if(appliedTorque<0){
 				appliedT[shaftId]=0;
 			}
 		}
 
-		rotMI[shaftId]=rMI*gearRatio[shaftId]/gearRatio[sid1]*gearRatio[shaftId]/gearRatio[sid1];
+		rotMI[shaftId]=rMI*gearRatio[shaftId]/gearRatio[refShaft]*gearRatio[shaftId]/gearRatio[refShaft];
 		shaftRPM[shaftId]=currentRPM*gearRatio[shaftId];
 		// For a one-way shaft, oneWayRPM follows the motor while the motor turns the shaft faster.
 		// Otherwise the shaft coasts and slows by appliedTorque/rMI each step. The reported speed
@@ -390,8 +390,7 @@ public class SimMotor: SimPart, GearBoxInterface
 		// k*m*r². For example, k 0.5, mass 1 and diameter 2 give about 1.46e-4.
 		float p=diam*0.0254f;
 		float r=p/2;
-		float MI=k*mass*0.45359f*r*r;
-		return MI;
+		return k*mass*0.45359f*r*r;
 	}
 	//---------------------------------------
 	public static float checkInf(float u){

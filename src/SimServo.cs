@@ -79,25 +79,25 @@ public class SimServo : SimPart{
 		float control=servoSignal;
 
 		if (controlledPartMovement == "move"){
-			if (controlledAxisName == "x"){ if ((bool)controlledPart_.pr.bObj) controlledPart_.pr.bObj.transform.localPosition = new Vector3(control,0f,0f);
-											if ((bool)controlledPart_.pr.fObj) controlledPart_.pr.fObj.transform.localPosition = new Vector3(control,0f,0f);}
-			if (controlledAxisName == "y"){ if ((bool)controlledPart_.pr.bObj) controlledPart_.pr.bObj.transform.localPosition = new Vector3(0f,control,0f);
-											if ((bool)controlledPart_.pr.fObj) controlledPart_.pr.fObj.transform.localPosition = new Vector3(0f,control,0f);}
-			if (controlledAxisName == "z"){ if ((bool)controlledPart_.pr.bObj) controlledPart_.pr.bObj.transform.localPosition = new Vector3(0f,0f,control);
-											if ((bool)controlledPart_.pr.fObj) controlledPart_.pr.fObj.transform.localPosition = new Vector3(0f,0f,control);}
+			if (controlledAxisName == "x"){ if (controlledPart_.pr.bObj) controlledPart_.pr.bObj.transform.localPosition = new Vector3(control,0f,0f);
+											if (controlledPart_.pr.fObj) controlledPart_.pr.fObj.transform.localPosition = new Vector3(control,0f,0f);}
+			if (controlledAxisName == "y"){ if (controlledPart_.pr.bObj) controlledPart_.pr.bObj.transform.localPosition = new Vector3(0f,control,0f);
+											if (controlledPart_.pr.fObj) controlledPart_.pr.fObj.transform.localPosition = new Vector3(0f,control,0f);}
+			if (controlledAxisName == "z"){ if (controlledPart_.pr.bObj) controlledPart_.pr.bObj.transform.localPosition = new Vector3(0f,0f,control);
+											if (controlledPart_.pr.fObj) controlledPart_.pr.fObj.transform.localPosition = new Vector3(0f,0f,control);}
 		}
 		if (controlledPartMovement == "rotate"){
 			control*=degree;
 			if (controlledAxisName == "x")
-			{ if ((bool)controlledPart_.pr.bObj) controlledPart_.pr.bObj.transform.localEulerAngles = new Vector3(control, 0f, 0f);
-			  if ((bool)controlledPart_.pr.fObj) controlledPart_.pr.fObj.transform.localEulerAngles = new Vector3(control, 0f, 0f);}
+			{ if (controlledPart_.pr.bObj) controlledPart_.pr.bObj.transform.localEulerAngles = new Vector3(control, 0f, 0f);
+			  if (controlledPart_.pr.fObj) controlledPart_.pr.fObj.transform.localEulerAngles = new Vector3(control, 0f, 0f);}
 			if (controlledAxisName == "y")
-			{ if ((bool)controlledPart_.pr.bObj) controlledPart_.pr.bObj.transform.localEulerAngles = new Vector3(0f, control, 0f);
-			  if ((bool)controlledPart_.pr.fObj) controlledPart_.pr.fObj.transform.localEulerAngles = new Vector3(0f, control, 0f);
+			{ if (controlledPart_.pr.bObj) controlledPart_.pr.bObj.transform.localEulerAngles = new Vector3(0f, control, 0f);
+			  if (controlledPart_.pr.fObj) controlledPart_.pr.fObj.transform.localEulerAngles = new Vector3(0f, control, 0f);
 			}
 			if (controlledAxisName == "z")
-			{ if ((bool)controlledPart_.pr.bObj) controlledPart_.pr.bObj.transform.localEulerAngles = new Vector3(0, 0, -control);
-			  if ((bool)controlledPart_.pr.fObj) controlledPart_.pr.fObj.transform.localEulerAngles = new Vector3(0, 0, -control);
+			{ if (controlledPart_.pr.bObj) controlledPart_.pr.bObj.transform.localEulerAngles = new Vector3(0, 0, -control);
+			  if (controlledPart_.pr.fObj) controlledPart_.pr.fObj.transform.localEulerAngles = new Vector3(0, 0, -control);
 			}
 		}
 	}
@@ -111,11 +111,11 @@ public class SimServo : SimPart{
 		if (controllingPart == null) return;
 
 		if (servoType == 9){ //neg one bit servo
-			float a = controllingPart.getControlData(inputChanel);
-			if (a > 0.2){ a = 0f; } else { a = 1f;}
-			if (a == 1f) { servo.setServoSpeed(servoSpeed);}
-			if (a == 0f) { servo.setServoSpeed(servoSpeed1);}
-			signal = a;
+			float bit = controllingPart.getControlData(inputChanel);
+			if (bit > 0.2){ bit = 0f; } else { bit = 1f;}
+			if (bit == 1f) { servo.setServoSpeed(servoSpeed);}
+			if (bit == 0f) { servo.setServoSpeed(servoSpeed1);}
+			signal = bit;
 			signal = servo.getPosition(signal, fdt); 
 			servoSignal =  servoLinkRatio * signal + servoLinkTrim;
 		}

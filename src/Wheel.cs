@@ -12,9 +12,9 @@ public class Wheel : MonoBehaviour {
 	
 	Context ctx;
 	ModelContext mctx;
-	float f;
+	float steer;
 	WheelCollider col;
-	int i;
+	int stepCount;
 	WheelFrictionCurve ffc=new WheelFrictionCurve();
 	WheelFrictionCurve sfc=new WheelFrictionCurve();
 	JointSpring js=new JointSpring();
@@ -201,13 +201,13 @@ public class Wheel : MonoBehaviour {
 		}
 		
 		mctx.wheels[gameObject.name]=col;
-		i++;
-		f=ctx.ctl.getAxis(channel);
+		stepCount++;
+		steer=ctx.ctl.getAxis(channel);
 		if(reverse==1) {
-			f=-f;
+			steer=-steer;
 		}
 		// An axis value of 0.5 with maxAngle 30 steers 15 degrees; reverse=1 flips the side.
-		steerAngle= f * maxAngle;
+		steerAngle= steer * maxAngle;
 		col.steerAngle=steerAngle;
 		col.radius=radius;
 		col.suspensionDistance=travel;
@@ -220,10 +220,10 @@ public class Wheel : MonoBehaviour {
 		col.suspensionSpring=js;
 		js.damper=damper;
 		
-		Vector3 sp=mctx.body.velocity;
-		sp.y=0;
-		float mx=0.5f;
-		float spd=sp.magnitude;
+		Vector3 velocity=mctx.body.velocity;
+		velocity.y=0;
+		float fullDampSpeed=0.5f;
+		float spd=velocity.magnitude;
 		// Below 0.3 m/s horizontal speed, a positive reading on channel 3 gives a small motor
 		// torque so the wheel can start rolling.
 		if(spd<0.3f) {
@@ -236,28 +236,28 @@ public class Wheel : MonoBehaviour {
 			col.motorTorque=0;
 		}
 		
-		if( spd > mx) {
-			spd=mx;
+		if( spd > fullDampSpeed) {
+			spd=fullDampSpeed;
 		}
 		// When channel 3 reads above -0.5, the full configured damper is used. Otherwise damping
 		// blends from 100 at rest to damper at 0.5 m/s (damper 1000 at 0.25 m/s gives 550), and it
 		// is pinned at 100 below 0.05 m/s.
 		if(ctx.ctl.getAxis(3)> -0.5f) {
-			spd=mx;
+			spd=fullDampSpeed;
 		}
-		js.damper=100f*(1-spd/mx)+damper*spd/mx;
+		js.damper=100f*(1-spd/fullDampSpeed)+damper*spd/fullDampSpeed;
 		if(spd<0.05f) {
 			js.damper=100;
 		}	
 		
 		float stopspd=5;
-		float sp2=sp.magnitude;
-		if(sp2>stopspd) {
-			sp2=stopspd;
+		float brakeSpeed=velocity.magnitude;
+		if(brakeSpeed>stopspd) {
+			brakeSpeed=stopspd;
 		}
 		// Brake torque blends linearly from loBrake at rest to hiBrake at 5 m/s and above; at 2.5
 		// m/s the defaults give 0.001+0.003 = 0.004.
-		col.brakeTorque=loBrake*(1-sp2/stopspd) + hiBrake*sp2 / stopspd;	
+		col.brakeTorque=loBrake*(1-brakeSpeed/stopspd) + hiBrake*brakeSpeed / stopspd;	
 	}
 	
 }

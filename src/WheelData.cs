@@ -33,9 +33,9 @@ public class WheelData {
     private float			wrot = 0f;
 
     // Holds data for the condiguration parameters
-    WheelFrictionCurve 		ffcxx = new WheelFrictionCurve();
-    WheelFrictionCurve 		sfcxx = new WheelFrictionCurve();
-    JointSpring 			jsxx = new JointSpring();
+    WheelFrictionCurve 		forwardFriction = new WheelFrictionCurve();
+    WheelFrictionCurve 		sidewaysFriction = new WheelFrictionCurve();
+    JointSpring 			suspensionSpring = new JointSpring();
 
     // Suspension and rendering parameters
     private float suspensionDistance = 0.01f;
@@ -83,11 +83,11 @@ public class WheelData {
     	// Step 1. Get the config file and create the wheel 
 
     	// Create wheel collider
-    	GameObject pob = GameObject.Find( name + "Col" );
-    	if (pob == null) {
+    	GameObject colObject = GameObject.Find( name + "Col" );
+    	if (colObject == null) {
     		return -1;
     	}
-    	col = pob.GetComponent<WheelCollider>();
+    	col = colObject.GetComponent<WheelCollider>();
 
     	if (col == null) {
     		return -1;
@@ -115,16 +115,16 @@ public class WheelData {
     	}
 
     	// Step 2 - Read the config parameters
-    	ffcxx = new WheelFrictionCurve();
-    	sfcxx = new WheelFrictionCurve();
-    	jsxx = new JointSpring();
+    	forwardFriction = new WheelFrictionCurve();
+    	sidewaysFriction = new WheelFrictionCurve();
+    	suspensionSpring = new JointSpring();
 
         float wcmass = 0.01f;
     	float fl;
 
-        jsxx.damper = 0f;
-        jsxx.spring = 60f;
-        jsxx.targetPosition = 0f;
+        suspensionSpring.damper = 0f;
+        suspensionSpring.spring = 60f;
+        suspensionSpring.targetPosition = 0f;
         fl = myGA.getParamNum( pname + ".wc.mass", 0 );
         
         if ( fl > GameItem.P_ERR ) {
@@ -134,19 +134,19 @@ public class WheelData {
         fl = myGA.getParamNum( pname + ".wc.damper", 0 );
 
         if (fl > GameItem.P_ERR ) {
-            jsxx.damper = fl;
+            suspensionSpring.damper = fl;
         }
 
     	fl = myGA.getParamNum( pname + ".wc.spring", 0 );
 		
     	if ( fl > GameItem.P_ERR ) {
-    		jsxx.spring = fl;
+    		suspensionSpring.spring = fl;
     	}
 
     	fl = myGA.getParamNum( pname + ".wc.targetPosition", 0 );
 		
     	if ( fl > GameItem.P_ERR ) {
-    	    jsxx.targetPosition = fl;
+    	    suspensionSpring.targetPosition = fl;
     	}
 
     	fl = myGA.getParamNum( pname + ".wc.suspensionDistance", 0 );
@@ -155,76 +155,76 @@ public class WheelData {
     	    suspensionDistance = fl;
     	}
 
-    ffcxx.extremumSlip = 1f;
-    ffcxx.extremumValue = 20000f;
-    ffcxx.asymptoteSlip = 2f;
-    ffcxx.asymptoteValue = 10000f;
-    ffcxx.stiffness = 1f;
+    forwardFriction.extremumSlip = 1f;
+    forwardFriction.extremumValue = 20000f;
+    forwardFriction.asymptoteSlip = 2f;
+    forwardFriction.asymptoteValue = 10000f;
+    forwardFriction.stiffness = 1f;
 
-    sfcxx.extremumSlip = 1f;
-    sfcxx.extremumValue = 20000f;
-    sfcxx.asymptoteSlip = 2f;
-    sfcxx.asymptoteValue = 10000f;
-    sfcxx.stiffness = 1f;
+    sidewaysFriction.extremumSlip = 1f;
+    sidewaysFriction.extremumValue = 20000f;
+    sidewaysFriction.asymptoteSlip = 2f;
+    sidewaysFriction.asymptoteValue = 10000f;
+    sidewaysFriction.stiffness = 1f;
 
         Context.debugFlag = true;
 
     	fl = myGA.getParamNum( pname + ".wc.ffc", 0 );
     	if ( fl > GameItem.P_ERR ) {
-    		ffcxx.extremumSlip = fl; 
+    		forwardFriction.extremumSlip = fl; 
     	}
     	fl = myGA.getParamNum( pname + ".wc.ffc", 1 );
     	if ( fl > GameItem.P_ERR ) {
-    		ffcxx.extremumValue = fl; 
+    		forwardFriction.extremumValue = fl; 
     	}
     	fl = myGA.getParamNum( pname + ".wc.ffc", 2 );
     	if ( fl > GameItem.P_ERR ) {
-    		ffcxx.asymptoteSlip = fl; 
+    		forwardFriction.asymptoteSlip = fl; 
     	}
     	fl = myGA.getParamNum( pname + ".wc.ffc", 3 );
     	if ( fl > GameItem.P_ERR ) {
-    		ffcxx.asymptoteValue = fl; 
+    		forwardFriction.asymptoteValue = fl; 
     	}
     	fl = myGA.getParamNum( pname + ".wc.ffc", 4 );
     	if ( fl > GameItem.P_ERR ) {
-    		ffcxx.stiffness = fl; 
+    		forwardFriction.stiffness = fl; 
     	}
     	if (Context.debugFlag) {
     		Debug.Log("getFC " + pname + " "
-    		+ ffcxx.extremumSlip  + " "
-    		+ ffcxx.extremumValue + " " 
-    		+ ffcxx.asymptoteSlip + " "
-    		+ ffcxx.asymptoteValue + " "
-    		+ ffcxx.stiffness);
+    		+ forwardFriction.extremumSlip  + " "
+    		+ forwardFriction.extremumValue + " " 
+    		+ forwardFriction.asymptoteSlip + " "
+    		+ forwardFriction.asymptoteValue + " "
+    		+ forwardFriction.stiffness);
     	}
 
     	fl = myGA.getParamNum( pname + ".wc.sfc", 0 );
     	if ( fl > GameItem.P_ERR ) {
-    		sfcxx.extremumSlip = fl; 
+    		sidewaysFriction.extremumSlip = fl; 
     	}
     	fl = myGA.getParamNum( pname + ".wc.sfc", 1 );
     	if ( fl > GameItem.P_ERR ) {
-    		sfcxx.extremumValue = fl; 
+    		sidewaysFriction.extremumValue = fl; 
     	}
     	fl = myGA.getParamNum( pname + ".wc.sfc", 2 );
     	if ( fl > GameItem.P_ERR ) {
-    		sfcxx.asymptoteSlip = fl; 
+    		sidewaysFriction.asymptoteSlip = fl; 
     	}
     	fl = myGA.getParamNum( pname + ".wc.sfc", 3 );
     	if ( fl > GameItem.P_ERR ) {
-    		sfcxx.asymptoteValue = fl; 
+    		sidewaysFriction.asymptoteValue = fl; 
     	}
     	fl = myGA.getParamNum( pname + ".wc.sfc", 4 );
     	if ( fl > GameItem.P_ERR ) {
-    		sfcxx.stiffness = fl; 
+    		sidewaysFriction.stiffness = fl; 
     	}
     	if (Context.debugFlag) {
     		Debug.Log("getFC " + pname + " "
-    		+ sfcxx.extremumSlip  + " "
-    		+ sfcxx.extremumValue + " " 
-    		+ sfcxx.asymptoteSlip + " "
-    		+ sfcxx.asymptoteValue + " "
-    		+ sfcxx.stiffness);
+    		+ sidewaysFriction.extremumSlip  + " "
+    		+ sidewaysFriction.extremumValue + " " 
+    		+ sidewaysFriction.asymptoteSlip + " "
+    		+ sidewaysFriction.asymptoteValue + " "
+    		+ sidewaysFriction.stiffness);
     	}
 
         Context.debugFlag = false;
@@ -234,10 +234,10 @@ public class WheelData {
     	// For each variable configurtation parameter
     	col.mass = wcmass;
 
-		col.sidewaysFriction = sfcxx;
-		col.forwardFriction = ffcxx;
+		col.sidewaysFriction = sidewaysFriction;
+		col.forwardFriction = forwardFriction;
 
-		col.suspensionSpring = jsxx;
+		col.suspensionSpring = suspensionSpring;
 		col.suspensionDistance = suspensionDistance;
 
     	if ( wheel != null ) {
@@ -546,7 +546,7 @@ public class WheelsRender: MonoBehaviour {
 	private ModelContext	mctx = null;
 
 	private RaycastHit		hit1;
-	private int 			i = 0;
+	private int 			frameCount = 0;
 
 
 	// Only use this to find Hit stuff
@@ -585,7 +585,7 @@ public class WheelsRender: MonoBehaviour {
 	void Start() {
 
 		ctx = Context.getContext();
-		mctx = (ModelContext)gameObject.transform.root.gameObject.GetComponent<ModelContext>();
+		mctx = gameObject.transform.root.gameObject.GetComponent<ModelContext>();
 
 		// Get the name of the wheel collider
 		colname = gameObject.name + "Col";
@@ -615,7 +615,7 @@ public class WheelsRender: MonoBehaviour {
 	/// Update is called once per frame
 	/// </summary>
 	void Update() {
-		i++;
+		frameCount++;
 		
 		if (ctx == null) {
 			return;
