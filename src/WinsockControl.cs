@@ -8,7 +8,7 @@ public class WinsockControl : MonoBehaviour {
 	private GameObject windSock;
 	private Transform verRot;
 	private Transform horRot;
-	private bool useNewStick;
+	private bool fastEnough;
 	private int k;
 	private Vector3 mpos;
 	public int ch1=1;
@@ -27,7 +27,7 @@ public class WinsockControl : MonoBehaviour {
 
 		ctx.fps=100;
 		ctx.timeleft=0.0f;
-		useNewStick=true;
+		fastEnough=true;
 	}
 	
 	// Update is called once per frame
@@ -37,7 +37,7 @@ public class WinsockControl : MonoBehaviour {
 			return;
 		}
 		if(ctx.fps<=15){
-			useNewStick=false;
+			fastEnough=false;
 		}
 		
 		if(ctx.modelObject==null){
